@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class BehaviourTreeRunner : MonoBehaviour
+{
+    public BehaviourTree tree;
+    public Blackboard blackboard;
+
+    /// <summary>
+    /// Order matters: the tree is reset first, then bound, then the root is set running before the
+    /// update coroutine starts.
+    /// </summary>
+    private void Start()
+    {
+        tree.ResetAll();
+        tree.Bind(blackboard);
+        tree.rootNodeNode.State = NodeBT.BTNodeState.Running;
+        // The runner is registered with the game's coroutine manager before any coroutine is
+        // started on it.
+        Singleton<GameManager>.Instance.CustomCoroutineManager.Add(blackboard.Runner);
+        blackboard.Runner.StartCoroutine(tree.rootNodeNode.UpdateBT());
+    }
+
+    /// <summary>
+    /// Stops all coroutines before unregistering, so nothing keeps running on a runner the manager
+    /// no longer holds.
+    /// </summary>
+    private void OnDisable()
+    {
+        tree.ResetAll();
+        blackboard.Runner.StopAllCoroutines();
+        Singleton<GameManager>.Instance.CustomCoroutineManager.Remove(blackboard.Runner);
+    }
+
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Core.Commands
+{
+    [System.Serializable]
+    public abstract class Command : ScriptableObject
+    {
+        public bool IgnoreSkip;
+        
+        /// <summary>
+        /// T is unconstrained; implementations must handle value types and null.
+        /// </summary>
+        public abstract void Execute<T>(T type);
+    }
+}

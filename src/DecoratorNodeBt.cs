@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public abstract class DecoratorNodeBt : NodeBT
+{
+    [HideInInspector]
+    public NodeBT child;
+
+    /// <summary>
+    /// The clone's child is cleared; the caller has to attach a cloned child.
+    /// </summary>
+    public override NodeBT Clone()
+    {
+        DecoratorNodeBt node = Instantiate(this);
+        node.child = null;
+        return node;
+    }
+
+    public override void Stop()
+    {
+        base.Stop();
+        // Sets the child's state directly instead of calling child.Stop, so the child's OnStop
+        // does not run here.
+        child.State = BTNodeState.Stop;
+    }
+}

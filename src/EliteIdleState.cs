@@ -1,0 +1,61 @@
+using System.Collections;
+using System.Collections.Generic;
+using VelvaBex.Elite;
+using VelvaBex.Elite.Animation;
+using VelvaBex.RunTime;
+using UnityEngine;
+
+/// <summary>
+/// Teleports to a random idle position and waits idleTime with pairing enabled.
+/// </summary>
+public class EliteIdleState : BossStateNode
+{
+    [SerializeField]
+    [Header("Idle 위치")]
+    public List<Vector3> IdlePositions;
+
+    [SerializeField]
+    [Header("Idle 시간")]
+    private float idleTime;
+
+    protected override void OnStart()
+    {
+        boss.IsPairing = true;
+    }
+
+    protected override void OnStop()
+    {
+        boss.IsPairing = false;
+    }
+
+    protected override void OnSuccess()
+    {
+        boss.IsPairing = false;
+    }
+
+    protected override IEnumerator OnUpdate()
+    {
+        if (!boss.SkipTeleport)
+        {
+            boss.Change2TeleportReadyAnimation();
+            SetHardWall(true);
+            yield return CheckAnimationEnd();
+        }
+        else
+        {
+            boss.SkipTeleport = false;
+        }
+
+        // Unlike the other states, idle positions are world positions and are not added to the
+        // boss start position.
+        boss.OnTeleport(IdlePositions.PickRandom());
+        boss.Change2TeleportEndAnimation();
+        SetHardWall(false);
+        yield return CheckAnimationEnd();
+
+        boss.ChangeAnimation(GetAnimationParameter.Idle);
+        yield return new MyWaitForSeconds(idleTime);
+
+        Success();
+    }
+}

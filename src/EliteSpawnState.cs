@@ -1,0 +1,33 @@
+using System.Collections;
+using VelvaBex.Elite;
+using VelvaBex.Elite.Animation;
+using UnityEngine;
+
+/// <summary>
+/// Plays Idle, then creates a copy of the spawner and starts spawning minions.
+/// </summary>
+public class EliteSpawnState : BossStateNode
+{
+    [SerializeField]
+    private SpawnManager monsterSpawner;
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnStop()
+    {
+    }
+
+    protected override void OnSuccess()
+    {
+    }
+
+    protected override IEnumerator OnUpdate()
+    {
+        boss.ChangeAnimation(GetAnimationParameter.Idle);
+        yield return CheckAnimationEnd();
+        Instantiate(monsterSpawner).StartSpawn();
+        Success();
+    }
+}

@@ -1,0 +1,10 @@
+using Enemy.State;
+using UnityEngine;
+
+namespace Enemy.State
+{
+    public class RunAwayState : EnemyState
+    {
+        public override EnemyPattern Pattern { get; set; } = new EnemyRunAwayPattern();
+    }
+}

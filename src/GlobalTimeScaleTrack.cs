@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+
+/// <summary>
+/// Empty track type. Clips get their behaviour purely from GlobalTimeScaleClipAsset.
+/// </summary>
+public class GlobalTimeScaleTrack : TrackAsset
+{
+}

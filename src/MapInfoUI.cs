@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows the popup only on MapNameShow events from the out-of-game data.
+/// </summary>
+public class MapInfoUI : MonoPresenter
+{
+
+    [SerializeField] private MapInfoItem mapInfoItem;
+
+    private void Start()
+    {
+        AddModel<OutGameData>(GameManager.Instance.DataManager.OutGameData);
+    }
+    
+    
+    public override void OnModelEvented<T>(T model, ModelEventType modelEventType)
+    {
+        base.OnModelEvented(model, modelEventType);
+        
+        if (model is OutGameData outGameData)
+        {
+            if (modelEventType == ModelEventType.MapNameShow)
+            {
+                mapInfoItem.Show(outGameData.SaveTriggerName);
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections;
+using VelvaBex.Player.Animation;
+
+/// <summary>
+/// Reward pickup: input is locked until the animation ends, then control returns in Idle.
+/// </summary>
+public class PlayerGetRewardState : PlayerState
+{
+    private PlayerState previous;
+
+    public override void Enter()
+    {
+        base.Enter();
+        StateMachine.inputController.SetInputable(false);
+        StateMachine.ChangeAnimation(GetAnimationParameter.GetReward, false);
+    }
+
+    public override IEnumerator Update()
+    {
+        yield return CheckAnimationEnd();
+        StateMachine.inputController.SetInputable(true);
+        StateMachine.ChangeState(PlayerStateType.Idle);
+    }
+}

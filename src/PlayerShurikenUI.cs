@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty presenter.
+/// </summary>
+public class PlayerShurikenUI : MonoPresenter
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty presenter.
+/// </summary>
+public class PlayerSkillBase : MonoPresenter
+{
+}

@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// SelectableUI with a text label.
+/// </summary>
+public class SelectableButtonUI : SelectableUI
+{
+    public TextMeshProUGUI buttonText;
+
+}

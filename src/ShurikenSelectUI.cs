@@ -1,0 +1,12 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using static UnityEngine.EventSystems.EventTrigger;
+
+/// <summary>
+/// Empty presenter.
+/// </summary>
+public class ShurikenSelectUI : MonoPresenter
+{
+
+}
