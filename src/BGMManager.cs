@@ -84,7 +84,7 @@ public class BGMManager : Singleton<BGMManager>
         }
     }
 
-    public void ChangeBGMEvent(EventReference reference, Dictionary<string, float> parameters)
+    public void ChangeBGMEvent(EventReference reference, Dictionary<string, float> parameters = null)
     {
         // A null reference leaves the current music untouched.
         if (reference.IsNull) return;

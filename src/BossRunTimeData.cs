@@ -1,5 +1,4 @@
 using UnityEngine;
-using static Define;
 
 /// <summary>
 /// Holds the boss's live health, stamina and life counts; every setter clamps to [0, max] and

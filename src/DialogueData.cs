@@ -7,6 +7,8 @@ public enum DialogueType
     TopFixed,
     BottomBackground,
     BottomFixed,
+    Main,
+    Bubble,
 }
 
 [System.Serializable]

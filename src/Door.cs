@@ -29,7 +29,7 @@ public class Door : Observer, IDataPersistence
     private bool isOpen;
     
     public bool IsDataChanged { get; set; }
-    public override int ObserverMask => (int)ObserverType.Door;
+    public override int ObserverMask => (int)ObserverType.Default;
     public string ID { get => id; set => id = value; }
     public ShurikenObject Shuriken { get; set; }
     

@@ -5,7 +5,6 @@ using DG.Tweening;
 using VelvaBex.LayerMask;
 using VelvaBex.RunTime;
 using Enemy.StateMachine;
-using Enums;
 using FMODUnity;
 using Sirenix.OdinInspector;
 using UnityEngine;

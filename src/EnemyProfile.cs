@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelvaBex.RunTime;
-using VelvaBex.Structure;
 using Enemy.StateMachine;
 using Rito.InspectorAttributes;
 using UnityEngine;

@@ -240,10 +240,10 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
     /// refName은 "Attack", "Die"등의 문자열임
     /// dictionary에 키로 전달되는 문자열임.
     /// </summary>
-    public FMOD.Studio.EventInstance PlaySound(string refName, Transform scr, Dictionary<string, FMODUnity.EventReference> profile, bool stoppable = true, bool isUiSound = false)
+    public FMOD.Studio.EventInstance PlaySound(string refName, Transform scr, Dictionary<string, FMODUnity.EventReference> soundProfile, bool stoppable = true, bool isUiSound = false)
     {
         // An unknown refName leaves a null reference, which Borrow turns into an invalid instance.
-        profile.TryGetValue(refName, out var eventReference);
+        soundProfile.TryGetValue(refName, out var eventReference);
         // stoppable is passed as onceAttach, so stoppable sounds keep their start position for
         // distance.
         var eventInst = Borrow(eventReference, scr, stoppable, stoppable, isUiSound);

@@ -5,10 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
-using _2D_Plaftormer_Controller.Scripts.GPURope;
 using VelvaBex.RunTime;
-using VelvaBex.RunTime.Coroutine;
-using GamePlay.MiniGames;
 using UnityEngine.SceneManagement;
 
 
@@ -382,7 +379,7 @@ public class GameManager : Singleton<GameManager>
         
         // The cursor appears only for keyboard-and-mouse input; for other devices it stays in its
         // current state.
-        if (InputManager.CurrentUsedDeviceType == InputDeviceType.KeyboardAndMouse)
+        if (InputManager.CurrentUsedDeviceType == InputDeviceType.MouseKeyboard)
         {
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.Confined;

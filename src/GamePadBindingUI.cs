@@ -2,7 +2,6 @@ using System.Collections.Generic; // 리스트 컬렉션
 using System.Linq;
 using UnityEngine; // 기본 유니티
 using UnityEngine.UI;
-using VelvaBex.Runtime.System; // 이벤트 시스템
 
 // 게임패드 조작키 설정 UI
 public class GamePadBindingUI : SettingUIBase

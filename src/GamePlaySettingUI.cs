@@ -1,7 +1,6 @@
 using System.Collections.Generic; // 리스트 컬렉션 사용
 using UnityEngine; // 유니티 엔진 기본 클래스 사용
 using System; // 시스템 클래스 사용
-using VelvaBex.Runtime.System; // 이벤트 시스템 네임스페이스 사용
 using UnityEngine.Localization.Settings;
 using UnityEngine.InputSystem;
 

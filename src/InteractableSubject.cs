@@ -20,7 +20,7 @@ public abstract class InteractableSubject:InteractiveObjectInGame,ISubject
         Observers.Remove(observer);
     }
 
-    public void NotifyObservers(ObserverType observerType)
+    public void NotifyObservers(ObserverType observerType = ObserverType.Default)
     {
         foreach (IObserver observer in Observers)
         {

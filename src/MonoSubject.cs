@@ -19,7 +19,7 @@ public abstract class MonoSubject : MonoBehaviour, ISubject
         Observers.Remove(observer);
     }
 
-    public virtual void NotifyObservers(ObserverType observerType)
+    public virtual void NotifyObservers(ObserverType observerType = ObserverType.Default)
     {
         // An observer that attaches or detaches during this loop changes the list while it is
         // being walked, and the foreach then throws.

@@ -38,7 +38,7 @@ public class PauseInputManager : UIInputManager
     {
         if (isOpen) return;
         // Pausing is allowed only from default play mode and never while a scene is loading.
-        if (Singleton<GameManager>.Instance.PlayMode != PlayMode.DefaultMode || Singleton<GameManager>.Instance.SceneTranslationManager.IsLoadingScene) return;
+        if (Singleton<GameManager>.Instance.PlayMode != PlayMode.GameMode || Singleton<GameManager>.Instance.SceneTranslationManager.IsLoadingScene) return;
         
         ValidateEventSystem();
         
@@ -136,7 +136,7 @@ public class PauseInputManager : UIInputManager
     {
         if (enableBuffer > Time.realtimeSinceStartup) return;
         // Cancel is handled only in default or pause mode.
-        if (Singleton<GameManager>.Instance.PlayMode != PlayMode.DefaultMode &&
+        if (Singleton<GameManager>.Instance.PlayMode != PlayMode.GameMode &&
             Singleton<GameManager>.Instance.PlayMode != PlayMode.PauseMode)
             return;
         base.OnCancel();

@@ -66,7 +66,7 @@ public class PlayerClimbState : PlayerState
                     Singleton<FmodSfxPool>.Instance.SoundProfile.Player.TryGetValue("WallDownLoop", out var wallDownLoopRef);
             
                     wallDownLoop = Singleton<FmodSfxPool>.Instance.Borrow(
-                        wallDownLoopRef, StateMachine.transform, isPermanent: true);
+                        wallDownLoopRef, StateMachine.transform, stoppable: true);
                     wallDownLoop.start();
                 }
             }

@@ -22,7 +22,7 @@ public class PlayerInputController : MonoBehaviour
 
     private bool isInputable = true;
 
-    private InputDeviceType previousDevice = InputDeviceType.KeyBoard;
+    private InputDeviceType previousDevice = InputDeviceType.MouseKeyboard;
 
     // 마지막으로 받은 keyboard 입력값 저장
     private float lastInputX = 0f;

@@ -159,7 +159,7 @@ public class PlayerRunTimeData : Model
         {
             // Only large gains count as rewards, so regular regen ticks do not show a reward
             // effect.
-            OnEvent(_isKill ? ModelEventType.GetRplReward : ModelEventType.Default);
+            OnEvent(_isKill ? ModelEventType.KillStaminaCharge : ModelEventType.Default);
         }
 
         OnEvent(ModelEventType.StaminaCharged);

@@ -1,4 +1,3 @@
-using VelvaBex.InputSystem;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

@@ -46,7 +46,7 @@ public class PlayerSkillPointUI : MonoPresenter
         {
             switch (modelEventType)
             {
-                case ModelEventType.PlayerSkillChanged:
+                case ModelEventType.SkillSwitched:
                 case ModelEventType.Init:
 
                     // If several skills are flagged equipped, the last one in dictionary order

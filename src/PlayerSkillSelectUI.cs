@@ -1,4 +1,3 @@
-using VelvaBex.InputSystem;
 using System.Collections.Generic;
 using UnityEngine;
 

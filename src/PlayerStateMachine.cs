@@ -4,7 +4,6 @@ using VelvaBex;
 using Eflatun.SceneReference;
 using FMOD.Studio;
 using FMODUnity;
-using Localization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -2097,7 +2096,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
     public float GetDirectionInput()
     {
-        if (Singleton<GameManager>.Instance.InputManager.CurrentUsedDeviceType == InputDeviceType.MouseAndKeyboard)
+        if (Singleton<GameManager>.Instance.InputManager.CurrentUsedDeviceType == InputDeviceType.MouseKeyboard)
         {
             return Mathf.Sign(inputController.WorldScreenMousePosition().x - Collision2D.GetCenter().x);
         }

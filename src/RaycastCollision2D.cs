@@ -309,7 +309,7 @@ public class RaycastCollision2D : RaycastController, IRaycastMover
 
         for (int i = 0; i < VerticalRayCount; i++)
         {
-            var rayOrigin = (directionY == -1 ? RayOrigins.bottomLeft : RayOrigins.topLeft);
+            Vector3 rayOrigin = (directionY == -1 ? RayOrigins.bottomLeft : RayOrigins.topLeft);
             // Adding moveAmount.x casts from where the character will be after the horizontal
             // step.
             rayOrigin += RotRightDir * (VerticalRaySpacing * i + moveAmount.x);

@@ -95,7 +95,7 @@ public class RebindActionUI : Observer
         var deviceType = Singleton<GameManager>.Instance.InputManager.CurrentUsedDeviceType;
 
         // 디바이스 타입이 일치하지 않으면 리턴
-        if (IsGamePad ? deviceType == InputDeviceType.KeyboardMouse : deviceType == InputDeviceType.Gamepad)
+        if (IsGamePad ? deviceType == InputDeviceType.MouseKeyboard : deviceType == InputDeviceType.Gamepad)
             return;
 
         string partToUse = string.IsNullOrEmpty(compositePart) ? null : compositePart;

@@ -110,7 +110,7 @@ public class RepeatingMonsterSpawner : MonoBehaviour
     	{
         	
 			// Forced into Idle every frame so the enemy stays passive while it fades in.
-			stateMachine.ChangeState(Enemy.StateMachine.EnemyStateType.Idle);
+			stateMachine.ChangeState(EnemyStateType.Idle);
         	render.color = new Color(1f, 1f, 1f, timer / alphaTime);
 
         	timer += Time.deltaTime;
@@ -125,7 +125,7 @@ public class RepeatingMonsterSpawner : MonoBehaviour
     	stateMachine.GFX.color = new Color(1f, 1f, 1f, 0f);
     	while (timer < alphaTime)
     	{
-    		stateMachine.ChangeState(Enemy.StateMachine.EnemyStateType.Idle);
+    		stateMachine.ChangeState(EnemyStateType.Idle);
         	stateMachine.GFX.color = new Color(1f, 1f, 1f, timer / alphaTime);
         	timer += Time.deltaTime;
         	yield return null;

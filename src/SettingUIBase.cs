@@ -1,4 +1,3 @@
-using VelvaBex.MVP;
 using UnityEngine;
 using UnityEngine.UI;
 

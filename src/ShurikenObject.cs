@@ -181,7 +181,7 @@ public class ShurikenObject : SkillObject
     /// <summary>
     /// Only the first call has an effect; later requests are ignored once the state leaves None.
     /// </summary>
-    public void TryDestroyShuriken(ShurikenDisappearType shurikenDisappearType)
+    public void TryDestroyShuriken(ShurikenDisappearType shurikenDisappearType = ShurikenDisappearType.None)
     {
         if (currentState != ShurikenState.None)
         {

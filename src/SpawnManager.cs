@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VelvaBex.AddressableUtil;
 using Enemy;
 using Enemy.StateMachine;
 using FMODUnity;
-using Manager;
 using NaughtyAttributes;
-using Player;
-using TimelineCustom;
 using UnityEngine;
 using UnityEngine.Events;
 

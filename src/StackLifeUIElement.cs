@@ -19,14 +19,14 @@ public class StackLifeUIElement : View
         // Rebuilding destroys earlier images, so Init can run again with a new max.
         for (int i = 0; i < lifeImages.Count; i++)
         {
-            Destroy(lifeImages[i].gameObject);
+            Object.Destroy(lifeImages[i].gameObject);
         }
         
         lifeImages.Clear();
         
         for (int i = 0; i < maxLife; i++)
         {
-            Image sliderElement = Instantiate(stackElement, parent).GetComponent<Image>();
+            Image sliderElement = Object.Instantiate(stackElement, parent).GetComponent<Image>();
             sliderElement.color = Color.white;
             lifeImages.Add(sliderElement);
         }

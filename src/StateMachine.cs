@@ -256,22 +256,22 @@ public abstract class StateMachine<T1, T2, T3, TEntity, TCollision> : MonoBehavi
     {
     }
 
-    public GameObject CreateEffect(string name, float angle, bool isFlip = false, bool isTimeScale = true)
+    public GameObject CreateEffect(string name, float angleZ = 0f, bool angleY = false, bool isTimeScale = true)
     {
         var effect = Singleton<GameManager>.Instance.ObjectPoolingManager.EffectPoolingManager.CreateObject(name, isTimeScale);
         effect.transform.position = transform.position;
-        effect.transform.localEulerAngles = new Vector3(0, 0, angle);
-        effect.transform.localScale = new Vector3(isFlip ? -1 : 1, 1, 1);
+        effect.transform.localEulerAngles = new Vector3(0, 0, angleZ);
+        effect.transform.localScale = new Vector3(angleY ? -1 : 1, 1, 1);
 
         return effect;
     }
 
-    public GameObject CreateEffect(string name, Vector3 position, float angle, bool isFlip = false,
+    public GameObject CreateEffect(string name, Vector3 position, float angleZ, bool isFlip = false,
         bool isTimeScale = true)
     {
         var effect = Singleton<GameManager>.Instance.ObjectPoolingManager.EffectPoolingManager.CreateObject(name, isTimeScale);
         effect.transform.position = position;
-        effect.transform.localEulerAngles = new Vector3(0, 0, angle);
+        effect.transform.localEulerAngles = new Vector3(0, 0, angleZ);
         effect.transform.localScale = new Vector3(isFlip ? -1 : 1, 1, 1);
 
         return effect;

@@ -37,7 +37,8 @@ public enum PlayMode : int
     MenuMode = 1,
     CutSceneMode = 2,
     InGameCutSceneMode = 3,
-    PauseMode = 4
+    PauseMode = 4,
+    Testing = 5
 }
 /*
  * PlayerModel관련
@@ -49,7 +50,8 @@ public enum PlayerSkillType
     Default,
     MultiThrow,
     TestOption1,
-    TestOption2
+    TestOption2,
+    None
 }
 /// <summary>
 /// Serializable so it can be set in the Unity Inspector; key and value are both plain strings.
@@ -191,7 +193,9 @@ namespace Enemy.StateMachine
     {
         Peaceful,   // 온순
         Neutral,    // 중립
-        Wild        // 난폭
+        Wild,       // 난폭
+        NonAction,
+        CCTV
     }
 }
 #pragma warning restore

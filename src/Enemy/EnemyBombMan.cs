@@ -63,7 +63,7 @@ namespace Enemy
         {
             base.OnWeakPointChanged(weakPointInfo);
             // NonAction bombs ignore weak-point hits.
-            if (enemyCharacterType == EnemyCharacterType.NonAction)
+            if (enemyCharacterType == e_EnemyCharacterType.NonAction)
             {
                 return;
             }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using VelvaBex; 
 using VelvaBex.Enemy.Animation;
-using LORDELIX.Stat;
 using FMODUnity;
 using FMOD.Studio;
 using Sirenix.OdinInspector;

@@ -2,15 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using VelvaBex;
-using VelvaBex.DesignPattern;
 using VelvaBex.Enemy.Animation;
 using Enemy.State;
 using Enemy.StateMachine;
-using Pool.Fmod;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using WaitForBoolean = Enemy.State.WaitForBoolean;
 
 namespace Enemy
 {
@@ -162,7 +159,7 @@ namespace Enemy
 
         private void TargetingPlayer()
         {
-            var groundPoint = Singleton<GameManager>.Instance.PlayerStateMachine.Collision2D.GetGroundPoint(0, 10f, false);
+            var groundPoint = Singleton<GameManager>.Instance.PlayerStateMachine.Collision2D.GetGroundPoint(0, 10f);
             // With no ground under the player within 10 units, there is nothing to aim at, so the
             // enemy retreats.
             if (!groundPoint.HasValue)

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AudioSystem;
-using DefaultNamespace;
 using DG.Tweening;
 using VelvaBex.Enemy.Animation;
 using VelvaBex.LayerMask;

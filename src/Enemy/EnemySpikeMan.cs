@@ -1,6 +1,4 @@
 using System.Collections;
-using AudioSystem;
-using DefaultNamespace;
 using Enemy.State;
 using Enemy.StateMachine;
 using FMODUnity;

@@ -1,7 +1,3 @@
-using LORDELIX;
-using LORDELIX.EntitySystem;
-using LORDELIX.StateMachine;
-using VelvaBex.Attribute;
 using Enemy.State;
 using FMODUnity;
 using System.Collections;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Core.Commands
-{
     [System.Serializable]
     public abstract class Command : ScriptableObject
     {
@@ -12,4 +10,3 @@ namespace Core.Commands
         /// </summary>
         public abstract void Execute<T>(T type);
     }
-}

@@ -1,4 +1,3 @@
-using Effect;
 using Enemy.StateMachine;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,7 +58,7 @@ namespace Enemy.State
         {
             // In attack range only when the player is inside face sight range and no wall lies
             // between this enemy and the player's collider center.
-            if (state.CheckFaceSightRange(true, stateMachine.Profile.AttackRange)
+            if (state.CheckFaceSightRange(true, stateMachine.Profile.AttackRange, VelvaBex.LayerMask.GetLayerMasks.Player)
                 && !state.CheckWallPoint(GameManager.Instance.PlayerStateMachine.GetColliderCenter()))
             {
                 return true;

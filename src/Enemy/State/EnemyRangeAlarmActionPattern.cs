@@ -1,4 +1,3 @@
-using Effect;
 using Enemy.StateMachine;
 using System.Collections;
 using System.Collections.Generic;

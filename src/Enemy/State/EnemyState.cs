@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Data.DataTableEnum;
 using VelvaBex;
-using VelvaBex.StateMachine;
 using Enemy.StateMachine;
 using UnityEngine;
 using LayerMask = VelvaBex.LayerMask;

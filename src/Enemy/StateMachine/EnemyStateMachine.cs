@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using VelvaBex;
-using VelvaBex.StateMachine;
 using Enemy.State;
 using FMOD.Studio;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.Events;
-using Event = VelvaBex.StateMachine.Event;
 using Random = UnityEngine.Random;
 using LayerMask = VelvaBex.LayerMask;
 

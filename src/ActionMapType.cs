@@ -1,0 +1,7 @@
+/// <summary>
+/// The input action map a binding belongs to.
+/// </summary>
+public enum ActionMapType
+{
+    Player,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Camera shake strength chosen in the settings.
+/// </summary>
+public enum CameraShakeSetting
+{
+    Off = 0,
+    Half = 1,
+    Full = 2,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The kind of buff a buffing enemy gives.
+/// </summary>
+public enum EnemyBuffType
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Sounds of the common enemy, as keys of its sound profile.
+/// </summary>
+public enum EnemySoundType
+{
+}

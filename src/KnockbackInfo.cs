@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// How a hit pushes its target: Power units along DirectionX (-1 or 1), eased by Curve over
+/// Duration seconds.
+/// </summary>
+[Serializable]
+public class KnockbackInfo
+{
+    public float DirectionX;
+    public float Power;
+    public AnimationCurve Curve;
+    public float Duration;
+}
