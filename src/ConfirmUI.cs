@@ -142,10 +142,12 @@ public class ConfirmUI : MonoPresenter, IInputControllableUI
                 DeleteSaveFileAction(button);
                 break;
             case ConfirmEventType.Go2Title:
-                // The stack is cleared before the scene load so no stale screens keep input.
-                inputControllable.ClearUiStack();
                 if (button.Key == "yes")
+                {
+                    // The stack is cleared before the scene load so no stale screens keep input.
+                    inputControllable.ClearUiStack();
                     Singleton<GameManager>.Instance.MainMenuScene();
+                }
                 break;
             case ConfirmEventType.ChangeStoryMode:
                 if (button.Key == "yes")

@@ -173,8 +173,8 @@ public class MainMenuUI : MonoPresenter, IInputControllableUI
             return;
         }
 
-        // The main menu's focused row is passed in as the save slot for the new game.
-        gameModeSelectUI.Initialize(inputControllable, pannelPattern.GetCurrentRowIndex());
+        // With no save yet, the new game goes into the first slot.
+        gameModeSelectUI.Initialize(inputControllable, 0);
     }
     
     private void OnClickOptions()

@@ -1,55 +1,33 @@
-// The start: does the engine's part. Runs the frame loop at 60 frames a second and feeds the input script.
+// Stands in for launching the built game: `dotnet run --project start -- INPUTFILE` starts a fresh world at
+// the main menu scene (build index 0) and plays the input script; the log goes to stdout. Exit code 0 when
+// the game quits or the script ends, 1 when the input file cannot be read.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using UnityEngine.InputSystem.StandIn;
-using UnityEngine.StandIn;
 
 namespace Start
 {
     public static class Program
     {
-        private const int FramesAfterLastEvent = 600;
-
         public static int Main(string[] args)
         {
-            if (args.Length < 1 || !File.Exists(args[0]))
+            if (args.Length != 1)
             {
                 Console.Error.WriteLine("usage: dotnet run --project start -- INPUTFILE");
-                return 2;
+                return 1;
             }
-            List<(int frame, string path, string value)> events = ReadScript(args[0]);
-            Engine.Reset();
-            int last = events.Count > 0 ? events[events.Count - 1].frame : 0;
-            int next = 0;
-            while (!Engine.QuitRequested && Engine.Frame <= last + FramesAfterLastEvent)
+            List<GameWorld.InputEvent> events;
+            try
             {
-                while (next < events.Count && events[next].frame <= Engine.Frame)
-                {
-                    InputFeed.Set(events[next].path, events[next].value);
-                    next++;
-                }
-                Engine.Step();
+                events = GameWorld.ReadScript(args[0]);
             }
+            catch (Exception e) when (e is System.IO.IOException || e is UnauthorizedAccessException || e is FormatException)
+            {
+                Console.Error.WriteLine("cannot read " + args[0] + ": " + e.Message);
+                return 1;
+            }
+            GameWorld.Start();
+            GameWorld.Play(events);
             return 0;
-        }
-
-        private static List<(int, string, string)> ReadScript(string file)
-        {
-            var events = new List<(int, string, string)>();
-            foreach (string raw in File.ReadAllLines(file))
-            {
-                string line = raw.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
-                {
-                    continue;
-                }
-                string[] parts = line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
-                events.Add((int.Parse(parts[0], CultureInfo.InvariantCulture), parts[1], parts.Length > 2 ? parts[2].Trim() : "1"));
-            }
-            events.Sort((a, b) => a.Item1.CompareTo(b.Item1));
-            return events;
         }
     }
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            Cloner.FillDefaults(so);
             World.ScriptableObjectCreated(so);
             return so;
         }

@@ -67,6 +67,7 @@ namespace UnityEngine.StandIn
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = go;
+            Cloner.FillDefaults(c);
             return c;
         }
 

@@ -1,0 +1,60 @@
+// Stands in for the game's Localization settings made in the editor: the locales and the string and font
+// tables (UITable) behind the menu texts the start's scenes show.
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization.StandIn;
+using UnityEngine.StandIn;
+
+namespace Start.Assets
+{
+    public static class Texts
+    {
+        public static readonly string[] Locales = { "en", "ko", "ja" };
+
+        // key, English, Korean, Japanese
+        private static readonly string[,] Ui =
+        {
+            { "UI_MainMenu_Play", "Play", "게임 시작", "ゲームスタート" },
+            { "UI_MainMenu_Options", "Options", "설정", "設定" },
+            { "UI_MainMenu_Language", "English", "한국어", "日本語" },
+            { "UI_MainMenu_Credit", "Credits", "크레딧", "クレジット" },
+            { "UI_MainMenu_Exit", "Exit", "게임 종료", "ゲーム終了" },
+            { "UI_Load_NewGame", "New Game", "새 게임", "ニューゲーム" },
+            { "UI_Load_Load", "Load", "불러오기", "ロード" },
+            { "UI_Load_Delete", "Delete", "삭제", "削除" },
+            { "UI_SkyLand", "Sky Land", "하늘 섬", "空の島" },
+            { "UI_Mode_Story", "Story Mode", "스토리 모드", "ストーリーモード" },
+            { "UI_Mode_Normal", "Normal Mode", "일반 모드", "ノーマルモード" },
+            { "UI_Credit_Title", "Credits", "크레딧", "クレジット" },
+            { "UI_Pause_Resume", "Resume", "계속하기", "再開" },
+            { "UI_Pause_Option", "Options", "설정", "設定" },
+            { "UI_Pause_MainMenu", "Main Menu", "메인 메뉴", "メインメニュー" },
+            { "UI_Confirm_Yes", "Yes", "예", "はい" },
+            { "UI_Confirm_No", "No", "아니오", "いいえ" },
+            { "UI_Confirm_ExitGame", "Quit the game?", "게임을 종료하시겠습니까?", "ゲームを終了しますか？" },
+            { "UI_Confirm_StoryMode", "Switch to story mode?", "스토리 모드로 바꾸시겠습니까?", "ストーリーモードに変更しますか？" },
+            { "UI_Confirm_Go2Title", "Return to the main menu?", "메인 메뉴로 돌아가시겠습니까?", "メインメニューに戻りますか？" },
+            { "UI_Confirm_DeleteSave", "Delete save {0}?", "{0}번 저장을 삭제하시겠습니까?", "セーブ{0}を削除しますか？" }
+        };
+
+        private static readonly string[] LocaleNames = { "English", "Korean", "Japanese" };
+
+        public static void Register()
+        {
+            LocalizationRegistry.Clear();
+            for (int l = 0; l < Locales.Length; l++)
+            {
+                LocalizationRegistry.AddLocale(Locales[l], LocaleNames[l]);
+                for (int i = 0; i < Ui.GetLength(0); i++)
+                {
+                    LocalizationRegistry.AddString("UITable", Ui[i, 0], Locales[l], Ui[i, l + 1]);
+                }
+                string code = Locales[l];
+                TMP_FontAsset font = Engine.BuildAsset(() => ScriptableObject.CreateInstance<TMP_FontAsset>());
+                font.name = "Font_" + code;
+                LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DialogueFontKey, code, font);
+                LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DefaultFontKey, code, font);
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Stands in for the parts every scene made in Unity's editor starts with: the scene root (SceneRoot and its
+// GameSequenceManager, the player spawn point) and the tile map of ground and walls, with box colliders on
+// the tile-map objects and the ground cells written into the scene's TileMapPathData.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using GameLayer = VelvaBex.LayerMask.GetLayer;
+
+namespace Start
+{
+    public static class Stage
+    {
+        // The root of a scene or of one of its sequences; the spawn point sits at spawn.
+        public static GameSequenceManager Root(string name, PlayMode mode, Vector2 spawn, out Tilemap ground)
+        {
+            GameObject go = Wiring.Make(name);
+            SceneRoot root = go.AddComponent<SceneRoot>();
+            Wiring.Set(root, "sceneReferenceData", SceneList.Data(name));
+            root.PlayMode = mode;
+            root.PlayerSpawnPoint = Wiring.Make("PlayerSpawnPoint", go.transform, spawn.x, spawn.y).transform;
+
+            GameObject grid = Wiring.Make("Grid", go.transform);
+            grid.AddComponent<Grid>();
+            GameObject groundObject = Wiring.Make("Ground", grid.transform, 0f, 0f, GameLayer.Ground);
+            ground = groundObject.AddComponent<Tilemap>();
+            GameObject wallObject = Wiring.Make("Wall", grid.transform, 0f, 0f, GameLayer.Wall);
+            Tilemap walls = wallObject.AddComponent<Tilemap>();
+            TileMapPathManager paths = grid.AddComponent<TileMapPathManager>();
+            paths.tileMap = new List<Tilemap> { ground, walls };
+
+            GameSequenceManager sequence = go.AddComponent<GameSequenceManager>();
+            Wiring.Set(sequence, "currentSceneRoot", root);
+            Wiring.Set(sequence, "tileMapPathManager", paths);
+            return sequence;
+        }
+
+        // A block of solid tiles from cell (x0, y0) to (x1, y1) inclusive, with a box collider over it on the tile map itself.
+        public static void Block(Tilemap map, int x0, int y0, int x1, int y1)
+        {
+            Tile tile = ScriptableObject.CreateInstance<Tile>();
+            TileMapPathData data = map.GetComponentInParent<SceneRoot>().SceneReferenceData.TileMapPathData;
+            for (int x = x0; x <= x1; x++)
+            {
+                for (int y = y0; y <= y1; y++)
+                {
+                    map.SetTile(new Vector3Int(x, y, 0), tile);
+                }
+                data.GroundTileMapArea[new Vector3Int(x, y1, 0)] = map.gameObject.layer == GameLayer.Wall ? TileMapType.Wall : TileMapType.Ground;
+            }
+            data.MinXPos = Mathf.Min(data.MinXPos, x0);
+            data.MaxXPos = Mathf.Max(data.MaxXPos, x1);
+            data.MinYPos = Mathf.Min(data.MinYPos, y0);
+            data.MaxYPos = Mathf.Max(data.MaxYPos, y1);
+            BoxCollider2D box = map.gameObject.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(x1 - x0 + 1, y1 - y0 + 1);
+            box.offset = new Vector2((x0 + x1 + 1) * 0.5f, (y0 + y1 + 1) * 0.5f);
+        }
+
+        // A trigger box on the player layer.
+        public static T Trigger<T>(Transform parent, string name, float x, float y, float width, float height) where T : Trigger
+        {
+            GameObject go = Wiring.Make(name, parent, x, y);
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(width, height);
+            T trigger = go.AddComponent<T>();
+            Wiring.Set(trigger, "triggerLayer", (LayerMask)(1 << GameLayer.Player));
+            Wiring.Set(trigger, "id", parent.root.name + "_" + name);
+            return trigger;
+        }
+    }
+}
