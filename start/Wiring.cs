@@ -39,69 +39,6 @@ namespace Start
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        // What Unity's serializer does on load: serialized lists, arrays, strings and [Serializable] plain objects
-        // left null get their empty value. Runs over every component of the tree under root.
-        public static void Fill(GameObject root)
-        {
-            foreach (MonoBehaviour b in root.GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                FillObject(b, 0);
-            }
-        }
-
-        private static void FillObject(object target, int depth)
-        {
-            if (target == null || depth > 4)
-            {
-                return;
-            }
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(Flags | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                    {
-                        continue;
-                    }
-                    Type ft = f.FieldType;
-                    object value = f.GetValue(target);
-                    if (value == null)
-                    {
-                        if (ft == typeof(string))
-                        {
-                            value = "";
-                        }
-                        else if (ft.IsArray)
-                        {
-                            value = Array.CreateInstance(ft.GetElementType(), 0);
-                        }
-                        else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface || typeof(Delegate).IsAssignableFrom(ft))
-                        {
-                            continue;
-                        }
-                        else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) || ft.IsDefined(typeof(SerializableAttribute), false))
-                        {
-                            if (ft.GetConstructor(Type.EmptyTypes) == null)
-                            {
-                                continue;
-                            }
-                            value = Activator.CreateInstance(ft);
-                        }
-                        else
-                        {
-                            continue;
-                        }
-                        f.SetValue(target, value);
-                    }
-                    if (!ft.IsValueType && ft != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-                        && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsArray && !ft.IsGenericType)
-                    {
-                        FillObject(value, depth + 1);
-                    }
-                }
-            }
-        }
-
         // A new object under parent (a root when parent is null), at a local position, on a layer.
         public static GameObject Make(string name, Transform parent = null, float x = 0f, float y = 0f, int layer = 0)
         {

@@ -1,5 +1,6 @@
 // Stands in for the animator controllers made in Unity's editor: one state per animation the game fires by
-// trigger, entered from any state when its trigger is set, each with a placeholder clip of its length.
+// trigger, entered from any state when its trigger is set, each with a placeholder clip of its length: the
+// player's and the common sword man's.
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -22,14 +23,32 @@ namespace Start.Assets
             ("CombatIdleIntro", 0.3f, false), ("GetReward", 1f, false), ("MoveX", 0.6f, true)
         };
 
+        // The common sword man: the states its patterns fire (idle, chase, the attack steps, back step, hit).
+        private static readonly (string, float, bool)[] SwordManStates =
+        {
+            ("Idle", 1f, true), ("RunReady", 0.2f, false), ("Chase", 0.6f, true), ("AttackReady", 0.4f, false),
+            ("AttackConfirm", 0.2f, false), ("Attack", 0.5f, false), ("AttackPost", 0.3f, false), ("BackStep", 0.4f, false),
+            ("Hit", 0.3f, false)
+        };
+
         public static RuntimeAnimatorController Player()
         {
+            return Build("Player", PlayerStates);
+        }
+
+        public static RuntimeAnimatorController SwordMan()
+        {
+            return Build("SwordMan", SwordManStates);
+        }
+
+        private static RuntimeAnimatorController Build(string name, (string, float, bool)[] states)
+        {
             RuntimeAnimatorController controller = new RuntimeAnimatorController();
-            controller.name = "Player";
-            foreach ((string name, float length, bool loop) in PlayerStates)
+            controller.name = name;
+            foreach ((string state, float length, bool loop) in states)
             {
-                controller.AddState(name, "Player_" + name, length, 12f, loop);
-                AnimatorTransitionDef t = controller.AddAnyStateTransition(name).When(name);
+                controller.AddState(state, name + "_" + state, length, 12f, loop);
+                AnimatorTransitionDef t = controller.AddAnyStateTransition(state).When(state);
                 t.CanTransitionToSelf = false;
             }
             controller.SetDefault("Idle");

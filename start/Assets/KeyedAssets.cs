@@ -17,7 +17,7 @@ namespace Start.Assets
             "Eff_AttackHit", "Eff_Enemy_Death", "Eff_Player_ClimbStartDust", "Eff_PlayerThirdStack", "Eff_Player_Run",
             "Eff_Player_KunaiStick", "Eff_Player_KunaiDestroy", "Eff_Player_KunaiHit", "Eff_HpBarHit", "Eff_Freezing",
             "Eff_Accel", "Eff_Player_Jump", "Eff_Player_Hit", "Eff_Player_DoubleJump", "Eff_Player_DashDust",
-            "Eff_Player_DashAttack", "Eff_Player_Attack_3", "Eff_WeaknessExposure_ver"
+            "Eff_Player_DashAttack", "Eff_Player_Attack_3", "Eff_WeaknessExposure_ver", "Eff_Enemy_Death1", "Eff_Enemy_Death2"
         };
 
         public static void Register()
@@ -53,7 +53,6 @@ namespace Start.Assets
 
                 GameObject chargePoint = new GameObject("ShurikenChargedPoint");
                 chargePoint.AddComponent<ShurikenChargePoint>();
-                Wiring.Fill(chargePoint);
                 AddressableRegistry.Register("ShurikenChargedPoint", chargePoint);
 
                 AddressableRegistry.Register("ConfirmPannel", ConfirmPannel());
@@ -86,7 +85,6 @@ namespace Start.Assets
                 Ui.Button(root.transform, "yes", "UI_Confirm_Yes", -100f, -60f),
                 Ui.Button(root.transform, "no", "UI_Confirm_No", 100f, -60f)
             });
-            Wiring.Fill(root);
             return root;
         }
     }

@@ -1,5 +1,5 @@
 // Stands in for the game's FMOD Studio bank and its sound profiles made in the editor: every event the start's
-// objects point at (BGM, ambience, snapshots, menu and player sounds) with a GUID, a length and parameters.
+// objects point at (BGM, ambience, snapshots, menu, player and enemy sounds) with a GUID, a length and parameters.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -23,8 +23,10 @@ namespace Start.Assets
         };
         private static readonly string[] ObjectSounds =
         {
-            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown"
+            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal"
         };
+        private static readonly string[] CommonEnemySounds = { "Death", "Hit", "StackHit1", "StackHit2", "StackHit3" };
+        private static readonly string[] SwordManSounds = { "Attack", "AttackCombo", "AttackSteam", "AttackVoice", "Chase", "DeadVoice" };
 
         // An event of the bank; its GUID comes from its path so it stays the same from run to run.
         public static EventReference Event(string path, float length = 1f, params string[] parameters)
@@ -58,6 +60,8 @@ namespace Start.Assets
                 Fill(profile.UI, "UI", UiSounds);
                 Fill(profile.Player, "Player", PlayerSounds);
                 Fill(profile.Object, "Object", ObjectSounds);
+                Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
+                Fill(profile.SwordMan, "SwordMan", SwordManSounds);
                 return profile;
             });
         }

@@ -38,8 +38,6 @@ namespace Start
             Ui.Label(credit.transform, "Title", "UI_Credit_Title");
             Wiring.Set(mainMenu, "creditUI", credit.AddComponent<CreditUI>());
 
-            Wiring.Fill(sequence.gameObject);
-            Wiring.Fill(canvas.gameObject);
         }
 
         // Four save slots, one row each: load (or start a new game in an empty slot) and delete. A used slot

@@ -73,11 +73,6 @@ namespace Start
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
-
-            foreach (GameObject root in new[] { managerObject, sound, volumes, camera.gameObject, player.gameObject, eventSystem, canvas.gameObject })
-            {
-                Wiring.Fill(root);
-            }
         }
 
         private static Volume Volume(Transform parent, string name, float weight)
@@ -158,7 +153,6 @@ namespace Start
                 Wiring.Set(shuriken, "TrailEffect", new GameObject("Trail"));
                 Wiring.Set(shuriken, "spriteRenderer", sprite);
                 Wiring.Set(shuriken, "rigid", body);
-                Wiring.Fill(go);
                 return shuriken;
             });
         }

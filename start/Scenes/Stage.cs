@@ -1,7 +1,11 @@
 // Stands in for the parts every scene made in Unity's editor starts with: the scene root (SceneRoot and its
 // GameSequenceManager, the player spawn point) and the tile map of ground and walls, with box colliders on
-// the tile-map objects and the ground cells written into the scene's TileMapPathData.
+// the tile-map objects and the ground cells written into the scene's TileMapPathData; the common enemy as its
+// prefab is laid out.
 using System.Collections.Generic;
+using Enemy;
+using Enemy.StateMachine;
+using Start.Assets;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
@@ -54,6 +58,43 @@ namespace Start
             BoxCollider2D box = map.gameObject.AddComponent<BoxCollider2D>();
             box.size = new Vector2(x1 - x0 + 1, y1 - y0 + 1);
             box.offset = new Vector2((x0 + x1 + 1) * 0.5f, (y0 + y1 + 1) * 0.5f);
+        }
+
+        // A common sword man as its prefab is laid out: its state machine, entity and ray collision on the root
+        // (on the enemy layer, where the player's swings look for it), the sprite and animator on GFX. Neutral,
+        // it stands until it is hit.
+        public static EnemySwordMan SwordMan(Transform parent, string id, float x, float y)
+        {
+            GameObject go = Wiring.Make("SwordMan", parent, x, y, GameLayer.Enemy);
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(0.8f, 1.8f);
+            box.offset = new Vector2(0f, 0.9f);
+            EnemyCollision collision = go.AddComponent<EnemyCollision>();
+            EnemyInGameEntity entity = go.AddComponent<EnemyInGameEntity>();
+            Wiring.Set(entity, "id", id);
+            EnemySwordMan enemy = go.AddComponent<EnemySwordMan>();
+
+            GameObject gfx = Wiring.Make("GFX", go.transform, 0f, 0f, GameLayer.Enemy);
+            SpriteRenderer sprite = gfx.AddComponent<SpriteRenderer>();
+            sprite.sprite = Profiles.Blank();
+            Animator animator = gfx.AddComponent<Animator>();
+            animator.runtimeAnimatorController = Controllers.SwordMan();
+
+            enemy.Entity = entity;
+            enemy.Collision2D = collision;
+            enemy.Animator = animator;
+            enemy.GFXObject = gfx;
+            enemy.GFX = sprite;
+            enemy.CharacterType = e_EnemyCharacterType.Neutral;
+            Wiring.Set(enemy, "enemyProfile", Profiles.SwordMan());
+            enemy.commonEnemyProfile = Profiles.CommonEnemy();
+            Wiring.Set(enemy, "List_e_States", new List<EnemyStateType>
+            {
+                EnemyStateType.Idle, EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm,
+                EnemyStateType.Attack, EnemyStateType.AttackPost, EnemyStateType.Hit, EnemyStateType.Die, EnemyStateType.BackStep,
+                EnemyStateType.LeashBack
+            });
+            return enemy;
         }
 
         // A trigger box on the player layer.

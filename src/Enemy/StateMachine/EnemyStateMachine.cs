@@ -419,13 +419,13 @@ namespace Enemy.StateMachine
             }
             else if (damageInfo.AttackType == AttackType.CommonAttack || damageInfo.AttackType == AttackType.StrongAttack)
             {
-                Vector3 direction = Vector3.right * damageInfo.KnockbackInfo.DirectionX;
+                Vector3 direction = Vector3.right * (damageInfo.KnockbackInfo?.DirectionX ?? 0f);
                 GameManager.Instance.ObjectPoolingManager.OilPaintPoolingManager.SpreadOil(OilType.Hit, transform.position, this);
                 Vector3 playerPosition = GameManager.Instance.PathFindingManager.Player.transform.position;
                 CreateEffect("Eff_AttackHit", 0f, playerPosition.x > transform.position.x, true);
-                // Invincible enemies, or enemies without the knockback flag, get the effects but
-                // are not moved.
-                if (!Entity.IsInvincible && Entity.IsKnockBack)
+                // Invincible enemies, enemies without the knockback flag, and hits that carry no
+                // knockback (a spike, stun damage) get the effects but are not moved.
+                if (!Entity.IsInvincible && Entity.IsKnockBack && damageInfo.KnockbackInfo != null)
                 {
                     CurveMovement(damageInfo.KnockbackInfo.Curve, damageInfo.KnockbackInfo.Power, damageInfo.KnockbackInfo.Duration, direction);
                 }
