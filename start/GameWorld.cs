@@ -40,15 +40,6 @@ namespace Start
             SceneManager.LoadScene(0);
         }
 
-        // A fresh install: removes the save files, settings and key bindings under Application.persistentDataPath.
-        public static void ClearSaves()
-        {
-            foreach (string file in Directory.GetFiles(Application.persistentDataPath))
-            {
-                File.Delete(file);
-            }
-        }
-
         // Start, then run until the main menu is up and takes input; false when it is not within maxFrames.
         public static bool Boot(int maxFrames = 600)
         {

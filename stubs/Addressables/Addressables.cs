@@ -41,10 +41,6 @@ namespace UnityEngine.AddressableAssets
             });
         }
 
-        public static void Release<TObject>(TObject obj)
-        {
-        }
-
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
         {
             if (handle.Operation != null)

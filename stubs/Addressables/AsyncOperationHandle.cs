@@ -89,11 +89,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             get { return op != null && op.isDone; }
         }
 
-        public float PercentComplete
-        {
-            get { return IsDone ? 1f : 0f; }
-        }
-
         public string DebugName
         {
             get { return op != null ? "LoadAsset(" + op.key + ", " + typeof(TObject).Name + ")" : "InvalidHandle"; }
@@ -131,12 +126,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsValid()
         {
             return op != null && !op.released;
-        }
-
-        public TObject WaitForCompletion()
-        {
-            op.Finish();
-            return op.result;
         }
 
         object IEnumerator.Current

@@ -55,13 +55,6 @@ namespace Cinemachine
 
     public interface ICinemachineCamera
     {
-        string Name { get; }
-        int Priority { get; set; }
-        Transform LookAt { get; set; }
-        Transform Follow { get; set; }
-        CameraState State { get; }
-        GameObject VirtualCameraGameObject { get; }
-        bool IsValid { get; }
     }
 
     public sealed class CinemachineCore
@@ -119,14 +112,6 @@ namespace Cinemachine
             set { m_Priority = value; }
         }
 
-        public string Name => name;
-
-        public GameObject VirtualCameraGameObject => this == null ? null : gameObject;
-
-        public bool IsValid => this != null;
-
-        public abstract Transform LookAt { get; set; }
-
         public abstract Transform Follow { get; set; }
 
         public abstract CameraState State { get; }
@@ -161,8 +146,6 @@ namespace Cinemachine
 
     public abstract class CinemachineExtension : MonoBehaviour
     {
-        public CinemachineVirtualCameraBase VirtualCamera => GetComponent<CinemachineVirtualCameraBase>();
-
         protected abstract void PostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime);
 
         internal void InvokePostPipelineStageCallback(CinemachineVirtualCameraBase vcam, CinemachineCore.Stage stage, ref CameraState state, float deltaTime)
@@ -174,17 +157,10 @@ namespace Cinemachine
     // Its pipeline components and extensions are components on the same GameObject.
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
-        public Transform m_LookAt;
         public Transform m_Follow;
         public LensSettings m_Lens = LensSettings.Default;
 
         [NonSerialized] private CameraState state;
-
-        public override Transform LookAt
-        {
-            get { return m_LookAt; }
-            set { m_LookAt = value; }
-        }
 
         public override Transform Follow
         {
@@ -264,18 +240,13 @@ namespace Cinemachine
     public class CinemachineFramingTransposer : CinemachineComponentBase
     {
         public Vector3 m_TrackedObjectOffset;
-        public float m_LookaheadTime;
         public float m_XDamping = 1f;
         public float m_YDamping = 1f;
         public float m_ZDamping = 1f;
         public float m_ScreenX = 0.5f;
         public float m_ScreenY = 0.5f;
         public float m_CameraDistance = 10f;
-        public float m_DeadZoneWidth;
-        public float m_DeadZoneHeight;
         public bool m_UnlimitedSoftZone;
-        public float m_SoftZoneWidth = 0.8f;
-        public float m_SoftZoneHeight = 0.8f;
 
         public override CinemachineCore.Stage Stage => CinemachineCore.Stage.Body;
 
@@ -308,42 +279,8 @@ namespace Cinemachine
         }
     }
 
-    [Serializable]
-    public struct CinemachineBlendDefinition
-    {
-        public enum Style
-        {
-            Cut,
-            EaseInOut,
-            EaseIn,
-            EaseOut,
-            HardIn,
-            HardOut,
-            Linear,
-            Custom
-        }
-
-        public Style m_Style;
-        public float m_Time;
-
-        public CinemachineBlendDefinition(Style style, float time)
-        {
-            m_Style = style;
-            m_Time = time;
-        }
-    }
-
     public class CinemachineBlenderSettings : ScriptableObject
     {
-        [Serializable]
-        public struct CustomBlend
-        {
-            public string m_From;
-            public string m_To;
-            public CinemachineBlendDefinition m_Blend;
-        }
-
-        public CustomBlend[] m_CustomBlends;
     }
 
     public class CinemachineBrain : MonoBehaviour
@@ -353,7 +290,6 @@ namespace Cinemachine
         {
         }
 
-        public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
         public CinemachineBlenderSettings m_CustomBlends;
 
         [NonSerialized] private CinemachineVirtualCameraBase live;
@@ -361,8 +297,6 @@ namespace Cinemachine
         public Camera OutputCamera => GetComponent<Camera>();
 
         public ICinemachineCamera ActiveVirtualCamera => live != null ? live : null;
-
-        public bool IsBlending => false;
 
         internal void UpdateCamera(float deltaTime)
         {
@@ -404,14 +338,5 @@ namespace Cinemachine
 
     public class CinemachineTargetGroup : MonoBehaviour
     {
-        [Serializable]
-        public struct Target
-        {
-            public Transform target;
-            public float weight;
-            public float radius;
-        }
-
-        public Target[] m_Targets = new Target[0];
     }
 }

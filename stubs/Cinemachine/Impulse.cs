@@ -10,9 +10,7 @@ namespace Cinemachine
     [Serializable]
     public class CinemachineImpulseDefinition
     {
-        public int m_ImpulseChannel = 1;
         public float m_ImpulseDuration = 0.2f;
-        public float m_AmplitudeGain = 1f;
     }
 
     public class CinemachineImpulseSource : MonoBehaviour
@@ -25,19 +23,9 @@ namespace Cinemachine
             CinemachineImpulseManager.Instance.Record(this, position, velocity);
         }
 
-        public void GenerateImpulse(Vector3 velocity)
-        {
-            GenerateImpulseAt(transform.position, velocity);
-        }
-
         public void GenerateImpulse(float force)
         {
             GenerateImpulseAt(transform.position, m_DefaultVelocity * force);
-        }
-
-        public void GenerateImpulse()
-        {
-            GenerateImpulse(m_DefaultVelocity);
         }
     }
 

@@ -20,11 +20,6 @@ namespace Eflatun.SceneReference
             return new SceneReference { path = scenePath };
         }
 
-        public string Path
-        {
-            get { return path; }
-        }
-
         public string Name
         {
             get { return System.IO.Path.GetFileNameWithoutExtension(path); }

@@ -1,9 +1,8 @@
 // Stand-in for Unity.Entities: entities holding boxed component structs, queries over them (entities with
-// Disabled left out unless asked for), the entity manager, component lookups and RefRO/RefRW views.
+// Disabled left out unless asked for), the entity manager, component lookups and RefRO views.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Unity.Collections;
 
 namespace Unity.Entities
 {
@@ -51,12 +50,8 @@ namespace Unity.Entities
         }
 
         public static ComponentType ReadOnly<T>() => new ComponentType(typeof(T), AccessMode.ReadOnly);
-        public static ComponentType ReadOnly(Type type) => new ComponentType(type, AccessMode.ReadOnly);
-        public static ComponentType ReadWrite<T>() => new ComponentType(typeof(T));
 
         public static implicit operator ComponentType(Type type) => new ComponentType(type);
-
-        public Type GetManagedType() => type;
 
         public override string ToString() => type.Name + (AccessModeType == AccessMode.ReadWrite ? "" : " [" + AccessModeType + "]");
     }
@@ -172,8 +167,6 @@ namespace Unity.Entities
             this.store = store;
         }
 
-        public World World => world;
-
         public Entity CreateEntity(params ComponentType[] types)
         {
             Entity e = store.Create();
@@ -185,8 +178,6 @@ namespace Unity.Entities
         }
 
         public bool Exists(Entity entity) => store.Exists(entity);
-
-        public void DestroyEntity(Entity entity) => store.Destroy(entity);
 
         public bool AddComponent<T>(Entity entity) where T : struct => store.Add(entity, typeof(T), null);
 
@@ -206,7 +197,7 @@ namespace Unity.Entities
 
         public T GetComponentData<T>(Entity entity) where T : struct, IComponentData => (T)store.Box(entity, typeof(T));
 
-        // Written into the stored box, so RefRW views handed out earlier see the new value.
+        // Written into the stored box, so RefRO views handed out earlier see the new value.
         public void SetComponentData<T>(Entity entity, T componentData) where T : struct, IComponentData
         {
             Unsafe.Unbox<T>(store.Box(entity, typeof(T))) = componentData;
@@ -229,21 +220,6 @@ namespace Unity.Entities
         public bool IsEmpty => store.Query(types).Count == 0;
 
         public bool IsEmptyIgnoreFilter => IsEmpty;
-
-        public int CalculateEntityCount() => store.Query(types).Count;
-
-        public NativeArray<Entity> ToEntityArray(Allocator allocator) => new NativeArray<Entity>(store.Query(types).ToArray(), allocator);
-
-        public NativeArray<T> ToComponentDataArray<T>(Allocator allocator) where T : struct, IComponentData
-        {
-            List<Entity> found = store.Query(types);
-            NativeArray<T> result = new NativeArray<T>(found.Count, allocator);
-            for (int i = 0; i < found.Count; i++)
-            {
-                result[i] = (T)store.Box(found[i], typeof(T));
-            }
-            return result;
-        }
 
         public Entity GetSingletonEntity()
         {
@@ -280,19 +256,5 @@ namespace Unity.Entities
         }
 
         public ref readonly T ValueRO => ref Unsafe.Unbox<T>(box);
-    }
-
-    public readonly struct RefRW<T> where T : struct, IComponentData
-    {
-        private readonly object box;
-
-        internal RefRW(object box)
-        {
-            this.box = box;
-        }
-
-        public ref readonly T ValueRO => ref Unsafe.Unbox<T>(box);
-
-        public ref T ValueRW => ref Unsafe.Unbox<T>(box);
     }
 }

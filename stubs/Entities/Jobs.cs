@@ -1,4 +1,4 @@
-// Stand-in for IJobEntity scheduling: Schedule/ScheduleParallel/Run execute the job at once on every entity
+// Stand-in for IJobEntity scheduling: ScheduleParallel executes the job at once on every entity
 // that has the components its Execute method takes (by ref, in or by value), writing back the ref ones.
 using System;
 using System.Collections.Generic;
@@ -19,21 +19,10 @@ namespace Unity.Entities
 
     public static class IJobEntityExtensions
     {
-        public static JobHandle Schedule<T>(this T job, JobHandle dependsOn = default(JobHandle)) where T : struct, IJobEntity
-        {
-            JobEntityRunner.Run(job);
-            return default(JobHandle);
-        }
-
         public static JobHandle ScheduleParallel<T>(this T job, JobHandle dependsOn = default(JobHandle)) where T : struct, IJobEntity
         {
             JobEntityRunner.Run(job);
             return default(JobHandle);
-        }
-
-        public static void Run<T>(this T job) where T : struct, IJobEntity
-        {
-            JobEntityRunner.Run(job);
         }
     }
 

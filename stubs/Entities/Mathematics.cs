@@ -19,14 +19,9 @@ namespace Unity.Mathematics
             this.y = y;
         }
 
-        public static float2 operator +(float2 a, float2 b) => new float2(a.x + b.x, a.y + b.y);
-        public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
-        public static float2 operator -(float2 a) => new float2(-a.x, -a.y);
         public static float2 operator *(float2 a, float s) => new float2(a.x * s, a.y * s);
-        public static float2 operator *(float s, float2 a) => new float2(a.x * s, a.y * s);
 
         public static implicit operator float2(Vector2 v) => new float2(v.x, v.y);
-        public static implicit operator Vector2(float2 v) => new Vector2(v.x, v.y);
 
         public bool Equals(float2 other) => x == other.x && y == other.y;
         public override bool Equals(object o) => o is float2 other && Equals(other);
@@ -41,8 +36,6 @@ namespace Unity.Mathematics
         public float y;
         public float z;
 
-        public static readonly float3 zero = default(float3);
-
         public float3(float x, float y, float z)
         {
             this.x = x;
@@ -52,7 +45,6 @@ namespace Unity.Mathematics
 
         public static float3 operator +(float3 a, float3 b) => new float3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static float3 operator -(float3 a, float3 b) => new float3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static float3 operator -(float3 a) => new float3(-a.x, -a.y, -a.z);
         public static float3 operator *(float3 a, float s) => new float3(a.x * s, a.y * s, a.z * s);
         public static float3 operator *(float s, float3 a) => new float3(a.x * s, a.y * s, a.z * s);
 
@@ -87,9 +79,6 @@ namespace Unity.Mathematics
 
         public float3 xyz => new float3(x, y, z);
 
-        public static implicit operator float4(Vector4 v) => new float4(v.x, v.y, v.z, v.w);
-        public static implicit operator Vector4(float4 v) => new Vector4(v.x, v.y, v.z, v.w);
-
         public bool Equals(float4 other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object o) => o is float4 other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -104,9 +93,6 @@ namespace Unity.Mathematics
         public float4 c1;
         public float4 c2;
         public float4 c3;
-
-        public static readonly float4x4 identity = new float4x4(
-            new float4(1, 0, 0, 0), new float4(0, 1, 0, 0), new float4(0, 0, 1, 0), new float4(0, 0, 0, 1));
 
         public float4x4(float4 c0, float4 c1, float4 c2, float4 c3)
         {
@@ -135,20 +121,12 @@ namespace Unity.Mathematics
     {
         public float4 value;
 
-        public static readonly quaternion identity = new quaternion(0, 0, 0, 1);
-
         public quaternion(float x, float y, float z, float w)
         {
             value = new float4(x, y, z, w);
         }
 
-        public quaternion(float4 value)
-        {
-            this.value = value;
-        }
-
         public static implicit operator quaternion(Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
-        public static implicit operator Quaternion(quaternion q) => new Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
 
         public bool Equals(quaternion other) => value.Equals(other.value);
         public override bool Equals(object o) => o is quaternion other && Equals(other);
@@ -167,7 +145,6 @@ namespace Unity.Mathematics
         public static float dot(float2 a, float2 b) => a.x * b.x + a.y * b.y;
         public static float dot(float3 a, float3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static float length(float2 v) => sqrt(dot(v, v));
-        public static float length(float3 v) => sqrt(dot(v, v));
 
         // Rotates a vector by a unit quaternion: v + 2w(q x v) + 2 q x (q x v).
         public static float3 mul(quaternion q, float3 v)

@@ -32,8 +32,6 @@ namespace Unity.Entities
         internal World world;
         internal List<EntityQuery> required;
 
-        public World World => world;
-
         public EntityManager EntityManager => world.EntityManager;
 
         public WorldUnmanaged WorldUnmanaged => world.Unmanaged;
@@ -44,16 +42,12 @@ namespace Unity.Entities
 
         public void RequireForUpdate(EntityQuery query) => required.Add(query);
 
-        public void RequireForUpdate<T>() where T : struct, IComponentData => required.Add(GetEntityQuery(ComponentType.ReadOnly<T>()));
-
         public ComponentLookup<T> GetComponentLookup<T>(bool isReadOnly = false) where T : struct, IComponentData => new ComponentLookup<T>(world.store);
     }
 
     public struct WorldUnmanaged
     {
         internal World world;
-
-        public EntityManager EntityManager => world.EntityManager;
     }
 
     public class World : IDisposable
@@ -107,7 +101,7 @@ namespace Unity.Entities
         public override string ToString() => Name;
 
         // Every ISystem struct in the stand-in and in the assemblies that use it, in update order: the
-        // groups (initialization, simulation, transforms), then UpdateAfter/UpdateBefore inside a group.
+        // groups (simulation, transforms), then UpdateAfter inside a group.
         private static List<Type> FindSystemTypes()
         {
             Assembly standIn = typeof(World).Assembly;
@@ -135,10 +129,6 @@ namespace Unity.Entities
                     {
                         moved |= MoveAfter(found, t, after.SystemType);
                     }
-                    foreach (UpdateBeforeAttribute before in t.GetCustomAttributes<UpdateBeforeAttribute>())
-                    {
-                        moved |= MoveAfter(found, before.SystemType, t);
-                    }
                 }
                 if (!moved)
                 {
@@ -151,7 +141,7 @@ namespace Unity.Entities
         private static int GroupRank(Type system)
         {
             Type group = system.GetCustomAttribute<UpdateInGroupAttribute>()?.GroupType;
-            return group == typeof(InitializationSystemGroup) ? 0 : group == typeof(TransformSystemGroup) ? 2 : 1;
+            return group == typeof(TransformSystemGroup) ? 2 : 1;
         }
 
         private static bool MoveAfter(List<Type> list, Type later, Type earlier)
@@ -276,20 +266,10 @@ namespace Unity.Entities
 
         public static RefRO<T> GetComponentRO<T>(Entity entity) where T : struct, IComponentData => new RefRO<T>(Current.store.Box(entity, typeof(T)));
 
-        public static RefRW<T> GetComponentRW<T>(Entity entity) where T : struct, IComponentData => new RefRW<T>(Current.store.Box(entity, typeof(T)));
-
         public static T GetSingleton<T>() where T : struct, IComponentData => Current.EntityManager.CreateEntityQuery(ComponentType.ReadOnly<T>()).GetSingleton<T>();
     }
 
     public abstract class ComponentSystemGroup
-    {
-    }
-
-    public class InitializationSystemGroup : ComponentSystemGroup
-    {
-    }
-
-    public class SimulationSystemGroup : ComponentSystemGroup
     {
     }
 
@@ -302,25 +282,12 @@ namespace Unity.Entities
         }
 
         public Type GroupType { get; }
-        public bool OrderFirst { get; set; }
-        public bool OrderLast { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
     public sealed class UpdateAfterAttribute : Attribute
     {
         public UpdateAfterAttribute(Type systemType)
-        {
-            SystemType = systemType;
-        }
-
-        public Type SystemType { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
-    public sealed class UpdateBeforeAttribute : Attribute
-    {
-        public UpdateBeforeAttribute(Type systemType)
         {
             SystemType = systemType;
         }
@@ -339,10 +306,6 @@ namespace Unity.Entities
         }
 
         private void Record(int sortKey, Action<EntityManager> apply) => commands.Add((sortKey, apply));
-
-        public void AddComponent<T>(Entity e) where T : struct, IComponentData => Record(0, em => em.AddComponent<T>(e));
-
-        public void RemoveComponent<T>(Entity e) where T : struct, IComponentData => Record(0, em => em.RemoveComponent<T>(e));
 
         public void Playback(EntityManager entityManager)
         {

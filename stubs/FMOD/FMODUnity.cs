@@ -125,11 +125,6 @@ namespace FMODUnity
             }
         }
 
-        public bool IsPlaying()
-        {
-            return instance.getPlaybackState(out PLAYBACK_STATE state) == RESULT.OK && state != PLAYBACK_STATE.STOPPED;
-        }
-
         private void OnDestroy()
         {
             RuntimeManager.DetachInstanceFromGameObject(instance);

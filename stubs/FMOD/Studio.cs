@@ -56,11 +56,6 @@ namespace FMOD.Studio
             handle = ptr;
         }
 
-        public bool hasHandle()
-        {
-            return handle != IntPtr.Zero;
-        }
-
         public void clearHandle()
         {
             handle = IntPtr.Zero;
@@ -185,22 +180,10 @@ namespace FMOD.Studio
             handle = ptr;
         }
 
-        public bool isValid()
-        {
-            return FmodBank.Event(handle) != null;
-        }
-
         public RESULT getID(out GUID id)
         {
             FmodEvent e = FmodBank.Event(handle);
             id = e != null ? e.guid : default(GUID);
-            return e != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
-        public RESULT getPath(out string path)
-        {
-            FmodEvent e = FmodBank.Event(handle);
-            path = e?.path;
             return e != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
@@ -264,11 +247,6 @@ namespace FMOD.Studio
     {
         internal string path;
 
-        public bool isValid()
-        {
-            return path != null;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (path == null)
@@ -276,20 +254,6 @@ namespace FMOD.Studio
                 return RESULT.ERR_INVALID_HANDLE;
             }
             FmodBank.busVolumes[path] = volume;
-            return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = 1f;
-            if (path == null)
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            if (FmodBank.busVolumes.TryGetValue(path, out float v))
-            {
-                volume = v;
-            }
             return RESULT.OK;
         }
     }

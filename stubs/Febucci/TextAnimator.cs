@@ -13,11 +13,6 @@ namespace Febucci.UI.Core
         internal readonly List<EventMarker> events = new List<EventMarker>();
         private string fullText = string.Empty;
 
-        public string textFull
-        {
-            get { return fullText; }
-        }
-
         public int CharactersCount
         {
             get { return VisibleText.Length; }
@@ -38,11 +33,6 @@ namespace Febucci.UI.Core
             {
                 typewriter.EndTyping(false);
             }
-        }
-
-        public void SetText(string text, bool hideText)
-        {
-            Assign(text, hideText);
         }
 
         internal void Assign(string text, bool hideText)

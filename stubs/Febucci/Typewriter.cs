@@ -1,5 +1,5 @@
-// Stand-in for Febucci Text Animator's typewriters (TypewriterCore, TypewriterByCharacter): ShowText hides the text
-// and reveals one more character every waitForNormalChars seconds of scaled (or, if set, unscaled) time, raising
+// Stand-in for Febucci Text Animator's typewriter base (TypewriterCore): ShowText hides the text and reveals one
+// more character each time the subclass's wait for it passes in scaled (or, if set, unscaled) time, raising
 // onTypewriterStart, onCharacterVisible, onMessage for each event tag reached, and onTextShowed at the end.
 using Febucci.UI.Core.Parsing;
 using UnityEngine;
@@ -11,13 +11,11 @@ namespace Febucci.UI.Core
     {
         public UnityEvent onTextShowed = new UnityEvent();
         public UnityEvent onTypewriterStart = new UnityEvent();
-        public UnityEvent onTextDisappeared = new UnityEvent();
         public UnityEvent<char> onCharacterVisible = new UnityEvent<char>();
         public UnityEvent<EventMarker> onMessage = new UnityEvent<EventMarker>();
 
         // Stand-in setting: type with Time.unscaledDeltaTime instead of Time.deltaTime.
         public bool useUnscaledTime;
-        public bool triggerEventsOnSkip;
 
         private TAnimCore textAnimator;
         private int shown;
@@ -58,19 +56,6 @@ namespace Febucci.UI.Core
             isShowingText = true;
             onTypewriterStart.Invoke();
             RaiseEventsUpTo(shown);
-        }
-
-        public void StopShowingText()
-        {
-            isShowingText = false;
-        }
-
-        public void SkipTypewriter()
-        {
-            if (isShowingText)
-            {
-                EndTyping(triggerEventsOnSkip);
-            }
         }
 
         internal void EndTyping(bool raiseEvents)
@@ -126,19 +111,6 @@ namespace Febucci.UI.Core
                 nextEvent++;
                 onMessage.Invoke(marker);
             }
-        }
-    }
-}
-
-namespace Febucci.UI
-{
-    public class TypewriterByCharacter : Febucci.UI.Core.TypewriterCore
-    {
-        public float waitForNormalChars = 0.04f;
-
-        protected override float WaitTimeOf(char character)
-        {
-            return waitForNormalChars;
         }
     }
 }

@@ -3,7 +3,6 @@
 // lookup gives the selected locale's text, or the key itself when the table has no entry for it.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 using UnityEngine.StandIn;
@@ -23,11 +22,6 @@ namespace UnityEngine.Localization
         public string Code
         {
             get { return code; }
-        }
-
-        public CultureInfo CultureInfo
-        {
-            get { return CultureInfo.GetCultureInfo(code); }
         }
 
         public override string ToString()
@@ -144,11 +138,6 @@ namespace UnityEngine.Localization.Settings
                 }
                 return locales;
             }
-        }
-
-        public Locale GetLocale(string code)
-        {
-            return Locales.Find(l => l.Identifier.Code == code);
         }
     }
 

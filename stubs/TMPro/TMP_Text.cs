@@ -130,16 +130,6 @@ namespace TMPro
             get { return 0f; }
         }
 
-        public float flexibleWidth
-        {
-            get { return -1f; }
-        }
-
-        public float flexibleHeight
-        {
-            get { return -1f; }
-        }
-
         public int layoutPriority
         {
             get { return 0; }
@@ -153,11 +143,6 @@ namespace TMPro
         public void SetText(string sourceText, bool syncTextInputBox = true)
         {
             text = sourceText;
-        }
-
-        public Vector2 GetRenderedValues()
-        {
-            return GetRenderedValues(true);
         }
 
         public Vector2 GetRenderedValues(bool onlyVisibleCharacters)

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Playables.PlayableDirector: plays a PlayableAsset (a TimelineAsset) through a
 // playable graph built on Play/RebuildGraph, advanced each frame in game or unscaled time, held, looped or
-// stopped at its end; its track bindings, reference table and played/paused/stopped events.
+// stopped at its end; its track bindings and played/paused/stopped events.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -16,14 +16,12 @@ namespace UnityEngine.Playables
         [SerializeField] private DirectorUpdateMode m_TimeUpdateMode = DirectorUpdateMode.GameTime;
         [SerializeField] private double m_InitialTime;
         [SerializeField] private Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
-        [SerializeField] private Dictionary<PropertyName, Object> references = new Dictionary<PropertyName, Object>();
 
         [NonSerialized] private GraphData graph;
         [NonSerialized] private PlayableNode root;
         [NonSerialized] private PlayableAsset graphAsset;
         [NonSerialized] private PlayState playState = PlayState.Paused;
         [NonSerialized] private double currentTime;
-        [NonSerialized] private bool seeked;
         [NonSerialized] private bool fromStart;
 
         [field: NonSerialized] public event Action<PlayableDirector> played;
@@ -43,28 +41,10 @@ namespace UnityEngine.Playables
             }
         }
 
-        public bool playOnAwake
-        {
-            get { return m_PlayOnAwake; }
-            set { m_PlayOnAwake = value; }
-        }
-
         public DirectorWrapMode extrapolationMode
         {
             get { return m_WrapMode; }
             set { m_WrapMode = value; }
-        }
-
-        public DirectorUpdateMode timeUpdateMode
-        {
-            get { return m_TimeUpdateMode; }
-            set { m_TimeUpdateMode = value; }
-        }
-
-        public double initialTime
-        {
-            get { return m_InitialTime; }
-            set { m_InitialTime = value; }
         }
 
         public PlayState state => playState;
@@ -77,7 +57,6 @@ namespace UnityEngine.Playables
             set
             {
                 currentTime = value;
-                seeked = graph != null;
             }
         }
 
@@ -91,27 +70,6 @@ namespace UnityEngine.Playables
         public void SetGenericBinding(Object key, Object value)
         {
             bindings[key] = value;
-        }
-
-        public void ClearGenericBinding(Object key)
-        {
-            bindings.Remove(key);
-        }
-
-        public void SetReferenceValue(PropertyName id, Object value)
-        {
-            references[id] = value;
-        }
-
-        public Object GetReferenceValue(PropertyName id, out bool idValid)
-        {
-            idValid = references.TryGetValue(id, out Object value);
-            return value;
-        }
-
-        public void ClearReferenceValue(PropertyName id)
-        {
-            references.Remove(id);
         }
 
         private void Awake()
@@ -194,7 +152,6 @@ namespace UnityEngine.Playables
             if (graph == null && playState == PlayState.Paused)
             {
                 currentTime = m_InitialTime;
-                seeked = false;
             }
         }
 
@@ -212,20 +169,6 @@ namespace UnityEngine.Playables
             }
         }
 
-        // Evaluates the graph at the current time now, without moving the time.
-        public void Evaluate()
-        {
-            if (graph == null)
-            {
-                if (m_PlayableAsset == null)
-                {
-                    return;
-                }
-                BuildGraph();
-            }
-            EvaluateGraph(0f, FrameData.EvaluationType.Evaluate, false, false);
-        }
-
         private void BuildGraph()
         {
             PlayableGraph g = PlayableGraph.Create(name);
@@ -235,7 +178,6 @@ namespace UnityEngine.Playables
             graphAsset = m_PlayableAsset;
             root = m_PlayableAsset.CreatePlayable(g, gameObject).node;
             fromStart = true;
-            seeked = false;
         }
 
         private void DestroyGraph()
@@ -247,14 +189,14 @@ namespace UnityEngine.Playables
             old?.Destroy();
         }
 
-        private void EvaluateGraph(float deltaTime, FrameData.EvaluationType type, bool looped, bool held)
+        private void EvaluateGraph(float deltaTime, FrameData.EvaluationType type)
         {
             if (root != null)
             {
                 root.Time = currentTime;
                 root.Duration = duration;
             }
-            graph.Evaluate(new FrameData { frame = (ulong)Time.frameCount, delta = deltaTime, type = type, seek = seeked, looped = looped, held = held });
+            graph.Evaluate(new FrameData { delta = deltaTime, type = type });
         }
 
         // One frame of playback: time moves by deltaTime times the root's speed, wraps at the end as the
@@ -267,8 +209,6 @@ namespace UnityEngine.Playables
             double end = duration;
             double to = from + deltaTime * speed;
             bool includeFrom = fromStart;
-            bool looped = false;
-            bool held = false;
             bool ended = false;
             List<(double, double, bool)> passed = new List<(double, double, bool)>();
             if (to >= end)
@@ -282,7 +222,6 @@ namespace UnityEngine.Playables
                             to %= end;
                             from = 0;
                             includeFrom = true;
-                            looped = true;
                         }
                         else
                         {
@@ -290,7 +229,6 @@ namespace UnityEngine.Playables
                         }
                         break;
                     case DirectorWrapMode.Hold:
-                        held = from >= end;
                         to = end;
                         break;
                     default:
@@ -301,8 +239,7 @@ namespace UnityEngine.Playables
             }
             passed.Add((from, to, includeFrom));
             currentTime = to;
-            EvaluateGraph(deltaTime, FrameData.EvaluationType.Playback, looped, held);
-            seeked = false;
+            EvaluateGraph(deltaTime, FrameData.EvaluationType.Playback);
             fromStart = false;
             if (root != null && root.Behaviour is TimelinePlayable timeline)
             {

@@ -15,10 +15,6 @@ namespace UnityEngine
             id = name ?? "";
         }
 
-        public static bool IsNullOrEmpty(PropertyName prop) => string.IsNullOrEmpty(prop.id);
-        public static implicit operator PropertyName(string name) => new PropertyName(name);
-        public static bool operator ==(PropertyName a, PropertyName b) => a.Equals(b);
-        public static bool operator !=(PropertyName a, PropertyName b) => !a.Equals(b);
         public bool Equals(PropertyName other) => (id ?? "") == (other.id ?? "");
         public override bool Equals(object o) => o is PropertyName other && Equals(other);
         public override int GetHashCode() => (id ?? "").GetHashCode();
@@ -27,9 +23,6 @@ namespace UnityEngine
 
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(PropertyName id, Object value);
-        Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 }
 
@@ -64,27 +57,14 @@ namespace UnityEngine.Playables
             Playback
         }
 
-        internal ulong frame;
         internal float delta;
-        internal float w;
         internal float effectiveW;
         internal float speed;
         internal EvaluationType type;
-        internal bool seek;
-        internal bool looped;
-        internal bool held;
-        internal PlayState playState;
 
-        public ulong frameId => frame;
-        public float deltaTime => delta;
-        public float weight => w;
         public float effectiveWeight => effectiveW;
         public float effectiveSpeed => speed;
         public EvaluationType evaluationType => type;
-        public bool seekOccurred => seek;
-        public bool timeLooped => looped;
-        public bool timeHeld => held;
-        public PlayState effectivePlayState => playState;
     }
 
     public interface IPlayableBehaviour
@@ -142,7 +122,6 @@ namespace UnityEngine.Playables
 
     public interface IPlayableAsset
     {
-        double duration { get; }
         Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
@@ -227,7 +206,6 @@ namespace UnityEngine.Playables
             State = state;
             if (Graph.Playing)
             {
-                info.playState = state;
                 if (state == PlayState.Playing)
                 {
                     GraphData.Call(() => Behaviour?.OnBehaviourPlay(new Playable(this), info));
@@ -280,8 +258,7 @@ namespace UnityEngine.Playables
 
         internal FrameData InfoFor(PlayableNode node)
         {
-            float w = node.Output != null ? node.Output.Weights[node.Output.Inputs.IndexOf(node)] : 1f;
-            return new FrameData { frame = (ulong)Time.frameCount, w = w, effectiveW = node.EffectiveWeight(), speed = (float)node.Speed, playState = node.State };
+            return new FrameData { effectiveW = node.EffectiveWeight(), speed = (float)node.Speed };
         }
 
         internal void Play()
@@ -321,7 +298,6 @@ namespace UnityEngine.Playables
                 if (n.State == PlayState.Playing && !n.Destroyed)
                 {
                     FrameData info = InfoFor(n);
-                    info.playState = PlayState.Paused;
                     Call(() => n.Behaviour?.OnBehaviourPause(new Playable(n), info));
                 }
             }
@@ -363,19 +339,19 @@ namespace UnityEngine.Playables
             {
                 if (root.Output == null)
                 {
-                    Prepare(root, frame, 1f, 1f, 1f);
+                    Prepare(root, frame, 1f, 1f);
                 }
             }
             foreach (PlayableNode root in Live())
             {
                 if (root.Output == null)
                 {
-                    Process(root, frame, 1f, 1f, 1f, null);
+                    Process(root, frame, 1f, 1f, null);
                 }
             }
         }
 
-        private void Prepare(PlayableNode node, FrameData frame, float weight, float effectiveWeight, float parentSpeed)
+        private void Prepare(PlayableNode node, FrameData frame, float effectiveWeight, float parentSpeed)
         {
             if (!node.Valid || node.State != PlayState.Playing)
             {
@@ -386,18 +362,18 @@ namespace UnityEngine.Playables
             {
                 node.Time += frame.delta * speed;
             }
-            FrameData info = Frame(frame, weight, effectiveWeight, speed);
+            FrameData info = Frame(frame, effectiveWeight, speed);
             Call(() => node.Behaviour?.PrepareFrame(new Playable(node), info));
             for (int i = 0; i < node.Inputs.Count; i++)
             {
                 if (node.Inputs[i] != null)
                 {
-                    Prepare(node.Inputs[i], frame, node.Weights[i], effectiveWeight * node.Weights[i], speed);
+                    Prepare(node.Inputs[i], frame, effectiveWeight * node.Weights[i], speed);
                 }
             }
         }
 
-        private void Process(PlayableNode node, FrameData frame, float weight, float effectiveWeight, float parentSpeed, object playerData)
+        private void Process(PlayableNode node, FrameData frame, float effectiveWeight, float parentSpeed, object playerData)
         {
             if (!node.Valid || node.State != PlayState.Playing)
             {
@@ -412,22 +388,20 @@ namespace UnityEngine.Playables
             {
                 if (node.Inputs[i] != null)
                 {
-                    Process(node.Inputs[i], frame, node.Weights[i], effectiveWeight * node.Weights[i], speed, playerData);
+                    Process(node.Inputs[i], frame, effectiveWeight * node.Weights[i], speed, playerData);
                 }
             }
             if (node.Valid)
             {
-                FrameData info = Frame(frame, weight, effectiveWeight, speed);
+                FrameData info = Frame(frame, effectiveWeight, speed);
                 Call(() => node.Behaviour?.ProcessFrame(new Playable(node), info, playerData));
             }
         }
 
-        private static FrameData Frame(FrameData frame, float weight, float effectiveWeight, float speed)
+        private static FrameData Frame(FrameData frame, float effectiveWeight, float speed)
         {
-            frame.w = weight;
             frame.effectiveW = effectiveWeight;
             frame.speed = speed;
-            frame.playState = PlayState.Playing;
             return frame;
         }
     }
@@ -441,17 +415,11 @@ namespace UnityEngine.Playables
             this.node = node;
         }
 
-        public static PlayableHandle Null => default(PlayableHandle);
-
-        public bool IsValid() => node != null && node.Valid;
-
         public Type GetPlayableType() => node?.Behaviour != null ? typeof(ScriptPlayable<>).MakeGenericType(node.Behaviour.GetType()) : typeof(Playable);
 
         public bool Equals(PlayableHandle other) => ReferenceEquals(node, other.node);
         public override bool Equals(object o) => o is PlayableHandle other && Equals(other);
         public override int GetHashCode() => node != null ? node.GetHashCode() : 0;
-        public static bool operator ==(PlayableHandle a, PlayableHandle b) => a.Equals(b);
-        public static bool operator !=(PlayableHandle a, PlayableHandle b) => !a.Equals(b);
     }
 
     public interface IPlayable
@@ -480,8 +448,6 @@ namespace UnityEngine.Playables
         public bool Equals(Playable other) => ReferenceEquals(node, other.node);
         public override bool Equals(object o) => o is Playable other && Equals(other);
         public override int GetHashCode() => node != null ? node.GetHashCode() : 0;
-        public static bool operator ==(Playable a, Playable b) => a.Equals(b);
-        public static bool operator !=(Playable a, Playable b) => !a.Equals(b);
     }
 
     public struct ScriptPlayable<T> : IPlayable, IEquatable<ScriptPlayable<T>> where T : class, IPlayableBehaviour, new()
@@ -492,8 +458,6 @@ namespace UnityEngine.Playables
         {
             this.node = node;
         }
-
-        public static ScriptPlayable<T> Null => default(ScriptPlayable<T>);
 
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
         {
@@ -541,13 +505,7 @@ namespace UnityEngine.Playables
             return node;
         }
 
-        public static bool IsNull<U>(this U playable) where U : struct, IPlayable => playable.GetHandle().node == null;
-
-        public static bool IsValid<U>(this U playable) where U : struct, IPlayable => playable.GetHandle().IsValid();
-
         public static PlayableGraph GetGraph<U>(this U playable) where U : struct, IPlayable => new PlayableGraph(Node(playable).Graph);
-
-        public static PlayState GetPlayState<U>(this U playable) where U : struct, IPlayable => Node(playable).State;
 
         public static void Play<U>(this U playable) where U : struct, IPlayable
         {
@@ -555,32 +513,17 @@ namespace UnityEngine.Playables
             node.SetState(PlayState.Playing, node.Graph.InfoFor(node));
         }
 
-        public static void Pause<U>(this U playable) where U : struct, IPlayable
-        {
-            PlayableNode node = Node(playable);
-            node.SetState(PlayState.Paused, node.Graph.InfoFor(node));
-        }
-
-        public static double GetSpeed<U>(this U playable) where U : struct, IPlayable => Node(playable).Speed;
-
         public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable => Node(playable).Speed = value;
 
         public static double GetDuration<U>(this U playable) where U : struct, IPlayable => Node(playable).Duration;
 
-        public static void SetDuration<U>(this U playable, double value) where U : struct, IPlayable => Node(playable).Duration = value;
-
         public static double GetTime<U>(this U playable) where U : struct, IPlayable => Node(playable).Time;
-
-        public static void SetTime<U>(this U playable, double value) where U : struct, IPlayable => Node(playable).Time = value;
 
         public static int GetInputCount<U>(this U playable) where U : struct, IPlayable => Node(playable).Inputs.Count;
 
         public static Playable GetInput<U>(this U playable, int inputPort) where U : struct, IPlayable => new Playable(Node(playable).Inputs[inputPort]);
 
         public static float GetInputWeight<U>(this U playable, int inputIndex) where U : struct, IPlayable => Node(playable).Weights[inputIndex];
-
-        public static void SetInputWeight<U>(this U playable, int inputIndex, float weight) where U : struct, IPlayable => Node(playable).Weights[inputIndex] = weight;
-
     }
 
     public struct PlayableGraph
@@ -591,8 +534,6 @@ namespace UnityEngine.Playables
         {
             this.data = data;
         }
-
-        public static PlayableGraph Create() => Create(null);
 
         public static PlayableGraph Create(string name) => new PlayableGraph(new GraphData { Name = name });
 
@@ -610,25 +551,12 @@ namespace UnityEngine.Playables
 
         public bool IsValid() => data != null && !data.Destroyed;
 
-        public bool IsPlaying() => IsValid() && data.Playing;
-
         public IExposedPropertyTable GetResolver() => data?.Resolver;
-
-        public int GetPlayableCount() => IsValid() ? data.Live().Length : 0;
-
-        public int GetRootPlayableCount() => IsValid() ? Array.FindAll(data.Live(), n => n.Output == null).Length : 0;
 
         public Playable GetRootPlayable(int index) => new Playable(Array.FindAll(data.Live(), n => n.Output == null)[index]);
 
         public void Play() => data.Play();
 
-        public void Stop() => data.Stop();
-
         public void Destroy() => data?.Destroy();
-
-        public void Evaluate(float deltaTime = 0f)
-        {
-            data.Evaluate(new FrameData { frame = (ulong)Time.frameCount, delta = deltaTime, type = FrameData.EvaluationType.Evaluate });
-        }
     }
 }

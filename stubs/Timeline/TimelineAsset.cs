@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
-// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateClip, CreateMarker); the
-// track attributes; ActivationTrack, which activates its bound GameObject while one of its clips runs.
+// and a PlayableAsset) and markers; the track attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,11 +39,8 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type inspectedType;
-
         public TrackClipTypeAttribute(Type clipClass)
         {
-            inspectedType = clipClass;
         }
     }
 
@@ -62,8 +58,6 @@ namespace UnityEngine.Timeline
     public interface IMarker
     {
         double time { get; set; }
-        TrackAsset parent { get; }
-        void Initialize(TrackAsset parent);
     }
 
     public abstract class Marker : ScriptableObject, IMarker
@@ -75,26 +69,11 @@ namespace UnityEngine.Timeline
             get { return m_Time; }
             set { m_Time = value; }
         }
-
-        public TrackAsset parent { get; private set; }
-
-        public virtual void OnInitialize(TrackAsset aPent)
-        {
-        }
-
-        void IMarker.Initialize(TrackAsset parentTrack)
-        {
-            parent = parentTrack;
-            OnInitialize(parentTrack);
-        }
     }
 
     [Serializable]
     public class TimelineClip
     {
-        // Length of a clip whose asset has no finite duration of its own.
-        public const double kDefaultClipDurationInSeconds = 5;
-
         internal TrackAsset parentTrack;
 
         public double start { get; set; }
@@ -110,8 +89,6 @@ namespace UnityEngine.Timeline
         // Worked out from overlaps with the track's other clips when a graph is built.
         public double blendInDuration { get; internal set; }
         public double blendOutDuration { get; internal set; }
-
-        public ClipCaps clipCaps => asset is ITimelineClipAsset caps ? caps.clipCaps : ClipCaps.None;
 
         public TrackAsset GetParentTrack() => parentTrack;
 
@@ -154,8 +131,6 @@ namespace UnityEngine.Timeline
         // Clips in time order, as Unity keeps them.
         public IEnumerable<TimelineClip> GetClips() => m_Clips.OrderBy(c => c.start).ToArray();
 
-        public IEnumerable<TrackAsset> GetChildTracks() => m_Children.ToArray();
-
         internal List<TrackAsset> Children => m_Children;
 
         public IEnumerable<IMarker> GetMarkers() => m_Markers.Cast<IMarker>().OrderBy(m => m.time).ToArray();
@@ -185,53 +160,6 @@ namespace UnityEngine.Timeline
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
             return Playable.Null;
-        }
-
-        // A new clip goes after the track's last clip, as long as its asset's duration (5 s if it has none).
-        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
-        {
-            return AddClip(ScriptableObject.CreateInstance<T>());
-        }
-
-        // A clip of the track's first [TrackClipType].
-        public TimelineClip CreateDefaultClip()
-        {
-            TrackClipTypeAttribute clipType = (TrackClipTypeAttribute)Attribute.GetCustomAttribute(GetType(), typeof(TrackClipTypeAttribute));
-            if (clipType == null)
-            {
-                throw new InvalidOperationException($"{GetType().Name} has no TrackClipType.");
-            }
-            return AddClip(ScriptableObject.CreateInstance(clipType.inspectedType));
-        }
-
-        private TimelineClip AddClip(ScriptableObject asset)
-        {
-            double length = ((IPlayableAsset)asset).duration;
-            TimelineClip clip = new TimelineClip
-            {
-                parentTrack = this,
-                asset = asset,
-                displayName = asset.GetType().Name,
-                start = duration,
-                duration = double.IsInfinity(length) || length <= 0 ? TimelineClip.kDefaultClipDurationInSeconds : length
-            };
-            m_Clips.Add(clip);
-            return clip;
-        }
-
-        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
-        {
-            return (T)CreateMarker(typeof(T), time);
-        }
-
-        public IMarker CreateMarker(Type type, double time)
-        {
-            ScriptableObject marker = ScriptableObject.CreateInstance(type);
-            IMarker m = (IMarker)marker;
-            m.time = time;
-            m.Initialize(this);
-            m_Markers.Add(marker);
-            return m;
         }
     }
 
@@ -273,10 +201,6 @@ namespace UnityEngine.Timeline
 
         public MarkerTrack markerTrack => m_MarkerTrack;
 
-        public int outputTrackCount => GetOutputTracks().Count();
-
-        public IEnumerable<TrackAsset> GetRootTracks() => m_Tracks.ToArray();
-
         // Every track, children after their parent (the marker track is not an output).
         public IEnumerable<TrackAsset> GetOutputTracks()
         {
@@ -293,124 +217,9 @@ namespace UnityEngine.Timeline
             return all;
         }
 
-        public void CreateMarkerTrack()
-        {
-            if (m_MarkerTrack == null)
-            {
-                m_MarkerTrack = ScriptableObject.CreateInstance<MarkerTrack>();
-                m_MarkerTrack.name = "Markers";
-                m_MarkerTrack.parent = this;
-            }
-        }
-
-        public T CreateTrack<T>(string name) where T : TrackAsset, new()
-        {
-            return (T)CreateTrack(typeof(T), null, name);
-        }
-
-        public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset, new()
-        {
-            return (T)CreateTrack(typeof(T), parent, name);
-        }
-
-        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
-        {
-            TrackAsset track = (TrackAsset)ScriptableObject.CreateInstance(type);
-            track.name = name ?? type.Name;
-            track.parent = parent != null ? (PlayableAsset)parent : this;
-            if (parent != null)
-            {
-                parent.Children.Add(track);
-            }
-            else
-            {
-                m_Tracks.Add(track);
-            }
-            return track;
-        }
-
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
         {
             return TimelinePlayable.Create(graph, this, go);
-        }
-    }
-
-    public enum PostPlaybackState
-    {
-        Active,
-        Inactive,
-        Revert,
-        LeaveAsIs
-    }
-
-    [TrackClipType(typeof(ActivationPlayableAsset))]
-    [TrackBindingType(typeof(GameObject))]
-    public class ActivationTrack : TrackAsset
-    {
-        [SerializeField] private PostPlaybackState m_PostPlaybackState = PostPlaybackState.LeaveAsIs;
-
-        public PostPlaybackState postPlaybackState
-        {
-            get { return m_PostPlaybackState; }
-            set { m_PostPlaybackState = value; }
-        }
-
-        public override Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
-        {
-            ScriptPlayable<ActivationMixerPlayable> mixer = ScriptPlayable<ActivationMixerPlayable>.Create(graph, inputCount);
-            mixer.GetBehaviour().postPlaybackState = m_PostPlaybackState;
-            return mixer;
-        }
-    }
-
-    public class ActivationPlayableAsset : PlayableAsset, ITimelineClipAsset
-    {
-        public ClipCaps clipCaps => ClipCaps.None;
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-        {
-            return Playable.Create(graph);
-        }
-    }
-
-    // The bound GameObject is active while any clip of the track has weight; at the graph's stop it is
-    // left as the track's post-playback state says.
-    internal class ActivationMixerPlayable : PlayableBehaviour
-    {
-        internal PostPlaybackState postPlaybackState;
-        private GameObject bound;
-        private bool wasActive;
-
-        public override void ProcessFrame(Playable playable, FrameData info, object playerData)
-        {
-            GameObject go = playerData as GameObject ?? (playerData as Component)?.gameObject;
-            if (go == null)
-            {
-                return;
-            }
-            if (go != bound)
-            {
-                bound = go;
-                wasActive = go.activeSelf;
-            }
-            bool active = false;
-            for (int i = 0; i < playable.GetInputCount(); i++)
-            {
-                active |= playable.GetInputWeight(i) > 0f;
-            }
-            if (go.activeSelf != active)
-            {
-                go.SetActive(active);
-            }
-        }
-
-        public override void OnGraphStop(Playable playable)
-        {
-            if (bound == null || postPlaybackState == PostPlaybackState.LeaveAsIs)
-            {
-                return;
-            }
-            bound.SetActive(postPlaybackState == PostPlaybackState.Active || (postPlaybackState == PostPlaybackState.Revert && wasActive));
         }
     }
 }

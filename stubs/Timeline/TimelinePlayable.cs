@@ -138,7 +138,6 @@ namespace UnityEngine.Timeline
 
         private static FrameData Info(FrameData info, RuntimeClip rc, float weight)
         {
-            info.w = weight;
             info.effectiveW = weight;
             return info;
         }

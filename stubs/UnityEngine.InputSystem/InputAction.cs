@@ -37,12 +37,8 @@ namespace UnityEngine.InputSystem
         private bool isVector;
         private float magnitude;
         private Vector2 lastValue;
-        private bool pressed;
         private bool waitForRelease;
         private double startTime;
-        private int pressedFrame = -1;
-        private int releasedFrame = -1;
-        private int performedFrame = -1;
 
         public string name { get; internal set; }
         public InputActionType type { get; internal set; }
@@ -55,27 +51,10 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; }
         public InputControl activeControl { get; private set; }
-        public bool triggered => WasPerformedThisFrame();
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
-
-        public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null,
-            string processors = null, string expectedControlType = null)
-            : this(new InputActionMap(), name, type)
-        {
-            standalone = true;
-            this.interactions = interactions;
-            this.processors = processors;
-            this.expectedControlType = expectedControlType;
-            map.actionList.Add(this);
-            if (binding != null)
-            {
-                map.bindingList.Add(new InputBinding(binding, name) { id = Guid.NewGuid() });
-            }
-            map.RebuildIndices();
-        }
 
         internal InputAction(InputActionMap map, string name, InputActionType type)
         {
@@ -98,30 +77,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public ReadOnlyArray<InputControl> controls
-        {
-            get
-            {
-                var list = new List<InputControl>();
-                foreach (int i in bindingIndices)
-                {
-                    var binding = map.bindingList[i];
-                    if (binding.isComposite || !MaskAllows(binding))
-                    {
-                        continue;
-                    }
-                    foreach (var control in InputControlPath.Resolve(binding.effectivePath))
-                    {
-                        if (!list.Contains(control))
-                        {
-                            list.Add(control);
-                        }
-                    }
-                }
-                return list.ToArray();
-            }
-        }
-
         public void Enable()
         {
             if (enabled)
@@ -137,7 +92,6 @@ namespace UnityEngine.InputSystem
             bool checkInitial = type == InputActionType.Value || wantsInitialStateCheck;
             waitForRelease = !checkInitial && size >= pressPoint;
             lastValue = checkInitial ? Vector2.zero : current;
-            pressed = size >= pressPoint;
             value = Vector2.zero;
             magnitude = 0f;
             InputSystem.RaiseActionChange(this, InputActionChange.ActionEnabled);
@@ -158,7 +112,6 @@ namespace UnityEngine.InputSystem
             enabled = false;
             phase = InputActionPhase.Disabled;
             activeControl = null;
-            pressed = false;
             InputSystem.enabledActions.Remove(this);
             InputSystem.RaiseActionChange(this, InputActionChange.ActionDisabled);
         }
@@ -171,7 +124,6 @@ namespace UnityEngine.InputSystem
             activeControl = null;
             value = Vector2.zero;
             magnitude = 0f;
-            pressed = false;
         }
 
         public TValue ReadValue<TValue>() where TValue : struct
@@ -179,16 +131,7 @@ namespace UnityEngine.InputSystem
             return Convert<TValue>(value, isVector, magnitude);
         }
 
-        public object ReadValueAsObject()
-        {
-            return isVector ? (object)value : value.x;
-        }
-
-        public bool IsPressed() => enabled && pressed;
         public bool IsInProgress() => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
-        public bool WasPressedThisFrame() => enabled && pressedFrame == Time.frameCount;
-        public bool WasReleasedThisFrame() => enabled && releasedFrame == Time.frameCount;
-        public bool WasPerformedThisFrame() => enabled && performedFrame == Time.frameCount;
 
         public override string ToString()
         {
@@ -380,16 +323,6 @@ namespace UnityEngine.InputSystem
             value = v;
             isVector = vector;
             magnitude = size;
-            bool nowPressed = size >= InputSystem.settings.defaultButtonPressPoint;
-            if (nowPressed && !pressed)
-            {
-                pressedFrame = Time.frameCount;
-            }
-            if (!nowPressed && pressed)
-            {
-                releasedFrame = Time.frameCount;
-            }
-            pressed = nowPressed;
             if (size > 0f)
             {
                 activeControl = control;
@@ -565,10 +498,6 @@ namespace UnityEngine.InputSystem
                 return;
             }
             phase = newPhase;
-            if (newPhase == InputActionPhase.Performed)
-            {
-                performedFrame = Time.frameCount;
-            }
             var context = new CallbackContext
             {
                 action = this,
@@ -621,25 +550,11 @@ namespace UnityEngine.InputSystem
             public IInputInteraction interaction { get; internal set; }
             public double time { get; internal set; }
             public double startTime { get; internal set; }
-            public double duration => time - startTime;
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
             public bool canceled => phase == InputActionPhase.Canceled;
-            public Type valueType => isVector ? typeof(Vector2) : typeof(float);
 
             public TValue ReadValue<TValue>() where TValue : struct
             {
                 return Convert<TValue>(value, isVector, magnitude);
-            }
-
-            public object ReadValueAsObject()
-            {
-                return isVector ? (object)value : value.x;
-            }
-
-            public bool ReadValueAsButton()
-            {
-                return magnitude >= InputSystem.settings.defaultButtonPressPoint;
             }
 
             public override string ToString()

@@ -1,40 +1,19 @@
-// Stand-in for the Input System's InputActionAsset and InputActionReference: action maps read from and written to
-// Unity's .inputactions JSON ({"name","maps":[{"name","id","actions":[...],"bindings":[...]}],"controlSchemes":[...]}).
+// Stand-in for the Input System's InputActionAsset and InputActionReference: action maps read from Unity's
+// .inputactions JSON ({"name","maps":[{"name","id","actions":[...],"bindings":[...]}],...}).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
     public class InputActionAsset : ScriptableObject, IInputActionCollection2
     {
-        public const string Extension = "inputactions";
-
         internal readonly List<InputActionMap> mapList = new List<InputActionMap>();
-        internal readonly List<InputControlScheme> schemeList = new List<InputControlScheme>();
 
-        public ReadOnlyArray<InputActionMap> actionMaps => mapList.ToArray();
-        public ReadOnlyArray<InputControlScheme> controlSchemes => schemeList.ToArray();
-        public bool enabled => mapList.Exists(m => m.enabled);
         public InputBinding? bindingMask { get; set; }
-
-        public IEnumerable<InputBinding> bindings
-        {
-            get
-            {
-                var list = new List<InputBinding>();
-                foreach (var map in mapList)
-                {
-                    list.AddRange(map.bindingList);
-                }
-                return list;
-            }
-        }
 
         public static InputActionAsset FromJson(string json)
         {
@@ -50,7 +29,6 @@ namespace UnityEngine.InputSystem
                 old.Disable();
             }
             mapList.Clear();
-            schemeList.Clear();
             var root = JObject.Parse(json);
             name = (string)root["name"] ?? name;
             foreach (JObject mapJson in (root["maps"] as JArray) ?? new JArray())
@@ -90,56 +68,6 @@ namespace UnityEngine.InputSystem
                 map.RebuildIndices();
                 mapList.Add(map);
             }
-            foreach (JObject schemeJson in (root["controlSchemes"] as JArray) ?? new JArray())
-            {
-                string schemeName = (string)schemeJson["name"];
-                schemeList.Add(new InputControlScheme(schemeName, Text(schemeJson, "bindingGroup") is string group && group.Length > 0 ? group : schemeName));
-            }
-        }
-
-        public string ToJson()
-        {
-            var maps = new JArray();
-            foreach (var map in mapList)
-            {
-                var actions = new JArray();
-                foreach (var action in map.actionList)
-                {
-                    actions.Add(new JObject
-                    {
-                        ["name"] = action.name,
-                        ["type"] = action.type.ToString(),
-                        ["id"] = action.id.ToString(),
-                        ["expectedControlType"] = action.expectedControlType ?? "",
-                        ["processors"] = action.processors ?? "",
-                        ["interactions"] = action.interactions ?? "",
-                        ["initialStateCheck"] = action.wantsInitialStateCheck
-                    });
-                }
-                var bindingArray = new JArray();
-                foreach (var binding in map.bindingList)
-                {
-                    bindingArray.Add(new JObject
-                    {
-                        ["name"] = binding.name ?? "",
-                        ["id"] = binding.id.ToString(),
-                        ["path"] = binding.path ?? "",
-                        ["interactions"] = binding.interactions ?? "",
-                        ["processors"] = binding.processors ?? "",
-                        ["groups"] = binding.groups ?? "",
-                        ["action"] = binding.action ?? "",
-                        ["isComposite"] = binding.isComposite,
-                        ["isPartOfComposite"] = binding.isPartOfComposite
-                    });
-                }
-                maps.Add(new JObject { ["name"] = map.name, ["id"] = map.id.ToString(), ["actions"] = actions, ["bindings"] = bindingArray });
-            }
-            var schemes = new JArray();
-            foreach (var scheme in schemeList)
-            {
-                schemes.Add(new JObject { ["name"] = scheme.name, ["bindingGroup"] = scheme.bindingGroup, ["devices"] = new JArray() });
-            }
-            return new JObject { ["name"] = name, ["maps"] = maps, ["controlSchemes"] = schemes }.ToString(Formatting.Indented);
         }
 
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
@@ -171,16 +99,6 @@ namespace UnityEngine.InputSystem
                 throw new ArgumentException("No action '" + actionNameOrId + "' in asset '" + name + "'");
             }
             return found;
-        }
-
-        public bool Contains(InputAction action) => action != null && mapList.Contains(action.map);
-
-        public void Enable()
-        {
-            foreach (var map in mapList)
-            {
-                map.Enable();
-            }
         }
 
         public void Disable()
@@ -225,29 +143,5 @@ namespace UnityEngine.InputSystem
 
     public class InputActionReference : ScriptableObject
     {
-        public InputActionAsset asset { get; private set; }
-        public InputAction action { get; private set; }
-
-        public static InputActionReference Create(InputAction action)
-        {
-            var reference = CreateInstance<InputActionReference>();
-            reference.Set(action);
-            return reference;
-        }
-
-        public void Set(InputAction action)
-        {
-            this.action = action;
-            asset = action?.actionMap?.asset;
-        }
-
-        public void Set(InputActionAsset asset, string mapName, string actionName)
-        {
-            Set(asset.FindActionMap(mapName, true).FindAction(actionName, true));
-        }
-
-        public InputAction ToInputAction() => action;
-
-        public static implicit operator InputAction(InputActionReference reference) => (object)reference == null ? null : reference.action;
     }
 }

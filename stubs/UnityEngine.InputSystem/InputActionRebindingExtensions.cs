@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
@@ -27,19 +26,6 @@ namespace UnityEngine.InputSystem
         public static int GetBindingIndex(this InputAction action, string group = null, string path = null)
         {
             return action.GetBindingIndex(new InputBinding { groups = group, path = path });
-        }
-
-        public static int GetBindingIndexForControl(this InputAction action, InputControl control)
-        {
-            var list = action.bindings;
-            for (int i = 0; i < list.Count; i++)
-            {
-                if (!list[i].isComposite && InputControlPath.Resolve(list[i].effectivePath).Contains(control))
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
 
         public static string GetBindingDisplayString(this InputAction action, int bindingIndex, InputBinding.DisplayStringOptions options = default)
@@ -92,59 +78,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public static string GetBindingDisplayString(this InputAction action, InputBinding.DisplayStringOptions options = default, string group = null)
-        {
-            var list = action.bindings;
-            var texts = new List<string>();
-            for (int i = 0; i < list.Count; i++)
-            {
-                if (list[i].isPartOfComposite)
-                {
-                    continue;
-                }
-                bool inGroup = group == null || InputBinding.SharesGroup(group, list[i].groups);
-                for (int j = i + 1; list[i].isComposite && !inGroup && j < list.Count && list[j].isPartOfComposite; j++)
-                {
-                    inGroup = InputBinding.SharesGroup(group, list[j].groups);
-                }
-                string text = inGroup ? action.GetBindingDisplayString(i, options) : "";
-                if (text.Length > 0)
-                {
-                    texts.Add(text);
-                }
-            }
-            return string.Join(" | ", texts);
-        }
-
-        public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, InputBinding.DisplayStringOptions options = default)
-        {
-            int index = action.GetBindingIndex(bindingMask);
-            return index < 0 ? "" : action.GetBindingDisplayString(index, options);
-        }
-
-        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = null, string path = null)
-        {
-            var mask = new InputBinding { groups = group, path = path };
-            for (int i = 0; i < action.bindingIndices.Count; i++)
-            {
-                if (mask.Matches(action.map.bindingList[action.bindingIndices[i]]))
-                {
-                    action.ApplyBindingOverride(i, newPath);
-                }
-            }
-        }
-
-        // Finds the binding by the override's id, or else by its path, and takes its override fields.
-        public static void ApplyBindingOverride(this InputAction action, InputBinding bindingOverride)
-        {
-            var mask = bindingOverride.id != Guid.Empty ? new InputBinding { id = bindingOverride.id } : new InputBinding { path = bindingOverride.path };
-            int index = action.GetBindingIndex(mask);
-            if (index >= 0)
-            {
-                action.ApplyBindingOverride(index, bindingOverride);
-            }
-        }
-
         public static void ApplyBindingOverride(this InputAction action, int bindingIndex, InputBinding bindingOverride)
         {
             Edit(action, bindingIndex, b =>
@@ -163,37 +96,6 @@ namespace UnityEngine.InputSystem
                 b.overridePath = path;
                 return b;
             });
-        }
-
-        public static void ApplyBindingOverride(this InputActionMap actionMap, int bindingIndex, InputBinding bindingOverride)
-        {
-            var b = actionMap.bindingList[bindingIndex];
-            b.overridePath = bindingOverride.overridePath;
-            b.overrideInteractions = bindingOverride.overrideInteractions;
-            b.overrideProcessors = bindingOverride.overrideProcessors;
-            actionMap.bindingList[bindingIndex] = b;
-        }
-
-        public static void RemoveBindingOverride(this InputAction action, int bindingIndex)
-        {
-            Edit(action, bindingIndex, Cleared);
-        }
-
-        public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask)
-        {
-            int index = action.GetBindingIndex(bindingMask);
-            if (index >= 0)
-            {
-                action.RemoveBindingOverride(index);
-            }
-        }
-
-        public static void RemoveAllBindingOverrides(this InputAction action)
-        {
-            for (int i = 0; i < action.bindingIndices.Count; i++)
-            {
-                Edit(action, i, Cleared);
-            }
         }
 
         public static void RemoveAllBindingOverrides(this IInputActionCollection2 actions)
@@ -221,16 +123,6 @@ namespace UnityEngine.InputSystem
             return new JObject { ["bindings"] = list }.ToString(Formatting.None);
         }
 
-        public static string SaveBindingOverridesAsJson(this InputAction action)
-        {
-            var list = new JArray();
-            foreach (int i in action.bindingIndices)
-            {
-                AddOverride(list, action.map, action.map.bindingList[i]);
-            }
-            return new JObject { ["bindings"] = list }.ToString(Formatting.None);
-        }
-
         public static void LoadBindingOverridesFromJson(this IInputActionCollection2 actions, string json, bool removeExisting = true)
         {
             if (removeExisting)
@@ -238,15 +130,6 @@ namespace UnityEngine.InputSystem
                 actions.RemoveAllBindingOverrides();
             }
             LoadOverrides(MapsOf(actions), json);
-        }
-
-        public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true)
-        {
-            if (removeExisting)
-            {
-                action.RemoveAllBindingOverrides();
-            }
-            LoadOverrides(new[] { action.map }, json);
         }
 
         public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex = -1)
@@ -360,7 +243,6 @@ namespace UnityEngine.InputSystem
 
             public InputAction action { get; private set; }
             public InputControl selectedControl { get; private set; }
-            public ReadOnlyArray<InputControl> candidates => candidateList.ToArray();
             public string expectedControlType { get; private set; }
             public float magnitudeThreshold { get; private set; } = 0.2f;
             public bool suppressMatchingEvents { get; private set; }
@@ -380,21 +262,10 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithBindingGroup(string group)
-            {
-                bindingGroup = group;
-                return this;
-            }
-
             public RebindingOperation WithExpectedControlType(string layoutName)
             {
                 expectedControlType = layoutName;
                 return this;
-            }
-
-            public RebindingOperation WithExpectedControlType<TControl>() where TControl : InputControl
-            {
-                return WithExpectedControlType(InputControl.LayoutOf(typeof(TControl)));
             }
 
             public RebindingOperation WithControlsExcluding(string path)
@@ -415,39 +286,9 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithCancelingThrough(InputControl control)
-            {
-                cancelControls.Add(control);
-                return this;
-            }
-
             public RebindingOperation WithMatchingEventsBeingSuppressed(bool value = true)
             {
                 suppressMatchingEvents = value;
-                return this;
-            }
-
-            public RebindingOperation WithMagnitudeHavingToBeGreaterThan(float magnitude)
-            {
-                magnitudeThreshold = magnitude;
-                return this;
-            }
-
-            public RebindingOperation WithTimeout(float timeInSeconds)
-            {
-                timeout = timeInSeconds;
-                return this;
-            }
-
-            public RebindingOperation OnMatchWaitForAnother(float seconds)
-            {
-                waitForAnother = seconds;
-                return this;
-            }
-
-            public RebindingOperation OnPotentialMatch(Action<RebindingOperation> callback)
-            {
-                onPotentialMatch = callback;
                 return this;
             }
 
@@ -460,18 +301,6 @@ namespace UnityEngine.InputSystem
             public RebindingOperation OnCancel(Action<RebindingOperation> callback)
             {
                 onCancel = callback;
-                return this;
-            }
-
-            public RebindingOperation OnApplyBinding(Action<RebindingOperation, string> callback)
-            {
-                onApplyBinding = callback;
-                return this;
-            }
-
-            public RebindingOperation OnGeneratePath(Func<InputControl, string> callback)
-            {
-                onGeneratePath = callback;
                 return this;
             }
 

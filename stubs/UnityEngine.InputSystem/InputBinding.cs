@@ -1,4 +1,4 @@
-// Stand-in for the Input System's InputBinding and InputControlScheme: a binding's path, interactions and processors
+// Stand-in for the Input System's InputBinding: a binding's path, interactions and processors
 // with their overrides, its groups and composite flags, masks, and its display string.
 using System;
 
@@ -34,27 +34,6 @@ namespace UnityEngine.InputSystem
         public string effectiveInteractions => overrideInteractions ?? interactions;
         public string effectiveProcessors => overrideProcessors ?? processors;
         public bool hasOverrides => overridePath != null || overrideInteractions != null || overrideProcessors != null;
-
-        public InputBinding(string path, string action = null, string groups = null, string processors = null, string interactions = null, string name = null)
-            : this()
-        {
-            this.path = path;
-            this.action = action;
-            this.groups = groups;
-            this.processors = processors;
-            this.interactions = interactions;
-            this.name = name;
-        }
-
-        public static InputBinding MaskByGroup(string group)
-        {
-            return new InputBinding { groups = group };
-        }
-
-        public static InputBinding MaskByGroups(params string[] groups)
-        {
-            return new InputBinding { groups = string.Join(Separator.ToString(), groups) };
-        }
 
         public string ToDisplayString(DisplayStringOptions options = 0, InputControl control = null)
         {
@@ -152,18 +131,6 @@ namespace UnityEngine.InputSystem
         {
             string text = (action != null ? action + ":" : "") + effectivePath;
             return string.IsNullOrEmpty(groups) ? text : text + " [" + groups + "]";
-        }
-    }
-
-    public struct InputControlScheme
-    {
-        public string name { get; set; }
-        public string bindingGroup { get; set; }
-
-        public InputControlScheme(string name, string bindingGroup = null)
-        {
-            this.name = name;
-            this.bindingGroup = bindingGroup ?? name;
         }
     }
 }

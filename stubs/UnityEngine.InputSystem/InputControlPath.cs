@@ -79,11 +79,6 @@ namespace UnityEngine.InputSystem
             return text.Length == 0 ? deviceText : text + " [" + deviceText + "]";
         }
 
-        public static bool Matches(string expected, InputControl control)
-        {
-            return Resolve(expected).Contains(control);
-        }
-
         // True when the control, or one of its parents (e.g. the whole device for "<Mouse>"), is named by the path.
         internal static bool Covers(string path, InputControl control)
         {

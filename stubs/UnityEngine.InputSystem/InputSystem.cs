@@ -2,7 +2,6 @@
 // fresh world), the settings that press points, dead zones and hold/tap times read, and the change events.
 using System;
 using System.Collections.Generic;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
@@ -34,7 +33,6 @@ namespace UnityEngine.InputSystem
         private static int nextDeviceId = 1;
 
         public static InputSettings settings { get; set; } = new InputSettings();
-        public static ReadOnlyArray<InputDevice> devices => deviceList.ToArray();
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
         public static event Action<object, InputActionChange> onActionChange;
@@ -59,23 +57,6 @@ namespace UnityEngine.InputSystem
             device.OnAdded();
             onDeviceChange?.Invoke(device, InputDeviceChange.Added);
             return device;
-        }
-
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (!deviceList.Remove(device))
-            {
-                return;
-            }
-            device.added = false;
-            InputControlPath.ClearCache();
-            device.OnRemoved();
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
-        public static TDevice GetDevice<TDevice>() where TDevice : InputDevice
-        {
-            return (TDevice)deviceList.Find(d => d is TDevice);
         }
 
         internal static void RaiseActionChange(object actionOrMap, InputActionChange change)

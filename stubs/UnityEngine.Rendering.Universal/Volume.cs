@@ -1,5 +1,5 @@
-// Stand-in for the render pipeline's volume framework (UnityEngine.Rendering): volumes hold a profile, weight
-// and priority; a profile holds its override components; parameters hold a value and whether it overrides.
+// Stand-in for the render pipeline's volume framework (UnityEngine.Rendering): volumes hold a profile and
+// weight; a profile holds its override components; parameters hold a value and whether it overrides.
 // Nothing is rendered, so no blending of volumes is worked out.
 using System.Collections.Generic;
 
@@ -10,9 +10,7 @@ namespace UnityEngine.Rendering
         private VolumeProfile instanceProfile;
 
         public VolumeProfile sharedProfile { get; set; }
-        public bool isGlobal { get; set; } = true;
         public float weight { get; set; } = 1f;
-        public float priority { get; set; }
 
         public VolumeProfile profile
         {
@@ -37,11 +35,6 @@ namespace UnityEngine.Rendering
             }
             component = null;
             return false;
-        }
-
-        public bool Has<T>() where T : VolumeComponent
-        {
-            return TryGet(out T _);
         }
 
         public T Add<T>(bool overrides = false) where T : VolumeComponent

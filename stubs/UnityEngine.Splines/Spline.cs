@@ -8,25 +8,12 @@ namespace UnityEngine.Splines
     public struct BezierKnot
     {
         public float3 Position;
-
-        public BezierKnot(float3 position)
-        {
-            Position = position;
-        }
     }
 
     public class Spline
     {
         private const int Steps = 16;
         private readonly List<BezierKnot> knots = new List<BezierKnot>();
-
-        public int Count => knots.Count;
-        public IEnumerable<BezierKnot> Knots => knots;
-
-        public void Add(BezierKnot knot)
-        {
-            knots.Add(knot);
-        }
 
         public float GetLength()
         {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GridLayout and Grid: a rectangular cell layout on the object's transform; converts
-// between world, local and cell positions with the cell size (a Tilemap takes it from its parent Grid).
+// world and local positions to cells and cells to world centres with the cell size (a Tilemap takes it from its
+// parent Grid).
 namespace UnityEngine
 {
     public class GridLayout : Behaviour
@@ -21,19 +22,9 @@ namespace UnityEngine
                 s.z != 0f ? Mathf.FloorToInt(localPosition.z / s.z) : 0);
         }
 
-        public Vector3 CellToLocal(Vector3Int cellPosition)
-        {
-            return Vector3.Scale(cellPosition, cellSize);
-        }
-
         public Vector3Int WorldToCell(Vector3 worldPosition)
         {
             return LocalToCell(transform.InverseTransformPoint(worldPosition));
-        }
-
-        public Vector3 CellToWorld(Vector3Int cellPosition)
-        {
-            return transform.TransformPoint(CellToLocal(cellPosition));
         }
 
         public Vector3 GetCellCenterWorld(Vector3Int position)

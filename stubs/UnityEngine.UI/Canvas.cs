@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Canvas, CanvasGroup and RectTransformUtility: a root screen-space canvas drives its
 // RectTransform to cover the screen (pixels as world units for overlay, in front of its camera otherwise); groups hold
-// their alpha and flags; screen points are mapped onto rects. Nothing is drawn.
+// their alpha and raycast flag; screen points are mapped onto rects. Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -69,7 +69,7 @@ namespace UnityEngine
             }
         }
 
-        // Lays out what is pending (all layout groups and fitters) after placing the root canvases.
+        // Lays out every fitter after placing the root canvases.
         public static void ForceUpdateCanvases()
         {
             DriveAll();
@@ -123,9 +123,7 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public static class RectTransformUtility
@@ -151,21 +149,6 @@ namespace UnityEngine
             }
             localPoint = rect.InverseTransformPoint(world);
             return true;
-        }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint, null);
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local) && rect.rect.Contains(local);
         }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public static Material defaultGraphicMaterial
         {
@@ -44,24 +43,9 @@ namespace UnityEngine.UI
             get { return defaultGraphicMaterial; }
         }
 
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
-        }
-
-        public Canvas canvas
-        {
-            get { return GetComponentInParent<Canvas>(true); }
-        }
-
-        public virtual void SetAllDirty()
-        {
         }
 
         public virtual void SetNativeSize()
@@ -71,28 +55,10 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic, ILayoutElement
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
         private Sprite overrideSpriteValue;
@@ -108,12 +74,6 @@ namespace UnityEngine.UI
             get { return overrideSpriteValue != null ? overrideSpriteValue : m_Sprite; }
             set { overrideSpriteValue = value; }
         }
-
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
-        public bool preserveAspect { get; set; }
 
         public float fillAmount
         {
@@ -159,16 +119,6 @@ namespace UnityEngine.UI
             get { return overrideSprite != null ? overrideSprite.rect.height / pixelsPerUnit : 0f; }
         }
 
-        public float flexibleWidth
-        {
-            get { return -1f; }
-        }
-
-        public float flexibleHeight
-        {
-            get { return -1f; }
-        }
-
         public int layoutPriority
         {
             get { return 0; }
@@ -184,8 +134,6 @@ namespace UnityEngine.UI
             get { return m_Texture; }
             set { m_Texture = value; }
         }
-
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
     public class Text : MaskableGraphic, ILayoutElement
@@ -198,9 +146,7 @@ namespace UnityEngine.UI
             set { m_Text = value ?? string.Empty; }
         }
 
-        public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
         public bool supportRichText { get; set; } = true;
 
         public float minWidth
@@ -221,16 +167,6 @@ namespace UnityEngine.UI
         public float preferredHeight
         {
             get { return TextMetrics.Measure(text, supportRichText, fontSize, rectTransform.rect.width, -1).y; }
-        }
-
-        public float flexibleWidth
-        {
-            get { return -1f; }
-        }
-
-        public float flexibleHeight
-        {
-            get { return -1f; }
         }
 
         public int layoutPriority

@@ -14,14 +14,6 @@ namespace UnityEngine
             Vertical = 1
         }
 
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
-
         private Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         private Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
         private Vector2 sizeDeltaValue = new Vector2(100f, 100f);
@@ -61,50 +53,12 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
-            set
-            {
-                Vector2 r = AnchorReference();
-                localPosition = new Vector3(r.x + value.x, r.y + value.y, value.z);
-            }
-        }
-
         public Rect rect
         {
             get
             {
                 Vector2 size = Size;
                 return new Rect(-pivotValue.x * size.x, -pivotValue.y * size.y, size.x, size.y);
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDeltaValue, pivotValue); }
-            set
-            {
-                Vector2 change = value - offsetMin;
-                Vector2 position = anchoredPosition;
-                sizeDelta = sizeDeltaValue - change;
-                anchoredPosition = position + Vector2.Scale(change, Vector2.one - pivotValue);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDeltaValue, Vector2.one - pivotValue); }
-            set
-            {
-                Vector2 change = value - offsetMax;
-                Vector2 position = anchoredPosition;
-                sizeDelta = sizeDeltaValue + change;
-                anchoredPosition = position + Vector2.Scale(change, pivotValue);
             }
         }
 
@@ -166,23 +120,6 @@ namespace UnityEngine
             sizeDelta = delta;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool fromEnd = edge == Edge.Top || edge == Edge.Right;
-            float anchor = fromEnd ? 1f : 0f;
-            Vector2 newMin = anchorMinValue;
-            Vector2 newMax = anchorMaxValue;
-            Vector2 newSize = sizeDeltaValue;
-            newMin[i] = anchor;
-            newMax[i] = anchor;
-            newSize[i] = size;
-            Reshape(newMin, newMax, newSize, pivotValue);
-            Vector2 position = anchoredPosition;
-            position[i] = fromEnd ? -inset - size * (1f - pivotValue[i]) : inset + size * pivotValue[i];
-            anchoredPosition = position;
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             Rect r = rect;
@@ -199,10 +136,6 @@ namespace UnityEngine
             {
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
             }
-        }
-
-        public void ForceUpdateRectTransforms()
-        {
         }
     }
 }

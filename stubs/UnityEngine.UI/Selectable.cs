@@ -1,57 +1,16 @@
-// Stand-in for uGUI's controls (Selectable, Button, Slider, ScrollRect): interactable state and selection through
-// the EventSystem, Button.onClick from a click or submit, a Slider value clamped to its range (whole numbers if set)
-// with onValueChanged on a change, and a ScrollRect whose normalized position is read from and moves its content.
+// Stand-in for uGUI's controls (Selectable, Slider, ScrollRect): selection through the EventSystem, a Slider value
+// clamped to its range (whole numbers if set) with onValueChanged on a change, and a ScrollRect whose normalized
+// position is read from and moves its content.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private Graphic m_TargetGraphic;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic; }
-            set { m_TargetGraphic = value; }
-        }
-
         protected bool isPointerInside { get; private set; }
-        protected bool isPointerDown { get; private set; }
         protected bool hasSelection { get; private set; }
-
-        // Interactable, and no CanvasGroup above it (up to one ignoring its parents) turns interaction off.
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled)
-                {
-                    if (!group.interactable)
-                    {
-                        return false;
-                    }
-                    if (group.ignoreParentGroups)
-                    {
-                        break;
-                    }
-                }
-            }
-            return true;
-        }
 
         public virtual void Select()
         {
@@ -71,20 +30,6 @@ namespace UnityEngine.UI
             isPointerInside = false;
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (IsInteractable())
-            {
-                isPointerDown = true;
-                Select();
-            }
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            isPointerDown = false;
-        }
-
         public virtual void OnSelect(BaseEventData eventData)
         {
             hasSelection = true;
@@ -93,38 +38,6 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData)
         {
             hasSelection = false;
-        }
-    }
-
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get { return m_OnClick; }
-            set { m_OnClick = value; }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                m_OnClick.Invoke();
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                m_OnClick.Invoke();
-            }
         }
     }
 
@@ -141,60 +54,16 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
             set { Set(value, true); }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
         }
 
         protected virtual void Set(float input, bool sendCallback)
@@ -229,8 +98,6 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public Vector2 velocity { get; set; }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public Vector2 normalizedPosition
         {
@@ -252,11 +119,6 @@ namespace UnityEngine.UI
         {
             get { return GetNormalized(1); }
             set { SetNormalized(value, 1); }
-        }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
         }
 
         private RectTransform ViewRect

@@ -62,11 +62,6 @@ namespace UnityEngine.UIElements
             this.value = value;
             this.unit = unit;
         }
-
-        public static implicit operator Length(float value)
-        {
-            return new Length(value);
-        }
     }
 
     public struct StyleLength
@@ -199,8 +194,6 @@ namespace UnityEngine.UIElements
         StyleLength marginTop { get; set; }
         StyleLength marginBottom { get; set; }
         StyleLength marginLeft { get; set; }
-        StyleLength marginRight { get; set; }
-        StyleLength paddingTop { get; set; }
         StyleLength paddingBottom { get; set; }
         StyleLength paddingLeft { get; set; }
         StyleLength paddingRight { get; set; }
@@ -235,8 +228,6 @@ namespace UnityEngine.UIElements
         public StyleLength marginTop { get; set; }
         public StyleLength marginBottom { get; set; }
         public StyleLength marginLeft { get; set; }
-        public StyleLength marginRight { get; set; }
-        public StyleLength paddingTop { get; set; }
         public StyleLength paddingBottom { get; set; }
         public StyleLength paddingLeft { get; set; }
         public StyleLength paddingRight { get; set; }

@@ -4,7 +4,6 @@ namespace UnityEngine.UIElements
 {
     public class PanelSettings : ScriptableObject
     {
-        public float sortingOrder;
     }
 
     public class UIDocument : MonoBehaviour

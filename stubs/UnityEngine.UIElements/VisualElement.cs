@@ -1,5 +1,5 @@
 // Stand-in for UI Toolkit elements (UnityEngine.UIElements): a tree of elements holding their names, styles and
-// children; Button fires clicked when clicked, Toggle raises its change callbacks when its value changes,
+// children; Button holds its clicked handlers, Toggle raises its change callbacks when its value changes,
 // the UXML factories and traits exist for the game's custom elements. Nothing is laid out or drawn.
 using System;
 using System.Collections.Generic;
@@ -21,8 +21,6 @@ namespace UnityEngine.UIElements
 
     public interface INotifyValueChanged<T>
     {
-        T value { get; set; }
-        void SetValueWithoutNotify(T newValue);
     }
 
     public static class INotifyValueChangedExtensions
@@ -35,11 +33,6 @@ namespace UnityEngine.UIElements
                 return true;
             }
             return false;
-        }
-
-        public static bool UnregisterValueChangedCallback<T>(this INotifyValueChanged<T> control, EventCallback<ChangeEvent<T>> callback)
-        {
-            return control is VisualElement element && element.RemoveChangeCallback(callback);
         }
     }
 
@@ -75,14 +68,6 @@ namespace UnityEngine.UIElements
             child.parent = target;
         }
 
-        public void Remove(VisualElement child)
-        {
-            if (contentContainer.children.Remove(child))
-            {
-                child.parent = null;
-            }
-        }
-
         public void RemoveFromHierarchy()
         {
             if (parent != null)
@@ -111,11 +96,6 @@ namespace UnityEngine.UIElements
             changeCallbacks.Add(callback);
         }
 
-        internal bool RemoveChangeCallback<T>(EventCallback<ChangeEvent<T>> callback)
-        {
-            return changeCallbacks.Remove(callback);
-        }
-
         internal void SendChange<T>(T previous, T next)
         {
             ChangeEvent<T> evt = ChangeEvent<T>.GetPooled(previous, next);
@@ -131,18 +111,10 @@ namespace UnityEngine.UIElements
         public class UxmlTraits
         {
         }
-
-        public class UxmlFactory : UxmlFactory<VisualElement, UxmlTraits>
-        {
-        }
     }
 
     public class UxmlFactory<TCreatedType, TTraits> where TCreatedType : VisualElement, new() where TTraits : VisualElement.UxmlTraits, new()
     {
-        public virtual VisualElement Create()
-        {
-            return new TCreatedType();
-        }
     }
 
     public class TextElement : VisualElement
@@ -177,12 +149,6 @@ namespace UnityEngine.UIElements
                 clicked += clickEvent;
             }
         }
-
-        // Stand-in plumbing: a click on the button as a pointer or the submit key would make it.
-        public void Click()
-        {
-            clicked?.Invoke();
-        }
     }
 
     public class Toggle : VisualElement, INotifyValueChanged<bool>
@@ -214,11 +180,6 @@ namespace UnityEngine.UIElements
                 SendChange(previous, value);
             }
         }
-
-        public void SetValueWithoutNotify(bool newValue)
-        {
-            toggleValue = newValue;
-        }
     }
 
     public enum ScrollViewMode
@@ -249,10 +210,6 @@ namespace UnityEngine.UIElements
     public class TwoPaneSplitView : VisualElement
     {
         public new class UxmlTraits : VisualElement.UxmlTraits
-        {
-        }
-
-        public new class UxmlFactory : UxmlFactory<TwoPaneSplitView, UxmlTraits>
         {
         }
     }

@@ -34,8 +34,6 @@ namespace UnityEngine.Video
     public class VideoClip : Object
     {
         public double length { get; set; }
-        public double frameRate { get; set; } = 30.0;
-        public ulong frameCount { get; set; }
         public ushort audioTrackCount { get; set; } = 1;
     }
 

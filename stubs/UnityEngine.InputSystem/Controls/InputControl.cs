@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
@@ -19,13 +18,8 @@ namespace UnityEngine.InputSystem
         public InputControl parent { get; internal set; }
         public bool noisy { get; internal set; }
         public bool synthetic { get; internal set; }
-        public ReadOnlyArray<InputControl> children => childList.ToArray();
-        public ReadOnlyArray<string> aliases => aliasList;
         public string path => parent == null ? "/" + name : parent.path + "/" + name;
         public virtual string layout => LayoutOf(GetType());
-        public abstract Type valueType { get; }
-
-        public abstract object ReadValueAsObject();
 
         public virtual float EvaluateMagnitude() => -1f;
 
@@ -33,14 +27,6 @@ namespace UnityEngine.InputSystem
         {
             float magnitude = EvaluateMagnitude();
             return magnitude > 0f && magnitude >= threshold;
-        }
-
-        public InputControl this[string path] => TryGetChildControl(path) ?? throw new KeyNotFoundException(path);
-
-        public InputControl TryGetChildControl(string path)
-        {
-            var found = InputControlPath.FindChildren(this, path.Split('/'), 0);
-            return found.Count > 0 ? found[0] : null;
         }
 
         public override string ToString() => layout + ":" + path;
@@ -89,11 +75,7 @@ namespace UnityEngine.InputSystem
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
     {
-        public override Type valueType => typeof(TValue);
-
         public abstract TValue ReadValue();
-
-        public override object ReadValueAsObject() => ReadValue();
     }
 }
 
@@ -116,7 +98,6 @@ namespace UnityEngine.InputSystem.Controls
         public float pressPointOrDefault => pressPoint > 0f ? pressPoint : InputSystem.settings.defaultButtonPressPoint;
         public bool isPressed => current >= pressPointOrDefault;
         public bool wasPressedThisFrame => previous < pressPointOrDefault && current >= pressPointOrDefault;
-        public bool wasReleasedThisFrame => previous >= pressPointOrDefault && current < pressPointOrDefault;
     }
 
     public class KeyControl : ButtonControl

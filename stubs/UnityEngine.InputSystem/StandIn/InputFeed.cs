@@ -13,24 +13,10 @@ namespace UnityEngine.InputSystem.StandIn
     {
         private static readonly List<KeyValuePair<string, string>> queue = new List<KeyValuePair<string, string>>();
 
-        // Low and high motor speeds last given to the current gamepad (zero when there is none).
-        public static Vector2 GamepadMotorSpeeds => Gamepad.current == null ? Vector2.zero : new Vector2(Gamepad.current.lowFrequency, Gamepad.current.highFrequency);
-        public static bool GamepadHapticsPaused => Gamepad.current != null && Gamepad.current.hapticsPaused;
-
         // value: "1"/"0" (or "true"/"false") for buttons and axes, "x,y" for sticks, d-pads, position, delta and scroll.
         public static void Set(string controlPath, string value)
         {
             queue.Add(new KeyValuePair<string, string>(controlPath, value));
-        }
-
-        public static void Set(string controlPath, float value)
-        {
-            Set(controlPath, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static void Set(string controlPath, Vector2 value)
-        {
-            Set(controlPath, value.x.ToString(CultureInfo.InvariantCulture) + "," + value.y.ToString(CultureInfo.InvariantCulture));
         }
 
         [LoopHook(LoopPhase.Reset)]
@@ -88,7 +74,6 @@ namespace UnityEngine.InputSystem.StandIn
             device.SyncAll();
             device.MakeCurrent();
             device.lastUpdateTime = now;
-            device.updatedFrame = Time.frameCount;
 
             // Interactive rebinds see each control this event moved; a consumed event is taken back when suppressed.
             var operations = InputActionRebindingExtensions.RebindingOperation.active;

@@ -6,17 +6,8 @@ namespace UnityEngine.InputSystem.UI
 {
     public class InputSystemUIInputModule : UIBehaviour
     {
-        public InputActionAsset actionsAsset { get; set; }
-        public InputActionReference point { get; set; }
-        public InputActionReference leftClick { get; set; }
-        public InputActionReference rightClick { get; set; }
-        public InputActionReference middleClick { get; set; }
-        public InputActionReference scrollWheel { get; set; }
         public InputActionReference move { get; set; }
         public InputActionReference submit { get; set; }
         public InputActionReference cancel { get; set; }
-        public float moveRepeatDelay { get; set; } = 0.5f;
-        public float moveRepeatRate { get; set; } = 0.1f;
-        public bool deselectOnBackgroundClick { get; set; } = true;
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Input System's ReadOnlyArray: a read-only snapshot of devices, controls, actions or bindings.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -17,11 +16,6 @@ namespace UnityEngine.InputSystem.Utilities
         public int Count => items == null ? 0 : items.Length;
 
         public TValue this[int index] => items[index];
-
-        public TValue[] ToArray()
-        {
-            return items == null ? Array.Empty<TValue>() : (TValue[])items.Clone();
-        }
 
         public IEnumerator<TValue> GetEnumerator()
         {

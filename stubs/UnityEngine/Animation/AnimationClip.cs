@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.AnimationClip, AnimationEvent and RuntimeAnimatorController: clips hold their timing
-// and events; a controller holds the states and transitions that the start describes (see AnimatorGraph.cs).
+// Stand-in for UnityEngine.AnimationClip and RuntimeAnimatorController: clips hold their timing; a controller
+// holds the states and transitions that the start describes (see AnimatorGraph.cs).
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-
         public AnimationClip()
         {
         }
@@ -24,41 +22,6 @@ namespace UnityEngine
         public float length { get; set; }
         public float frameRate { get; set; } = 12f;
         public bool isLooping { get; set; }
-
-        public AnimationEvent[] events
-        {
-            get { return eventList.ToArray(); }
-            set
-            {
-                eventList.Clear();
-                if (value != null)
-                {
-                    eventList.AddRange(value);
-                }
-                eventList.Sort((a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
-        internal List<AnimationEvent> EventList
-        {
-            get { return eventList; }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            eventList.Add(evt);
-            eventList.Sort((a, b) => a.time.CompareTo(b.time));
-        }
-    }
-
-    public sealed class AnimationEvent
-    {
-        public string functionName;
-        public float time;
-        public float floatParameter;
-        public int intParameter;
-        public string stringParameter;
-        public Object objectReferenceParameter;
     }
 
     public class RuntimeAnimatorController : Object
@@ -84,9 +47,9 @@ namespace UnityEngine
         }
 
         // Builder used by the start. The first state added is the default one until SetDefault names another.
-        public AnimatorStateDef AddState(string stateName, AnimationClip clip, float speed = 1f, string tag = null)
+        public AnimatorStateDef AddState(string stateName, AnimationClip clip, float speed = 1f)
         {
-            AnimatorStateDef s = new AnimatorStateDef(stateName, clip, speed, tag);
+            AnimatorStateDef s = new AnimatorStateDef(stateName, clip, speed);
             states.Add(s);
             if (defaultState == null)
             {
@@ -116,12 +79,6 @@ namespace UnityEngine
         public AnimatorTransitionDef AddAnyStateTransition(string to)
         {
             return AddTransition(null, to);
-        }
-
-        // "When the clip of state from ends, go to state to."
-        public AnimatorTransitionDef AddExitTransition(string from, string to, float exitTime = 1f)
-        {
-            return AddTransition(from, to).AtExitTime(exitTime);
         }
 
         internal AnimatorStateDef FindState(string stateName)

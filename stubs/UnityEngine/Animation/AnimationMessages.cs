@@ -1,5 +1,5 @@
-// Stand-in for Unity's messages to scripts by method name (animation events, OnParticleSystemStopped): calls the
-// named method, public or not, on every MonoBehaviour of the GameObject, with the event's argument if it takes one.
+// Stand-in for Unity's messages to scripts by method name (OnParticleSystemStopped): calls the named method,
+// public or not, on every MonoBehaviour of the GameObject, with a default argument if it takes one.
 using System;
 using System.Reflection;
 
@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        internal static void Send(GameObject go, string method, AnimationEvent evt)
+        internal static void Send(GameObject go, string method)
         {
             if (go == null || string.IsNullOrEmpty(method))
             {
@@ -25,7 +25,7 @@ namespace UnityEngine
                         continue;
                     }
                     ParameterInfo[] ps = m.GetParameters();
-                    object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType, evt) };
+                    object[] args = ps.Length == 0 ? null : new[] { Argument(ps[0].ParameterType) };
                     m.Invoke(mb, args);
                     break;
                 }
@@ -44,19 +44,9 @@ namespace UnityEngine
             return null;
         }
 
-        private static object Argument(Type type, AnimationEvent evt)
+        private static object Argument(Type type)
         {
-            if (evt == null)
-            {
-                return type.IsValueType ? Activator.CreateInstance(type) : null;
-            }
-            if (type == typeof(float)) return evt.floatParameter;
-            if (type == typeof(int)) return evt.intParameter;
-            if (type == typeof(bool)) return evt.intParameter != 0;
-            if (type == typeof(string)) return evt.stringParameter;
-            if (type == typeof(AnimationEvent)) return evt;
-            if (type.IsEnum) return Enum.ToObject(type, evt.intParameter);
-            return type.IsInstanceOfType(evt.objectReferenceParameter) ? evt.objectReferenceParameter : null;
+            return type.IsValueType ? Activator.CreateInstance(type) : null;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator: plays the states of a RuntimeAnimatorController built by the start. States
 // advance with the frame loop (after Update), parameters and triggers fire the controller's transitions
-// instantly, clip events call methods by name on the object's MonoBehaviours. One layer (0).
+// instantly. One layer (0).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,57 +19,41 @@ namespace UnityEngine
     {
         private readonly int fullPath;
         private readonly int shortName;
-        private readonly int tag;
         private readonly float normalized;
         private readonly float stateLength;
         private readonly float stateSpeed;
-        private readonly bool looping;
 
         internal AnimatorStateInfo(AnimatorStateDef state, float normalized)
         {
             fullPath = state.FullPathHash;
             shortName = state.ShortNameHash;
-            tag = state.TagHash;
             this.normalized = normalized;
             stateSpeed = state.Speed;
             stateLength = state.Speed != 0f ? state.Length / Mathf.Abs(state.Speed) : state.Length;
-            looping = state.Loop;
         }
 
-        public int fullPathHash => fullPath;
         public int shortNameHash => shortName;
-        public int tagHash => tag;
         public float normalizedTime => normalized;
         public float length => stateLength;
         public float speed => stateSpeed;
-        public float speedMultiplier => 1f;
-        public bool loop => looping;
 
         public bool IsName(string name)
         {
             int hash = Animator.StringToHash(name);
             return hash == fullPath || hash == shortName;
         }
-
-        public bool IsTag(string tag)
-        {
-            return Animator.StringToHash(tag) == this.tag;
-        }
     }
 
     public struct AnimatorClipInfo
     {
         private readonly AnimationClip animationClip;
-        private readonly float clipWeight;
 
-        internal AnimatorClipInfo(AnimationClip clip, float weight)
+        internal AnimatorClipInfo(AnimationClip clip)
         {
             animationClip = clip;
-            clipWeight = weight;
         }
 
         public AnimationClip clip => animationClip;
-        public float weight => clipWeight;
     }
 
     public class Animator : Behaviour
@@ -81,7 +65,6 @@ namespace UnityEngine
         private RuntimeAnimatorController controller;
         [NonSerialized] private AnimatorStateDef state;
         [NonSerialized] private float stateTime;
-        [NonSerialized] private bool freshState;
         [NonSerialized] private AnimatorStateDef pendingState;
         [NonSerialized] private float pendingNormalizedTime;
         [NonSerialized] private readonly Dictionary<int, float> values = new Dictionary<int, float>();
@@ -106,7 +89,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public bool applyRootMotion { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -163,13 +145,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
 
         public void SetTrigger(int id)
         {
@@ -185,11 +160,8 @@ namespace UnityEngine
         }
 
         public void SetBool(int id, bool value) => SetValue(id, value ? 1f : 0f);
-        public bool GetBool(int id) => triggers.Contains(id) || Value(id) != 0f;
         public void SetFloat(int id, float value) => SetValue(id, value);
-        public float GetFloat(int id) => Value(id);
         public void SetInteger(int id, int value) => SetValue(id, value);
-        public int GetInteger(int id) => (int)Value(id);
 
         public bool IsInTransition(int layerIndex)
         {
@@ -209,7 +181,7 @@ namespace UnityEngine
             {
                 return new AnimatorClipInfo[0];
             }
-            return new[] { new AnimatorClipInfo(state.Clip, 1f) };
+            return new[] { new AnimatorClipInfo(state.Clip) };
         }
 
         private float NormalizedTime
@@ -270,7 +242,6 @@ namespace UnityEngine
             state = next;
             float n = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             stateTime = next != null ? n * next.Length : 0f;
-            freshState = true;
         }
 
         private void Tick()
@@ -289,55 +260,10 @@ namespace UnityEngine
                 return;
             }
             float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            float from = stateTime;
             stateTime = Mathf.Max(0f, stateTime + dt * speed * state.Speed);
-            FireEvents(from, stateTime);
             if (IsAlive(this) && state != null)
             {
                 CheckTransitions();
-            }
-        }
-
-        private void FireEvents(float from, float to)
-        {
-            AnimationClip clip = state.Clip;
-            bool inclusive = freshState;
-            freshState = false;
-            if (clip == null || clip.EventList.Count == 0 || to < from)
-            {
-                return;
-            }
-            float len = clip.length;
-            List<AnimationEvent> fire = new List<AnimationEvent>();
-            if (!state.Loop || len <= 0f)
-            {
-                from = Mathf.Min(from, len);
-                to = Mathf.Min(to, len);
-                foreach (AnimationEvent e in clip.EventList)
-                {
-                    if ((e.time > from || (inclusive && e.time == from)) && e.time <= to)
-                    {
-                        fire.Add(e);
-                    }
-                }
-            }
-            else
-            {
-                for (int k = Mathf.FloorToInt(from / len); k <= Mathf.FloorToInt(to / len); k++)
-                {
-                    foreach (AnimationEvent e in clip.EventList)
-                    {
-                        float at = k * len + e.time;
-                        if ((at > from || (inclusive && at == from)) && at <= to)
-                        {
-                            fire.Add(e);
-                        }
-                    }
-                }
-            }
-            foreach (AnimationEvent e in fire)
-            {
-                AnimationMessages.Send(gameObject, e.functionName, e);
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the animator controller asset made in Unity's editor: the states and transition rules that the
-// start gives a RuntimeAnimatorController (clip, speed, tag; conditions on parameters and exit times).
+// start gives a RuntimeAnimatorController (clip, speed; conditions on parameters and exit times).
 using System.Collections.Generic;
 
 namespace UnityEngine.StandIn
@@ -19,30 +19,21 @@ namespace UnityEngine.StandIn
         public readonly string Name;
         public readonly AnimationClip Clip;
         public readonly float Speed;
-        public readonly string Tag;
         internal readonly int ShortNameHash;
         internal readonly int FullPathHash;
-        internal readonly int TagHash;
 
-        internal AnimatorStateDef(string name, AnimationClip clip, float speed, string tag)
+        internal AnimatorStateDef(string name, AnimationClip clip, float speed)
         {
             Name = name;
             Clip = clip;
             Speed = speed;
-            Tag = tag ?? "";
             ShortNameHash = Animator.StringToHash(name);
             FullPathHash = Animator.StringToHash("Base Layer." + name);
-            TagHash = Animator.StringToHash(Tag);
         }
 
         internal float Length
         {
             get { return Clip != null ? Clip.length : 0f; }
-        }
-
-        internal bool Loop
-        {
-            get { return Clip != null && Clip.isLooping; }
         }
     }
 
@@ -72,13 +63,6 @@ namespace UnityEngine.StandIn
         public AnimatorTransitionDef When(string parameter, AnimatorConditionMode mode = AnimatorConditionMode.If, float threshold = 0f)
         {
             Conditions.Add(new Condition { Parameter = Animator.StringToHash(parameter), Mode = mode, Threshold = threshold });
-            return this;
-        }
-
-        public AnimatorTransitionDef AtExitTime(float exitTime = 1f)
-        {
-            HasExitTime = true;
-            ExitTime = exitTime;
             return this;
         }
     }

@@ -31,11 +31,6 @@ namespace UnityEngine
             return Layers.NameToLayer(layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return Layers.LayerToName(layer);
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int result = 0;
@@ -79,11 +74,6 @@ namespace UnityEngine.StandIn
                 }
             }
             return -1;
-        }
-
-        internal static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
         }
 
         // Layer names are project settings: they stay across worlds.

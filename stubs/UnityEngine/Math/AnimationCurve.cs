@@ -69,9 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => keyList.Count;
-        public Keyframe this[int index] => keyList[index];
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
@@ -83,51 +80,6 @@ namespace UnityEngine
         {
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-        }
-
-        public int AddKey(float time, float value)
-        {
-            for (int i = 0; i < keyList.Count; i++) if (keyList[i].time == time) return -1;
-            int index = AddKey(new Keyframe(time, value));
-            // Smooth tangent from the neighbours' slope.
-            float slope = 0f;
-            if (index > 0 && index < keyList.Count - 1)
-            {
-                Keyframe prev = keyList[index - 1], next = keyList[index + 1];
-                slope = (next.value - prev.value) / (next.time - prev.time);
-            }
-            keyList[index] = new Keyframe(time, value, slope, slope);
-            return index;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < keyList.Count && keyList[index].time < key.time) index++;
-            if (index < keyList.Count && keyList[index].time == key.time) return -1;
-            keyList.Insert(index, key);
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            keyList.RemoveAt(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index)
-        {
-            keyList.RemoveAt(index);
-        }
-
-        public void ClearKeys()
-        {
-            keyList.Clear();
         }
 
         public float Evaluate(float time)

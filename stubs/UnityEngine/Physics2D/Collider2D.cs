@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Collider2D and its shapes (box, circle, capsule, polygon) and PhysicsMaterial2D:
 // shapes placed in the world from their transform (position, rotation, lossy scale, scaled offset), bounds,
-// point and collider overlaps, and the touching state worked out by the physics step.
+// collider overlaps, and the touching state worked out by the physics step.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -20,11 +20,6 @@ namespace UnityEngine
 
         public PhysicsMaterial2D()
         {
-        }
-
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
         }
     }
 
@@ -169,11 +164,6 @@ namespace UnityEngine
             return Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
         }
 
-        public bool OverlapPoint(Vector2 point)
-        {
-            return Active && PhysicsWorld2D.Overlaps(this, Geometry2D.Circle(point, 0f));
-        }
-
         public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results)
         {
             List<Collider2D> found = new List<Collider2D>();
@@ -193,11 +183,6 @@ namespace UnityEngine
             return results.Count;
         }
 
-        public bool IsTouching(Collider2D collider)
-        {
-            return PhysicsWorld2D.IsTouching(this, c => c == collider);
-        }
-
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
         {
             return PhysicsWorld2D.IsTouching(this, c => c != null && ((1 << c.gameObject.layer) & layerMask) != 0);
@@ -215,16 +200,6 @@ namespace UnityEngine
             set
             {
                 boxSize = value;
-                ShapeChanged();
-            }
-        }
-
-        public float edgeRadius
-        {
-            get => radius;
-            set
-            {
-                radius = value;
                 ShapeChanged();
             }
         }
@@ -267,26 +242,6 @@ namespace UnityEngine
         private Vector2 capsuleSize = new Vector2(0.5f, 1f);
         private CapsuleDirection2D capsuleDirection;
 
-        public Vector2 size
-        {
-            get => capsuleSize;
-            set
-            {
-                capsuleSize = value;
-                ShapeChanged();
-            }
-        }
-
-        public CapsuleDirection2D direction
-        {
-            get => capsuleDirection;
-            set
-            {
-                capsuleDirection = value;
-                ShapeChanged();
-            }
-        }
-
         internal override void BuildPieces(List<Piece2D> into, Vector3 position, Quaternion rotation, Vector3 scale)
         {
             // In scaled local space: a segment along the capsule's direction, rounded by half its width.
@@ -326,21 +281,11 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index)
-        {
-            return (Vector2[])paths[index].Clone();
-        }
-
         public void SetPath(int index, Vector2[] points)
         {
             if (index >= paths.Count) pathCount = index + 1;
             paths[index] = (Vector2[])points.Clone();
             ShapeChanged();
-        }
-
-        public void SetPath(int index, List<Vector2> points)
-        {
-            SetPath(index, points.ToArray());
         }
 
         internal override void BuildPieces(List<Piece2D> into, Vector3 position, Quaternion rotation, Vector3 scale)

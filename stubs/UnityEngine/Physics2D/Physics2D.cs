@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Physics2D: world settings (gravity, query flags, layer collision matrix) and the
-// ray, line, box and circle casts and the point, circle, box and collider overlaps, over the live colliders.
+// Stand-in for UnityEngine.Physics2D: world settings (gravity, query flags, simulation mode) and the ray, line
+// and box casts and the point, circle, box and collider overlaps, over the live colliders.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -36,27 +36,6 @@ namespace UnityEngine
             simulationMode = SimulationMode2D.FixedUpdate;
         }
 
-        public static bool autoSimulation
-        {
-            get => simulationMode != SimulationMode2D.Script;
-            set => simulationMode = value ? SimulationMode2D.FixedUpdate : SimulationMode2D.Script;
-        }
-
-        public static bool Simulate(float step)
-        {
-            PhysicsWorld2D.Step(step);
-            return true;
-        }
-
-        public static void SyncTransforms()
-        {
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) => PhysicsWorld2D.IgnoreLayers(layer1, layer2, ignore);
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => PhysicsWorld2D.LayersIgnored(layer1, layer2);
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true) => PhysicsWorld2D.IgnorePair(collider1, collider2, ignore);
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => PhysicsWorld2D.PairIgnored(collider1, collider2);
-
         // ---- Casts ----
 
         private static List<RaycastHit2D> CastAll(Piece2D shape, Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth)
@@ -88,11 +67,6 @@ namespace UnityEngine
             return First(Ray(origin, direction, distance, layerMask, minDepth, maxDepth));
         }
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return Ray(origin, direction, distance, layerMask, minDepth, maxDepth).ToArray();
-        }
-
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
         {
             return Fill(Ray(origin, direction, distance, layerMask, minDepth, maxDepth), results);
@@ -113,11 +87,6 @@ namespace UnityEngine
             return Fill(Ray(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth), results);
         }
 
-        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return First(CastAll(Geometry2D.Box(origin, size, angle), origin, direction, distance, layerMask, minDepth, maxDepth));
-        }
-
         public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
         {
             return CastAll(Geometry2D.Box(origin, size, angle), origin, direction, distance, layerMask, minDepth, maxDepth).ToArray();
@@ -126,21 +95,6 @@ namespace UnityEngine
         public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
         {
             return Fill(CastAll(Geometry2D.Box(origin, size, angle), origin, direction, distance, layerMask, minDepth, maxDepth), results);
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return First(CastAll(Geometry2D.Circle(origin, radius), origin, direction, distance, layerMask, minDepth, maxDepth));
-        }
-
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return CastAll(Geometry2D.Circle(origin, radius), origin, direction, distance, layerMask, minDepth, maxDepth).ToArray();
-        }
-
-        public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = PosInf, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return Fill(CastAll(Geometry2D.Circle(origin, radius), origin, direction, distance, layerMask, minDepth, maxDepth), results);
         }
 
         // ---- Overlaps ----
@@ -159,24 +113,9 @@ namespace UnityEngine
             return FirstCollider(OverlapAll(Geometry2D.Circle(point, 0f), layerMask, minDepth, maxDepth));
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return OverlapAll(Geometry2D.Circle(point, 0f), layerMask, minDepth, maxDepth).ToArray();
-        }
-
-        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return Fill(OverlapAll(Geometry2D.Circle(point, 0f), layerMask, minDepth, maxDepth), results);
-        }
-
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
         {
             return FirstCollider(OverlapAll(Geometry2D.Circle(point, radius), layerMask, minDepth, maxDepth));
-        }
-
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            return OverlapAll(Geometry2D.Circle(point, radius), layerMask, minDepth, maxDepth).ToArray();
         }
 
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
@@ -199,18 +138,7 @@ namespace UnityEngine
             return Fill(OverlapAll(Geometry2D.Box(point, size, angle), layerMask, minDepth, maxDepth), results);
         }
 
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = NegInf, float maxDepth = PosInf)
-        {
-            Vector2 size = new Vector2(Math.Abs(pointB.x - pointA.x), Math.Abs(pointB.y - pointA.y));
-            return OverlapBox((pointA + pointB) * 0.5f, size, 0f, layerMask, minDepth, maxDepth);
-        }
-
         public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Collider2D[] results)
-        {
-            return collider.OverlapCollider(contactFilter, results);
-        }
-
-        public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, List<Collider2D> results)
         {
             return collider.OverlapCollider(contactFilter, results);
         }

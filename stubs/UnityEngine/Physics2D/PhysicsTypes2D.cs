@@ -1,4 +1,4 @@
-// Stand-in for Physics2D's result and filter types: RaycastHit2D, ContactFilter2D, ContactPoint2D, Collision2D.
+// Stand-in for Physics2D's result and filter types: RaycastHit2D, ContactFilter2D, Collision2D.
 using System;
 
 namespace UnityEngine
@@ -41,39 +41,10 @@ namespace UnityEngine
         public float minDepth;
         public float maxDepth;
 
-        public ContactFilter2D NoFilter()
-        {
-            useTriggers = true;
-            useLayerMask = false;
-            useDepth = false;
-            useOutsideDepth = false;
-            layerMask = Physics2D.AllLayers;
-            minDepth = float.NegativeInfinity;
-            maxDepth = float.PositiveInfinity;
-            return this;
-        }
-
         public void SetLayerMask(LayerMask layerMask)
         {
             this.layerMask = layerMask;
             useLayerMask = true;
-        }
-
-        public void ClearLayerMask()
-        {
-            useLayerMask = false;
-        }
-
-        public void SetDepth(float minDepth, float maxDepth)
-        {
-            this.minDepth = minDepth;
-            this.maxDepth = maxDepth;
-            useDepth = true;
-        }
-
-        public void ClearDepth()
-        {
-            useDepth = false;
         }
 
         public bool IsFilteringTrigger(Collider2D collider) => !useTriggers && collider.isTrigger;
@@ -88,23 +59,9 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public float separation { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Rigidbody2D otherRigidbody { get; internal set; }
-    }
-
     // What a script's OnCollisionEnter2D/Stay2D/Exit2D receives: collider is the other one, otherCollider its own.
     public class Collision2D
     {
-        internal ContactPoint2D[] contactList = new ContactPoint2D[0];
-
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
@@ -113,19 +70,5 @@ namespace UnityEngine
 
         public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null;
-        public int contactCount => contactList.Length;
-        public ContactPoint2D[] contacts => (ContactPoint2D[])contactList.Clone();
-
-        public ContactPoint2D GetContact(int index)
-        {
-            return contactList[index];
-        }
-
-        public int GetContacts(ContactPoint2D[] contacts)
-        {
-            int count = Math.Min(contacts.Length, contactList.Length);
-            Array.Copy(contactList, contacts, count);
-            return count;
-        }
     }
 }

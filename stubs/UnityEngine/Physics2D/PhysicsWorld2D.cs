@@ -15,17 +15,12 @@ namespace UnityEngine.StandIn
             public Collider2D A;
             public Collider2D B;
             public bool Trigger;
-            public Vector2 Normal;
-            public Vector2 Point;
-            public float Separation;
             public Vector2 RelativeVelocity;
         }
 
         // The colliders taking part in the step under way, and the body each is attached to.
         private static List<Collider2D> stepColliders = new List<Collider2D>();
         private static readonly Dictionary<Collider2D, Rigidbody2D> bodyOf = new Dictionary<Collider2D, Rigidbody2D>();
-        private static readonly int[] ignoredLayers = new int[32];
-        private static readonly HashSet<(int, int)> ignoredPairs = new HashSet<(int, int)>();
         private static Dictionary<(int, int, bool), Contact> contacts = new Dictionary<(int, int, bool), Contact>();
         private static readonly Dictionary<Rigidbody2D, Vector2> stepVelocities = new Dictionary<Rigidbody2D, Vector2>();
 
@@ -34,8 +29,6 @@ namespace UnityEngine.StandIn
         {
             stepColliders = new List<Collider2D>();
             bodyOf.Clear();
-            Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
-            ignoredPairs.Clear();
             contacts = new Dictionary<(int, int, bool), Contact>();
             stepVelocities.Clear();
         }
@@ -60,41 +53,10 @@ namespace UnityEngine.StandIn
 
         private static List<Collider2D> Colliders => World.ActiveComponents<Collider2D>();
 
-        // ---- Layer matrix and ignored pairs ----
-
-        internal static void IgnoreLayers(int a, int b, bool ignore)
-        {
-            if (ignore)
-            {
-                ignoredLayers[a] |= 1 << b;
-                ignoredLayers[b] |= 1 << a;
-            }
-            else
-            {
-                ignoredLayers[a] &= ~(1 << b);
-                ignoredLayers[b] &= ~(1 << a);
-            }
-        }
-
-        internal static bool LayersIgnored(int a, int b) => (ignoredLayers[a] & (1 << b)) != 0;
-
         private static (int, int) PairKey(Collider2D a, Collider2D b)
         {
             int x = a.GetInstanceID(), y = b.GetInstanceID();
             return x < y ? (x, y) : (y, x);
-        }
-
-        internal static void IgnorePair(Collider2D a, Collider2D b, bool ignore)
-        {
-            if (ignore) ignoredPairs.Add(PairKey(a, b));
-            else ignoredPairs.Remove(PairKey(a, b));
-        }
-
-        internal static bool PairIgnored(Collider2D a, Collider2D b) => ignoredPairs.Count > 0 && ignoredPairs.Contains(PairKey(a, b));
-
-        private static bool Interacts(Collider2D a, Collider2D b)
-        {
-            return !LayersIgnored(a.gameObject.layer, b.gameObject.layer) && !PairIgnored(a, b);
         }
 
         // ---- Queries ----
@@ -284,27 +246,17 @@ namespace UnityEngine.StandIn
 
         private static void Integrate(Rigidbody2D body, float dt)
         {
-            if (body.pendingRotation.HasValue)
-            {
-                body.rotation = body.pendingRotation.Value;
-            }
-            else if (body.bodyType != RigidbodyType2D.Static && body.angularVelocity != 0f && !body.freezeRotation)
+            if (body.bodyType != RigidbodyType2D.Static && body.angularVelocity != 0f && !body.freezeRotation)
             {
                 body.rotation += body.angularVelocity * dt;
             }
-            body.pendingRotation = null;
 
             if (body.bodyType != RigidbodyType2D.Dynamic)
             {
-                if (body.pendingPosition.HasValue)
-                {
-                    body.position = body.pendingPosition.Value;
-                }
-                else if (body.bodyType == RigidbodyType2D.Kinematic && body.velocity != Vector2.zero)
+                if (body.bodyType == RigidbodyType2D.Kinematic && body.velocity != Vector2.zero)
                 {
                     body.position += body.velocity * dt;
                 }
-                body.pendingPosition = null;
                 return;
             }
 
@@ -316,11 +268,6 @@ namespace UnityEngine.StandIn
             if (body.freezeRotation)
             {
                 body.angularVelocity = 0f;
-            }
-            if (body.pendingPosition.HasValue)
-            {
-                body.position = body.pendingPosition.Value;
-                body.pendingPosition = null;
             }
 
             List<Collider2D> solid = new List<Collider2D>();
@@ -375,7 +322,7 @@ namespace UnityEngine.StandIn
                 {
                     foreach (Collider2D b in stepColliders)
                     {
-                        if (b == a || b.isTrigger || bodyOf[b] == body || !Interacts(a, b)) continue;
+                        if (b == a || b.isTrigger || bodyOf[b] == body) continue;
                         float sep = float.PositiveInfinity;
                         Vector2 n = Vector2.up;
                         foreach (Piece2D pa in a.Pieces)
@@ -447,7 +394,6 @@ namespace UnityEngine.StandIn
                     Rigidbody2D bodyB = bodyOf[b];
                     if (bodyB == bodyA) continue;
                     if (bodyB != null && b.GetInstanceID() < a.GetInstanceID()) continue;
-                    if (!Interacts(a, b)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     RigidbodyType2D typeB = bodyB != null ? bodyB.bodyType : RigidbodyType2D.Static;
                     if (trigger ? bodyA.bodyType == RigidbodyType2D.Static && typeB == RigidbodyType2D.Static
@@ -457,28 +403,21 @@ namespace UnityEngine.StandIn
                     }
                     float threshold = trigger ? Geometry2D.Touch : ContactOffset;
                     float sep = float.PositiveInfinity;
-                    Vector2 n = Vector2.up;
-                    Piece2D touchingPiece = null;
                     foreach (Piece2D pa in a.Pieces)
                     {
-                        float s = MinSeparation(pa, b, threshold, out Vector2 pn);
+                        float s = MinSeparation(pa, b, threshold, out _);
                         if (s < sep)
                         {
                             sep = s;
-                            n = pn;
-                            touchingPiece = pa;
                         }
                     }
                     if (sep >= threshold) continue;
-                    Contact c = new Contact { Trigger = trigger, Separation = sep };
-                    Vector2 point = Geometry2D.Support(touchingPiece, n) + n * Math.Min(0f, sep) * 0.5f;
+                    Contact c = new Contact { Trigger = trigger };
                     Vector2 va = stepVelocities.TryGetValue(bodyA, out Vector2 x) ? x : bodyA.velocity;
                     Vector2 vb = bodyB == null ? Vector2.zero : stepVelocities.TryGetValue(bodyB, out Vector2 y) ? y : bodyB.velocity;
                     bool swap = a.GetInstanceID() > b.GetInstanceID();
                     c.A = swap ? b : a;
                     c.B = swap ? a : b;
-                    c.Normal = swap ? -n : n;
-                    c.Point = point;
                     c.RelativeVelocity = swap ? va - vb : vb - va;
                     (int, int) key = PairKey(a, b);
                     now[(key.Item1, key.Item2, trigger)] = c;
@@ -503,13 +442,12 @@ namespace UnityEngine.StandIn
             foreach ((Contact c, string phase) in events)
             {
                 string message = (c.Trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
-                bool exit = phase == "Exit";
-                SendSide(c.A, c.B, c, false, message, exit);
-                SendSide(c.B, c.A, c, true, message, exit);
+                SendSide(c.A, c.B, c, false, message);
+                SendSide(c.B, c.A, c, true, message);
             }
         }
 
-        private static void SendSide(Collider2D self, Collider2D other, Contact c, bool isB, string message, bool exit)
+        private static void SendSide(Collider2D self, Collider2D other, Contact c, bool isB, string message)
         {
             if (!Object.IsAlive(self) || !Object.IsAlive(self.gameObject) || !self.gameObject.activeInHierarchy)
             {
@@ -524,19 +462,6 @@ namespace UnityEngine.StandIn
                 collision.rigidbody = Object.IsAlive(other) ? other.attachedRigidbody : null;
                 collision.otherRigidbody = self.attachedRigidbody;
                 collision.relativeVelocity = isB ? -c.RelativeVelocity : c.RelativeVelocity;
-                if (!exit)
-                {
-                    ContactPoint2D point = new ContactPoint2D();
-                    point.point = c.Point;
-                    point.normal = isB ? c.Normal : -c.Normal;
-                    point.separation = c.Separation;
-                    point.relativeVelocity = collision.relativeVelocity;
-                    point.collider = other;
-                    point.otherCollider = self;
-                    point.rigidbody = collision.rigidbody;
-                    point.otherRigidbody = collision.otherRigidbody;
-                    collision.contactList = new[] { point };
-                }
                 arg = collision;
             }
             GameObject go = self.gameObject;

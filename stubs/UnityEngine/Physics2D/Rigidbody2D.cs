@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rigidbody2D and its enums: a body that the physics step moves (dynamic: gravity,
-// forces, drag and contacts; kinematic: velocity or MovePosition; static: never), read and written through its transform.
+// forces, drag and contacts; kinematic: velocity; static: never), read and written through its transform.
 using System;
 using UnityEngine.StandIn;
 
@@ -29,13 +29,6 @@ namespace UnityEngine
         Impulse = 1
     }
 
-    public enum RigidbodyInterpolation2D
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
-    }
-
     public sealed class Rigidbody2D : Component
     {
         private RigidbodyType2D type = RigidbodyType2D.Dynamic;
@@ -47,12 +40,9 @@ namespace UnityEngine
         public float angularDrag = 0.05f;
         public bool simulated = true;
         public RigidbodyConstraints2D constraints;
-        public RigidbodyInterpolation2D interpolation;
         public PhysicsMaterial2D sharedMaterial;
 
         [NonSerialized] internal Vector2 force;
-        [NonSerialized] internal Vector2? pendingPosition;
-        [NonSerialized] internal float? pendingRotation;
 
         public RigidbodyType2D bodyType
         {
@@ -78,36 +68,6 @@ namespace UnityEngine
         {
             get => linear;
             set => linear = type == RigidbodyType2D.Static ? Vector2.zero : value;
-        }
-
-        public Vector2 linearVelocity
-        {
-            get => velocity;
-            set => velocity = value;
-        }
-
-        public float linearVelocityX
-        {
-            get => linear.x;
-            set => velocity = new Vector2(value, linear.y);
-        }
-
-        public float linearVelocityY
-        {
-            get => linear.y;
-            set => velocity = new Vector2(linear.x, value);
-        }
-
-        public float linearDamping
-        {
-            get => drag;
-            set => drag = value;
-        }
-
-        public float angularDamping
-        {
-            get => angularDrag;
-            set => angularDrag = value;
         }
 
         public float mass
@@ -139,16 +99,6 @@ namespace UnityEngine
         }
 
         internal bool Active => !isDestroyed && simulated && gameObject != null && gameObject.activeInHierarchy;
-
-        public void MovePosition(Vector2 position)
-        {
-            pendingPosition = position;
-        }
-
-        public void MoveRotation(float angle)
-        {
-            pendingRotation = angle;
-        }
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {

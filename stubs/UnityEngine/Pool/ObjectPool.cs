@@ -32,11 +32,6 @@ namespace UnityEngine.Pool
 
         public int CountAll { get; private set; }
 
-        public int CountActive
-        {
-            get { return CountAll - CountInactive; }
-        }
-
         public int CountInactive
         {
             get { return inactive.Count; }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Mesh, Graphics, ComputeShader, ComputeBuffer and Gizmos: no GPU here. Meshes and
-// compute buffers keep the data they are given; kernels are found by name; drawing and dispatching do nothing.
+// Stand-in for UnityEngine.Mesh, Graphics, ComputeShader, ComputeBuffer and Gizmos: no GPU here. Meshes keep the
+// data they are given, compute buffers their size; kernels are found by name; drawing and dispatching do nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -34,8 +34,6 @@ namespace UnityEngine
 
     public sealed class ComputeBuffer : IDisposable
     {
-        private Array data;
-
         public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default)
         {
         }
@@ -51,20 +49,10 @@ namespace UnityEngine
 
         public void SetData(Array data)
         {
-            this.data = (Array)data.Clone();
-        }
-
-        public void GetData(Array data)
-        {
-            if (this.data != null && this.data.GetType() == data.GetType())
-            {
-                Array.Copy(this.data, data, Math.Min(this.data.Length, data.Length));
-            }
         }
 
         public void Release()
         {
-            data = null;
         }
 
         public void Dispose()

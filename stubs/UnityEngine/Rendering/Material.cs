@@ -82,23 +82,19 @@ namespace UnityEngine
         }
 
         public bool HasProperty(string name) => true;
-        public bool HasProperty(int nameID) => true;
 
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => values[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => values.TryGetValue(nameID, out object v) && v is float f ? f : v is int i ? i : 0f;
         public void SetInt(string name, int value) => values[Shader.PropertyToID(name)] = value;
-        public void SetInt(int nameID, int value) => values[nameID] = value;
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => values[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => values.TryGetValue(nameID, out object v) && v is Color c ? c : (nameID == colorId ? Color.white : default(Color));
         public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
-        public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
         public void SetTexture(int nameID, Texture value) => values[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => values.TryGetValue(nameID, out object v) ? v as Texture : null;
         public void SetBuffer(string name, ComputeBuffer value) => values[Shader.PropertyToID(name)] = value;
 
@@ -111,7 +107,6 @@ namespace UnityEngine
         }
 
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public sealed class MaterialPropertyBlock
@@ -130,7 +125,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => values[nameID] = value;
     }
 }

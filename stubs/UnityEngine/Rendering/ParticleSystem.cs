@@ -50,15 +50,8 @@ namespace UnityEngine
                 this.ps = ps;
             }
 
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.loop; set => ps.loop = value; }
-            public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
-            public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
-            public MinMaxCurve startRotation { get => ps.startRotation; set => ps.startRotation = value.constant; }
             public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
             public float simulationSpeed { get => ps.simulationSpeed; set => ps.simulationSpeed = value; }
-            public bool useUnscaledTime { get => ps.useUnscaledTime; set => ps.useUnscaledTime = value; }
-            public ParticleSystemStopAction stopAction { get => ps.stopAction; set => ps.stopAction = value; }
         }
 
         private static readonly List<ParticleSystem> live = new List<ParticleSystem>();
@@ -89,19 +82,6 @@ namespace UnityEngine
             emitting = true;
             time = 0f;
             stopTimer = -1f;
-        }
-
-        public void Stop()
-        {
-            if (isPlaying && emitting)
-            {
-                emitting = false;
-                stopTimer = 0f;
-            }
-        }
-
-        public void Clear()
-        {
         }
 
         private void OnEnable()
@@ -142,7 +122,7 @@ namespace UnityEngine
                 {
                     case ParticleSystemStopAction.Disable: gameObject.SetActive(false); break;
                     case ParticleSystemStopAction.Destroy: Destroy(gameObject); break;
-                    case ParticleSystemStopAction.Callback: AnimationMessages.Send(gameObject, "OnParticleSystemStopped", null); break;
+                    case ParticleSystemStopAction.Callback: AnimationMessages.Send(gameObject, "OnParticleSystemStopped"); break;
                 }
             }
         }

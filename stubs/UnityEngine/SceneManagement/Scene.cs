@@ -35,11 +35,6 @@ namespace UnityEngine.SceneManagement
             get { return SceneManager.DataOf(sceneHandle); }
         }
 
-        public int handle
-        {
-            get { return sceneHandle; }
-        }
-
         public string name
         {
             get { return Data?.name; }
@@ -60,28 +55,9 @@ namespace UnityEngine.SceneManagement
             get { return Data != null && Data.isLoaded; }
         }
 
-        public int rootCount
-        {
-            get { return Data != null ? Data.roots.Count : 0; }
-        }
-
-        public bool IsValid()
-        {
-            return Data != null && Data.valid;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             return Data != null ? Data.roots.ToArray() : new GameObject[0];
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            if (Data != null)
-            {
-                rootGameObjects.AddRange(Data.roots);
-            }
         }
 
         public static bool operator ==(Scene lhs, Scene rhs)

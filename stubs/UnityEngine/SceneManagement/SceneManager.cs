@@ -93,16 +93,6 @@ namespace UnityEngine.SceneManagement
             get { return loaded.Count; }
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return SceneRegistry.BuildSceneCount; }
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(active.handle);
-        }
-
         public static bool SetActiveScene(Scene scene)
         {
             SceneData data = scene.Data;
@@ -124,23 +114,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(loaded[index].handle);
         }
 
-        public static Scene GetSceneByName(string name)
-        {
-            SceneData data = loaded.Find(s => s.name == name || s.path == name);
-            return data != null ? new Scene(data.handle) : default(Scene);
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            SceneData data = loaded.Find(s => s.buildIndex == buildIndex);
-            return data != null ? new Scene(data.handle) : default(Scene);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Enqueue(SceneRegistry.Find(sceneName), sceneName, mode, true);
-        }
-
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             Enqueue(SceneRegistry.Find(sceneBuildIndex), "#" + sceneBuildIndex, mode, true);
@@ -154,16 +127,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
         {
             return Enqueue(SceneRegistry.Find(sceneBuildIndex), "#" + sceneBuildIndex, mode, false);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)

@@ -24,16 +24,6 @@ namespace UnityEngine.StandIn
             entries.Add(new Entry { name = name, path = path, buildIndex = buildIndex, builder = builder });
         }
 
-        public static void Clear()
-        {
-            entries.Clear();
-        }
-
-        internal static int BuildSceneCount
-        {
-            get { return entries.FindAll(e => e.buildIndex >= 0).Count; }
-        }
-
         internal static Entry Find(string nameOrPath)
         {
             return entries.Find(e => e.name == nameOrPath || e.path == nameOrPath);
