@@ -88,7 +88,7 @@ public static class ES3
 }
 
 // Unity's view of a type (fields only), object-declared values wrapped with their type, Unity objects by reference.
-internal sealed class ES3FieldResolver : DefaultContractResolver
+internal sealed class ES3FieldResolver : UnityEngine.JsonUtility.FieldResolver
 {
     private static readonly Dictionary<int, UnityEngine.Object> references = new Dictionary<int, UnityEngine.Object>();
     private static readonly JsonConverter typed = new TypedValueConverter();
@@ -153,29 +153,9 @@ internal sealed class ES3FieldResolver : DefaultContractResolver
         return contract;
     }
 
-    protected override List<MemberInfo> GetSerializableMembers(Type objectType)
-    {
-        List<MemberInfo> members = new List<MemberInfo>();
-        HashSet<string> names = new HashSet<string>();
-        for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                bool unitySees = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                if (unitySees && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && names.Add(f.Name))
-                {
-                    members.Add(f);
-                }
-            }
-        }
-        return members;
-    }
-
     protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
     {
         JsonProperty property = base.CreateProperty(member, memberSerialization);
-        property.Readable = true;
-        property.Writable = true;
         if (property.PropertyType == typeof(object))
         {
             property.Converter = typed;

@@ -30,16 +30,19 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, settings);
         }
 
-        private sealed class FieldResolver : DefaultContractResolver
+        // The fields Unity's serializer sees: public or [SerializeField], not [NonSerialized], readonly or delegates.
+        internal class FieldResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 List<MemberInfo> members = new List<MemberInfo>();
+                HashSet<string> names = new HashSet<string>();
                 for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false))
+                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+                            && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && names.Add(f.Name))
                         {
                             members.Add(f);
                         }
