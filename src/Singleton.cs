@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the game's one-of-a-kind behaviours. Instance is null until the object wakes, and null
-/// again once that object is destroyed. A second copy that wakes while one is alive destroys its
-/// own game object.
+/// again once that object is destroyed.
 /// </summary>
 public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -25,12 +24,6 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
     protected virtual void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-
         instance = this as T;
     }
 
