@@ -25,10 +25,11 @@ namespace Start
         }
 
         // A fresh world with everything registered and the first scene (build index 0) asked for; nothing has
-        // run yet.
-        public static void Start()
+        // run yet. A new game opens firstStage (SkyLand_01 when null).
+        public static void Start(string firstStage = null)
         {
             Engine.Reset();
+            SceneList.FirstStage = firstStage ?? SceneList.FirstPlay;
             for (int i = 0; i < VelvaBex.LayerMask.GetLayer.Names.Length; i++)
             {
                 Layers.SetName(i, VelvaBex.LayerMask.GetLayer.Names[i]);
@@ -41,9 +42,9 @@ namespace Start
         }
 
         // Start, then run until the main menu is up and takes input; false when it is not within maxFrames.
-        public static bool Boot(int maxFrames = 600)
+        public static bool Boot(int maxFrames = 600, string firstStage = null)
         {
-            Start();
+            Start(firstStage);
             return RunUntil(() => MainMenuUp, maxFrames);
         }
 

@@ -1,6 +1,7 @@
-// Stands in for launching the built game: `dotnet run --project start -- INPUTFILE` starts a fresh world at
-// the main menu scene (build index 0) and plays the input script; the log goes to stdout. Exit code 0 when
-// the game quits or the script ends, 1 when the input file cannot be read.
+// Stands in for launching the built game: `dotnet run --project start -- INPUTFILE [STAGE]` starts a fresh world
+// at the main menu scene (build index 0) and plays the input script; a new game opens STAGE (SkyLand_01 when
+// left out); the log goes to stdout. Exit code 0 when the game quits or the script ends, 1 when the input file
+// cannot be read.
 using System;
 using System.Collections.Generic;
 
@@ -10,9 +11,9 @@ namespace Start
     {
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length < 1 || args.Length > 2)
             {
-                Console.Error.WriteLine("usage: dotnet run --project start -- INPUTFILE");
+                Console.Error.WriteLine("usage: dotnet run --project start -- INPUTFILE [STAGE]");
                 return 1;
             }
             List<GameWorld.InputEvent> events;
@@ -25,7 +26,7 @@ namespace Start
                 Console.Error.WriteLine("cannot read " + args[0] + ": " + e.Message);
                 return 1;
             }
-            GameWorld.Start();
+            GameWorld.Start(args.Length > 1 ? args[1] : null);
             GameWorld.Play(events);
             return 0;
         }

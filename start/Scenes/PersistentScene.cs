@@ -64,8 +64,8 @@ namespace Start
             Wiring.Set(manager, "grid", Wiring.Make("Grid").AddComponent<Grid>());
             Wiring.Set(manager, "GameModeObjects", new List<GameObject> { hud });
             manager.GameSettingManager.MainMenuScene = SceneList.Data(SceneList.MainMenu);
-            manager.GameSettingManager.FirstGameScene = SceneList.Data(SceneList.FirstPlay);
-            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstPlay);
+            manager.GameSettingManager.FirstGameScene = SceneList.Data(SceneList.FirstStage);
+            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstStage);
             Wiring.Set(manager.UIManager, "mainCanvas", canvas);
             Wiring.Set(manager.UIManager, "pauseUI", pause);
             manager.DialogueManager.DialogueUIManager = dialogueUI;

@@ -16,6 +16,10 @@ namespace Start
         public const string FirstPlay = "SkyLand_01";
         public const string SecondPlay = "SkyLand_02";
 
+        // The stage that a new game opens (GameSettingManager.FirstGameScene in the inspector): SkyLand_01 unless the
+        // start is told another.
+        public static string FirstStage = FirstPlay;
+
         private static readonly Dictionary<string, SceneReferenceData> data = new Dictionary<string, SceneReferenceData>();
 
         // Build index order: the main menu first (Unity loads index 0), then the persistent scene and the stages.
