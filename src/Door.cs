@@ -101,9 +101,8 @@ public class Door : Observer, IDataPersistence
         var animationParam = isOpen ? VelvaBex.Object.Animation.GetAnimationParameter.Open : VelvaBex.Object.Animation.GetAnimationParameter.Close;
         animator.SetTrigger(animationParam);
         
-        // Both directions wait for the Open animation state by name, so a close animation with a
-        // different state name would keep this wait going until the coroutine is stopped.
-        yield return new WaitUntil(() => !animator.IsInTransition(0) && animator.GetCurrentAnimatorStateInfo(0).IsName("Animation_DoorMachineOpen"));
+        // Waits for the state of the direction the door moves in.
+        yield return new WaitUntil(() => !animator.IsInTransition(0) && animator.GetCurrentAnimatorStateInfo(0).IsName(isOpen ? "Animation_DoorMachineOpen" : "Animation_DoorMachineClose"));
         yield return new WaitUntil(() => animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= colliderTiming);
         
         if (isOpen)

@@ -3,12 +3,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using Start;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
+using GameLayer = VelvaBex.LayerMask.GetLayer;
 
 namespace Game.Tests
 {
     public class WorldTests : GameTest
     {
+        private const string World = WorldStage.Name;
+
         // save_point.txt: the save point at x = 8 writes the scene, its spawn point, facing right and every
         // registered object's data; loaded from the title, the player is back there facing right (though it
         // turned left before leaving) and the used save point is off.
@@ -31,6 +36,50 @@ namespace Game.Tests
             Assert.Equal(8f, PlayerPosition.x, 1);
             Assert.Equal(1, Game.PlayerStateMachine.GetFaceDirection());
             Assert.Null(Find<InteractiveSaveTrigger>());
+        }
+    
+        // doors.txt: the open door (x = 8) closes when the DoorContactTrigger behind it is entered, blocks the way
+        // back, its machine HardWall while it moves and Wall once closed, and opens to the lever's hit. Loaded from the
+        // title, it is closed as the save point (x = 14) saved it, and the once-only trigger stays off.
+        [Fact]
+        public void DoorClosesBlocksOpensToTheLeverAndLoadsAsSaved()
+        {
+            List<GameWorld.InputEvent> script = Script("doors");
+            GameWorld.Start(World);
+            PlayUntil(script, 400);
+            Assert.True(WaitFor(() => Blocker().enabled, 50));
+            Assert.Equal(GameLayer.HardWall, Machine().layer);
+            Assert.False(Find<DoorContactTrigger>().GetComponent<BoxCollider2D>().enabled);
+
+            PlayUntil(script, 600);
+            Assert.InRange(PlayerPosition.x, 8.5f, 9.5f);
+            Assert.Equal(GameLayer.Wall, Machine().layer);
+            PlayUntil(script, 800);
+            Assert.False(Blocker().enabled);
+            Assert.True(PlayerPosition.x < 5f);
+
+            PlayUntil(script, 1200);
+            Assert.True(InScene(World));
+            Assert.Equal(14f, PlayerPosition.x, 1);
+            Assert.True(Blocker().enabled);
+            Assert.False(Find<DoorContactTrigger>().GetComponent<BoxCollider2D>().enabled);
+        }
+
+        private static GameObject Machine()
+        {
+            return Find<Door>().transform.Find("Machine").gameObject;
+        }
+
+        private static BoxCollider2D Blocker()
+        {
+            return Find<Door>().transform.Find("Blocker").GetComponent<BoxCollider2D>();
+        }
+
+        // Plays the script's events after the current frame up to the given one, and runs until that frame.
+        private static void PlayUntil(List<GameWorld.InputEvent> script, int frame)
+        {
+            List<GameWorld.InputEvent> part = script.Where(e => e.Frame > Engine.Frame && e.Frame <= frame).ToList();
+            GameWorld.Play(part, frame - (part.Count > 0 ? part[part.Count - 1].Frame : 0));
         }
     }
 }
