@@ -233,7 +233,7 @@ public class InteractableObjectTrigger : Trigger
          coll.enabled = false;
 
         // Thrown shurikens are destroyed so they do not stay behind when the elevator leaves.
-        foreach (ShurikenObject shuriken in Singleton<GameManager>.Instance.PlayerStateMachine.ThrowingShurikens)
+        foreach (ShurikenObject shuriken in Singleton<GameManager>.Instance.PlayerStateMachine.ThrowingShurikens.ToList())
         {
             shuriken.TryDestroyShuriken();
         }

@@ -45,13 +45,14 @@ namespace Start.Assets
         {
             RuntimeAnimatorController controller = new RuntimeAnimatorController();
             controller.name = name;
+            // Each state is named as the game's animations are ("Animation_Player_GetReward"), entered by its trigger.
             foreach ((string state, float length, bool loop) in states)
             {
-                controller.AddState(state, name + "_" + state, length, 12f, loop);
-                AnimatorTransitionDef t = controller.AddAnyStateTransition(state).When(state);
+                controller.AddState("Animation_" + name + "_" + state, name + "_" + state, length, 12f, loop);
+                AnimatorTransitionDef t = controller.AddAnyStateTransition("Animation_" + name + "_" + state).When(state);
                 t.CanTransitionToSelf = false;
             }
-            controller.SetDefault("Idle");
+            controller.SetDefault("Animation_" + name + "_Idle");
             return controller;
         }
     }

@@ -141,7 +141,8 @@ namespace Start
             {
                 GameObject go = new GameObject("Shuriken");
                 go.layer = GameLayer.ThrowShuriken;
-                go.AddComponent<CircleCollider2D>().radius = 0.2f;
+                CircleCollider2D coll = go.AddComponent<CircleCollider2D>();
+                coll.radius = 0.2f;
                 Rigidbody2D body = go.AddComponent<Rigidbody2D>();
                 body.gravityScale = 0f;
                 SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
@@ -153,6 +154,7 @@ namespace Start
                 Wiring.Set(shuriken, "TrailEffect", new GameObject("Trail"));
                 Wiring.Set(shuriken, "spriteRenderer", sprite);
                 Wiring.Set(shuriken, "rigid", body);
+                shuriken.coll = coll;
                 return shuriken;
             });
         }

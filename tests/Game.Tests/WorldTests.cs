@@ -65,6 +65,72 @@ namespace Game.Tests
             Assert.False(Find<DoorContactTrigger>().GetComponent<BoxCollider2D>().enabled);
         }
 
+        // interact.txt: the interact key takes the reward (counted and saved, its item gone), runs the elevator (its
+        // door closes, the lift rises 6, the door opens) and, at the SceneTrigger, moves to SkyLand_01.
+        [Fact]
+        public void InteractTakesTheRewardRunsTheElevatorAndMovesScene()
+        {
+            List<GameWorld.InputEvent> script = Script("interact");
+            GameWorld.Start(World);
+            PlayUntil(script, 640);
+            Assert.Equal(1, Game.DataManager.OutGameData.Reward);
+            Assert.Equal(1, Saved(0).Reward);
+            Assert.False(Part<InteractableObjectTrigger>("Reward").objects[0].gameObject.activeSelf);
+            Dictionary<string, object> objects = ES3.Load<Dictionary<string, object>>("InGameData", "GameSaveData0");
+            Assert.Equal(false, objects["SkyLand_07_Reward_IsObjectActive"]);
+
+            PlayUntil(script, 760);
+            Assert.True(LiftDoor().enabled);
+            PlayUntil(script, 900);
+            Assert.Equal(6.5f, Find<ElevatorPlatform>().transform.position.y, 2);
+            Assert.False(LiftDoor().enabled);
+
+            PlayUntil(script, 1120);
+            Assert.True(InScene(FirstPlay));
+        }
+
+        // Loaded again after the reward was taken, the point offers nothing: no prompt, no second reward.
+        [Fact]
+        public void TakenRewardIsNotGivenTwice()
+        {
+            GameWorld.Start(World);
+            PlayUntil(Script("interact"), 640);
+            Game.MainMenu2MoveScene(0);
+            Assert.True(WaitFor(() => InScene(World) && Game.IsGameMode()));
+            Assert.True(Hold("leftArrow", () => PlayerPosition.x < 18f));
+            Keys("f");
+            GameWorld.Run(120);
+            Assert.Equal(1, Game.DataManager.OutGameData.Reward);
+            Assert.Null(Game.PlayerStateMachine.InAreaTrigger);
+            Assert.False(Part<InteractableObjectTrigger>("Reward").objects[0].gameObject.activeSelf);
+        }
+
+        // Shurikens out when the elevator is called are destroyed (each leaving the player's list as it goes),
+        // and the elevator still runs.
+        [Fact]
+        public void ElevatorCalledWithShurikensOutDestroysThemAndRuns()
+        {
+            GameWorld.Start(World);
+            PlayUntil(Script("interact"), 716);
+            PlayerStateMachine player = Game.PlayerStateMachine;
+            player.CreateShuriken(0f);
+            player.CreateShuriken(0f);
+            player.InAreaTrigger.NotifyObservers();
+            Assert.Empty(player.ThrowingShurikens);
+            Assert.True(WaitFor(() => Find<ElevatorPlatform>().transform.position.y > 6f, 200));
+        }
+
+        private static BoxCollider2D LiftDoor()
+        {
+            return Part<BoxCollider2D>("LiftDoor");
+        }
+
+        // The component T of the current stage's object of that name.
+        private static T Part<T>(string name) where T : Component
+        {
+            return Scenes.CurrentSceneRoot.transform.Find(name).GetComponent<T>();
+        }
+
         private static GameObject Machine()
         {
             return Find<Door>().transform.Find("Machine").gameObject;
