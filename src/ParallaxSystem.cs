@@ -52,6 +52,7 @@ public partial struct ParallaxSystem : ISystem
     }
 
     [BurstCompile]
+    [WithOptions(EntityQueryOptions.IncludeDisabledEntities)]
     partial struct ParallaxJob : IJobEntity
     {
         [ReadOnly] public float3 CamPos;

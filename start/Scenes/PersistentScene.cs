@@ -167,6 +167,7 @@ namespace Start
             Camera camera = go.AddComponent<Camera>();
             camera.fieldOfView = 60f;
             go.AddComponent<CinemachineBrain>();
+            go.AddComponent<CameraBridge>();
 
             GameObject vcamObject = Wiring.Make("CM vcam", go.transform);
             CinemachineVirtualCamera vcam = vcamObject.AddComponent<CinemachineVirtualCamera>();

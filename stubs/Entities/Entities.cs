@@ -130,9 +130,9 @@ namespace Unity.Entities
             return Components(e).Remove(type);
         }
 
-        internal List<Entity> Query(ComponentType[] types)
+        internal List<Entity> Query(ComponentType[] types, bool includeDisabled = false)
         {
-            bool withDisabled = false;
+            bool withDisabled = includeDisabled;
             foreach (ComponentType t in types)
             {
                 withDisabled |= t.type == typeof(Disabled) && t.AccessModeType != ComponentType.AccessMode.Exclude;

@@ -1,5 +1,6 @@
 // Stand-in for IJobEntity scheduling: ScheduleParallel executes the job at once on every entity
-// that has the components its Execute method takes (by ref, in or by value), writing back the ref ones.
+// that has the components its Execute method takes (by ref, in or by value), writing back the ref ones;
+// disabled entities too when the job asks for them with [WithOptions].
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -15,6 +16,24 @@ namespace Unity.Entities
     [AttributeUsage(AttributeTargets.Parameter)]
     public sealed class ChunkIndexInQueryAttribute : Attribute
     {
+    }
+
+    [Flags]
+    public enum EntityQueryOptions
+    {
+        Default = 0,
+        IncludeDisabledEntities = 2
+    }
+
+    [AttributeUsage(AttributeTargets.Struct)]
+    public sealed class WithOptionsAttribute : Attribute
+    {
+        public WithOptionsAttribute(EntityQueryOptions options)
+        {
+            Options = options;
+        }
+
+        public EntityQueryOptions Options { get; }
     }
 
     public static class IJobEntityExtensions
@@ -33,6 +52,7 @@ namespace Unity.Entities
             public MethodInfo Execute;
             public ParameterInfo[] Parameters;
             public ComponentType[] Query;
+            public bool IncludeDisabled;
         }
 
         private static readonly Dictionary<Type, Plan> plans = new Dictionary<Type, Plan>();
@@ -53,7 +73,12 @@ namespace Unity.Entities
                     query.Add(new ComponentType(t, p.IsIn ? ComponentType.AccessMode.ReadOnly : ComponentType.AccessMode.ReadWrite));
                 }
             }
-            plan = new Plan { Execute = execute, Parameters = execute.GetParameters(), Query = query.ToArray() };
+            EntityQueryOptions options = jobType.GetCustomAttribute<WithOptionsAttribute>()?.Options ?? EntityQueryOptions.Default;
+            plan = new Plan
+            {
+                Execute = execute, Parameters = execute.GetParameters(), Query = query.ToArray(),
+                IncludeDisabled = (options & EntityQueryOptions.IncludeDisabledEntities) != 0
+            };
             plans[jobType] = plan;
             return plan;
         }
@@ -62,7 +87,7 @@ namespace Unity.Entities
         {
             Plan plan = PlanFor(job.GetType());
             EntityStore store = (World.updating ?? World.DefaultGameObjectInjectionWorld).store;
-            List<Entity> entities = store.Query(plan.Query);
+            List<Entity> entities = store.Query(plan.Query, plan.IncludeDisabled);
             object[] args = new object[plan.Parameters.Length];
             for (int n = 0; n < entities.Count; n++)
             {

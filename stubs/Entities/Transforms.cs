@@ -1,7 +1,9 @@
 // Stand-in for Unity.Transforms and Unity.Entities baking: LocalTransform/LocalToWorld with the system that
-// builds one from the other, and the baker base (Baker<T>) that the game's bakers derive from.
+// builds one from the other, and bakers (Baker<T>) that the start runs over a GameObject hierarchy.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Unity.Entities;
 using Unity.Mathematics;
 using UnityEngine;
@@ -24,6 +26,8 @@ namespace Unity.Transforms
     public struct LocalToWorld : IComponentData
     {
         public float4x4 Value;
+
+        public float3 Position => Value.c3.xyz;
     }
 
     public class TransformSystemGroup : ComponentSystemGroup
@@ -63,6 +67,8 @@ namespace Unity.Entities
         internal BakingStandIn.Context context;
         internal GameObject current;
 
+        internal abstract void BakeComponent(Component authoring);
+
         public Entity GetEntity(TransformUsageFlags flags) => context.EntityFor(current, flags);
 
         public void AddComponent<T>(Entity entity, in T component) where T : struct, IComponentData => context.World.EntityManager.AddComponentData(entity, component);
@@ -71,11 +77,17 @@ namespace Unity.Entities
     public abstract class Baker<TAuthoringType> : IBaker where TAuthoringType : Component
     {
         public abstract void Bake(TAuthoringType authoring);
+
+        internal override void BakeComponent(Component authoring) => Bake((TAuthoringType)authoring);
     }
 
-    // The context a baker works in: one entity per GameObject (Disabled if the GameObject is inactive).
+    // What the editor's baking would do, for the start: every Baker<T> in the loaded assemblies runs on each
+    // T found in a hierarchy, making one entity per GameObject (Disabled if the GameObject is inactive).
     public static class BakingStandIn
     {
+        private static Dictionary<Type, List<Type>> bakers;
+        private static int assembliesSeen;
+
         internal sealed class Context
         {
             public World World;
@@ -101,6 +113,62 @@ namespace Unity.Entities
                     em.AddComponentData(e, new Unity.Transforms.LocalToWorld { Value = local.ToMatrix() });
                 }
                 return e;
+            }
+        }
+
+        // Bakes root and its children into world (the default world when null); returns each baked
+        // GameObject's entity.
+        public static IReadOnlyDictionary<GameObject, Entity> BakeHierarchy(GameObject root, World world = null)
+        {
+            Context context = new Context { World = world ?? World.DefaultGameObjectInjectionWorld };
+            foreach (Component c in root.GetComponentsInChildren<Component>(true))
+            {
+                foreach (Type bakerType in BakersFor(c.GetType()))
+                {
+                    IBaker baker = (IBaker)Activator.CreateInstance(bakerType, true);
+                    baker.context = context;
+                    baker.current = c.gameObject;
+                    baker.BakeComponent(c);
+                }
+            }
+            return context.Entities;
+        }
+
+        private static IEnumerable<Type> BakersFor(Type authoring)
+        {
+            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (bakers == null || assemblies.Length != assembliesSeen)
+            {
+                assembliesSeen = assemblies.Length;
+                bakers = new Dictionary<Type, List<Type>>();
+                string standIn = typeof(IBaker).Assembly.GetName().Name;
+                foreach (Assembly a in assemblies.Where(a => a.GetReferencedAssemblies().Any(n => n.Name == standIn)))
+                {
+                    foreach (Type t in a.GetTypes().Where(t => !t.IsAbstract && typeof(IBaker).IsAssignableFrom(t)))
+                    {
+                        Type b = t.BaseType;
+                        while (!(b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Baker<>)))
+                        {
+                            b = b.BaseType;
+                        }
+                        Type target = b.GetGenericArguments()[0];
+                        if (!bakers.TryGetValue(target, out List<Type> list))
+                        {
+                            bakers[target] = list = new List<Type>();
+                        }
+                        list.Add(t);
+                    }
+                }
+            }
+            for (Type t = authoring; t != null; t = t.BaseType)
+            {
+                if (bakers.TryGetValue(t, out List<Type> list))
+                {
+                    foreach (Type b in list)
+                    {
+                        yield return b;
+                    }
+                }
             }
         }
     }

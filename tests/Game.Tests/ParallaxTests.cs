@@ -1,0 +1,70 @@
+// Issue 15, jobs 1 and 2: the fake-perspective parallax in SkyLand_10, its Mono path (ParallaxSystemMono) and its
+// Entities path (ParallaxSystem over baked ParallaxData, fed the camera by CameraBridge).
+using Start;
+using Unity.Entities;
+using Unity.Transforms;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ParallaxTests : GameTest
+    {
+        private static GameObject Layer(string name)
+        {
+            return Scenes.CurrentSceneRoot.transform.Find(name).gameObject;
+        }
+
+        // The scale of a layer 20 from the camera, rounded to 1/steps when steps is not 0.
+        private static float Scale(float steps)
+        {
+            float scale = Camera.main.orthographicSize / Mathf.Tan(30f * Mathf.Deg2Rad) / 20f;
+            return steps > 0f ? Mathf.Round(scale * steps) / steps : scale;
+        }
+
+        private static void StartInSkyLand10()
+        {
+            Assert.True(GameWorld.Boot(firstStage: SceneList.ParallaxPlay));
+            NewGame();
+            Assert.True(WaitFor(() => InScene(SceneList.ParallaxPlay) && Game.PlayMode == PlayMode.GameMode));
+            GameWorld.Run(30);
+        }
+
+        // A layer at depth 20 from the camera is drawn at scale (orthographic size) * cot(30°) / 20, rounded to 1/16; the layer
+        // at x = 60 is culled until the player walks towards it, and the layers stay behind as the camera moves.
+        [Fact]
+        public void MonoLayersScaleByDepthAndCullOutOfView()
+        {
+            StartInSkyLand10();
+            GameObject hills = Layer("Hills");
+            GameObject far = Layer("FarHills");
+            Assert.Equal(Scale(16f), hills.transform.localScale.x, 3);
+            Assert.True(hills.GetComponent<SpriteRenderer>().enabled);
+            Assert.False(far.GetComponent<SpriteRenderer>().enabled);
+
+            float hillsX = hills.transform.position.x;
+            Assert.True(Hold("rightArrow", () => far.GetComponent<SpriteRenderer>().enabled));
+            Assert.True(hills.transform.position.x > hillsX + 1f);
+            Assert.True(far.transform.position.x < 60f);
+        }
+
+        // The baked layers: ParallaxSystem writes their LocalToWorld from the camera entity (the layer over the spawn
+        // keeps (1 - scale) of the camera's move), disables the far one until the camera comes near, when it is
+        // enabled again, and disables the one left behind.
+        [Fact]
+        public void BakedLayersFollowTheCameraEntityAndComeBackIntoView()
+        {
+            StartInSkyLand10();
+            EntityManager em = World.DefaultGameObjectInjectionWorld.EntityManager;
+            Entity near = em.CreateEntityQuery(ComponentType.ReadOnly<ParallaxData>()).GetSingletonEntity();
+            Entity far = em.CreateEntityQuery(ComponentType.ReadOnly<ParallaxData>(), ComponentType.ReadOnly<Disabled>()).GetSingletonEntity();
+            Assert.Equal(60f, em.GetComponentData<ParallaxData>(far).OriginalPos.x);
+            Assert.Equal(Scale(0f), em.GetComponentData<LocalToWorld>(near).Value.c0.x, 3);
+
+            Assert.True(Hold("rightArrow", () => Camera.main.transform.position.x > 10f));
+            Assert.Equal(10f * (1f - Scale(0f)), em.GetComponentData<LocalToWorld>(near).Position.x, 0);
+            Assert.True(Hold("rightArrow", () => !em.HasComponent<Disabled>(far)));
+            Assert.True(em.HasComponent<Disabled>(near));
+        }
+    }
+}
