@@ -82,8 +82,13 @@ public class GPURopeManager
     /// </summary>
     public void Initialize()
     {
-        // The last Initialize call wins; ropes register with whichever instance is set here.
+        // The last Initialize call wins; ropes register with whichever instance is set here, and those
+        // enabled before it are taken in now.
         instance = this;
+        foreach (GPURope rope in UnityEngine.Object.FindObjectsOfType<GPURope>())
+        {
+            RegisterRope(rope);
+        }
 
         if (ropePhysicsCompute != null)
         {

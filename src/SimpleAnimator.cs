@@ -71,7 +71,11 @@ public class SimpleAnimator : MonoBehaviour
     
     void Start()
     {
-        ApplyDefaultState();
+        // OnEnable, which runs after Awake, has already started the default state on the first enable.
+        if (!_isPlaying)
+        {
+            ApplyDefaultState();
+        }
     }
 
     private void OnEnable() {

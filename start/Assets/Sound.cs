@@ -23,7 +23,7 @@ namespace Start.Assets
         };
         private static readonly string[] ObjectSounds =
         {
-            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal"
+            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal", "Windmill"
         };
         private static readonly string[] CommonEnemySounds = { "Death", "Hit", "StackHit1", "StackHit2", "StackHit3" };
         private static readonly string[] SwordManSounds = { "Attack", "AttackCombo", "AttackSteam", "AttackVoice", "Chase", "DeadVoice" };

@@ -8,12 +8,22 @@ namespace UnityEngine.Splines
     public struct BezierKnot
     {
         public float3 Position;
+
+        public BezierKnot(float3 position)
+        {
+            Position = position;
+        }
     }
 
     public class Spline
     {
         private const int Steps = 16;
         private readonly List<BezierKnot> knots = new List<BezierKnot>();
+
+        public void Add(BezierKnot knot)
+        {
+            knots.Add(knot);
+        }
 
         public float GetLength()
         {

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Object: names, instance ids, destroyed objects comparing equal to null,
 // Instantiate (a deep copy of hierarchies and serialized fields), Destroy at the end of the frame, and finds.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 
@@ -143,5 +144,14 @@ namespace UnityEngine
             return null;
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (Object o in World.FindObjects(typeof(T), false))
+            {
+                found.Add((T)o);
+            }
+            return found.ToArray();
+        }
     }
 }

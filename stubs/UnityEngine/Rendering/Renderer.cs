@@ -140,6 +140,11 @@ namespace UnityEngine
             }
         }
 
+        public Vector3 GetPosition(int index)
+        {
+            return positions[index];
+        }
+
         public void SetPosition(int index, Vector3 position)
         {
             if (index >= 0 && index < positions.Count)

@@ -1,5 +1,6 @@
-// Issue 15, jobs 1 and 2: the fake-perspective parallax in SkyLand_10, its Mono path (ParallaxSystemMono) and its
-// Entities path (ParallaxSystem over baked ParallaxData, fed the camera by CameraBridge).
+// Issue 15, jobs 1 to 4 in SkyLand_10: the fake-perspective parallax, its Mono path (ParallaxSystemMono) and its
+// Entities path (ParallaxSystem over baked ParallaxData, fed the camera by CameraBridge); the ropes; SimpleAnimator.
+using FMODUnity.StandIn;
 using Start;
 using Unity.Entities;
 using Unity.Transforms;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class ParallaxTests : GameTest
+    public class SceneryTests : GameTest
     {
         private static GameObject Layer(string name)
         {
@@ -24,9 +25,9 @@ namespace Game.Tests
 
         private static void StartInSkyLand10()
         {
-            Assert.True(GameWorld.Boot(firstStage: SceneList.ParallaxPlay));
+            Assert.True(GameWorld.Boot(firstStage: SceneList.SceneryPlay));
             NewGame();
-            Assert.True(WaitFor(() => InScene(SceneList.ParallaxPlay) && Game.PlayMode == PlayMode.GameMode));
+            Assert.True(WaitFor(() => InScene(SceneList.SceneryPlay) && Game.PlayMode == PlayMode.GameMode));
             GameWorld.Run(30);
         }
 
@@ -65,6 +66,46 @@ namespace Game.Tests
             Assert.Equal(10f * (1f - Scale(0f)), em.GetComponentData<LocalToWorld>(near).Position.x, 0);
             Assert.True(Hold("rightArrow", () => !em.HasComponent<Disabled>(far)));
             Assert.True(em.HasComponent<Disabled>(near));
+        }
+
+        // The CPU rope hangs its eight nodes about 0.5 apart below its anchor and sways in the wind; the GPU rope is
+        // cut into three segments a unit of its spline and settles under GameManager's rope manager.
+        [Fact]
+        public void RopesHangAndAreStepped()
+        {
+            StartInSkyLand10();
+            LineRenderer line = Layer("CPURope").GetComponent<LineRenderer>();
+            Assert.Equal(8, line.positionCount);
+            Assert.Equal(0.5f, Vector3.Distance(line.GetPosition(3), line.GetPosition(4)), 1);
+            Assert.True(line.GetPosition(7).y < 6f - 2.5f);
+            float x = line.GetPosition(7).x;
+            GameWorld.Run(60);
+            Assert.NotEqual(x, line.GetPosition(7).x);
+
+            GPURope gpu = Layer("GPURope").GetComponent<GPURope>();
+            Assert.Equal(12, gpu.SegmentCount);
+            Assert.False(gpu.IsStabilizing);
+        }
+
+        // SimpleAnimator plays the windmill's default state on Start: its frames, the blades' scale curve, the lamp in
+        // the second half and its sound; at the end onAnimationComplete takes the blades off.
+        [Fact]
+        public void SimpleAnimatorPlaysItsStateAndCompletes()
+        {
+            Assert.True(GameWorld.Boot(firstStage: SceneList.SceneryPlay));
+            NewGame();
+            Assert.True(WaitFor(() => FmodBank.PlayingCount("event:/Object/Windmill") > 0));
+            GameWorld.Run(2);
+            Assert.Equal(1, FmodBank.PlayingCount("event:/Object/Windmill"));
+            Assert.True(WaitFor(() => InScene(SceneList.SceneryPlay) && Game.PlayMode == PlayMode.GameMode));
+            SimpleAnimator windmill = Find<SimpleAnimator>();
+            Assert.Equal(0, windmill.CurrentFrame);
+            Transform blades = windmill.transform.Find("Blades");
+            Assert.True(WaitFor(() => windmill.CurrentFrame == 1, 20));
+            Assert.InRange(blades.localScale.x, 1.2f, 1.6f);
+            Assert.True(WaitFor(() => windmill.transform.Find("Lamp").gameObject.activeSelf, 20));
+            Assert.True(WaitFor(() => !blades.gameObject.activeSelf, 20));
+            Assert.False(windmill.IsPlaying);
         }
     }
 }
