@@ -74,6 +74,7 @@ public class GameManager : Singleton<GameManager>
         DialogueManager.Initialize(this);
         GPURopeManager.Initialize();
         SimpleRigidbodyManager.Initialize(this);
+        StartCoroutine(AddressableSpriteAtlasManager.Initialize());
 
         var center = new Vector2(mouseCourse.width / 2f, mouseCourse.height / 2f);
         Cursor.SetCursor(mouseCourse, center, CursorMode.Auto);
@@ -86,6 +87,7 @@ public class GameManager : Singleton<GameManager>
         DialogueManager.Release(this);
         InputManager?.UnregisterAll();
         GPURopeManager.Release();
+        AddressableSpriteAtlasManager.Release();
     }
 
     public IEnumerator InitGameManager(GameSequenceManager gameSequenceManager)

@@ -1,11 +1,12 @@
 // Stands in for the game's Addressables groups made in the editor: the profiles, prefabs and data the game
-// loads by key (screen resolutions, effect and projectile pools, the confirm prompt, notice icons), built
-// with plain values and placeholder parts where the art is missing.
+// loads by key (screen resolutions, effect and projectile pools, the confirm prompt, notice icons, sprite
+// atlases), built with plain values and placeholder parts where the art is missing.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets.StandIn;
 using UnityEngine.StandIn;
+using UnityEngine.U2D;
 using VelvaBex.SerializableDictionary;
 
 namespace Start.Assets
@@ -18,6 +19,12 @@ namespace Start.Assets
             "Eff_Player_KunaiStick", "Eff_Player_KunaiDestroy", "Eff_Player_KunaiHit", "Eff_HpBarHit", "Eff_Freezing",
             "Eff_Accel", "Eff_Player_Jump", "Eff_Player_Hit", "Eff_Player_DoubleJump", "Eff_Player_DashDust",
             "Eff_Player_DashAttack", "Eff_Player_Attack_3", "Eff_WeaknessExposure_ver", "Eff_Enemy_Death1", "Eff_Enemy_Death2"
+        };
+
+        private static readonly string[] Atlases =
+        {
+            "SpriteAtlas_Player 1", "SpriteAtlas_Player 2", "SpriteAtlas_Player 3", "SpriteAtlas_Enemy 1", "SpriteAtlas_Enemy 2",
+            "SpriteAtlas_CutScene", "SpriteAtlas_TileMap&Object 1", "SpriteAtlas_TileMap&Object 2", "SpriteAtlas_Boss"
         };
 
         public static void Register()
@@ -56,6 +63,11 @@ namespace Start.Assets
                 AddressableRegistry.Register("ShurikenChargedPoint", chargePoint);
 
                 AddressableRegistry.Register("ConfirmPannel", ConfirmPannel());
+                // The sprite atlases, under their names and the "atlas" label, empty: the art is missing.
+                foreach (string name in Atlases)
+                {
+                    AddressableRegistry.Register(name, new SpriteAtlas { name = name }, "atlas");
+                }
                 return 0;
             });
         }

@@ -107,5 +107,14 @@ namespace Game.Tests
             Assert.True(WaitFor(() => !blades.gameObject.activeSelf, 20));
             Assert.False(windmill.IsPlaying);
         }
+
+        // Issue 15, job 6: GameManager starts the atlas manager, which preloads every atlas of the "atlas" label.
+        [Fact]
+        public void SpriteAtlasesArePreloadedAtBoot()
+        {
+            Assert.True(GameWorld.Boot());
+            Assert.Equal(9, Game.AddressableSpriteAtlasManager.GetLoadedAtlasNames().Count);
+            Assert.True(Game.AddressableSpriteAtlasManager.IsAtlasLoaded("SpriteAtlas_Boss"));
+        }
     }
 }
