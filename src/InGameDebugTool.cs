@@ -50,6 +50,11 @@ public class InGameDebugTool : Singleton<InGameDebugTool>
         {
             _playerStateMachine.PlayerRunTimeData.CanThrowShuriken = playModeTestTool.IsShurikenUnlocked;
         }
+        if(_playerStateMachine)
+        {
+            _playerStateMachine.PlayerRunTimeData.CanStrongAttack = playModeTestTool.IsStrongAttackUnlocked;
+        }
+        GameManager.Instance.DataManager.OutGameData.IsStoryMode = playModeTestTool.IsStoryMode;
 
         if(_playerStateMachine && playModeTestTool.IsStaminaInfinite)
         {

@@ -1,6 +1,7 @@
 // Stands in for PersistableGameScene made in Unity's editor: GameManager and everything its inspector fields
 // point at — the player with its profiles and parts, the main camera with its brain and virtual camera, the
-// UI canvas (scene fade, dialogue, timer, boss UI, pause menu), BGM, sound pool, camera shake and volumes.
+// UI canvas (scene fade, dialogue, timer, boss UI, pause menu), BGM, sound pool, camera shake and volumes, the
+// debug overlay.
 using System.Collections.Generic;
 using Cinemachine;
 using Start.Assets;
@@ -73,6 +74,7 @@ namespace Start
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
+            DebugTool.Build();
         }
 
         private static Volume Volume(Transform parent, string name, float weight)

@@ -1,6 +1,7 @@
 // Stand-in for UI Toolkit elements (UnityEngine.UIElements): a tree of elements holding their names, styles and
 // children; Button holds its clicked handlers, Toggle raises its change callbacks when its value changes,
-// the UXML factories and traits exist for the game's custom elements. Nothing is laid out or drawn.
+// the UXML factories and traits exist for the game's custom elements. Elements are laid out plainly in a
+// column for clicks to find them; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -108,6 +109,82 @@ namespace UnityEngine.UIElements
             }
         }
 
+        // Where the last layout put this element, in panel pixels.
+        public Rect layout { get; private set; }
+
+        // Lays this element out at (x, y) in a column of the given width, as its inline style says (width, height,
+        // max height, margins, paddings; an absolute element at its top and left, out of the flow); a text with no
+        // height takes one line. Returns the height it takes in its parent's column.
+        internal float Layout(float x, float y, float width)
+        {
+            InlineStyle s = inlineStyle;
+            if (s.display == DisplayStyle.None)
+            {
+                layout = default(Rect);
+                return 0f;
+            }
+            if (s.position == Position.Absolute)
+            {
+                x += s.left.value.value;
+                y += s.top.value.value;
+            }
+            x += s.marginLeft.value.value;
+            y += s.marginTop.value.value;
+            width = s.width.value.value > 0f ? s.width.value.value : width - s.marginLeft.value.value;
+            float content = 0f;
+            foreach (VisualElement child in Children())
+            {
+                content += child.Layout(x + s.paddingLeft.value.value, y + content, width - s.paddingLeft.value.value - s.paddingRight.value.value);
+            }
+            float height = s.height.value.value > 0f ? s.height.value.value
+                : content > 0f ? content + s.paddingBottom.value.value
+                : this is TextElement ? LineHeight : 0f;
+            if (s.maxHeight.value.value > 0f)
+            {
+                height = Mathf.Min(height, s.maxHeight.value.value);
+            }
+            layout = new Rect(x, y, width, height);
+            return s.position == Position.Absolute ? 0f : s.marginTop.value.value + height + s.marginBottom.value.value;
+        }
+
+        private const float LineHeight = 20f;
+
+        // The deepest element under point, the last drawn first, that is displayed, not hidden and takes picking.
+        internal VisualElement Pick(Vector2 point)
+        {
+            if (inlineStyle.display == DisplayStyle.None || inlineStyle.visibility == Visibility.Hidden)
+            {
+                return null;
+            }
+            for (int i = contentContainer.children.Count - 1; i >= 0; i--)
+            {
+                VisualElement hit = contentContainer.children[i].Pick(point);
+                if (hit != null)
+                {
+                    return hit;
+                }
+            }
+            return pickingMode == PickingMode.Position && layout.Contains(point) ? this : null;
+        }
+
+        // A click on this element reaches the button or toggle it is part of.
+        internal void Click()
+        {
+            for (VisualElement e = this; e != null; e = e.parent)
+            {
+                if (e is Button button)
+                {
+                    button.Click();
+                    return;
+                }
+                if (e is Toggle toggle)
+                {
+                    toggle.value = !toggle.value;
+                    return;
+                }
+            }
+        }
+
         public class UxmlTraits
         {
         }
@@ -148,6 +225,11 @@ namespace UnityEngine.UIElements
             {
                 clicked += clickEvent;
             }
+        }
+
+        internal void Click()
+        {
+            clicked?.Invoke();
         }
     }
 
