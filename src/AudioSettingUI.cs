@@ -106,10 +106,6 @@ public class AudioSettingUI : SettingUIBase
     public override void HandleSubmit() // 서브밋 입력 처리
     {
         PannelPattern.OnHandleSubmit(Execute); // 서브밋 처리 및 실행 델리게이트 전달
-
-        // Execute runs once more after the pattern's own submit, which may also call it, so a
-        // command can run twice for one press.
-        Execute(PannelPattern.SelectedButton); // 선택된 버튼 실행
     }
     public override bool HandleCancel() // 취소 입력 처리
     {

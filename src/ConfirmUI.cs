@@ -100,10 +100,12 @@ public class ConfirmUI : MonoPresenter, IInputControllableUI
         base.OnModelEvented(model, modelEventType);
         if (model is OutGameData outGameData)
         {
-            selectButtons.Clear();
             if (modelEventType == ModelEventType.Init)
             {
-                foreach (var button in selectButtons)
+                // The list is refilled from a copy taken before it is cleared.
+                var buttons = selectButtons.ToArray();
+                selectButtons.Clear();
+                foreach (var button in buttons)
                 {
                     selectButtons.Add(button);
                 }

@@ -54,20 +54,20 @@ public class GameSettingData : Model
         }
     }
 
-    /// <summary> 패드 진동 세기 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 패드 진동 세기 </summary>
     public float GamepadVibeAmount
     {
         get => gamepadVibeAmount;
         set
         {
-            // No OnEvent here, so listeners are not told; the caller must apply the value itself.
             if (Math.Abs(gamepadVibeAmount - value) < 0.01f) return;
 
             gamepadVibeAmount = value;
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 
-    /// <summary> 패드 민감도 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 패드 민감도 </summary>
     public float GamePadDeadZoneSensitivity
     {
         get => gamePadDeadZoneSensitivity;
@@ -79,6 +79,7 @@ public class GameSettingData : Model
             // runs on the raw value first, so an out-of-range value close to the current one is
             // dropped.
             gamePadDeadZoneSensitivity = Mathf.Clamp01(value);
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 
@@ -104,7 +105,7 @@ public class GameSettingData : Model
         }
     }
 
-    /// <summary> 화면 밝기 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 화면 밝기 </summary>
     public float Brightness
     {
         get => brightness;
@@ -113,6 +114,7 @@ public class GameSettingData : Model
             if (Math.Abs(brightness - value) < 0.01f) return;
 
             brightness = value;
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 
@@ -123,7 +125,7 @@ public class GameSettingData : Model
     [SerializeField] private float musicVolume = 0.7f;
     [SerializeField] private float sfxVolume = 0.7f;
 
-    /// <summary> 마스터 볼륨 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 마스터 볼륨 </summary>
     public float MasterVolume
     {
         get => masterVolume;
@@ -139,10 +141,11 @@ public class GameSettingData : Model
 
             // SFX (마스터 볼륨 반영): FmodSfxPool	→ SfxVolume   * MasterVolume
             Singleton<FmodSfxPool>.Instance.SetSFXVolume(sfxVolume);
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 
-    /// <summary> 음악 볼륨 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 음악 볼륨 </summary>
     public float MusicVolume
     {
         get => musicVolume;
@@ -153,10 +156,11 @@ public class GameSettingData : Model
             musicVolume = value;
             // Only the music player is updated; sound effects keep their volume.
             Singleton<BGMManager>.Instance.SetBGMVolume(musicVolume);   // BGM	    → MusicVolume * MasterVolume
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 
-    /// <summary> 효과음 볼륨 (OnEvent 없이 변경되므로 UI에서 직접 값 변경 후 Apply) </summary>
+    /// <summary> 효과음 볼륨 </summary>
     public float SfxVolume
     {
         get => sfxVolume;
@@ -166,6 +170,7 @@ public class GameSettingData : Model
 
             sfxVolume = value;
             Singleton<FmodSfxPool>.Instance.SetSFXVolume(sfxVolume);        // SFX	    → SfxVolume   * MasterVolume
+            OnEvent(ModelEventType.SettingChanged);
         }
     }
 

@@ -51,18 +51,14 @@ public class GameSettingManager : Presenter
 
     private void LoadGameSettingData()
     {
-        if (ES3.FileExists(GameSettingDataPath))
+        if (GetGameSettingDataExist())
         {
-            if (ES3.KeyExists(GameSettingDataKey, GameSettingDataPath))
-            {
-                var gamedata = ES3.Load<GameSettingData>(GameSettingDataKey, GameSettingDataPath);
-                GameSettingData = gamedata;
-            }
+            var gamedata = ES3.Load<GameSettingData>(GameSettingDataKey, GameSettingDataPath);
+            GameSettingData = gamedata;
         }
         else
         {
-            // When the file exists without the key, the default-constructed data is used
-            // unchanged.
+            // Without a saved key (no file, or a file without it) the defaults are set.
             GameSettingData.ResetToDefault();
         }
         // Registers the current data so its later SettingChanged events come to this presenter.
@@ -80,6 +76,7 @@ public class GameSettingManager : Presenter
             SetScreenMode(data.ScreenMode, data.ScreenResolutionIndex);
             SetVSync(data.VSyncOn);
             SetBrightness(data.Brightness);
+            Application.targetFrameRate = data.FrameLimit == FrameLimit.None ? -1 : (int)data.FrameLimit;
             Singleton<BGMManager>.Instance.SetBGMVolume(data.MusicVolume);
             Singleton<FmodSfxPool>.Instance.SetSFXVolume(data.SfxVolume);
 
@@ -190,7 +187,7 @@ public class GameSettingManager : Presenter
         switch (language)
         {
             case SystemLanguage.Japanese:
-                languageCode = "jp";
+                languageCode = "ja";
                 break;
             case SystemLanguage.Korean:
                 languageCode = "ko";
@@ -223,9 +220,11 @@ public class GameSettingManager : Presenter
         else
         {
             Debug.Log($"{languageCode} 언어팩이 없습니다. 기본 언어로 설정합니다.");
-            // Falls back to the system-language choice; if that locale is also missing this
-            // recurses without end.
-            InitLanguage();
+            // Falls back to English once; a missing English locale ends the search.
+            if (languageCode != "en")
+            {
+                SetLanguage("en");
+            }
         }
     }
 }

@@ -259,18 +259,17 @@ public class KeyBindingSettingUI : SettingUIBase
             int rowIndex = panelRebindActions.IndexOf(firstSlot) / 2;
             // The warning shows only when both slots are empty. One bound key is enough to clear
             // it.
-            UpdateWarningColor(rowIndex, emptyCount == 2);
+            UpdateWarningColor(panel, rowIndex, emptyCount == 2);
         }
     }
 
-    private void UpdateWarningColor(int rowIndex, bool isEmpty)
+    private void UpdateWarningColor(RebindActionPannelUI panel, int rowIndex, bool isEmpty)
     {
-        // Warnings are written on the visible panel even when the check ran for the other tab. An
-        // out-of-range row is ignored.
-        if (currentPannelUI == null || currentPannelUI.warningObj == null) return;
-        if (rowIndex < 0 || rowIndex >= currentPannelUI.warningObj.Count) return;
+        // Warnings are written on the panel that was checked. An out-of-range row is ignored.
+        if (panel == null || panel.warningObj == null) return;
+        if (rowIndex < 0 || rowIndex >= panel.warningObj.Count) return;
 
-        currentPannelUI.warningObj[rowIndex].color = isEmpty ? Color.white : Color.clear;
+        panel.warningObj[rowIndex].color = isEmpty ? Color.white : Color.clear;
     }
 
     private bool HasAnyEmptySlots()

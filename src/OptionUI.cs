@@ -94,11 +94,12 @@ public class OptionUI : MonoPresenter, IInputControllableUI
 
 		if (model is OutGameData outGameData)
 		{
-			// The list is cleared before the loop, so the loop runs over an empty list.
-			selectButtons.Clear();
 			if (modelEventType == ModelEventType.Init)
 			{
-				foreach (var button in selectButtons)
+				// The list is refilled from a copy taken before it is cleared.
+				var buttons = selectButtons.ToArray();
+				selectButtons.Clear();
+				foreach (var button in buttons)
 				{
 					selectButtons.Add(button);
 				}

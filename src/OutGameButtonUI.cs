@@ -50,6 +50,9 @@ public class OutGameButtonUI : SelectableButtonUI
 
     public override void PerformClick()
     {
+        if (!Enabled)
+            return;
+
         OnEvented(ViewEventType.Click);
         
         // The playGame button gets no click sound here.

@@ -147,9 +147,28 @@ public class PauseInputManager : UIInputManager
         ToggleSkillPanel();
     }
 
+    /// <summary>
+    /// Tab opens the skill select from the pause menu's own list and, pressed again in the skill
+    /// select, goes back to that list.
+    /// </summary>
     private void ToggleSkillPanel()
     {
-        
+        if (!isOpen || uiStack.Count == 0) return;
+
+        if (uiStack.Peek() == (IInputControllableUI)pauseUI)
+        {
+            skillSelectPanel.SetActive(true);
+            playerSkillSelectUI.Init();
+            PushToUiStack(playerSkillSelectUI);
+        }
+        else if (uiStack.Contains(playerSkillSelectUI))
+        {
+            while (uiStack.Peek() != (IInputControllableUI)pauseUI)
+            {
+                PopFromUiStack();
+            }
+            skillSelectPanel.SetActive(false);
+        }
     }
     
     /// <summary>

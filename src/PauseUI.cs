@@ -108,9 +108,8 @@ public class PauseUI : MonoPresenter, IInputControllableUI
         if (currentFocusedIndex >= 0 && currentFocusedIndex < selectButtons.Count)
         {
             HandleSelection(selectButtons[currentFocusedIndex]);
+            ExecuteButtonAction(selectButtons[currentFocusedIndex]);
         }
-
-        ExecuteButtonAction(selectButtons[currentFocusedIndex]);
     }
 
     public bool HandleCancel()
@@ -126,11 +125,12 @@ public class PauseUI : MonoPresenter, IInputControllableUI
         // Only OutGameData proceeds; GameSettingData events end here.
         if (model is not OutGameData outGameData) return;
 
-        selectButtons.Clear();
-
         if (modelEventType == ModelEventType.Init)
         {
-            foreach (var item in selectButtons)
+            // The list is refilled from a copy taken before it is cleared.
+            var items = selectButtons.ToArray();
+            selectButtons.Clear();
+            foreach (var item in items)
             {
                 selectButtons.Add(item);
             }

@@ -133,9 +133,20 @@ public class PlayerSkillInfoUI : MonoPresenter, IInputControllableUI
         UpdateFocusVisuals();
     }
     
+    /// <summary>
+    /// Moves the panel under the chosen skill's button and shows that skill; the equip button is
+    /// offered only while the skill is not equipped.
+    /// </summary>
     public void UpdateSelection(SelectableButtonUI newParentButton, PlayerSkillUIProfile playerSkillUIProfile, PlayerSkillType newSkillType)
     {
-        
+        SelectedSkill = newSkillType;
+        SetSkillInfo(newSkillType, playerSkillUIProfile);
+
+        var playerSkills = Singleton<GameManager>.Instance.DataManager.OutGameData.PlayerSkills;
+        equipButton.gameObject.SetActive(!(playerSkills.TryGetValue(newSkillType, out bool isEquipped) && isEquipped));
+
+        Vector3 position = RectTransform.position;
+        RectTransform.position = new Vector3(newParentButton.transform.position.x, position.y, position.z);
     }
 
     public void HandleSubmit()
@@ -198,7 +209,11 @@ public class PlayerSkillInfoUI : MonoPresenter, IInputControllableUI
 
     public void SetSkillInfo(PlayerSkillType skillType, PlayerSkillUIProfile profile)
     {
-        
+        // A skill missing from the profile leaves the previous text.
+        if (!profile.SkillInfos.TryGetValue(skillType, out var info)) return;
+
+        skillTitleText.text = info.SkillName;
+        skillInfoText.text = info.SkillDescription;
     }
 
     public override void OnViewEvented<T>(T view, ViewEventType viewEventType)

@@ -136,13 +136,52 @@ public class PlayerSkillSelectUI : MonoPresenter, IInputControllableUI
     }
     #endregion
     
+    /// <summary>
+    /// Shows the button's skill in the info panel, which then takes input with this list linked,
+    /// so left and right keep moving between skills.
+    /// </summary>
     private void HandleSelection(EquipButtonUI button)
     {
+        if (!selectButtonDictionary.TryGetValue(button, out var skillType)) return;
+
+        selectedButton = button;
+        playerSkillInfoUI.UpdateSelection(button, playerSkillUIProfile, skillType);
+
+        if (!playerSkillInfoUI.IsFocused())
+        {
+            pauseInputManager.PushToUiStack(playerSkillInfoUI, this);
+        }
     }
 
+    /// <summary>
+    /// Buttons stand for the profile's skills in order; buttons beyond them are hidden. Each shows
+    /// its skill's name and whether OutGameData has it equipped.
+    /// </summary>
     public override void OnModelEvented<T>(T model, ModelEventType modelEventType)
     {
-        
+        if (modelEventType != ModelEventType.Init && modelEventType != ModelEventType.SkillSwitched) return;
+
+        var playerSkills = Singleton<GameManager>.Instance.DataManager.OutGameData.PlayerSkills;
+        enalbeButtons.Clear();
+        selectButtonDictionary.Clear();
+
+        int index = 0;
+        foreach (var pair in playerSkillUIProfile.SkillInfos)
+        {
+            if (index >= selectButtons.Count) break;
+
+            var button = selectButtons[index++];
+            button.gameObject.SetActive(true);
+            button.buttonText.text = pair.Value.SkillName;
+            button.SetEquipState(playerSkills.TryGetValue(pair.Key, out bool isEquipped) && isEquipped);
+            selectButtonDictionary[button] = pair.Key;
+            enalbeButtons.Add(button);
+        }
+
+        for (; index < selectButtons.Count; index++)
+        {
+            selectButtons[index].gameObject.SetActive(false);
+        }
     }
     
     public override void OnViewEvented<T>(T view, ViewEventType viewEventType)

@@ -29,8 +29,8 @@ public class SelectableSliderUI : SelectableUI
         slider.value = CurrentValue / MaxValue;
         int str = SliderValue2Text(slider.value);
         valueText.text = str.ToString();
-        // A listener is added on every call, so repeated calls run OnSliderValueChanged once per
-        // registration.
+        // Removed first, so repeated calls keep a single registration.
+        slider.onValueChanged.RemoveListener(OnSliderValueChanged);
         slider.onValueChanged.AddListener(OnSliderValueChanged);
     }
     

@@ -172,8 +172,8 @@ public class SettingRegistry<TData>
     /// <param name="data">설정 데이터</param>
     public void Sync(string key, SelectableUI ui, TData data)
     {
-        // Only a null UI is rejected; a key with no command is silently ignored.
-        if (ui == null || ui == null) return;
+        // A null key or UI is rejected; a key with no command is silently ignored.
+        if (key == null || ui == null) return;
 
         if (_commands.TryGetValue(key, out var command))
         {

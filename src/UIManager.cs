@@ -34,8 +34,7 @@ public class UIManager
         }
 
         string uiName = uiPrefab.name;
-        // If the cached object lacks T, a new instance is made and the Add below throws on the
-        // duplicate key.
+        // If the cached object lacks T, a new instance is made and replaces it under the same key.
         if (_instantiatedUIs.TryGetValue(uiName, out var existingUI))
         {
             T component = existingUI.GetComponent<T>();
@@ -59,7 +58,7 @@ public class UIManager
             return null;
         }
 
-        _instantiatedUIs.Add(uiName, uiObject);
+        _instantiatedUIs[uiName] = uiObject;
         newComponent.Show();
         return newComponent;
     }

@@ -56,6 +56,7 @@ namespace Start.Assets
                 AddressableRegistry.Register("ShurikenChargedPoint", chargePoint);
 
                 AddressableRegistry.Register("ConfirmPannel", ConfirmPannel());
+                KeyIcons.Register();
                 return 0;
             });
         }

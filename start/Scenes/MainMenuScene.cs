@@ -1,7 +1,6 @@
 // Stands in for the main menu scene made in Unity's editor (build index 0): its scene root in MenuMode, and
 // the menu canvas — MainMenuInputManager and MainMenuUI with the play/options/language/credit/exit buttons,
-// the save-slot screen (LoadUI, four rows of load and delete), mode select and credits. OptionUI is there
-// without its settings panels (not laid out yet), so "options" does not open.
+// the save-slot screen (LoadUI, four rows of load and delete), mode select, credits and the options screens.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -33,7 +32,7 @@ namespace Start
             });
             Wiring.Set(mainMenu, "loadUI", Load(canvas.transform, modeSelect));
             Wiring.Set(mainMenu, "gameModeSelectUI", modeSelect);
-            Wiring.Set(mainMenu, "optionUI", Options(canvas.transform));
+            Wiring.Set(mainMenu, "optionUI", OptionScreens.Build(canvas.transform));
             GameObject credit = Ui.Panel("CreditUI", canvas.transform, false);
             Ui.Label(credit.transform, "Title", "UI_Credit_Title");
             Wiring.Set(mainMenu, "creditUI", credit.AddComponent<CreditUI>());
@@ -85,12 +84,6 @@ namespace Start
                 Ui.Button(go.transform, "normalMode", "UI_Mode_Normal", 200f, 0f)
             });
             return modeSelect;
-        }
-
-        private static OptionUI Options(Transform canvas)
-        {
-            GameObject go = Ui.Panel("OptionUI", canvas, false);
-            return go.AddComponent<OptionUI>();
         }
     }
 }

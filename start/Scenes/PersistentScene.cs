@@ -47,6 +47,7 @@ namespace Start
 
             Canvas canvas = Ui.Canvas("UICanvas");
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
+            KeyIcons.Hint(hud.transform, "Interactive");
             SceneTranslationUI fade = Fade(canvas.transform);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
@@ -214,7 +215,8 @@ namespace Start
         }
 
         // The pause menu: one panel holds PauseInputManager and PauseUI (resume, options, back to the title), so it
-        // is off until the pause opens it and off again when it closes; the confirm prompt opens on the canvas.
+        // is off until the pause opens it and off again when it closes, with the options screens and the skill select
+        // below it; the confirm prompt opens on the canvas.
         private static PauseInputManager Pause(Transform canvas)
         {
             GameObject group = Ui.Panel("PauseGroup", canvas);
@@ -228,8 +230,9 @@ namespace Start
                 Ui.Button(panel.transform, "mainMenu", "UI_Pause_MainMenu", 0f, -100f)
             });
             Wiring.Set(pause, "pausePanel", panel);
-            Wiring.Set(pause, "skillSelectPanel", Ui.Panel("SkillSelectPanel", panel.transform));
+            SkillSelect.Build(pause, panel.transform);
             Wiring.Set(pause, "pauseUI", pauseUI);
+            Wiring.Set(pauseUI, "optionUI", OptionScreens.Build(panel.transform));
             return pause;
         }
     }

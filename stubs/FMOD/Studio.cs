@@ -98,6 +98,13 @@ namespace FMOD.Studio
             return FmodBank.Run(handle, i => i.volume = volume);
         }
 
+        public RESULT getPaused(out bool paused)
+        {
+            FmodInstance i = FmodBank.Instance(handle);
+            paused = i != null && i.paused;
+            return i != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
         {
             FmodInstance i = FmodBank.Instance(handle);
@@ -254,6 +261,21 @@ namespace FMOD.Studio
                 return RESULT.ERR_INVALID_HANDLE;
             }
             FmodBank.busVolumes[path] = volume;
+            return RESULT.OK;
+        }
+
+        // A bus never set plays at full volume.
+        public RESULT getVolume(out float volume)
+        {
+            volume = 1f;
+            if (path == null)
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            if (FmodBank.busVolumes.TryGetValue(path, out float set))
+            {
+                volume = set;
+            }
             return RESULT.OK;
         }
     }
