@@ -68,6 +68,7 @@ namespace Start.Assets
                 {
                     AddressableRegistry.Register(name, new SpriteAtlas { name = name }, "atlas");
                 }
+                KeyIcons.Register();
                 return 0;
             });
         }
