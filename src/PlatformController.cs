@@ -100,8 +100,9 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
     /// Waypoints are fixed to world space here from the scene position, before LoadData can move
     /// the transform.
     /// </summary>
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         CalculateRaySpacing();
         UpdateRaycastOrigins();
 
