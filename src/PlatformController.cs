@@ -10,8 +10,8 @@ using FMOD.Studio;
 using Sirenix.OdinInspector;
 
 /// <summary>
-/// Moves along waypoints each LateUpdate and drags or pushes at most one passenger by the same
-/// delta, then reports whether that passenger is crushed through OnStuck.
+/// Moves along waypoints each LateUpdate and drags or pushes at most one passenger by its share of
+/// the same delta, then reports whether that passenger is crushed through OnStuck.
 /// </summary>
 public class PlatformController : RaycastController, IRaycastCarrier, ITimeObject, IDataPersistence
 {
@@ -312,7 +312,7 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
             if (passenger.passengerSide == PassengerMovement.PassengerSide.Bottom && collision.CollisionInfo.climbingWall)
                 continue;
 
-            collision.MoveByPlatform(velocity);
+            collision.MoveByPlatform(passenger.velocity);
 
             switch (passenger.passengerSide)
             {

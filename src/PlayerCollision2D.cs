@@ -69,8 +69,8 @@ public class PlayerCollision2D : RaycastCollision2D
             case CollisionMaskType.Teleport: // 텔레포트 시 마스크
                 // While teleporting or dash attacking, the Platform layer is removed from both
                 // masks, so one-way platforms are passed through in every direction.
-                horizontalCollisionMask = LayerMask.GetCollisionLayerMask.IgnorePlatform & ~(1 << LayerMask.GetLayerMasks.Platform);
-                verticalCollisionMask = LayerMask.GetCollisionLayerMask.IgnorePlatform & ~(1 << LayerMask.GetLayerMasks.Platform);
+                horizontalCollisionMask = LayerMask.GetCollisionLayerMask.IgnorePlatform & ~LayerMask.GetLayerMasks.Platform;
+                verticalCollisionMask = LayerMask.GetCollisionLayerMask.IgnorePlatform & ~LayerMask.GetLayerMasks.Platform;
                 break;
         }
     }

@@ -1,8 +1,9 @@
 // Stands in for SkyLand_03, the stage made in Unity's editor for the player's movement: ground from x = -30 to
 // 60 (top at y = 0), a ledge on the left (x -30 to -9, top at y = 5) whose face stops a run and is climbed, a
 // ceiling block over x 4 to 7 (bottom at y = 3), a one-way platform over x 10 to 14 (top at y = 3), and a
-// moving platform (x 30 to 33, one high) that a trigger over it notifies through its observer: it then slides
-// six to the right, flush with the wall at x = 39 (up to y = 10).
+// moving platform (x 30 to 33, one high) between a pillar (x 28 to 30, top at y = 3) and a wall (from x = 39, up
+// to y = 10). A trigger over its lane (x 30.4 to 39, below y = 4) notifies it through its observer: stopped at one
+// end, it slides to the other (flush with the wall on the right, with the pillar on the left).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Tilemaps;
@@ -20,12 +21,13 @@ namespace Start
             Stage.Block(ground, -30, -3, 60, -1);
             Stage.Block(walls, -30, 0, -10, 4);
             Stage.Block(ground, 4, 3, 6, 3);
+            Stage.Block(walls, 28, 0, 29, 2);
             Stage.Block(walls, 39, 0, 40, 9);
             GameObject platformObject = Wiring.Make("Platform", root.Find("Grid"), 0f, 0f, GameLayer.Platform);
             Stage.Block(platformObject.AddComponent<Tilemap>(), 10, 2, 13, 2);
 
             PlatformController platform = MovingPlatform(root);
-            Trigger notifier = Stage.Trigger<Trigger>(root, "MovingPlatformTrigger", 34.5f, 3.75f, 9f, 6.5f);
+            Trigger notifier = Stage.Trigger<Trigger>(root, "MovingPlatformTrigger", 34.7f, 2.25f, 8.6f, 3.5f);
             PlatformControllerObserver observer = Wiring.Make("MovingPlatformObserver", root).AddComponent<PlatformControllerObserver>();
             observer.platformController = platform;
             observer.Subscribe(notifier);
@@ -36,7 +38,7 @@ namespace Start
         }
 
         // Three wide and one high on the ground at x = 30; it waits 0.3 s after a notice, then moves at 3 a second
-        // to the next waypoint and stops there until the next notice.
+        // to the other waypoint and stops there until the next notice (one while it moves turns it back).
         private static PlatformController MovingPlatform(Transform root)
         {
             GameObject go = Wiring.Make("MovingPlatform", root, 31.5f, 0f, GameLayer.Ground);

@@ -183,5 +183,55 @@ namespace Game.Tests
             Assert.Equal(Dash, Player.CurrentStateType);
             Assert.Equal(0, Engine.ErrorCount);
         }
+
+        // Job 5: off the pillar onto the moving platform, the player enters the trigger over its lane, whose observer
+        // starts it: after its wait it slides six to the wall, carrying the player standing on it. Off it again and
+        // back into the trigger (a jump leaves it at the top), the player is caught between the returning platform
+        // and the pillar: crushed, it dies.
+        [Fact]
+        public void MovingPlatformCarriesThenCrushesThePlayer()
+        {
+            StartInStage();
+            PlatformController platform = Find<PlatformController>();
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            Assert.True(WaitFor(() => PlayerPosition.x > 25.5f, 600));
+            HoldFor("space", 20);
+            Assert.True(WaitFor(() => Grounded && PlayerPosition.y < 2f, 120));
+            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            Assert.True(WaitFor(() => Player.CurrentStateType == Idle, 60));
+            Assert.Equal(1f, PlayerPosition.y, 1);
+            float onPlatform = PlayerPosition.x - platform.transform.position.x;
+            Assert.True(WaitFor(() => platform.IsMoving, 60));
+            Assert.True(WaitFor(() => !platform.IsMoving, 180));
+            Assert.Equal(37.5f, platform.transform.position.x, 2);
+            Assert.Equal(onPlatform, PlayerPosition.x - platform.transform.position.x, 1);
+
+            Assert.True(Hold("leftArrow", () => Grounded && PlayerPosition.x < 34f, 120));
+            HoldFor("space", 30);
+            Assert.True(WaitFor(() => Player.Entity.IsDead, 300));
+            Assert.Equal(30.4f, PlayerPosition.x, 1);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // Passengers move by their own computed share of the platform's move: a player walking against the motion
+        // keeps its own pace (6 a second) instead of being carried back.
+        [Fact]
+        public void WalkingAgainstTheMovingPlatformKeepsItsOwnPace()
+        {
+            StartInStage();
+            PlatformController platform = Find<PlatformController>();
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            Assert.True(WaitFor(() => PlayerPosition.x > 25.5f, 600));
+            HoldFor("space", 20);
+            Assert.True(WaitFor(() => Grounded && PlayerPosition.y < 2f, 120));
+            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            Assert.True(WaitFor(() => platform.IsMoving && Player.CurrentStateType == Idle, 60));
+            GameWorld.Feed("<Keyboard>/leftArrow", "1");
+            GameWorld.Run(8);
+            float x = PlayerPosition.x;
+            GameWorld.Run(5);
+            Assert.Equal(-0.5f, PlayerPosition.x - x, 2);
+            Assert.Equal(1f, PlayerPosition.y, 1);
+        }
     }
 }
