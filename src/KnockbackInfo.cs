@@ -12,4 +12,12 @@ public class KnockbackInfo
     public float Power;
     public AnimationCurve Curve;
     public float Duration;
+
+    /// <summary>
+    /// A copy for one hit, so that setting its direction leaves the profile's entry as it is.
+    /// </summary>
+    public KnockbackInfo Copy()
+    {
+        return (KnockbackInfo)MemberwiseClone();
+    }
 }

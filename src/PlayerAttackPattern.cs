@@ -234,7 +234,7 @@ public class PlayerAttackPattern : PlayerPattern
         // Rumble plays once per swing if anything was hit, not once per target.
         if (attacked)
         {
-            stateMachine.inputController.PlayGamePadMotor(AttackInfo.GamePadHapticInfo.LowFrequency, AttackInfo.GamePadHapticInfo.HighFrequency, AttackInfo.GamePadHapticInfo.Duration);
+            stateMachine.inputController.PlayGamePadMotor(AttackInfo.GamePadHapticInfo);
         }
     }
 
@@ -243,14 +243,14 @@ public class PlayerAttackPattern : PlayerPattern
         // The angle is 0 when the enemy is to the right and 180 otherwise. Knockback follows the
         // player's facing instead.
         float enemyAngleZ = Mathf.Sign((entity.transform.position.x - stateMachine.transform.position.x)) == 1f ? 0f : 180f;
-        KnockbackInfo knockbackInfo = AttackInfo.AttackKnockBackInfo;
+        KnockbackInfo knockbackInfo = AttackInfo.AttackKnockBackInfo.Copy();
         knockbackInfo.DirectionX = stateMachine.GetFaceDirection();
         damageInfo.Amount = AttackInfo.Damage;
         damageInfo.Source = stateMachine.Entity;
         damageInfo.KnockbackInfo = knockbackInfo;
         damageInfo.Index = AttackIndex;
         damageInfo.Angle = enemyAngleZ;
-        damageInfo.AttackType = AttackType.CommonAttack;
+        damageInfo.AttackType = attackType;
     }
 
     public override void Exit(PlayerStateMachine stateMachine, PlayerState state)

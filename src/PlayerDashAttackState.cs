@@ -180,7 +180,7 @@ public class PlayerDashAttackState : PlayerState
             }
         }
         
-        StateMachine.inputController.PlayGamePadMotor(attackInfo.GamePadHapticInfo.LowFrequency, attackInfo.GamePadHapticInfo.HighFrequency, attackInfo.GamePadHapticInfo.Duration);
+        StateMachine.inputController.PlayGamePadMotor(attackInfo.GamePadHapticInfo);
     }
 
     private IEnumerator DashPost()

@@ -440,7 +440,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         var damageInfo = new DamageInfo()
         {
             Amount = _damageAmount,
-            Source = entity,
+            Source = Entity,
             AttackType = attackType,
             KnockbackInfo = knockBackInfo
         };
@@ -477,7 +477,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         var damageInfo = new DamageInfo()
         {
             Amount = _damageAmount,
-            Source = entity,
+            Source = Entity,
             AttackType = attackType,
             KnockbackInfo = knockBackInfo
         };

@@ -55,6 +55,7 @@ namespace Start.Assets
                 p.WindBuffBlinkDuration = 1f;
                 p.WindBuffSpeeds = new[] { 1f, 1.2f, 1.4f };
                 p.WindBuffDurations = new[] { 0f, 5f, 5f };
+                PlayerCombat.Fill(p);
                 return p;
             });
         }

@@ -30,6 +30,7 @@ namespace Start
             SceneRegistry.Register(Persistent, "Assets/Scenes/Programming/PersistableGameScene.unity", 1, PersistentScene.Build);
             Add(FirstPlay, "Assets/Scenes/Stage/SkyLand_01.unity", 2, new Rect(-22f, -10f, 63f, 40f), PlayScenes.First);
             Add(SecondPlay, "Assets/Scenes/Stage/SkyLand_02.unity", 3, new Rect(-22f, -10f, 83f, 40f), PlayScenes.Second);
+            Add(CombatStage.Name, "Assets/Scenes/Stage/SkyLand_04.unity", 5, new Rect(-22f, -10f, 103f, 40f), CombatStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }
