@@ -31,8 +31,8 @@ public class PlayerDashAttackState : PlayerState
         // 대시 타겟 위치
         dashTargetPos = StateMachine.DashAttack(targetCollision, attackInfo.AttackMovementInfo);
 
-        // The weak point is captured at entry; Attack indexes Damages and KnockbackInfos with it
-        // directly, not clamped.
+        // The weak point is captured at entry; weak points 1 to 3 take the tiers 0 to 2 of the
+        // arrays.
         weakPoint = TargetEnemy.EnemyWeakPointComponent.WeakPoint;
 
         // 대시 방향 
@@ -77,9 +77,8 @@ public class PlayerDashAttackState : PlayerState
         // 웨폰 이펙트
         StateMachine.CreateEffect("Eff_Player_Attack_3", dashAngle, false, false);
         
-        // The frame-stop index is weakPoint - 1 clamped to 0..3; weak point 0 and 1 both use entry
-        // 0.
-        int clampedWeakPoint = Mathf.Clamp(weakPoint - 1, 0, 3);
+        // The tier is weakPoint - 1 clamped to 0..2; weak point 0 and 1 both use entry 0.
+        int clampedWeakPoint = Mathf.Clamp(weakPoint - 1, 0, 2);
         int hitStop = attackInfo.FrameStop[clampedWeakPoint];
         
         StateMachine.StartFrameStop(hitStop, null);
@@ -121,8 +120,9 @@ public class PlayerDashAttackState : PlayerState
         if (TargetEnemy == null || TargetEnemy.IsDead)
             return;
         
-        float damage = attackInfo.Damages[weakPoint];
-        KnockbackInfo knockbackInfo = attackInfo.KnockbackInfos[weakPoint];
+        int tier = Mathf.Clamp(weakPoint - 1, 0, 2);
+        float damage = attackInfo.Damages[tier];
+        KnockbackInfo knockbackInfo = attackInfo.KnockbackInfos[tier].Copy();
         // Mathf.Sign returns 1 for zero, so an enemy at the same x is treated as being on the
         // right.
         float enemyAngleZ = Mathf.Sign(TargetEnemy.transform.position.x - StateMachine.transform.position.x);
@@ -166,7 +166,7 @@ public class PlayerDashAttackState : PlayerState
             }
             // Splash damage uses the target's current weak point, which may differ from the one
             // captured at entry.
-            damageInfo.Amount = attackInfo.Damages[TargetEnemy.WeakPoint];
+            damageInfo.Amount = attackInfo.Damages[Mathf.Clamp(TargetEnemy.WeakPoint - 1, 0, 2)];
             damageInfo.Index = TargetEnemy.WeakPoint;
             
             var entity = Singleton<GameManager>.Instance.GetEntity(collider.transform);

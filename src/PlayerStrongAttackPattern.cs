@@ -73,13 +73,12 @@ public class PlayerStrongAttackPattern : PlayerAttackPattern
         //WeakPoint가 0보다 높은 친구를 때림
         if(entity.EnemyWeakPointComponent != null && entity.EnemyWeakPointComponent.WeakPoint > 0)
         {
-            // WeakPoint indexes Damages and KnockbackInfos directly, so both arrays need at least
-            // WeakPoint+1 entries (e.g. WeakPoint 3 needs length 4).
+            // Weak points 1 to 3 take the tiers 0 to 2 of Damages and KnockbackInfos.
             int currentWeakPoint = entity.EnemyWeakPointComponent.WeakPoint;
             
             var weakPointInfo = stateMachine.combatProfile.WeakPointAttackInfo;
-            var damage = weakPointInfo.Damages[currentWeakPoint];
-            var currentKnockbackInfo = weakPointInfo.KnockbackInfos[currentWeakPoint];
+            var damage = weakPointInfo.Damages[currentWeakPoint - 1];
+            var currentKnockbackInfo = weakPointInfo.KnockbackInfos[currentWeakPoint - 1];
             // Saved before the knockback info is replaced on the next lines, then written back so
             // the horizontal direction survives the swap.
             var currentProjectileKnockbackInfo = damageInfo.KnockbackInfo.DirectionX; // 발사체가 기존에 있던 방향을 유지
@@ -87,7 +86,7 @@ public class PlayerStrongAttackPattern : PlayerAttackPattern
             //추가 대미지
             damageInfo.Amount += damage;
             //넉백 정보 설정 
-            damageInfo.KnockbackInfo = currentKnockbackInfo;
+            damageInfo.KnockbackInfo = currentKnockbackInfo.Copy();
             damageInfo.KnockbackInfo.DirectionX = currentProjectileKnockbackInfo;
             // The hit is re-tagged as a shuriken dash attack once weak-point damage applies.
             damageInfo.AttackType = AttackType.ShurikenDashAttack;

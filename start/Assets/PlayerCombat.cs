@@ -1,5 +1,6 @@
 // Stands in for the rest of the player's combat profile made in Unity's editor: a three-swing combo that
 // pushes back and gives stamina, the air and strong attacks, and the weak-point tiers of the dash attack.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Start.Assets
@@ -19,6 +20,32 @@ namespace Start.Assets
                     AttackKnockBackInfo = Knockback(0.3f), AddStamina = 5f
                 });
             }
+            // The air attack lifts the player and swings down to the feet; the strong attack deals 2 in a
+            // wider box from its third frame, pushes by 1 and waits a second before the next.
+            attacks.JumpAttackInfos[0] = new PlayerAttackInfo
+            {
+                AttackCheckInfo = new PlayerAttackCheckInfo
+                {
+                    AttackCheckStartFrame = 1, AttackCheckEndFrame = 3, AttackRange = new Vector2(2.5f, 3.6f), AttackOffset = new Vector2(1.25f, -0.9f)
+                },
+                AttackMovementInfo = new PlayerMovementInfo { Distance = 4f },
+                AttackKnockBackInfo = Knockback(0.3f)
+            };
+            attacks.StrongAttackInfos.Add(new PlayerAttackInfo
+            {
+                AttackCheckInfo = new PlayerAttackCheckInfo
+                {
+                    AttackCheckStartFrame = 2, AttackCheckEndFrame = 4, AttackRange = new Vector2(2.5f, 2f), AttackOffset = new Vector2(1.25f, 0f)
+                },
+                AttackMovementInfo = first.AttackMovementInfo, AttackKnockBackInfo = Knockback(1f), Damage = 2f, PostBuffer = 1f
+            });
+            attacks.ChromaticAberrationTime = new List<float> { 0.1f, 0.2f, 0.3f };
+            attacks.ChromaticAberrationIntensity = new List<float> { 0.3f, 0.6f, 1f };
+
+            // The weak-point tiers (one to three shuriken stacks): more damage, push and hit stop each.
+            PlayerWeakPointAttackInfo weak = p.WeakPointAttackInfo;
+            weak.Damages = new[] { 2f, 3f, 5f };
+            weak.KnockbackInfos = new[] { Knockback(0.5f), Knockback(1f), Knockback(1.5f) };
         }
 
         // A push of power units over a tenth of a second.

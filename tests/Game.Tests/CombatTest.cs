@@ -39,6 +39,14 @@ namespace Game.Tests
             GameWorld.Play(part, to - (part.Count > 0 ? part[part.Count - 1].Frame : 0));
         }
 
+        // The player's states as they are entered from now on.
+        protected static List<PlayerStateType> States()
+        {
+            List<PlayerStateType> states = new List<PlayerStateType>();
+            Game.EventBusManager.Subscribe<PlayerStateEvent>(e => states.Add(e.StateType));
+            return states;
+        }
+
         // The hits the entity takes, each copied as it comes (the attack patterns reuse one DamageInfo).
         protected static List<DamageInfo> Hits(InGameEntity entity)
         {

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Cinemachine;
+using Start;
 using Xunit;
 
 namespace Game.Tests
@@ -28,6 +29,34 @@ namespace Game.Tests
             Assert.True(Dummy.transform.position.x > x + 0.5f);
             Assert.True(Player.PlayerRunTimeData.Stamina > 50f + 15f + 10f * 100 / 60f - 1f);
             Assert.Equal(3, CinemachineImpulseManager.Instance.Generated.Count(e => e.Source.name == "Shake_Attack"));
+        }
+
+        // air_strong_attack.txt: the attack after a jump hits the dummy once; the one after the air jump gives no
+        // second air attack, and C does nothing while the strong attack is locked. Unlocked, C deals 2 as a
+        // StrongAttack, and again only once its second of cooldown is over.
+        [Fact]
+        public void AirAttackOncePerJumpAndStrongAttackOnceUnlocked()
+        {
+            Play("air_strong_attack", 295);
+            List<DamageInfo> hits = Hits(Dummy.Entity);
+            List<PlayerStateType> states = States();
+            Resume(460);
+            Assert.Equal(1, states.Count(s => s == PlayerStateType.JumpAttack));
+            Assert.Contains(PlayerStateType.AirJump, states);
+            Assert.DoesNotContain(PlayerStateType.StrongAttack, states);
+            Assert.Single(hits);
+
+            Player.PlayerRunTimeData.CanStrongAttack = true;
+            GameWorld.Press("<Keyboard>/c");
+            GameWorld.Run(40);
+            GameWorld.Press("<Keyboard>/c");
+            GameWorld.Run(20);
+            Assert.Equal(1, states.Count(s => s == PlayerStateType.StrongAttack));
+            Assert.Equal(2f, hits[1].Amount);
+            Assert.Equal(AttackType.StrongAttack, hits[1].AttackType);
+            GameWorld.Press("<Keyboard>/c");
+            GameWorld.Run(20);
+            Assert.Equal(2, states.Count(s => s == PlayerStateType.StrongAttack));
         }
     }
 }
