@@ -2040,7 +2040,8 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         if (ThrowingShurikens.Count > 0)
         {
-            for (int i = 0; i < ThrowingShurikens.Count; i++)
+            // From the last: each one leaves the list as it is destroyed.
+            for (int i = ThrowingShurikens.Count - 1; i >= 0; i--)
             {
                 ThrowingShurikens[i].TryDestroyShuriken(ShurikenObject.ShurikenDisappearType.FadeOut);
             }

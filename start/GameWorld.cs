@@ -34,6 +34,9 @@ namespace Start
             {
                 Layers.SetName(i, VelvaBex.LayerMask.GetLayer.Names[i]);
             }
+            // The project's layer collision matrix: thrown shurikens pass through the player and one another.
+            Physics2D.IgnoreLayerCollision(VelvaBex.LayerMask.GetLayer.Player, VelvaBex.LayerMask.GetLayer.ThrowShuriken);
+            Physics2D.IgnoreLayerCollision(VelvaBex.LayerMask.GetLayer.ThrowShuriken, VelvaBex.LayerMask.GetLayer.ThrowShuriken);
             FmodBank.Clear();
             SceneList.Register();
             Texts.Register();

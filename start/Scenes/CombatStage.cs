@@ -1,6 +1,10 @@
-// Stands in for SkyLand_04, a training stage made in Unity's editor for the player's combat: ground, the spawn
-// point at x = 0, a wall on the left, and a sword man posing as a training dummy (CCTV: it stands and takes
-// hits) at x = 1.8, with the weak-point range that its shuriken stacks open.
+// Stands in for SkyLand_04, a training stage made in Unity's editor for the player's combat. Ground from x = -20 to
+// 80, the spawn point at x = 0 with a zone that unlocks the throw just left of it (x = -2 to -1), and a sword man posing as a training dummy
+// (CCTV: it stands and takes hits) at x = 1.8, with the weak-point range that its shuriken stacks open. To the
+// left a zone where shurikens fly 6 farther (x = -5 to -3), then a low wall (x = -9 to -7, up to y = 5) for
+// shurikens to stick in; up to the right a hard wall (x = 6 to
+// 7, y = 3 to 8) that they bounce off.
+using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
 using Start.Assets;
@@ -21,9 +25,31 @@ namespace Start
             Transform root = sequence.transform;
             Stage.Block(ground, -20, -3, 80, -1);
             Stage.Block(ground, -22, -3, -21, 12);
+            Stage.Block(root.Find("Grid/Wall").GetComponent<Tilemap>(), -9, 0, -8, 4);
+            GameObject hardWall = Wiring.Make("HardWall", root, 6.5f, 5.5f, GameLayer.HardWall);
+            hardWall.AddComponent<BoxCollider2D>().size = new Vector2(1f, 5f);
+
+            Trigger unlock = Stage.Trigger<Trigger>(root, "UnlockThrow", -1.5f, 1f, 1f, 4f);
+            unlock.enterEvent = new UnityEngine.Events.UnityEvent();
+            unlock.enterEvent.AddListener(Unlock(unlock.gameObject, "CanThrowShuriken").ExecuteAction);
+
+            ShurikenDistanceTrigger farThrow = Stage.Trigger<ShurikenDistanceTrigger>(root, "FarThrow", -4f, 1f, 2f, 4f);
+            Wiring.Set(farThrow, "additiveDistance", 6f);
 
             EnemySwordMan dummy = Dummy(root, DummyId, 1.8f, 20f);
-            Wiring.Set(sequence, "enemyStateMachines", new System.Collections.Generic.List<EnemyInGameEntity> { dummy.Entity });
+            Wiring.Set(sequence, "triggers", new List<Trigger> { unlock, farThrow });
+            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { dummy.Entity });
+        }
+
+        // An action that sets one of the player's skill flags (PlayerDataInject), run when asked.
+        private static ActionAssetRunner Unlock(GameObject go, string flag)
+        {
+            ActionAssetRunner runner = go.AddComponent<ActionAssetRunner>();
+            Wiring.Set(runner, "actionAsset", new ActionAsset
+            {
+                Type = ActionType.PlayerDataInject, JsonArgs = "{\"DataKey\":\"" + flag + "\",\"DataValue\":\"true\"}"
+            });
+            return runner;
         }
 
         // A sword man that never fights back, with the given health, and its weak-point range: a trigger on the

@@ -141,12 +141,14 @@ namespace Start
             {
                 GameObject go = new GameObject("Shuriken");
                 go.layer = GameLayer.ThrowShuriken;
-                go.AddComponent<CircleCollider2D>().radius = 0.2f;
+                CircleCollider2D circle = go.AddComponent<CircleCollider2D>();
+                circle.radius = 0.2f;
                 Rigidbody2D body = go.AddComponent<Rigidbody2D>();
                 body.gravityScale = 0f;
                 SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
                 sprite.sprite = Profiles.Blank();
                 ShurikenObject shuriken = go.AddComponent<ShurikenObject>();
+                shuriken.coll = circle;
                 Wiring.Set(shuriken, "MoveSpeed", 30f);
                 Wiring.Set(shuriken, "ThrowRange", 12f);
                 Wiring.Set(shuriken, "fadeOutDuration", 0.3f);

@@ -27,6 +27,10 @@ namespace UnityEngine
         public static bool queriesStartInColliders = true;
         public static SimulationMode2D simulationMode = SimulationMode2D.FixedUpdate;
 
+        // The layer collision matrix: the pairs of layers whose colliders neither collide nor trigger each other
+        // (queries still see them).
+        private static readonly HashSet<(int, int)> ignoredLayerPairs = new HashSet<(int, int)>();
+
         [LoopHook(LoopPhase.Reset)]
         private static void ResetSettings()
         {
@@ -34,6 +38,25 @@ namespace UnityEngine
             queriesHitTriggers = true;
             queriesStartInColliders = true;
             simulationMode = SimulationMode2D.FixedUpdate;
+            ignoredLayerPairs.Clear();
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            (int, int) pair = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
+            if (ignore)
+            {
+                ignoredLayerPairs.Add(pair);
+            }
+            else
+            {
+                ignoredLayerPairs.Remove(pair);
+            }
+        }
+
+        internal static bool IgnoresLayers(int layer1, int layer2)
+        {
+            return ignoredLayerPairs.Contains(layer1 < layer2 ? (layer1, layer2) : (layer2, layer1));
         }
 
         // ---- Casts ----

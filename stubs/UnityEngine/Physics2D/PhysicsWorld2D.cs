@@ -322,7 +322,7 @@ namespace UnityEngine.StandIn
                 {
                     foreach (Collider2D b in stepColliders)
                     {
-                        if (b == a || b.isTrigger || bodyOf[b] == body) continue;
+                        if (b == a || b.isTrigger || bodyOf[b] == body || Physics2D.IgnoresLayers(a.gameObject.layer, b.gameObject.layer)) continue;
                         float sep = float.PositiveInfinity;
                         Vector2 n = Vector2.up;
                         foreach (Piece2D pa in a.Pieces)
@@ -394,6 +394,7 @@ namespace UnityEngine.StandIn
                     Rigidbody2D bodyB = bodyOf[b];
                     if (bodyB == bodyA) continue;
                     if (bodyB != null && b.GetInstanceID() < a.GetInstanceID()) continue;
+                    if (Physics2D.IgnoresLayers(a.gameObject.layer, b.gameObject.layer)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     RigidbodyType2D typeB = bodyB != null ? bodyB.bodyType : RigidbodyType2D.Static;
                     if (trigger ? bodyA.bodyType == RigidbodyType2D.Static && typeB == RigidbodyType2D.Static

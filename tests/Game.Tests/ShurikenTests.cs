@@ -1,0 +1,54 @@
+// Issue 9, jobs 3 to 6 and 10: the shuriken throw, the shuriken dash, the weak point and dash attack, the
+// multi-throw and the shuriken balloon, in the combat stage.
+using System.Collections.Generic;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShurikenTests : CombatTest
+    {
+        private static List<ShurikenObject> Thrown => Player.ThrowingShurikens;
+
+        // shuriken_throw.txt: locked until the player steps into the unlock zone; then the shurikens stick in the
+        // dummy (a weak point on it) and in the wall, the one at the hard wall is gone at once, the one into the
+        // open once past 12 (its last distance seen within a step of it), and X clears the stuck two. In the far-throw zone the range is 18; the gamepad's right
+        // stick aims and its left trigger throws.
+        [Fact]
+        public void ShurikensStickBounceAndGoPastTheirRange()
+        {
+            Play("shuriken_throw", 285);
+            GameWorld.Press("<Mouse>/rightButton");
+            Assert.Empty(Thrown);
+            Resume(340);
+            Assert.True(Player.PlayerRunTimeData.CanThrowShuriken);
+            Assert.Same(Dummy.Entity, Assert.Single(Thrown).StuckInGameEntity);
+            Assert.Equal(1, Dummy.Entity.WeakPoint);
+            Resume(385);
+            ShurikenObject inWall = Thrown[1];
+            Assert.True(inWall.IsHit);
+            Assert.Equal("Wall", inWall.transform.parent.name);
+            Resume(395);
+            ShurikenObject bounced = Thrown[2];
+            Resume(415);
+            Assert.True(bounced == null);
+            Resume(425);
+            ShurikenObject far = Thrown[2];
+            float distance = 0f;
+            Assert.True(GameWorld.RunUntil(() => { if (far != null) distance = far.CurrentDistance; return far == null; }, 60));
+            Assert.InRange(distance, 11.3f, 12f);
+            List<ShurikenObject> stuck = new List<ShurikenObject>(Thrown);
+            Resume(560);
+            Assert.Empty(Thrown);
+            Assert.All(stuck, s => Assert.True(s == null));
+
+            Resume(595);
+            far = Assert.Single(Thrown);
+            Assert.True(GameWorld.RunUntil(() => { if (far != null) distance = far.CurrentDistance; return far == null; }, 90));
+            Assert.InRange(distance, 17.3f, 18f);
+            Resume(730);
+            Assert.Same(Dummy.Entity, Assert.Single(Thrown).StuckInGameEntity);
+        }
+    }
+}
