@@ -34,6 +34,7 @@ namespace Start
             Add(SecondPlay, "Assets/Scenes/Stage/SkyLand_02.unity", 3, new Rect(-22f, -10f, 83f, 40f), PlayScenes.Second);
             Add(SceneryPlay, "Assets/Scenes/Stage/SkyLand_10.unity", 11, new Rect(-22f, -10f, 123f, 40f), SceneryStage.Build);
             Add(MovementPlay, "Assets/Scenes/Stage/SkyLand_03.unity", 4, new Rect(-31f, -10f, 92f, 40f), MovementStage.Build);
+            Add(CombatStage.Name, "Assets/Scenes/Stage/SkyLand_04.unity", 5, new Rect(-22f, -10f, 103f, 40f), CombatStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }
