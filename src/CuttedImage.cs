@@ -59,9 +59,8 @@ public class CuttedImage : MonoBehaviour
 
             transform.position = position;
 
-            // Random.Range with the ints -1 and 1 returns only -1 or 0, so the spin step is either
-            // backwards or none.
-            transform.eulerAngles += new Vector3(0, 0, RoatationSpeed * Random.Range(-1, 1));
+            // A random spin step of up to RoatationSpeed either way.
+            transform.eulerAngles += new Vector3(0, 0, RoatationSpeed * Random.Range(-1f, 1f));
 
             yield return null;
         }

@@ -58,8 +58,8 @@ public class EnemyHpCore : MonoBehaviour
 
             transform.position = position;
 
-            // With the int overload, the rotation step is -1 or 0 times RoatationSpeed.
-            transform.eulerAngles += new Vector3(0, 0, RoatationSpeed * Random.Range(-1, 1));
+            // A random rotation step of up to RoatationSpeed either way.
+            transform.eulerAngles += new Vector3(0, 0, RoatationSpeed * Random.Range(-1f, 1f));
 
             yield return null;
         }

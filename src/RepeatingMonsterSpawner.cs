@@ -26,7 +26,7 @@ public class RepeatingMonsterSpawner : MonoBehaviour
 
     private enum EnemyType
     {
-        BombMan, BowMan, SwordMan, GunMan, SpikeMan
+        BombMan, BowMan, SwordMan, GunMan, SpikeMan, RifleMan
     }
 
     private void Start()
@@ -146,7 +146,8 @@ public class RepeatingMonsterSpawner : MonoBehaviour
 			Enemy.EnemyBombMan _ => EnemyType.BombMan,
 			Enemy.EnemySpikeMan _ => EnemyType.SpikeMan,
 			Enemy.EnemyGunMan _ => EnemyType.GunMan,
-			Enemy.EnemySwordMan _ => EnemyType.SwordMan
+			Enemy.EnemySwordMan _ => EnemyType.SwordMan,
+			Enemy.EnemyRifleMan _ => EnemyType.RifleMan
 		};
 	}
 }

@@ -41,6 +41,8 @@ namespace Enemy
             Dic_States[EnemyStateType.Chase].Pattern.EnterEvent += OnChaseEnter;
             Dic_States[EnemyStateType.Chase].Pattern.LogicEvent += OnChaseLogic;
             Dic_States[EnemyStateType.AttackConfirm].Pattern.EnterEvent += OnAttackConfirmEnter;
+            Dic_States[EnemyStateType.AttackConfirm].Pattern.LogicEvent += OnAttackConfirmLogic;
+            Dic_States[EnemyStateType.AttackConfirm].Pattern.ExitEvent += OnAttackConfirmExit;
             Dic_States[EnemyStateType.Attack].Pattern.EnterEvent += OnAttackEnter;
             Dic_States[EnemyStateType.Check].Pattern.LogicEvent += OnCheckLogic;
             if (Dic_States[EnemyStateType.Check].Pattern is EnemyPatrolPattern enemyPatrolPattern)
@@ -172,14 +174,15 @@ namespace Enemy
             Entity.BuffComponent.ResetBuff();
             CreateEffect("Eff_Enemy_BamBoom_Explosion");
             // Angle 0 keeps the box axis-aligned. AttackRange is its size.
-            if (Physics2D.OverlapBoxNonAlloc(
+            int hitCount = Physics2D.OverlapBoxNonAlloc(
                     Collision2D.GetCenter(),
                     AttackInfo.AttackCheckInfo.AttackRange,
                     0,
                     hitColliderBuffers,
                     GetLayerMasks.Player | GetLayerMasks.InteractiveWall
-                ) > 0)
-                foreach (var hitCollider in hitColliderBuffers)
+                );
+            if (hitCount > 0)
+                foreach (var hitCollider in hitColliderBuffers[..hitCount])
                 {
                     // Slots the query did not fill stay null.
                     if (hitCollider == null)

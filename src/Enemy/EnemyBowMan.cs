@@ -181,9 +181,9 @@ namespace Enemy
                         if (!hit)
                         {
                             Singleton<FmodSfxPool>.Instance.PlaySound("Alarm", transform, Singleton<FmodSfxPool>.Instance.SoundProfile.BowMan);
-                            // The coroutine waits for each alarmed ally in turn, so several allies
-                            // delay the attack choice.
+                            // One alarm alerts every ally in sight, so it is raised once.
                             yield return alarmPattern.CheckPattern(this, enemyState);
+                            break;
                         }
                     }
                 }

@@ -144,7 +144,7 @@ namespace Enemy
             {
                 float weight = UnityEngine.Random.Range(0, 100);
                 if (IsCanRunAway && weight < Profile.RunAwayWeight &&
-                    (UnityEngine.Object)Target == (UnityEngine.Object)Singleton<GameManager>.Instance.PlayerStateMachine)
+                    (UnityEngine.Object)Target == (UnityEngine.Object)Singleton<GameManager>.Instance.PlayerStateMachine.Entity)
                 {
                     LateChangeState(EnemyStateType.RunAway);
                     yield break;

@@ -27,6 +27,10 @@ namespace Enemy
             
             Dic_States[EnemyStateType.BackStep].Pattern.EnterEvent += OnBackStepEnter;
             Dic_States[EnemyStateType.BackStep].Pattern.ExitEvent += OnBackStepExit;
+
+            Dic_States[EnemyStateType.Chase].Pattern.EnterEvent += OnChaseEnter;
+            Dic_States[EnemyStateType.Chase].Pattern.LogicEvent += OnChaseLogic;
+            Dic_States[EnemyStateType.Check].Pattern.LogicEvent += OnCheckLogic;
         }
 
         protected override void OnWeakPointChanged(WeakPointInfo weakPointInfo)
@@ -118,6 +122,8 @@ namespace Enemy
         
         private IEnumerator OnAttackReadyEnter(EnemyState enemyState)
         {
+            if (CheckBackStep()) yield break;
+
             var success = Singleton<FmodSfxPool>.Instance.SoundProfile.SpikeMan.TryGetValue("Attack", out EventReference sound);
             Singleton<FmodSfxPool>.Instance.Borrow(sound, transform, true).start();
             var success2 = Singleton<FmodSfxPool>.Instance.SoundProfile.SpikeMan.TryGetValue("AttackVoice", out EventReference sound2);

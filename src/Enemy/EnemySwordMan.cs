@@ -38,6 +38,8 @@ namespace Enemy
                 Dic_States[EnemyStateType.Check].Pattern.LogicEvent += OnCheckLogic;
                 Dic_States[EnemyStateType.Chase].Pattern.EnterEvent += OnChaseEnter;
                 Dic_States[EnemyStateType.Chase].Pattern.LogicEvent += OnChaseLogic;
+                Dic_States[EnemyStateType.BackStep].Pattern.EnterEvent += OnBackStepEnter;
+                Dic_States[EnemyStateType.AttackPost].Pattern.LogicEvent += OnAttackPostLogicUpdate;
             }
 
 
@@ -320,8 +322,15 @@ namespace Enemy
 
                 Singleton<FmodSfxPool>.Instance.PlaySound("DeadVoice", transform, Singleton<FmodSfxPool>.Instance.SoundProfile.SwordMan, false);
 
-                // The object is turned off last, after the animation parameter, effect and voice
-                // have been started.
+                // The object is turned off last, once the death animation chosen by Index has
+                // played.
+                ChangeAnimation(VelvaBex.Enemy.Animation.GetAnimationParameter.Dead);
+                StartCoroutine(DeactivateAfterDeath());
+            }
+
+            private IEnumerator DeactivateAfterDeath()
+            {
+                yield return new WaitUntil(CheckAnimationEnd);
                 gameObject.SetActive(false);
             }
 

@@ -23,12 +23,12 @@ namespace Start.Assets
             ("CombatIdleIntro", 0.3f, false), ("GetReward", 1f, false), ("MoveX", 0.6f, true)
         };
 
-        // The common sword man: the states its patterns fire (idle, chase, the attack steps, back step, hit).
+        // The common sword man: the states its patterns fire (idle, chase, the attack steps, back step, hit, death).
         private static readonly (string, float, bool)[] SwordManStates =
         {
             ("Idle", 1f, true), ("RunReady", 0.2f, false), ("Chase", 0.6f, true), ("AttackReady", 0.4f, false),
             ("AttackConfirm", 0.2f, false), ("Attack", 0.5f, false), ("AttackPost", 0.3f, false), ("BackStep", 0.4f, false),
-            ("Hit", 0.3f, false)
+            ("Hit", 0.3f, false), ("Dead", 0.5f, false)
         };
 
         public static RuntimeAnimatorController Player()
@@ -41,7 +41,7 @@ namespace Start.Assets
             return Build("SwordMan", SwordManStates);
         }
 
-        private static RuntimeAnimatorController Build(string name, (string, float, bool)[] states)
+        internal static RuntimeAnimatorController Build(string name, (string, float, bool)[] states)
         {
             RuntimeAnimatorController controller = new RuntimeAnimatorController();
             controller.name = name;

@@ -62,11 +62,12 @@ namespace Start.Assets
                 Fill(profile.Object, "Object", ObjectSounds);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
+                EnemyAssets.Sounds(profile);
                 return profile;
             });
         }
 
-        private static void Fill(SerializableDictionary<string, EventReference> table, string folder, string[] names)
+        internal static void Fill(SerializableDictionary<string, EventReference> table, string folder, string[] names)
         {
             foreach (string name in names)
             {

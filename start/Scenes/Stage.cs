@@ -38,7 +38,8 @@ namespace Start
             return sequence;
         }
 
-        // A block of solid tiles from cell (x0, y0) to (x1, y1) inclusive, with a box collider over it on the tile map itself.
+        // A block of solid tiles from cell (x0, y0) to (x1, y1) inclusive, with a box collider over it on the tile map itself;
+        // the cells just above its top row are the walkable nodes of the scene's TileMapPathData.
         public static void Block(Tilemap map, int x0, int y0, int x1, int y1)
         {
             Tile tile = ScriptableObject.CreateInstance<Tile>();
@@ -49,7 +50,7 @@ namespace Start
                 {
                     map.SetTile(new Vector3Int(x, y, 0), tile);
                 }
-                data.GroundTileMapArea[new Vector3Int(x, y1, 0)] = map.gameObject.layer == GameLayer.Wall ? TileMapType.Wall : TileMapType.Ground;
+                data.GroundTileMapArea[new Vector3Int(x, y1 + 1, 0)] = map.gameObject.layer == GameLayer.Wall ? TileMapType.Wall : TileMapType.Ground;
             }
             data.MinXPos = Mathf.Min(data.MinXPos, x0);
             data.MaxXPos = Mathf.Max(data.MaxXPos, x1);

@@ -37,7 +37,7 @@ namespace Enemy.State
             stateMachine.CurveMovement(movementInfo.Curve, movementInfo.Distance, movementInfo.Time);
 
             // Waits for the animation, then for the curve movement, so Idle never begins mid-step.
-            yield return stateMachine.CheckAnimationEnd();
+            yield return state.CheckAnimationEnd();
             while (stateMachine.IsCurveMovement)
                 yield return MyWaitForUpdate.Get();
             stateMachine.LateChangeState(EnemyStateType.Idle);

@@ -52,7 +52,10 @@ namespace Enemy.State
                 isFirstEnter = false;
                 stateMachine.ChangeAnimation(VelvaBex.Enemy.Animation.GetAnimationParameter.Alarm);
                 yield return state.CheckAnimationEnd();
-                stateMachine.LateChangeState(EnemyStateType.Idle);
+                // Only the Alarm state itself goes back to Idle; an enemy that raises the alarm
+                // from another state (the bow man's wind-up) carries on with it.
+                if (state is AlarmState)
+                    stateMachine.LateChangeState(EnemyStateType.Idle);
             }
         }
     }

@@ -52,7 +52,8 @@ namespace Enemy.State
                                 }
                                 else
                                 {
-                                    var knockbackInfo = stateMachine.Profile.AttackInfoList[stateMachine.AttackIndex].AttackCheckInfo.KnockBackMovementInfo;
+                                    var knockback = stateMachine.Profile.AttackInfoList[stateMachine.AttackIndex].AttackCheckInfo.KnockBackMovementInfo;
+                                    var knockbackInfo = new KnockbackInfo { Power = knockback.Power, Curve = knockback.Curve, Duration = knockback.Duration };
                                     knockbackInfo.DirectionX = stateMachine.Collision2D.CollisionInfo.faceDir;
                                     GameManager.Instance.PlayerStateMachine.Entity.RequestDamage(new DamageInfo()
                                     {

@@ -13,7 +13,6 @@ namespace Enemy.State
             // Movement is zeroed before base Enter.
             StateMachine.SetMoveX(0);
             base.Enter();
-            StateMachine.Runner.StartCoroutine(CurrentUpdate);
         }
         
         public override IEnumerator Update()

@@ -26,7 +26,6 @@ namespace Enemy.State
             // Speed is set to 0 again every frame in the loop so the freeze holds for the whole
             // hit time.
             StateMachine.Animator.speed = 0f;
-            StateMachine.Runner.StartCoroutine(CurrentUpdate);
 
             Singleton<FmodSfxPool>.Instance.ReturnStoppableSound(StateMachine.transform, STOP_MODE.IMMEDIATE);
         }

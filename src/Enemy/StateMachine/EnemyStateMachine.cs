@@ -168,9 +168,9 @@ namespace Enemy.StateMachine
 
         private void LateUpdate()
         {
-            // While paused, deltaTime can be zero, and the inverse-delta velocity conversion below
-            // would divide by it.
-            if (Time.timeScale <= 0)
+            // While paused or time-stopped, the step is zero, and the inverse velocity conversion
+            // below would divide by it.
+            if (Time.timeScale <= 0 || MovementSpeed * TimeScale <= 0)
                 return;
             if (!IsCurveMovement)
             {
@@ -178,7 +178,7 @@ namespace Enemy.StateMachine
                 // Collision2D.Move takes a displacement and returns the displacement it actually
                 // applied. Multiplying by the inverse of the same factor turns it back into
                 // velocity, so blocked motion (landing, walls) zeroes those axes.
-                velocity = Collision2D.Move(velocity * Time.deltaTime * MovementSpeed * TimeScale) * (1f/Time.deltaTime * MovementSpeed * TimeScale);
+                velocity = Collision2D.Move(velocity * Time.deltaTime * MovementSpeed * TimeScale) * (1f / (Time.deltaTime * MovementSpeed * TimeScale));
                 CheckFlip();
             }
             else
