@@ -17,6 +17,7 @@ namespace Start
         public const string SecondPlay = "SkyLand_02";
         public const string SceneryPlay = "SkyLand_10";
         public const string MovementPlay = "SkyLand_03";
+        public const string EnemyPlay = "SkyLand_05";
 
         // The stage that a new game opens (GameSettingManager.FirstGameScene in the inspector): SkyLand_01 unless the
         // start is told another.
@@ -35,6 +36,7 @@ namespace Start
             Add(SceneryPlay, "Assets/Scenes/Stage/SkyLand_10.unity", 11, new Rect(-22f, -10f, 123f, 40f), SceneryStage.Build);
             Add(MovementPlay, "Assets/Scenes/Stage/SkyLand_03.unity", 4, new Rect(-31f, -10f, 92f, 40f), MovementStage.Build);
             Add(CombatStage.Name, "Assets/Scenes/Stage/SkyLand_04.unity", 5, new Rect(-22f, -10f, 103f, 40f), CombatStage.Build);
+            Add(EnemyPlay, "Assets/Scenes/Stage/SkyLand_05.unity", 6, new Rect(-232f, -10f, 464f, 40f), EnemyStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }
