@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UIElements;
 
 public class BehaviourTreeRunner : MonoBehaviour
 {
@@ -6,13 +7,24 @@ public class BehaviourTreeRunner : MonoBehaviour
     public Blackboard blackboard;
 
     /// <summary>
+    /// The debug document whose BTLogView shows what the running tree's nodes log; none in play.
+    /// </summary>
+    [SerializeField] private UIDocument logDocument;
+
+    /// <summary>
     /// Order matters: the tree is reset first, then bound, then the root is set running before the
     /// update coroutine starts.
     /// </summary>
     private void Start()
     {
+        tree = tree.Clone();
         tree.ResetAll();
         tree.Bind(blackboard);
+        BTLogView logView = logDocument != null ? logDocument.rootVisualElement.Q<BTLogView>() : null;
+        if (logView != null)
+        {
+            tree.Traverse(tree.rootNodeNode, node => node.OnLogPosted += logView.UpdateSelection);
+        }
         tree.rootNodeNode.State = NodeBT.BTNodeState.Running;
         // The runner is registered with the game's coroutine manager before any coroutine is
         // started on it.

@@ -26,12 +26,9 @@ public abstract class Blackboard : BossInGameEntity
 
     protected float elapsedTime;
 
-    /// <summary>
-    /// BeforeNode is read from the Blackboard property, not from this instance's CurrentNode.
-    /// </summary>
     public virtual void OnPatternStart(NodeBT node)
     {
-        BeforeNode = Blackboard.CurrentNode;
+        BeforeNode = CurrentNode;
         CurrentNode = node;
     }
 

@@ -8,20 +8,22 @@ public abstract class BranchNode : NodeBT
     public SerializableDictionary<string, NodeBT> branches = new SerializableDictionary<string, NodeBT>();
 
     /// <summary>
-    /// The copy is cleared of branch links on purpose; whoever clones the tree has to connect the
-    /// cloned children again.
+    /// The copy holds clones of every branch, so running it leaves this node's branches as they are.
     /// </summary>
     public override NodeBT Clone()
     {
         BranchNode branchNode = Instantiate(this);
         branchNode.branches.Clear();
-        branchNode.defaultBranch = null;
+        foreach (var branch in branches)
+        {
+            branchNode.branches.Add(branch.Key, branch.Value.Clone());
+        }
+        branchNode.defaultBranch = defaultBranch?.Clone();
         return branchNode;
     }
 
     /// <summary>
-    /// Stops every branch, including the default branch, but does not run this node's own base
-    /// Stop.
+    /// Stops every branch, including the default branch, then this node.
     /// </summary>
     public override void Stop()
     {
@@ -30,5 +32,6 @@ public abstract class BranchNode : NodeBT
             branch.Stop();
         }
         defaultBranch?.Stop();
+        base.Stop();
     }
 }

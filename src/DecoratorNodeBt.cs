@@ -6,12 +6,12 @@ public abstract class DecoratorNodeBt : NodeBT
     public NodeBT child;
 
     /// <summary>
-    /// The clone's child is cleared; the caller has to attach a cloned child.
+    /// The clone holds a clone of the child.
     /// </summary>
     public override NodeBT Clone()
     {
         DecoratorNodeBt node = Instantiate(this);
-        node.child = null;
+        node.child = child.Clone();
         return node;
     }
 

@@ -61,9 +61,8 @@ public class EliteAirShootState : BossStateNode
         this.boss.Gravity = 0f;
         this.boss.IsPairing = false;
 
-        // With one entry this divides by zero and stepAngle becomes infinite; the field is not
-        // read in the shown code.
-        var totalAttacks = Mathf.Max(1, AttackInfo.AttackFrameList.Count);
+        // At least two shots are counted, so one entry does not divide by zero.
+        var totalAttacks = Mathf.Max(2, AttackInfo.AttackFrameList.Count);
         stepAngle = RangeAngle / (totalAttacks - 1);
         RotationGFX(false);
     }
@@ -170,9 +169,8 @@ public class EliteAirShootState : BossStateNode
 
                         float initialAngle = Mathf.Atan2(currentDirection.y, currentDirection.x) * Mathf.Rad2Deg;
 
-                        // Timing uses the unreversed entry, so in a flipped run the frame and the
-                        // shot data come from different entries.
-                        yield return CheckAttackFrame(this.attackInfo.AttackFrameList[this.currentAttackIndex - 1].AttackFrame);
+                        // Timing comes from the same entry as the shot data.
+                        yield return CheckAttackFrame(attackInfo.AttackFrame);
 
                         Projectile projectile = Singleton<GameManager>.Instance.ObjectPoolingManager.ProjectilePoolingManager.Pop(this.attackInfo
                             .ProjectileName);
@@ -196,9 +194,8 @@ public class EliteAirShootState : BossStateNode
                     yield return CheckAttackFrame(this.attackInfo.AttackFrameList[0].AttackFrame);
                     this.boss.Flip(this.FlipShootDirection);
                     Singleton<FmodSfxPool>.Instance.PlaySound("HoleShotVoice", this.boss.transform, Singleton<FmodSfxPool>.Instance.SoundProfile.EliteBoss);
-                    // The loop stops before the last entry: with 3 entries only entries 0 and 1
-                    // are fired, and all shots go out on the same frame.
-                    while (this.currentAttackIndex < this.attackInfo.AttackFrameList.Count)
+                    // Every entry is fired, all on the same frame.
+                    while (this.currentAttackIndex <= this.attackInfo.AttackFrameList.Count)
                     {
                         var attackInfo = this.attackInfo.AttackFrameList[this.currentAttackIndex - 1];
                         float flipMultiplier = this.FlipShootDirection ? -1f : 1f;

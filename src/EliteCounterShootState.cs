@@ -39,6 +39,7 @@ public class EliteCounterShootState : BossStateNode
         if (this.visitedTeleportInfos.Count >= this.TeleportPoints.Count) this.visitedTeleportInfos.Clear();
 
         var maxDistance = 0f;
+        this.currentTeleportInfo = null;
 
         this.RotationGFX(false);
         this.boss.Gravity = 0f;

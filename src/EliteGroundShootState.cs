@@ -206,8 +206,8 @@ public class EliteGroundShootState : BossStateNode
                     }
 
                     yield return this.CheckAnimationEnd();
-                    // The index is still 0 here, so the post delay comes from the first entry.
-                    yield return new MyWaitForSeconds(this.attackInfo.PostDelay);
+                    // The longest post delay of the entries fired together.
+                    yield return new MyWaitForSeconds(this.attackInfos.Max(info => info.PostDelay));
 
                     // The index is set to the end so later code sees every attack as done.
                     this.currentAttackIndex = this.attackInfos.Count;

@@ -72,14 +72,13 @@ public class EliteJumpShootState : BossStateNode
         boss.OnTeleport(StartPosition);
 
         var velocity = EndPosition - StartPosition;
-        var height = JumpHeight;
+        // The peak is at least as high as the landing point.
+        var height = Mathf.Max(JumpHeight, velocity.y);
         var gravity = GravityScale * 9.81f;
 
         // The time to fall from the peak follows height = g * t * t / 2; for height 2 and gravity
         // 9.81, downTime is about 0.64 s.
         var downTime = Mathf.Sqrt(2 * height / gravity);
-        // This needs EndPosition.y - StartPosition.y below JumpHeight, otherwise the root is
-        // negative and gives NaN.
         var upTime = Mathf.Sqrt(2 * (velocity.y - height) / -gravity);
 
         var firstVelocity = Vector2.up * Mathf.Sqrt(2 * gravity * height);
@@ -101,6 +100,7 @@ public class EliteJumpShootState : BossStateNode
 
     protected override void OnSuccess()
     {
+        boss.Gravity = boss.Profile.Gravity;
         Blackboard.OnPatternSuccess();
     }
 

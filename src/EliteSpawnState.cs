@@ -27,7 +27,10 @@ public class EliteSpawnState : BossStateNode
     {
         boss.ChangeAnimation(GetAnimationParameter.Idle);
         yield return CheckAnimationEnd();
-        Instantiate(monsterSpawner).StartSpawn();
+        SpawnManager spawner = Instantiate(monsterSpawner);
+        // The copy's Start runs first, so it does not hide the wave that StartSpawn shows.
+        yield return MyWaitForUpdate.Get();
+        spawner.StartSpawn();
         Success();
     }
 }

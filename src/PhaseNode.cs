@@ -46,9 +46,8 @@ public class PhaseNode : CompositeNodeBt
                 break;
             }
 
-            // The index counts from 0 and Phase from 1, so this check is true as soon as the child
-            // finishes its first update and still runs, and the loop ends.
-            if (currentBranchIndex != Blackboard.Phase)
+            // The loop ends once the phase calls for another child.
+            if (currentBranchIndex != Mathf.Min(Blackboard.Phase, children.Count) - 1)
             {
                 break;
             }

@@ -39,8 +39,6 @@ public class RootNode : NodeBT
     public override NodeBT Clone()
     {
         RootNode node = Instantiate(this);
-        // This is the only clone override shown that clones its child; the other container nodes
-        // clear their links instead.
         node.child = child.Clone();
         return node;
     }

@@ -41,7 +41,7 @@ namespace Start.Assets
             return Build("SwordMan", SwordManStates);
         }
 
-        private static RuntimeAnimatorController Build(string name, (string, float, bool)[] states)
+        internal static RuntimeAnimatorController Build(string name, (string, float, bool)[] states)
         {
             RuntimeAnimatorController controller = new RuntimeAnimatorController();
             controller.name = name;

@@ -46,6 +46,7 @@ namespace Start.Assets
                 AddressableRegistry.Register("OilProfile", ScriptableObject.CreateInstance<OilProfile>());
                 ProjectileProfile projectiles = ScriptableObject.CreateInstance<ProjectileProfile>();
                 projectiles.Dic_Projecttile = new SerializableDictionary<string, Projectile>();
+                projectiles.Dic_Projecttile["Bullet"] = BossAssets.Bullet();
                 AddressableRegistry.Register("ProjectileProfile", projectiles);
                 SimpleRigidbody2DSpawnerProfile spawners = ScriptableObject.CreateInstance<SimpleRigidbody2DSpawnerProfile>();
                 spawners.Dic_Spawner = new SerializableDictionary<string, SimpleRigidbody2DSpawner>();

@@ -62,6 +62,7 @@ namespace Start.Assets
                 Fill(profile.Object, "Object", ObjectSounds);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
+                BossAssets.FillSounds(profile.EliteBoss);
                 return profile;
             });
         }

@@ -51,8 +51,10 @@ namespace Start
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
+            Wiring.Set(dialogueUI, "dialgoueMainTextBox", Ui.Panel("DialogueMainTextBox", dialogue.transform, false).AddComponent<DialgoueMainTextBox>());
             TimeAttackTimerUI timer = Timer(canvas.transform);
             GameObject bossUI = Ui.Panel("BossUIHolder", canvas.transform, false);
+            BossUi.Build(bossUI.transform);
             PauseInputManager pause = Pause(canvas.transform);
 
             manager.MainCamera = camera;
@@ -65,7 +67,7 @@ namespace Start
             Wiring.Set(manager, "GameModeObjects", new List<GameObject> { hud });
             manager.GameSettingManager.MainMenuScene = SceneList.Data(SceneList.MainMenu);
             manager.GameSettingManager.FirstGameScene = SceneList.Data(SceneList.FirstStage);
-            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstStage);
+            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstPlay);
             Wiring.Set(manager.UIManager, "mainCanvas", canvas);
             Wiring.Set(manager.UIManager, "pauseUI", pause);
             manager.DialogueManager.DialogueUIManager = dialogueUI;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
-// and a PlayableAsset) and markers; the track attributes.
+// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateMarker); the track attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,6 +58,8 @@ namespace UnityEngine.Timeline
     public interface IMarker
     {
         double time { get; set; }
+        TrackAsset parent { get; }
+        void Initialize(TrackAsset parent);
     }
 
     public abstract class Marker : ScriptableObject, IMarker
@@ -68,6 +70,18 @@ namespace UnityEngine.Timeline
         {
             get { return m_Time; }
             set { m_Time = value; }
+        }
+
+        public TrackAsset parent { get; private set; }
+
+        public virtual void OnInitialize(TrackAsset aPent)
+        {
+        }
+
+        void IMarker.Initialize(TrackAsset parentTrack)
+        {
+            parent = parentTrack;
+            OnInitialize(parentTrack);
         }
     }
 
@@ -161,6 +175,21 @@ namespace UnityEngine.Timeline
         {
             return Playable.Null;
         }
+
+        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
+        {
+            return (T)CreateMarker(typeof(T), time);
+        }
+
+        public IMarker CreateMarker(Type type, double time)
+        {
+            ScriptableObject marker = ScriptableObject.CreateInstance(type);
+            IMarker m = (IMarker)marker;
+            m.time = time;
+            m.Initialize(this);
+            m_Markers.Add(marker);
+            return m;
+        }
     }
 
     // The timeline's own marker track: its markers notify the receivers on the director's GameObject.
@@ -215,6 +244,27 @@ namespace UnityEngine.Timeline
             }
             Add(m_Tracks);
             return all;
+        }
+
+        public T CreateTrack<T>(string name) where T : TrackAsset, new()
+        {
+            return (T)CreateTrack(typeof(T), null, name);
+        }
+
+        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
+        {
+            TrackAsset track = (TrackAsset)ScriptableObject.CreateInstance(type);
+            track.name = name ?? type.Name;
+            track.parent = parent != null ? (PlayableAsset)parent : this;
+            if (parent != null)
+            {
+                parent.Children.Add(track);
+            }
+            else
+            {
+                m_Tracks.Add(track);
+            }
+            return track;
         }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)

@@ -1,6 +1,7 @@
 // Stand-in for UI Toolkit elements (UnityEngine.UIElements): a tree of elements holding their names, styles and
 // children; Button holds its clicked handlers, Toggle raises its change callbacks when its value changes,
-// the UXML factories and traits exist for the game's custom elements. Nothing is laid out or drawn.
+// the UXML factories and traits exist for the game's custom elements; Q finds an element of a type in a tree.
+// Nothing is laid out or drawn.
 using System;
 using System.Collections.Generic;
 
@@ -211,6 +212,27 @@ namespace UnityEngine.UIElements
     {
         public new class UxmlTraits : VisualElement.UxmlTraits
         {
+        }
+    }
+
+    public static class UQueryExtensions
+    {
+        // The first element of type T (with the name, when one is given) in e and its descendants, depth first.
+        public static T Q<T>(this VisualElement e, string name = null) where T : VisualElement
+        {
+            if (e is T match && (name == null || match.name == name))
+            {
+                return match;
+            }
+            foreach (VisualElement child in e.Children())
+            {
+                T found = child.Q<T>(name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
     }
 }
