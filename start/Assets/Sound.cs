@@ -63,6 +63,7 @@ namespace Start.Assets
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
                 EnemyAssets.Sounds(profile);
+                BossAssets.FillSounds(profile.EliteBoss);
                 return profile;
             });
         }
