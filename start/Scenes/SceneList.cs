@@ -39,6 +39,7 @@ namespace Start
             Add(CombatStage.Name, "Assets/Scenes/Stage/SkyLand_04.unity", 5, new Rect(-22f, -10f, 103f, 40f), CombatStage.Build);
             Add(EnemyPlay, "Assets/Scenes/Stage/SkyLand_05.unity", 6, new Rect(-232f, -10f, 464f, 40f), EnemyStage.Build);
             Add(BossPlay, "Assets/Scenes/Stage/SkyLand_06.unity", 7, new Rect(-22f, -10f, 65f, 30f), BossStage.Build);
+            Add(WorldStage.Name, "Assets/Scenes/Stage/SkyLand_07.unity", 8, new Rect(-62f, -10f, 185f, 40f), WorldStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }
