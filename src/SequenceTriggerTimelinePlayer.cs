@@ -152,15 +152,17 @@ public sealed class SequenceTriggerTimelinePlayer : BaseTimelinePlayer
     void OnTimelinePlayed(PlayableDirector playableDirector)
     {
         isPlaying = true;
+        // A play inside the timeline resumes it (after a dialogue's stop).
+        if (playableDirector.time > 0 && playableDirector.time < playableDirector.duration - 0.01666666f)
+            OnResume();
     }
 
     void OnTimelinePause(PlayableDirector playableDirector)
     {
         double playableDirectorTime = playableDirector.time;
         double duration = playableDirector.duration;
-        // With ||, this is true unless time is both zero and the duration is under one 60fps
-        // frame, so nearly every pause notifies the listeners.
-        if (playableDirectorTime > 0 || playableDirectorTime < duration - 0.01666666f)
+        // Only a pause inside the timeline notifies the listeners, not one at its start or end.
+        if (playableDirectorTime > 0 && playableDirectorTime < duration - 0.01666666f)
         {
             OnPause();
         }
@@ -171,6 +173,11 @@ public sealed class SequenceTriggerTimelinePlayer : BaseTimelinePlayer
     // 단, 다시 Play하면 마지막 프레임에서 부터 재생 때문에 딱 1프레임 정도 텀이 발생함
     void OnTimelineStopped(PlayableDirector playableDirector)
     {
+        foreach (var item in InGameBindingSettingDatas)
+        {
+            item.Key.OnTimelineStop(this);
+        }
+
         double playableDirectorTime = playableDirector.time;
         double duration = playableDirector.duration;
         // Catches a stop within the last 5% of the duration as a finish; an earlier stop is left

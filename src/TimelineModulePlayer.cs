@@ -73,6 +73,7 @@ public sealed class TimelineModulePlayer : BaseTimelinePlayer
         {
             director.played += OnTimelinePlayed;
             director.paused += OnTimelinePause;
+            director.stopped += OnTimelineStopped;
         }
         
         // Unsubscribing first keeps the handler from being added twice when OnEnable and Start
@@ -93,6 +94,7 @@ public sealed class TimelineModulePlayer : BaseTimelinePlayer
         {
             director.played -= OnTimelinePlayed;
             director.paused -= OnTimelinePause;
+            director.stopped -= OnTimelineStopped;
         }
 
         if (Singleton<GameManager>.Instance != null)
@@ -186,15 +188,27 @@ public sealed class TimelineModulePlayer : BaseTimelinePlayer
     private void OnTimelinePlayed(PlayableDirector playableDirector)
     {
         if (isPlayed == false) return;
+        // A play inside the timeline resumes it (after a game pause or a dialogue's stop).
+        if (playableDirector.time > 0 && playableDirector.time < playableDirector.duration - 0.01666666f)
+        {
+            OnResume();
+        }
+    }
+
+    private void OnTimelineStopped(PlayableDirector playableDirector)
+    {
+        foreach (var bindingData in InGameBindingSettingDatas)
+        {
+            bindingData.Key.OnTimelineStop(this);
+        }
     }
     
     private void OnTimelinePause(PlayableDirector playableDirector)
     {
         double playableDirectorTime = playableDirector.time;
         double allTime = playableDirector.duration;
-        // The condition is true for almost any time, so listeners receive a pause on nearly every
-        // pause event, including the final stop.
-        if (playableDirectorTime > 0 || playableDirectorTime < allTime - 0.01666666f)
+        // Only a pause inside the timeline tells the listeners, not one at its start or end.
+        if (playableDirectorTime > 0 && playableDirectorTime < allTime - 0.01666666f)
         {
             OnPause();
         }

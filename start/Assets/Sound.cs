@@ -62,6 +62,7 @@ namespace Start.Assets
                 Fill(profile.Object, "Object", ObjectSounds);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
+                Cutscenes.TimelineTable(profile.Timeline);
                 return profile;
             });
         }

@@ -69,6 +69,7 @@ namespace Start
             Wiring.Set(manager.UIManager, "mainCanvas", canvas);
             Wiring.Set(manager.UIManager, "pauseUI", pause);
             manager.DialogueManager.DialogueUIManager = dialogueUI;
+            CutsceneStage.Persistent(player, camera, dialogueUI);
             manager.SceneTranslationManager.SceneTranslationUI = fade;
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());

@@ -49,7 +49,7 @@ namespace Start
                 {
                     map.SetTile(new Vector3Int(x, y, 0), tile);
                 }
-                data.GroundTileMapArea[new Vector3Int(x, y1, 0)] = map.gameObject.layer == GameLayer.Wall ? TileMapType.Wall : TileMapType.Ground;
+                data.GroundTileMapArea[new Vector3Int(x, y1 + 1, 0)] = map.gameObject.layer == GameLayer.Wall ? TileMapType.Wall : TileMapType.Ground;
             }
             data.MinXPos = Mathf.Min(data.MinXPos, x0);
             data.MaxXPos = Mathf.Max(data.MaxXPos, x1);

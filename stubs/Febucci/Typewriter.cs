@@ -1,5 +1,5 @@
-// Stand-in for Febucci Text Animator's typewriter base (TypewriterCore): ShowText hides the text and reveals one
-// more character each time the subclass's wait for it passes in scaled (or, if set, unscaled) time, raising
+// Stand-in for Febucci Text Animator's typewriters (TypewriterCore, TypewriterByCharacter): ShowText hides the text
+// and reveals one more character every waitForNormalChars seconds of scaled (or, if set, unscaled) time, raising
 // onTypewriterStart, onCharacterVisible, onMessage for each event tag reached, and onTextShowed at the end.
 using Febucci.UI.Core.Parsing;
 using UnityEngine;
@@ -111,6 +111,19 @@ namespace Febucci.UI.Core
                 nextEvent++;
                 onMessage.Invoke(marker);
             }
+        }
+    }
+}
+
+namespace Febucci.UI
+{
+    public class TypewriterByCharacter : Febucci.UI.Core.TypewriterCore
+    {
+        public float waitForNormalChars = 0.04f;
+
+        protected override float WaitTimeOf(char character)
+        {
+            return waitForNormalChars;
         }
     }
 }

@@ -41,6 +41,12 @@ namespace UnityEngine.Playables
             }
         }
 
+        public bool playOnAwake
+        {
+            get { return m_PlayOnAwake; }
+            set { m_PlayOnAwake = value; }
+        }
+
         public DirectorWrapMode extrapolationMode
         {
             get { return m_WrapMode; }

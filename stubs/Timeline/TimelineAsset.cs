@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
-// and a PlayableAsset) and markers; the track attributes.
+// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateClip, CreateMarker); the
+// track attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,8 +40,11 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class TrackClipTypeAttribute : Attribute
     {
+        public readonly Type inspectedType;
+
         public TrackClipTypeAttribute(Type clipClass)
         {
+            inspectedType = clipClass;
         }
     }
 
@@ -74,6 +78,9 @@ namespace UnityEngine.Timeline
     [Serializable]
     public class TimelineClip
     {
+        // Length of a clip whose asset has no finite duration of its own.
+        public const double kDefaultClipDurationInSeconds = 5;
+
         internal TrackAsset parentTrack;
 
         public double start { get; set; }
@@ -161,6 +168,46 @@ namespace UnityEngine.Timeline
         {
             return Playable.Null;
         }
+
+        // A new clip goes after the track's last clip, as long as its asset's duration (5 s if it has none).
+        public TimelineClip CreateClip<T>() where T : PlayableAsset
+        {
+            return AddClip(ScriptableObject.CreateInstance<T>());
+        }
+
+        // A clip of the track's first [TrackClipType]; a track without one takes no clips.
+        public TimelineClip CreateDefaultClip()
+        {
+            TrackClipTypeAttribute clipType = (TrackClipTypeAttribute)Attribute.GetCustomAttribute(GetType(), typeof(TrackClipTypeAttribute));
+            if (clipType == null)
+            {
+                throw new InvalidOperationException($"{GetType().Name} has no TrackClipType.");
+            }
+            return AddClip((PlayableAsset)ScriptableObject.CreateInstance(clipType.inspectedType));
+        }
+
+        private TimelineClip AddClip(PlayableAsset asset)
+        {
+            double length = asset.duration;
+            TimelineClip clip = new TimelineClip
+            {
+                parentTrack = this,
+                asset = asset,
+                displayName = asset.GetType().Name,
+                start = duration,
+                duration = double.IsInfinity(length) || length <= 0 ? TimelineClip.kDefaultClipDurationInSeconds : length
+            };
+            m_Clips.Add(clip);
+            return clip;
+        }
+
+        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
+        {
+            T marker = ScriptableObject.CreateInstance<T>();
+            marker.time = time;
+            m_Markers.Add(marker);
+            return marker;
+        }
     }
 
     // The timeline's own marker track: its markers notify the receivers on the director's GameObject.
@@ -215,6 +262,15 @@ namespace UnityEngine.Timeline
             }
             Add(m_Tracks);
             return all;
+        }
+
+        public T CreateTrack<T>(string name) where T : TrackAsset, new()
+        {
+            T track = ScriptableObject.CreateInstance<T>();
+            track.name = name ?? typeof(T).Name;
+            track.parent = this;
+            m_Tracks.Add(track);
+            return track;
         }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)

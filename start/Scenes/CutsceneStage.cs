@@ -1,0 +1,143 @@
+// Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
+// spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
+// x = 12). Also the parts of the
+// persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
+using System.Collections.Generic;
+using Cinemachine;
+using Febucci.UI;
+using Start.Assets;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Playables;
+using UnityEngine.StandIn;
+using UnityEngine.Tilemaps;
+using UnityEngine.Timeline;
+using UnityEngine.UI;
+using VelvaBex.SerializableDictionary;
+using TimelineSaveMoudle = Resources.Scripts.Timeline.Player.TimelineSaveMoudle;
+
+namespace Start
+{
+    public static class CutsceneStage
+    {
+        public const string Name = SceneList.CutscenePlay;
+        public const string IntroId = "SkyLand_08_Intro";
+
+        // The persistent objects' providers: "Player" (its listener the player, its bindings the sprite renderer for a
+        // render binding and the transform for a physical one) and "MainCamera" (the brain, without a listener); the
+        // dialogue UI's main text box and its bubble for lines without a portrait.
+        public static void Persistent(PlayerStateMachine player, Camera camera, DialogueUIManager dialogueUI)
+        {
+            TimelineBindingProvider playerProvider = player.gameObject.AddComponent<TimelineBindingProvider>();
+            playerProvider.BindingKey = "Player";
+            playerProvider.Bindings = new SerializableDictionary<string, Object>
+            {
+                { "RenderAnimationBinding", player.GFX.GetComponent<SpriteRenderer>() },
+                { "PhysicalBinding", player.transform }
+            };
+            TimelineBindingProvider cameraProvider = camera.gameObject.AddComponent<TimelineBindingProvider>();
+            cameraProvider.BindingKey = "MainCamera";
+            cameraProvider.WithOutListener = true;
+            cameraProvider.Bindings = new SerializableDictionary<string, Object> { { "CinemachineBrain", camera.GetComponent<CinemachineBrain>() } };
+
+            GameObject box = Wiring.MakeUI("DialogueMainTextBox", dialogueUI.transform);
+            box.SetActive(false);
+            DialgoueMainTextBox mainBox = box.AddComponent<DialgoueMainTextBox>();
+            Wiring.Set(mainBox, "NameText", Text(box.transform, "Name", out _));
+            Wiring.Set(mainBox, "DialogueText", Text(box.transform, "Dialogue", out TypewriterByCharacter typewriter));
+            Wiring.Set(mainBox, "TypewriterCore", typewriter);
+            Wiring.Set(mainBox, "Portrait", Wiring.MakeUI("Portrait", box.transform).AddComponent<Image>());
+            Wiring.Set(dialogueUI, "dialgoueMainTextBox", mainBox);
+            Wiring.Set(dialogueUI, "middleBubblePrefab", Engine.BuildAsset(Bubble));
+        }
+
+        // A bubble as its prefab is laid out: the background (in a frame that sizes it) with the tail anchors and
+        // the tail, the portrait, the name and the typed line.
+        private static DialogueTextBubble Bubble()
+        {
+            GameObject go = new GameObject("MiddleBubble", typeof(RectTransform));
+            GameObject frame = Wiring.MakeUI("Frame", go.transform);
+            Image background = Wiring.MakeUI("Background", frame.transform).AddComponent<Image>();
+            RectTransform tailUp = Wiring.MakeUI("TailUp", frame.transform).GetComponent<RectTransform>();
+            RectTransform tailDown = Wiring.MakeUI("TailDown", frame.transform).GetComponent<RectTransform>();
+            DialogueTextBubble bubble = go.AddComponent<DialogueTextBubble>();
+            Wiring.Set(bubble, "canvasGroup", go.AddComponent<CanvasGroup>());
+            Wiring.Set(bubble, "backGroundImage", background);
+            Wiring.Set(bubble, "trailImage", Wiring.MakeUI("Tail", tailDown).AddComponent<Image>());
+            Wiring.Set(bubble, "tailUpRectTransform", tailUp);
+            Wiring.Set(bubble, "tailDownRectTransform", tailDown);
+            Wiring.Set(bubble, "portrait", Wiring.MakeUI("Portrait", frame.transform).AddComponent<Image>());
+            Wiring.Set(bubble, "nameText", Text(frame.transform, "Name", out _).TMProComponent);
+            Wiring.Set(bubble, "dialogueText", Text(frame.transform, "Dialogue", out TypewriterByCharacter typewriter));
+            Wiring.Set(bubble, "typewriterCore", typewriter);
+            return bubble;
+        }
+
+        // A text of Text Animator on a TextMeshPro text, with a typewriter typing 20 characters a second.
+        private static TextAnimator_TMP Text(Transform parent, string name, out TypewriterByCharacter typewriter)
+        {
+            GameObject go = Wiring.MakeUI(name, parent);
+            go.AddComponent<TextMeshProUGUI>();
+            TextAnimator_TMP text = go.AddComponent<TextAnimator_TMP>();
+            typewriter = go.AddComponent<TypewriterByCharacter>();
+            typewriter.waitForNormalChars = 0.05f;
+            return text;
+        }
+
+        public static void Build()
+        {
+            GameSequenceManager sequence = Stage.Root(Name, PlayMode.GameMode, new Vector2(0f, 0.05f), out Tilemap ground);
+            Transform root = sequence.transform;
+            Stage.Block(ground, -20, -3, 60, -1);
+            Stage.Block(ground, -22, -3, -21, 12);
+            Stage.Block(ground, 61, -3, 62, 12);
+
+            // The intro: once only, in the game world, started by the trigger below it (x = 4) and turned off with it
+            // once played; its start point (facing right) at x = 7; its completion saves the spawn point at x = 9.
+            TimelineModulePlayer intro = Player(root, "Intro", IntroId, PlayMode.InGameCutSceneMode,
+                Cutscenes.Intro(out SpriteAnimationTrack playerSprite, out InGameCommandSignalTrack introSignals), introSignals);
+            Wiring.Set(intro, "IsOnece", true);
+            intro.StartPoint = Wiring.Make("IntroStartPoint", root, 7f, 0f).transform;
+            intro.OnTimelineIsPlayedEvent.AddListener(() => intro.gameObject.SetActive(false));
+            Binding(intro).BindingDatas[playerSprite] = new TimelineBindingData { ListenerName = "Player", BindingName = "RenderAnimationBinding" };
+            TimelineSaveMoudle save = intro.gameObject.AddComponent<TimelineSaveMoudle>();
+            Wiring.Set(save, "spawnPoint", Wiring.Make("IntroSpawnPoint", root, 9f, 0.05f).transform);
+            Trigger introTrigger = Stage.Trigger<Trigger>(intro.transform, "IntroTrigger", 4f, 1f, 1f, 4f);
+            introTrigger.enterEvent = new UnityEvent();
+            introTrigger.enterEvent.AddListener(intro.Play);
+
+            // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
+            // x = 12.
+            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode, Cutscenes.Talk(out InGameCommandSignalTrack talkSignals), talkSignals);
+            Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
+            talkTrigger.enterEvent = new UnityEvent();
+            talkTrigger.enterEvent.AddListener(talk.Play);
+
+        }
+
+        // A TimelineModulePlayer and its director (not playing on awake, stopping at the end), with an empty
+        // in-game binding table; the signal track is bound to the player.
+        private static TimelineModulePlayer Player(Transform root, string name, string id, PlayMode mode, TimelineAsset timeline, InGameCommandSignalTrack signals)
+        {
+            GameObject go = Wiring.Make(name, root);
+            PlayableDirector director = go.AddComponent<PlayableDirector>();
+            director.playOnAwake = false;
+            director.extrapolationMode = DirectorWrapMode.None;
+            director.playableAsset = timeline;
+            TimelineModulePlayer player = go.AddComponent<TimelineModulePlayer>();
+            Wiring.Set(player, "id", id);
+            Wiring.Set(player, "playMode", mode);
+            TimelineInGameBindingData binding = ScriptableObject.CreateInstance<TimelineInGameBindingData>();
+            binding.TimelineAsset = timeline;
+            Wiring.Set(player, "timelineInGameBindingData", binding);
+            director.SetGenericBinding(signals, player);
+            return player;
+        }
+
+        private static TimelineInGameBindingData Binding(TimelineModulePlayer player)
+        {
+            return (TimelineInGameBindingData)Wiring.Get(player, "timelineInGameBindingData");
+        }
+    }
+}

@@ -1,0 +1,111 @@
+// Issue 13, job 1: the cutscenes of SkyLand_08 on TimelineModulePlayer: the intro (a trigger at x = 4, its start
+// point at x = 7), played once in the game world with its signals' commands.
+using Cinemachine;
+using FMODUnity.StandIn;
+using Start;
+using Start.Assets;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CutsceneTests : GameTest
+    {
+        private static PlayableDirector Director(string name) => Scenes.CurrentSceneRoot.transform.Find(name).GetComponent<PlayableDirector>();
+
+        private static void StartInCutsceneStage()
+        {
+            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
+            NewGame();
+            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
+        }
+
+        // The trigger switches to the in-game cutscene mode; the player walks to the start point and the intro plays
+        // with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
+        // the bell, set the brain's blends and the global volume, hand the animator back, teach the strong attack
+        // and set the reward; the completion signal returns to GameMode, saves the spawn point and the intro as
+        // played, and turns it off with its trigger; loaded again, the scene keeps it off.
+        [Fact]
+        public void IntroPlaysOnceWithItsCommands()
+        {
+            StartInCutsceneStage();
+            PlayableDirector intro = Director("Intro");
+            PlayerStateMachine player = Game.PlayerStateMachine;
+            Assert.True(Hold("rightArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
+            Assert.True(WaitFor(() => intro.state == PlayState.Playing));
+            Assert.InRange(PlayerPosition.x, 6f, 7.5f);
+            Assert.True(WaitFor(() => intro.time > 0.8));
+            Assert.False(player.Animator.enabled);
+            Assert.StartsWith("Frame", player.GFX.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal(1, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Bell));
+            Assert.Equal(1, FmodBank.PlayingCount(Cutscenes.SkyLandBgm));
+
+            // SkyLand_08 is the new game's first play scene, where a finished cutscene stops the BGM.
+            Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
+            Assert.Equal(0, FmodBank.PlayingCount(Cutscenes.SkyLandBgm));
+            Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Bell));
+            Assert.NotNull(Game.MainCamera.GetComponent<CinemachineBrain>().m_CustomBlends);
+            Assert.Equal("SecondVolume", VolumeManager.Instance.GlobalVolume.name);
+            Assert.True(player.Animator.enabled);
+            Assert.True(player.PlayerRunTimeData.CanStrongAttack);
+            Assert.Equal(3, Saved(0).Reward);
+            Assert.Equal(9f, Saved(0).SpawnPoint.x, 1);
+            Assert.Equal(true, Game.DataManager.LoadInGameDataPartial(CutsceneStage.IntroId + "_IsPlayed")[CutsceneStage.IntroId + "_IsPlayed"]);
+            Assert.False(intro.gameObject.activeSelf);
+
+            Game.ReStartGame();
+            Assert.True(WaitFor(() => Scenes.IsLoadingScene));
+            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
+            Assert.False(Director("Intro").gameObject.activeSelf);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // The talk (a trigger at x = 12) plays in GameMode: the pause menu pauses it and its listeners, closing the
+        // menu resumes them; holding cancel (the gamepad's east button) past 1.5 s skips it before its chime (6 s):
+        // the listeners hear it complete and stop.
+        [Fact]
+        public void TalkPausesWithTheGameAndSkipsOnAHeldCancel()
+        {
+            StartInCutsceneStage();
+            PlayableDirector talk = Director("Talk");
+            Assert.True(Hold("rightArrow", () => talk.state == PlayState.Playing));
+            Listener listener = new Listener();
+            talk.GetComponent<TimelineModulePlayer>().SettingInGameBindingData(listener, new TimelineBindingData());
+            Keys("escape");
+            Assert.Equal(PlayState.Paused, talk.state);
+            GameWorld.Run(20);
+            Keys("escape");
+            Assert.Equal(PlayState.Playing, talk.state);
+
+            GameWorld.Feed("<Gamepad>/buttonEast", "1");
+            Assert.True(WaitFor(() => talk.state == PlayState.Paused, 120));
+            GameWorld.Feed("<Gamepad>/buttonEast", "0");
+            GameWorld.Run(400);
+            Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Chime));
+            Assert.Equal(new[] { "pause", "resume", "complete", "stop" }, listener.Heard);
+            Assert.Equal(PlayMode.GameMode, Game.PlayMode);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // Records what a timeline player tells it.
+        private class Listener : ITimelineListener
+        {
+            public readonly System.Collections.Generic.List<string> Heard = new System.Collections.Generic.List<string>();
+
+            public System.Collections.IEnumerator OnTimelineStart(ITimelinePlayer player)
+            {
+                yield break;
+            }
+
+            public void OnTimelineStop(ITimelinePlayer player) => Heard.Add("stop");
+            public void OnTimelinePause(ITimelinePlayer player) => Heard.Add("pause");
+            public void OnTimelineResume(ITimelinePlayer player) => Heard.Add("resume");
+            public void OnTimelineComplete(ITimelinePlayer player) => Heard.Add("complete");
+            public void OnTimelineCommandExecute(ITimelinePlayer player)
+            {
+            }
+        }
+    }
+}
