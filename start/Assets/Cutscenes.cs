@@ -68,6 +68,15 @@ namespace Start.Assets
             return timeline;
         }
 
+        // The way out (1 s): the move to SkyLand_01 at 0.5 s (run even after a skip), the completion just after.
+        public static TimelineAsset Exit(out InGameCommandSignalTrack signals)
+        {
+            TimelineAsset timeline = Timeline("Exit", out signals);
+            Signal(signals, 0.5, Wiring.Set(ScriptableObject.CreateInstance<MoveSceneCommand>(), "sceneReferenceData", SceneList.Data(SceneList.FirstPlay)), true);
+            Signal(signals, 0.6, ScriptableObject.CreateInstance<TimelineCompleteCommand>());
+            return timeline;
+        }
+
         // A timeline with its signal track (bound to the player that plays it).
         private static TimelineAsset Timeline(string name, out InGameCommandSignalTrack signals)
         {

@@ -1,6 +1,6 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12). Also the parts of the
+// x = 12); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
 using Cinemachine;
@@ -113,6 +113,12 @@ namespace Start
             Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
+
+            // The way out to SkyLand_01, started by a trigger at x = -16.
+            TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit(out InGameCommandSignalTrack exitSignals), exitSignals);
+            Trigger exitTrigger = Stage.Trigger<Trigger>(root, "ExitTrigger", -16f, 1f, 1f, 4f);
+            exitTrigger.enterEvent = new UnityEvent();
+            exitTrigger.enterEvent.AddListener(exit.Play);
 
         }
 

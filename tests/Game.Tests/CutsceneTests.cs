@@ -89,6 +89,18 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // The way out (a trigger at x = -16) moves to SkyLand_01 by its signal, where the player walks again.
+        [Fact]
+        public void ExitSignalMovesToSkyLand01()
+        {
+            StartInCutsceneStage();
+            Assert.True(Hold("leftArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
+            Assert.True(WaitFor(() => InScene(FirstPlay) && Game.PlayMode == PlayMode.GameMode));
+            float x = PlayerPosition.x;
+            Assert.True(Hold("rightArrow", () => PlayerPosition.x > x + 2f, 300));
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // Records what a timeline player tells it.
         private class Listener : ITimelineListener
         {
