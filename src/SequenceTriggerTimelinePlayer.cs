@@ -74,11 +74,15 @@ public sealed class SequenceTriggerTimelinePlayer : BaseTimelinePlayer
         // Requires a PlayableDirector on the same GameObject; every later step uses it without a
         // null check.
         director = GetComponent<PlayableDirector>();
+
+        #endregion
+    }
+
+    private void OnEnable()
+    {
         director.played += OnTimelinePlayed;
         director.paused += OnTimelinePause;
         director.stopped += OnTimelineStopped;
-
-        #endregion
     }
 
     private void OnDisable()

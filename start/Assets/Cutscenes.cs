@@ -77,6 +77,27 @@ namespace Start.Assets
             return timeline;
         }
 
+        // The shrine's timelines by reward (1 s each, the chime at 0.5 s, ending by stopping): the first visit's, the
+        // one of the stage reached at a reward of 3 (repeatable), and the one for a reward short of it.
+        public static TimelineTriggerSequenceData Shrine(out InGameCommandSignalTrack[] signals)
+        {
+            TimelineTriggerSequenceData data = ScriptableObject.CreateInstance<TimelineTriggerSequenceData>();
+            signals = new InGameCommandSignalTrack[3];
+            data.FirstTimeline = ShrineTimeline("ShrineFirst", out signals[0]);
+            data.Stages.Add(new TimelineSequenceStage { RequiredReward = 3, Timeline = ShrineTimeline("ShrineStage3", out signals[1]), PlayOnce = false });
+            data.InsufficientTimeline = ShrineTimeline("ShrineInsufficient", out signals[2]);
+            return data;
+        }
+
+        private static TimelineAsset ShrineTimeline(string name, out InGameCommandSignalTrack signals)
+        {
+            TimelineAsset timeline = Timeline(name, out signals);
+            timeline.durationMode = TimelineAsset.DurationMode.FixedLength;
+            timeline.fixedDuration = 1.0;
+            Signal(signals, 0.5, Play(Chime));
+            return timeline;
+        }
+
         // A timeline with its signal track (bound to the player that plays it).
         private static TimelineAsset Timeline(string name, out InGameCommandSignalTrack signals)
         {

@@ -1,6 +1,6 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
+// x = 12); the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
 using Cinemachine;
@@ -114,6 +114,23 @@ namespace Start
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
 
+            // The shrine at x = -8, shown while the player stands in its zone, plays its timeline by the reward on each entry.
+            GameObject shrineObject = Wiring.Make("Shrine", root, -8f, 0f);
+            PlayableDirector shrineDirector = Director(shrineObject, null);
+            SequenceTriggerTimelinePlayer shrine = shrineObject.AddComponent<SequenceTriggerTimelinePlayer>();
+            Wiring.Set(shrine, "id", "SkyLand_08_Shrine");
+            Wiring.Set(shrine, "sequenceData", Cutscenes.Shrine(out InGameCommandSignalTrack[] shrineSignals));
+            foreach (InGameCommandSignalTrack track in shrineSignals)
+            {
+                shrineDirector.SetGenericBinding(track, shrine);
+            }
+            Trigger shrineZone = Stage.Trigger<Trigger>(root, "ShrineZone", -8f, 1f, 2f, 4f);
+            shrineZone.enterEvent = new UnityEvent();
+            shrineZone.enterEvent.AddListener(() => shrineObject.SetActive(true));
+            shrineZone.enterEvent.AddListener(shrine.Play);
+            shrineZone.exitEvent = new UnityEvent();
+            shrineZone.exitEvent.AddListener(() => shrineObject.SetActive(false));
+
             // The way out to SkyLand_01, started by a trigger at x = -16.
             TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit(out InGameCommandSignalTrack exitSignals), exitSignals);
             Trigger exitTrigger = Stage.Trigger<Trigger>(root, "ExitTrigger", -16f, 1f, 1f, 4f);
@@ -127,10 +144,7 @@ namespace Start
         private static TimelineModulePlayer Player(Transform root, string name, string id, PlayMode mode, TimelineAsset timeline, InGameCommandSignalTrack signals)
         {
             GameObject go = Wiring.Make(name, root);
-            PlayableDirector director = go.AddComponent<PlayableDirector>();
-            director.playOnAwake = false;
-            director.extrapolationMode = DirectorWrapMode.None;
-            director.playableAsset = timeline;
+            PlayableDirector director = Director(go, timeline);
             TimelineModulePlayer player = go.AddComponent<TimelineModulePlayer>();
             Wiring.Set(player, "id", id);
             Wiring.Set(player, "playMode", mode);
@@ -139,6 +153,16 @@ namespace Start
             Wiring.Set(player, "timelineInGameBindingData", binding);
             director.SetGenericBinding(signals, player);
             return player;
+        }
+
+        // A director that does not play on awake and stops at the end.
+        private static PlayableDirector Director(GameObject go, TimelineAsset timeline)
+        {
+            PlayableDirector director = go.AddComponent<PlayableDirector>();
+            director.playOnAwake = false;
+            director.extrapolationMode = DirectorWrapMode.None;
+            director.playableAsset = timeline;
+            return director;
         }
 
         private static TimelineInGameBindingData Binding(TimelineModulePlayer player)

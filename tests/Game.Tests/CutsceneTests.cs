@@ -89,15 +89,44 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // The way out (a trigger at x = -16) moves to SkyLand_01 by its signal, where the player walks again.
+        // The way out (a trigger at x = -16, past the shrine) moves to SkyLand_01 by its signal, where the player
+        // walks again.
         [Fact]
         public void ExitSignalMovesToSkyLand01()
         {
             StartInCutsceneStage();
-            Assert.True(Hold("leftArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
+            Assert.True(Hold("leftArrow", () => Scenes.IsLoadingScene));
             Assert.True(WaitFor(() => InScene(FirstPlay) && Game.PlayMode == PlayMode.GameMode));
             float x = PlayerPosition.x;
             Assert.True(Hold("rightArrow", () => PlayerPosition.x > x + 2f, 300));
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // The shrine (x = -8), off while the player is out of its zone, plays on each entry by the reward: the first
+        // visit's timeline, then at reward 0 the one for too little; at reward 3 the newly reached stage, saved; each
+        // ends by its director stopping, after the shrine has been turned off and on again.
+        [Fact]
+        public void ShrinePlaysByRewardAndSavesWhatItPlayed()
+        {
+            StartInCutsceneStage();
+            GameObject shrine = Scenes.CurrentSceneRoot.transform.Find("Shrine").gameObject;
+            System.Collections.Generic.List<string> played = new System.Collections.Generic.List<string>();
+            shrine.GetComponent<PlayableDirector>().played += d => played.Add(d.playableAsset.name);
+            int stage = -1;
+            shrine.GetComponent<SequenceTriggerTimelinePlayer>().OnNewStageAchieved.AddListener(i => stage = i);
+            for (int visit = 0; visit < 3; visit++)
+            {
+                if (visit == 2)
+                {
+                    Game.DataManager.OutGameData.SetReward(3);
+                }
+                Assert.True(Hold("leftArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
+                Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
+                Assert.True(Hold("rightArrow", () => !shrine.activeSelf));
+            }
+            Assert.Equal(new[] { "ShrineFirst", "ShrineInsufficient", "ShrineStage3" }, played);
+            Assert.Equal(0, stage);
+            Assert.Equal(3, Game.DataManager.LoadInGameDataPartial("SkyLand_08_Shrine_LastReward")["SkyLand_08_Shrine_LastReward"]);
             Assert.Equal(0, Engine.ErrorCount);
         }
 
