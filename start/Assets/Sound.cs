@@ -65,6 +65,7 @@ namespace Start.Assets
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
                 EnemyAssets.Sounds(profile);
                 BossAssets.FillSounds(profile.EliteBoss);
+                Cutscenes.TimelineTable(profile.Timeline);
                 return profile;
             });
         }

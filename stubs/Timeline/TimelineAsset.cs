@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
 // and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateMarker); the track attributes.
+// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateClip, CreateMarker); the
+// track attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,8 +41,11 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class TrackClipTypeAttribute : Attribute
     {
+        public readonly Type inspectedType;
+
         public TrackClipTypeAttribute(Type clipClass)
         {
+            inspectedType = clipClass;
         }
     }
 
@@ -88,6 +93,9 @@ namespace UnityEngine.Timeline
     [Serializable]
     public class TimelineClip
     {
+        // Length of a clip whose asset has no finite duration of its own.
+        public const double kDefaultClipDurationInSeconds = 5;
+
         internal TrackAsset parentTrack;
 
         public double start { get; set; }
@@ -189,6 +197,44 @@ namespace UnityEngine.Timeline
             m.Initialize(this);
             m_Markers.Add(marker);
             return m;
+        // A new clip goes after the track's last clip, as long as its asset's duration (5 s if it has none).
+        public TimelineClip CreateClip<T>() where T : PlayableAsset
+        {
+            return AddClip(ScriptableObject.CreateInstance<T>());
+        }
+
+        // A clip of the track's first [TrackClipType]; a track without one takes no clips.
+        public TimelineClip CreateDefaultClip()
+        {
+            TrackClipTypeAttribute clipType = (TrackClipTypeAttribute)Attribute.GetCustomAttribute(GetType(), typeof(TrackClipTypeAttribute));
+            if (clipType == null)
+            {
+                throw new InvalidOperationException($"{GetType().Name} has no TrackClipType.");
+            }
+            return AddClip((PlayableAsset)ScriptableObject.CreateInstance(clipType.inspectedType));
+        }
+
+        private TimelineClip AddClip(PlayableAsset asset)
+        {
+            double length = asset.duration;
+            TimelineClip clip = new TimelineClip
+            {
+                parentTrack = this,
+                asset = asset,
+                displayName = asset.GetType().Name,
+                start = duration,
+                duration = double.IsInfinity(length) || length <= 0 ? TimelineClip.kDefaultClipDurationInSeconds : length
+            };
+            m_Clips.Add(clip);
+            return clip;
+        }
+
+        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
+        {
+            T marker = ScriptableObject.CreateInstance<T>();
+            marker.time = time;
+            m_Markers.Add(marker);
+            return marker;
         }
     }
 
@@ -264,6 +310,10 @@ namespace UnityEngine.Timeline
             {
                 m_Tracks.Add(track);
             }
+            T track = ScriptableObject.CreateInstance<T>();
+            track.name = name ?? typeof(T).Name;
+            track.parent = this;
+            m_Tracks.Add(track);
             return track;
         }
 
