@@ -15,11 +15,11 @@ namespace Start
         public const string Persistent = "PersistableGameScene";
         public const string FirstPlay = "SkyLand_01";
         public const string SecondPlay = "SkyLand_02";
-        public const string SceneryPlay = "SkyLand_10";
         public const string MovementPlay = "SkyLand_03";
         public const string EnemyPlay = "SkyLand_05";
         public const string BossPlay = "SkyLand_06";
         public const string CutscenePlay = "SkyLand_08";
+        public const string SceneryPlay = "SkyLand_10";
 
         // The stage that a new game opens (GameSettingManager.FirstGameScene in the inspector): SkyLand_01 unless the
         // start is told another.
@@ -35,13 +35,13 @@ namespace Start
             SceneRegistry.Register(Persistent, "Assets/Scenes/Programming/PersistableGameScene.unity", 1, PersistentScene.Build);
             Add(FirstPlay, "Assets/Scenes/Stage/SkyLand_01.unity", 2, new Rect(-22f, -10f, 63f, 40f), PlayScenes.First);
             Add(SecondPlay, "Assets/Scenes/Stage/SkyLand_02.unity", 3, new Rect(-22f, -10f, 83f, 40f), PlayScenes.Second);
-            Add(SceneryPlay, "Assets/Scenes/Stage/SkyLand_10.unity", 11, new Rect(-22f, -10f, 123f, 40f), SceneryStage.Build);
             Add(MovementPlay, "Assets/Scenes/Stage/SkyLand_03.unity", 4, new Rect(-31f, -10f, 92f, 40f), MovementStage.Build);
             Add(CombatStage.Name, "Assets/Scenes/Stage/SkyLand_04.unity", 5, new Rect(-22f, -10f, 103f, 40f), CombatStage.Build);
             Add(EnemyPlay, "Assets/Scenes/Stage/SkyLand_05.unity", 6, new Rect(-232f, -10f, 464f, 40f), EnemyStage.Build);
             Add(BossPlay, "Assets/Scenes/Stage/SkyLand_06.unity", 7, new Rect(-22f, -10f, 65f, 30f), BossStage.Build);
             Add(WorldStage.Name, "Assets/Scenes/Stage/SkyLand_07.unity", 8, new Rect(-62f, -10f, 185f, 40f), WorldStage.Build);
             Add(CutscenePlay, "Assets/Scenes/Stage/SkyLand_08.unity", 9, new Rect(-22f, -10f, 85f, 40f), CutsceneStage.Build);
+            Add(SceneryPlay, "Assets/Scenes/Stage/SkyLand_10.unity", 11, new Rect(-22f, -10f, 123f, 40f), SceneryStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
-// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateMarker); the track attributes.
 // and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateClip, CreateMarker); the
 // track attributes.
 using System;
@@ -184,19 +183,6 @@ namespace UnityEngine.Timeline
             return Playable.Null;
         }
 
-        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
-        {
-            return (T)CreateMarker(typeof(T), time);
-        }
-
-        public IMarker CreateMarker(Type type, double time)
-        {
-            ScriptableObject marker = ScriptableObject.CreateInstance(type);
-            IMarker m = (IMarker)marker;
-            m.time = time;
-            m.Initialize(this);
-            m_Markers.Add(marker);
-            return m;
         // A new clip goes after the track's last clip, as long as its asset's duration (5 s if it has none).
         public TimelineClip CreateClip<T>() where T : PlayableAsset
         {
@@ -231,10 +217,17 @@ namespace UnityEngine.Timeline
 
         public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
         {
-            T marker = ScriptableObject.CreateInstance<T>();
-            marker.time = time;
+            return (T)CreateMarker(typeof(T), time);
+        }
+
+        public IMarker CreateMarker(Type type, double time)
+        {
+            ScriptableObject marker = ScriptableObject.CreateInstance(type);
+            IMarker m = (IMarker)marker;
+            m.time = time;
+            m.Initialize(this);
             m_Markers.Add(marker);
-            return marker;
+            return m;
         }
     }
 
@@ -310,10 +303,6 @@ namespace UnityEngine.Timeline
             {
                 m_Tracks.Add(track);
             }
-            T track = ScriptableObject.CreateInstance<T>();
-            track.name = name ?? typeof(T).Name;
-            track.parent = this;
-            m_Tracks.Add(track);
             return track;
         }
 

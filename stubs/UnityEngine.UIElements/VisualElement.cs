@@ -1,9 +1,7 @@
 // Stand-in for UI Toolkit elements (UnityEngine.UIElements): a tree of elements holding their names, styles and
 // children; Button holds its clicked handlers, Toggle raises its change callbacks when its value changes,
-// the UXML factories and traits exist for the game's custom elements. Elements are laid out plainly in a
-// column for clicks to find them; nothing is drawn.
 // the UXML factories and traits exist for the game's custom elements; Q finds an element of a type in a tree.
-// Nothing is laid out or drawn.
+// Elements are laid out plainly in a column for clicks to find them; nothing is drawn.
 using System;
 using System.Collections.Generic;
 

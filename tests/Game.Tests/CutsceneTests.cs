@@ -42,9 +42,9 @@ namespace Game.Tests
             Assert.Equal(1, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Bell));
             Assert.Equal(1, FmodBank.PlayingCount(Cutscenes.SkyLandBgm));
 
-            // SkyLand_08 is the new game's first play scene, where a finished cutscene stops the BGM.
+            // SkyLand_08 is not the game's first play scene (SkyLand_01), where a finished cutscene would stop the BGM.
             Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
-            Assert.Equal(0, FmodBank.PlayingCount(Cutscenes.SkyLandBgm));
+            Assert.Equal(1, FmodBank.PlayingCount(Cutscenes.SkyLandBgm));
             Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Bell));
             Assert.NotNull(Game.MainCamera.GetComponent<CinemachineBrain>().m_CustomBlends);
             Assert.Equal("SecondVolume", VolumeManager.Instance.GlobalVolume.name);
