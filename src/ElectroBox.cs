@@ -44,12 +44,13 @@ public class ElectroBox : InteractiveObjectInGame
     private readonly List<EnemyStateMachine> enemies = new List<EnemyStateMachine>();
     
     private RaycastHit2D[] hits = new RaycastHit2D[1];
+    private Coroutine loopSoundRoutine;
 
     protected override void OnEnable()
     {
         base.OnEnable();
         myCollider = GetComponent<BoxCollider2D>();
-        StartCoroutine(PlayLoopSound());
+        loopSoundRoutine = StartCoroutine(PlayLoopSound());
     }
 
     /// <summary>
@@ -79,7 +80,7 @@ public class ElectroBox : InteractiveObjectInGame
     {
         base.OnDisable();
         Singleton<FmodSfxPool>.Instance.ReturnStoppableSound(transform, FMOD.Studio.STOP_MODE.IMMEDIATE);
-        StopCoroutine(PlayLoopSound());
+        StopCoroutine(loopSoundRoutine);
     }
 
     private void Start()

@@ -125,8 +125,8 @@ public class ExplosiveBarrel : InteractiveObjectInGame
         int rightDistance = 0;
         
         // A cell counts when it is empty and has a tile under it. At i = 0 both checks test the
-        // middle cell, so it can be added twice; with range 3 on flat floor that gives 6 entries
-        // and a width of 5.
+        // middle cell; it counts on both sides but is added once, so range 3 on flat floor gives 5
+        // cells and a width of 5.
         for(int i = 0; i < range; i++)
         {
             // 좌측 검사
@@ -142,14 +142,14 @@ public class ExplosiveBarrel : InteractiveObjectInGame
             if (!tilemap.GetTile(rightCell) && tilemap.GetTile(new Vector3Int(rightCell.x, rightCell.y - 1, rightCell.z)))
             {
                 rightDistance ++;
-                tilePositions.Add(rightCell);
+                if (i > 0) tilePositions.Add(rightCell);
             }
         }
         
         damageArea.transform.position = lastHitTilemap.GetCellCenterWorld(middleCell);
 
-        // The width is the entry count minus one; with no entries it becomes -1.
-        damageArea.size = new Vector2(tilePositions.Count - 1, damageArea.size.y);
+        // One cell wide per entry.
+        damageArea.size = new Vector2(tilePositions.Count, damageArea.size.y);
 
         // Shifts the box toward the side with more cells, for example right 3 and left 1 gives an
         // offset of +1.

@@ -33,7 +33,7 @@ public class FoxPrison : InteractiveObjectInGame
     }
     private void Start()
     {
-        Health = MaxHealth;
+        Health = MaximumHealth;
         // Per-instance material copies let the hit and glow parameters change this cage without
         // touching other renderers that share the asset.
         prisonSpriteRenderer.material = Instantiate(prisonSpriteRenderer.material);

@@ -145,6 +145,7 @@ public class ShurikenObject : SkillObject
         if (e != null)
         {
             StuckInGameEntity = e;
+            if (e is InteractiveDoor interactiveDoor) interactiveDoor.shuriken = this;
             // An entity hit hands the shuriken to that entity's ShurikenComponent instead of
             // parenting it.
             e.RequestComponent<ShurikenComponent>(this, player);

@@ -60,7 +60,7 @@ namespace Start.Assets
                 Fill(profile.UI, "UI", UiSounds);
                 Fill(profile.Player, "Player", PlayerSounds);
                 Fill(profile.Object, "Object", ObjectSounds);
-                Fill(profile.Object, "Object", WorldStage.ObjectSounds);
+                WorldStage.AddSounds(profile);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
                 EnemyAssets.Sounds(profile);

@@ -1,8 +1,10 @@
-// Stands in for SkyLand_07, a stage laid out in Unity's editor for the world objects: from the spawn point
-// (x = 0) to the right a machine door (x = 8, open) with the DoorContactTrigger behind it (x = 11, closes it
+// Stands in for SkyLand_07, a stage laid out in Unity's editor for the world objects. From the spawn point
+// (x = 0) to the right: a machine door (x = 8, open) with the DoorContactTrigger behind it (x = 11, closes it
 // once), a lever (x = 12) that opens and closes it, a save point (x = 14), a reward taken with the interact key
-// (x = 18), an elevator's call point (x = 22) whose lift (x = 26) rises 6 once its door has closed, and a
-// SceneTrigger (x = 32) whose interact moves to SkyLand_01.
+// (x = 18), an elevator's call point (x = 22) whose lift (x = 26) rises 6 once its door has closed, a
+// SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
+// a stamina box (x = 40), the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
+// (x = 56), an ice machine (x = 62.5) with a sword man in its room (x = 66), and a second save point (x = 70).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -19,8 +21,18 @@ namespace Start
         public const string Name = "SkyLand_07";
         public const string DoorId = "SkyLand_07_Door";
 
-        // The stage's sounds in the profile's Object table.
-        public static readonly string[] ObjectSounds = { "DoorGearOpen", "DoorGearClose", "Lever", "ImugiGet", "Elevator" };
+        public const string SwordManId = "SkyLand_07_SwordMan";
+
+        // The stage's sounds in the profile's Object table: half a second each, the machine's hum looping.
+        public static void AddSounds(SFXSoundProfile profile)
+        {
+            foreach (string name in new[] { "DoorGearOpen", "DoorGearClose", "Lever", "ImugiGet", "Elevator", "DoorBreak",
+                         "MetalDoorBreak", "MetalDoorHit", "IceMachineStart", "SoulParticle" })
+            {
+                profile.Object[name] = Sound.Event("event:/Object/" + name, 0.5f, "Distance_Volume");
+            }
+            profile.Object["IceMachineLoop"] = Sound.Event("event:/Object/IceMachineLoop", 0f, "Distance_Volume");
+        }
 
         public static void Build()
         {
@@ -47,9 +59,30 @@ namespace Start
             Wiring.Set(exit, "spawnPoint", exit.transform);
             Wiring.Set(exit, "interactiveInGameUI", Prompt(exit.transform));
 
-            Wiring.Set(sequence, "triggers", new List<Trigger> { contact, save, reward, elevator, exit });
+            InteractiveDoor breakable = BreakableDoor(root, 36f);
+            StaminaAddObjectInGame stamina = Hittable<StaminaAddObjectInGame>(root, "StaminaBox", 40f, 0.5f);
+            stamina.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
+            stamina.gameObject.SetActive(true);
+            FoxPrison fox = FoxPrison(root, 44f);
+            ExplosiveBarrel barrel = Barrel(root, 50.5f);
+            FireExtinguisher extinguisher = Extinguisher(root, 56f);
+            ElectroBox box = Hittable<ElectroBox>(root, "ElectroBox", 62.5f, 0.5f);
+            box.gameObject.AddComponent<BoxCollider2D>();
+            Wiring.Set(box, "range", 6f);
+            Wiring.Set(box, "waitingTime", 0.5f);
+            Wiring.Set(box, "stunTime", 2f);
+            Wiring.Set(box, "blinkIntervalMax", 0.2f);
+            Wiring.Set(box, "blinkIntervalMin", 0.05f);
+            Wiring.Set(box, "ani", Animated(box.gameObject, "ElectroBox", (null, "aircon_idle"), (null, "aircon_boom")));
+            box.gameObject.SetActive(true);
+            Enemy.EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 66f, 0f);
+            InteractiveSaveTrigger lastSave = Stage.Trigger<InteractiveSaveTrigger>(root, "LastSavePoint", 70f, 1f, 1f, 2f);
+            Wiring.Set(lastSave, "spawnPoint", Wiring.Make("SaveSpawnPoint", lastSave.transform, 0f, -0.95f).transform);
+
+            Wiring.Set(sequence, "triggers", new List<Trigger> { contact, save, reward, elevator, exit, lastSave });
             Wiring.Set(sequence, "doors", new List<Door> { door });
-            Wiring.Set(sequence, "entities", new List<InGameEntity> { lever });
+            Wiring.Set(sequence, "entities", new List<InGameEntity> { lever, breakable, stamina, fox, barrel, extinguisher, box });
+            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { swordMan.Entity });
         }
 
         // A machine door: the invisible blocker across the way (HardWall, so it is not climbed) and the machine
@@ -57,8 +90,7 @@ namespace Start
         private static Door Door(Transform root, float x, bool open)
         {
             GameObject go = Wiring.Make("Door", root, x, 0f, GameLayer.Wall);
-            Animator animator = go.AddComponent<Animator>();
-            animator.runtimeAnimatorController = Machine("DoorMachine",
+            Animator animator = Animated(go, "DoorMachine",
                 ("Close", "Animation_DoorMachineClose"), ("Open", "Animation_DoorMachineOpen"));
             BoxCollider2D machine = Wiring.Make("Machine", go.transform, 0f, 5f).AddComponent<BoxCollider2D>();
             BoxCollider2D blocker = Wiring.Make("Blocker", go.transform, 0f, 0f, GameLayer.HardWall).AddComponent<BoxCollider2D>();
@@ -82,8 +114,7 @@ namespace Start
             box.offset = new Vector2(0f, 0.75f);
             SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
             sprite.sprite = Profiles.Blank();
-            Animator animator = go.AddComponent<Animator>();
-            animator.runtimeAnimatorController = Machine("Lever", (null, "OFF"), (null, "OFF->ON"), (null, "On->OFF"));
+            Animator animator = Animated(go, "Lever", (null, "OFF"), (null, "OFF->ON"), (null, "On->OFF"));
             InteractableTrigger lever = go.AddComponent<InteractableTrigger>();
             Wiring.Set(lever, "id", "SkyLand_07_Lever");
             Wiring.Set(lever, "interactableType", InteractableType.AffectedByAttack);
@@ -100,8 +131,7 @@ namespace Start
         private static InteractableObjectTrigger Interaction(Transform root, string name, float x, int type)
         {
             InteractableObjectTrigger point = Stage.Trigger<InteractableObjectTrigger>(root, name, x, 1f, 2f, 4f);
-            Animator circle = point.gameObject.AddComponent<Animator>();
-            circle.runtimeAnimatorController = Machine("InteractCircle", ("InteractUiOff", "Idle"), ("Interact", "Interact"), ("InteractUiOn", "On"));
+            Animator circle = Animated(point.gameObject, "InteractCircle", ("InteractUiOff", "Idle"), ("Interact", "Interact"), ("InteractUiOn", "On"));
             SpriteRenderer item = Wiring.Make("Item", point.transform, 0f, 1f).AddComponent<SpriteRenderer>();
             item.sprite = Profiles.Blank();
             Type triggerType = typeof(InteractableObjectTrigger).GetNestedType("TriggerType", BindingFlags.NonPublic);
@@ -119,8 +149,7 @@ namespace Start
         {
             GameObject go = Wiring.Make("InteractUI", point, 0f, 3f);
             go.SetActive(false);
-            Animator animator = go.AddComponent<Animator>();
-            animator.runtimeAnimatorController = Machine("InteractUI", ("InteractUiOff", "Off"), ("InteractUiOn", "On"));
+            Animator animator = Animated(go, "InteractUI", ("InteractUiOff", "Off"), ("InteractUiOn", "On"));
             InteractiveInGameUI prompt = go.AddComponent<InteractiveInGameUI>();
             Wiring.Set(prompt, "animator", animator);
             return prompt;
@@ -150,17 +179,147 @@ namespace Start
             blocker.size = new Vector2(0.5f, 4f);
             blocker.offset = new Vector2(0f, 2f);
             blocker.enabled = false;
-            Animator doorAnimator = door.AddComponent<Animator>();
-            doorAnimator.runtimeAnimatorController = Machine("LiftDoor", ("Open", "Open"), ("Close", "Close"));
+            Animator doorAnimator = Animated(door, "LiftDoor", ("Open", "Open"), ("Close", "Close"));
             Wiring.Set(point, "elevators", new List<Observer> { lift.GetComponent<PlatformControllerObserver>() });
             Wiring.Set(point, "doorColliders", new List<BoxCollider2D> { blocker });
             Wiring.Set(point, "doorAnimator", doorAnimator);
             return point;
         }
 
-        // A controller of half-second states, the first the default; a state with a trigger is entered from any
-        // state when it is set.
-        private static RuntimeAnimatorController Machine(string name, params (string trigger, string state)[] states)
+        // A hittable stage object of type T on the InteractiveObject layer with its sprite, built off so that its
+        // fields are set before it wakes; the caller adds its collider and turns it on.
+        private static T Hittable<T>(Transform root, string name, float x, float y) where T : InteractiveObjectInGame
+        {
+            GameObject go = Wiring.Make(name, root, x, y, GameLayer.InteractiveObject);
+            go.SetActive(false);
+            SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
+            sprite.sprite = Profiles.Blank();
+            T entity = go.AddComponent<T>();
+            Wiring.Set(entity, "id", root.name + "_" + name);
+            Wiring.Set(entity, "interactableType", InteractableType.AffectedByAttack);
+            if (typeof(T).GetField("spriteRenderer", BindingFlags.Instance | BindingFlags.NonPublic) != null)
+            {
+                Wiring.Set(entity, "spriteRenderer", sprite);
+            }
+            return entity;
+        }
+
+        // A door of two pieces on the InteractiveWall layer across the way, broken by one swing; its pieces fly.
+        private static InteractiveDoor BreakableDoor(Transform root, float x)
+        {
+            InteractiveDoor door = Hittable<InteractiveDoor>(root, "BreakableDoor", x, 0f);
+            InteractiveDoorParticle[] pieces = new InteractiveDoorParticle[2];
+            for (int i = 0; i < pieces.Length; i++)
+            {
+                GameObject piece = Wiring.Make("Piece" + i, door.transform, 0f, 1f + 2f * i, GameLayer.InteractiveWall);
+                piece.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 2f);
+                Rigidbody2D body = piece.AddComponent<Rigidbody2D>();
+                body.bodyType = RigidbodyType2D.Kinematic;
+                SpriteRenderer sprite = piece.AddComponent<SpriteRenderer>();
+                sprite.sprite = Profiles.Blank();
+                pieces[i] = new InteractiveDoorParticle { rigidbody = body, spriteRenderer = sprite, gameObject = piece };
+            }
+            Wiring.Set(door, "MaxHealth", 10f);
+            Wiring.Set(door, "interactiveDoorParticles", pieces);
+            door.gameObject.SetActive(true);
+            return door;
+        }
+
+        // The fox's cage hanging by two hinges (cage to chain, chain to the ceiling), its 300 health as the class
+        // says; the fox and the falling prison are drawn apart, pinned to the cage.
+        private static FoxPrison FoxPrison(Transform root, float x)
+        {
+            Rigidbody2D ceiling = Wiring.Make("FoxCeiling", root, x, 7f).AddComponent<Rigidbody2D>();
+            ceiling.bodyType = RigidbodyType2D.Static;
+            GameObject chain = Wiring.Make("FoxChain", root, x, 5f);
+            Rigidbody2D chainBody = chain.AddComponent<Rigidbody2D>();
+            chainBody.drag = 0.5f;
+            chain.AddComponent<HingeJoint2D>().connectedBody = ceiling;
+
+            FoxPrison prison = Hittable<FoxPrison>(root, "FoxPrison", x, 2f);
+            BoxCollider2D box = prison.gameObject.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(1.2f, 1.6f);
+            prison.gameObject.AddComponent<Rigidbody2D>();
+            GameObject fox = Wiring.Make("Fox", root, x, 2f);
+            SpriteRenderer foxSprite = fox.AddComponent<SpriteRenderer>();
+            foxSprite.sprite = Profiles.Blank();
+            GameObject cage = Wiring.Make("Prison", root, x, 2f);
+            SpriteRenderer cageSprite = cage.AddComponent<SpriteRenderer>();
+            cageSprite.sprite = Profiles.Blank();
+            Rigidbody2D cageBody = cage.AddComponent<Rigidbody2D>();
+            cageBody.bodyType = RigidbodyType2D.Kinematic;
+            Wiring.Set(prison, "velocityAmount", 4f);
+            Wiring.Set(prison, "fox", fox);
+            Wiring.Set(prison, "foxSpriteRenderer", foxSprite);
+            Wiring.Set(prison, "prison", cage);
+            Wiring.Set(prison, "prisonSpriteRenderer", cageSprite);
+            Wiring.Set(prison, "prisonRigidbody", cageBody);
+            Wiring.Set(prison, "hinge", prison.gameObject.AddComponent<HingeJoint2D>());
+            Wiring.Set(prison, "rigi", chainBody);
+            prison.gameObject.SetActive(true);
+            return prison;
+        }
+
+        // A barrel on the floor: a second after the first hit it bursts, hurting in its box and lighting a fire on
+        // each free floor cell within 3 for 3 seconds; fire burns whoever stays in it.
+        private static ExplosiveBarrel Barrel(Transform root, float x)
+        {
+            ExplosiveBarrel barrel = Hittable<ExplosiveBarrel>(root, "ExplosiveBarrel", x, 0.5f);
+            barrel.gameObject.AddComponent<BoxCollider2D>();
+            BoxCollider2D area = Burning(Wiring.Make("DamageArea", barrel.transform));
+            Wiring.Set(barrel, "range", 3);
+            Wiring.Set(barrel, "waitingTime", 1f);
+            Wiring.Set(barrel, "fireTime", 3f);
+            Wiring.Set(barrel, "blinkIntervalMax", 0.2f);
+            Wiring.Set(barrel, "blinkIntervalMin", 0.05f);
+            Wiring.Set(barrel, "damageArea", area);
+            Wiring.Set(barrel, "effect", Engine.BuildAsset(() => Burning(new GameObject("Fire")).gameObject));
+            barrel.gameObject.SetActive(true);
+            return barrel;
+        }
+
+        // A cell-sized trigger whose Fire burns the player by 1 and an enemy by 1 every half second.
+        private static BoxCollider2D Burning(GameObject go)
+        {
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            Fire fire = go.AddComponent<Fire>();
+            Wiring.Set(fire, "damageTime", 0.5f);
+            Wiring.Set(fire, "enemyDamage", 1f);
+            Wiring.Set(fire, "playerDamage", 1);
+            return box;
+        }
+
+        // A fire extinguisher: half a second after the first hit its fog (radius 3) hides the player for 3 seconds.
+        private static FireExtinguisher Extinguisher(Transform root, float x)
+        {
+            FireExtinguisher extinguisher = Hittable<FireExtinguisher>(root, "FireExtinguisher", x, 0.75f);
+            CapsuleCollider2D body = extinguisher.gameObject.AddComponent<CapsuleCollider2D>();
+            CircleCollider2D fog = extinguisher.gameObject.AddComponent<CircleCollider2D>();
+            fog.isTrigger = true;
+            extinguisher.radius = 3f;
+            extinguisher.minDistance = 1f;
+            Wiring.Set(extinguisher, "fogTime", 3f);
+            Wiring.Set(extinguisher, "waitingTime", 0.5f);
+            Wiring.Set(extinguisher, "blinkIntervalMax", 0.2f);
+            Wiring.Set(extinguisher, "blinkIntervalMin", 0.05f);
+            Wiring.Set(extinguisher, "circleCollider", fog);
+            Wiring.Set(extinguisher, "capsuleCollider", body);
+            Wiring.Set(extinguisher, "canHitPlayer", true);
+            Wiring.Set(extinguisher, "fog", Engine.BuildAsset(() =>
+            {
+                GameObject cloud = new GameObject("Fog");
+                cloud.AddComponent<SpriteRenderer>().sprite = Profiles.Blank();
+                cloud.AddComponent<Fog>();
+                return cloud;
+            }));
+            extinguisher.gameObject.SetActive(true);
+            return extinguisher;
+        }
+
+        // An animator on go of half-second states, the first the default; a state with a trigger is entered from
+        // any state when it is set.
+        private static Animator Animated(GameObject go, string name, params (string trigger, string state)[] states)
         {
             RuntimeAnimatorController controller = new RuntimeAnimatorController();
             controller.name = name;
@@ -172,7 +331,9 @@ namespace Start
                     controller.AddAnyStateTransition(state).When(trigger).CanTransitionToSelf = false;
                 }
             }
-            return controller;
+            Animator animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            return animator;
         }
     }
 }

@@ -2,6 +2,7 @@
 // SkyLand_07.
 using System.Collections.Generic;
 using System.Linq;
+using FMODUnity.StandIn;
 using Start;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -118,6 +119,108 @@ namespace Game.Tests
             player.InAreaTrigger.NotifyObservers();
             Assert.Empty(player.ThrowingShurikens);
             Assert.True(WaitFor(() => Find<ElevatorPlatform>().transform.position.y > 6f, 200));
+        }
+
+        // breakables.txt: one swing each breaks the door (its pieces fly), takes the stamina box's gift, swings the
+        // fox's cage (10 of its 300 health) and drops charge points, starts the barrel, whose burst lights one fire
+        // on each of the 5 free floor cells, starts the extinguisher, whose fog hides the player, and starts the
+        // ice machine, which stuns the sword man in its room. Loaded after the next save point, the door is broken.
+        [Fact]
+        public void BreakablesBreakAndTheDoorStaysBroken()
+        {
+            List<GameWorld.InputEvent> script = Script("breakables");
+            GameWorld.Start(World);
+            PlayUntil(script, 700);
+            InteractiveDoor door = Part<InteractiveDoor>("BreakableDoor");
+            Assert.True(door.IsDead);
+            Assert.Equal(RigidbodyType2D.Dynamic, door.GetComponentInChildren<Rigidbody2D>().bodyType);
+
+            PlayerRunTimeData data = Game.PlayerStateMachine.PlayerRunTimeData;
+            data.MaxStamina = 1000f;
+            data.Stamina = 0f;
+            PlayUntil(script, 860);
+            Assert.InRange(data.Stamina, 100f, 150f);
+
+            PlayUntil(script, 960);
+            Assert.Equal(290f, Part<FoxPrison>("FoxPrison").Health);
+            Assert.NotEqual(44f, Part<Transform>("FoxChain").position.x, 1);
+            Assert.NotNull(Find<ShurikenChargePoint>());
+
+            PlayUntil(script, 1200);
+            Assert.Equal(5, Scenes.CurrentSceneRoot.gameObject.scene.GetRootGameObjects().Count(g => g.name.StartsWith("Fire")));
+            PlayUntil(script, 1600);
+            Assert.True(Game.PlayerStateMachine.isInFog);
+            PlayUntil(script, 1860);
+            Assert.True(Find<Enemy.EnemySwordMan>().AddHitTime > 0f);
+
+            PlayUntil(script, 2400);
+            Assert.Equal(70f, PlayerPosition.x, 1);
+            Assert.True(Part<InteractiveDoor>("BreakableDoor").IsDead);
+            Assert.False(Part<Transform>("BreakableDoor/Piece0").gameObject.activeSelf);
+        }
+
+        // A door that a common attack only shakes: it keeps its health for a swing, breaks to a strong attack, and
+        // the shuriken stuck in it goes with it.
+        [Fact]
+        public void BreakableDoorTakesOnlyItsHitTypesAndDropsItsShuriken()
+        {
+            GameWorld.Start(World);
+            PlayUntil(Script("breakables"), 670);
+            InteractiveDoor door = Part<InteractiveDoor>("BreakableDoor");
+            Wiring.Set(door, "interactableType", InteractableType.AffectedByAttack | InteractableType.AffectedByStrongAttack);
+            Game.PlayerStateMachine.PlayerRunTimeData.CanThrowShuriken = true;
+            GameWorld.Press("<Mouse>/rightButton");
+            Assert.True(WaitFor(() => door.shuriken != null, 30));
+            ShurikenObject shuriken = door.shuriken;
+
+            door.RequestDamage(Hit(AttackType.CommonAttack));
+            Assert.False(door.IsDead);
+            Assert.True(shuriken != null);
+            door.RequestDamage(Hit(AttackType.StrongAttack));
+            Assert.True(door.IsDead);
+            Assert.True(WaitFor(() => shuriken == null, 60));
+        }
+
+        // The fox's cage opens only at 0 health: the prison falls away from the player and the fox is gone.
+        [Fact]
+        public void FoxPrisonOpensAtZeroHealth()
+        {
+            StartInWorld();
+            FoxPrison prison = Part<FoxPrison>("FoxPrison");
+            prison.RequestDamage(Hit(AttackType.CommonAttack, 290f));
+            GameWorld.Run(2);
+            Assert.Equal(RigidbodyType2D.Kinematic, Part<Rigidbody2D>("Prison").bodyType);
+            prison.RequestDamage(Hit(AttackType.CommonAttack));
+            GameWorld.Run(2);
+            Assert.Equal(RigidbodyType2D.Dynamic, Part<Rigidbody2D>("Prison").bodyType);
+            Assert.True(Part<Rigidbody2D>("Prison").velocity.x > 0f);
+            Assert.False(Part<Transform>("Fox").gameObject.activeSelf);
+        }
+
+        // Standing in the barrel's blast burns the player; the ice machine, switched off before the player came
+        // near, never starts its hum.
+        [Fact]
+        public void FireBurnsWhoStaysAndAnIceMachineSwitchedOffStaysSilent()
+        {
+            StartInWorld();
+            Part<ElectroBox>("ElectroBox").enabled = false;
+            List<GameWorld.InputEvent> script = Script("breakables");
+            PlayUntil(script.Where(e => e.Frame < 1110).ToList(), 1400);
+            Assert.True(Game.PlayerStateMachine.PlayerRunTimeData.PlayerHp < 3);
+            Assert.Equal(0, FmodBank.PlayingCount("event:/Object/IceMachineLoop"));
+        }
+
+        // A new story game in SkyLand_07, the player at its spawn point.
+        private static void StartInWorld()
+        {
+            Assert.True(GameWorld.Boot(firstStage: World));
+            NewGame();
+            Assert.True(WaitFor(() => InScene(World) && Game.IsGameMode()));
+        }
+
+        private static DamageInfo Hit(AttackType type, float amount = 10f)
+        {
+            return new DamageInfo { Amount = amount, Source = Game.PlayerStateMachine.Entity, AttackType = type, KnockbackInfo = new KnockbackInfo { DirectionX = 1f } };
         }
 
         private static BoxCollider2D LiftDoor()

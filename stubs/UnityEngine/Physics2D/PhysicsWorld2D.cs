@@ -241,6 +241,7 @@ namespace UnityEngine.StandIn
             {
                 Integrate(b, dt);
             }
+            Joint2D.Solve(dt);
             UpdateContacts();
         }
 
