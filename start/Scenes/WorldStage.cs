@@ -5,13 +5,20 @@
 // SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
 // a stamina box (x = 40), the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
 // (x = 56), an ice machine (x = 62.5) with a sword man in its room (x = 66), and a second save point (x = 70).
+// To the left, the zones: music (x = -3), ambience (x = -5), reverb (x = -7), volume profile (x = -9), map
+// name (x = -11), a shop stand (x = -13), a hidden wall (x = -15 to -17), the wind (x = -20), then a pit
+// (x = -28 to -25) whose FallArea puts the player back at x = -23, and beyond it a second pit (x = -38 to -35)
+// whose RePositionTrigger puts the player back on the ground it last stood on.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Start.Assets;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.StandIn;
 using UnityEngine.Tilemaps;
+using UnityEngine.Video;
+using VelvaBex.SerializableDictionary;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
 
 namespace Start
@@ -22,6 +29,7 @@ namespace Start
         public const string DoorId = "SkyLand_07_Door";
 
         public const string SwordManId = "SkyLand_07_SwordMan";
+        public const string StageBgm = "event:/BGM/SkyLand";
 
         // The stage's sounds in the profile's Object table: half a second each, the machine's hum looping.
         public static void AddSounds(SFXSoundProfile profile)
@@ -32,13 +40,18 @@ namespace Start
                 profile.Object[name] = Sound.Event("event:/Object/" + name, 0.5f, "Distance_Volume");
             }
             profile.Object["IceMachineLoop"] = Sound.Event("event:/Object/IceMachineLoop", 0f, "Distance_Volume");
+            profile.Object["WindBuffTrigger"] = Sound.Event("event:/Object/WindBuffTrigger", 0.5f, "Distance_Volume");
+            profile.UI["ShowMapName"] = Sound.Event("event:/UI/ShowMapName", 0.5f);
         }
 
         public static void Build()
         {
             GameSequenceManager sequence = Stage.Root(Name, PlayMode.GameMode, new Vector2(0f, 0.05f), out Tilemap ground);
             Transform root = sequence.transform;
-            Stage.Block(ground, -60, -3, 120, -1);
+            Stage.Block(ground, -60, -3, -39, -1);
+            Stage.Block(ground, -35, -3, -29, -1);
+            Stage.Block(ground, -25, -3, 120, -1);
+            Stage.Block(ground, -38, -10, -26, -9);
             Stage.Block(ground, -62, -3, -61, 12);
             Stage.Block(ground, 121, -3, 122, 12);
 
@@ -79,7 +92,10 @@ namespace Start
             InteractiveSaveTrigger lastSave = Stage.Trigger<InteractiveSaveTrigger>(root, "LastSavePoint", 70f, 1f, 1f, 2f);
             Wiring.Set(lastSave, "spawnPoint", Wiring.Make("SaveSpawnPoint", lastSave.transform, 0f, -0.95f).transform);
 
-            Wiring.Set(sequence, "triggers", new List<Trigger> { contact, save, reward, elevator, exit, lastSave });
+            List<Trigger> triggers = Zones(root);
+            triggers.AddRange(new Trigger[] { contact, save, reward, elevator, exit, lastSave });
+
+            Wiring.Set(sequence, "triggers", triggers);
             Wiring.Set(sequence, "doors", new List<Door> { door });
             Wiring.Set(sequence, "entities", new List<InGameEntity> { lever, breakable, stamina, fox, barrel, extinguisher, box });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { swordMan.Entity });
@@ -315,6 +331,77 @@ namespace Start
             }));
             extinguisher.gameObject.SetActive(true);
             return extinguisher;
+        }
+
+        // The zones left of the spawn point; the triggers among them are returned for the sequence.
+        private static List<Trigger> Zones(Transform root)
+        {
+            BGMParameterTrigger music = Stage.Trigger<BGMParameterTrigger>(root, "MusicZone", -3f, 1f, 1f, 4f);
+            music.Emitter = Sound.Event(StageBgm, 0f, "Stage");
+            music.parameters["Stage"] = 2f;
+            AmbientParameterTrigger ambience = Stage.Trigger<AmbientParameterTrigger>(root, "AmbienceZone", -5f, 1f, 1f, 4f);
+            ambience.parameters["Ambient_Wind"] = 1f;
+            ReverbParameterTrigger reverb = Stage.Trigger<ReverbParameterTrigger>(root, "ReverbZone", -7f, 1f, 1f, 4f);
+            Wiring.Set(reverb, "parameters", new SerializableDictionary<string, float> { { "Reverb_Cave", 1f } });
+            VolumeTrigger volume = Stage.Trigger<VolumeTrigger>(root, "VolumeZone", -9f, 1f, 1f, 4f);
+            volume.profile = ScriptableObject.CreateInstance<VolumeProfile>();
+            volume.profile.name = "CaveProfile";
+            volume.changeTime = 0.5f;
+            ShowMapNameTrigger mapName = Stage.Trigger<ShowMapNameTrigger>(root, "MapNameZone", -11f, 1f, 1f, 4f);
+            Wiring.Set(mapName, "mapName", "UI_SkyLand_07");
+            Wiring.Set(mapName, "waitingTime", 0.5f);
+            ShopStand(root, -13f);
+            HiddenWall(root, -16f);
+            MoveSpeedChangeTrigger wind = Stage.Trigger<MoveSpeedChangeTrigger>(root, "WindZone", -20f, 1f, 1f, 4f);
+            Wiring.Set(wind, "addStaminaAmount", 30f);
+            Animator windAnimator = Animated(wind.gameObject, "Wind", ("Off", "Idle"), ("On", "Ready"), (null, "Blow"));
+            windAnimator.runtimeAnimatorController.AddTransition("Ready", "Blow").HasExitTime = true;
+            Wiring.Set(wind, "animator", windAnimator);
+
+            GameObject fall = Wiring.Make("FallArea", root, -26.5f, -5f);
+            Trap(fall, 3f).AddComponent<FallArea>();
+            Wiring.Set(fall.GetComponent<FallArea>(), "spawnPoint", Wiring.Make("FallSpawnPoint", root, -23f, 0.05f).transform);
+            Wiring.Set(fall.GetComponent<FallArea>(), "FallDamage", 1);
+            Trap(Wiring.Make("RePositionArea", root, -36.5f, -5f), 3f).AddComponent<RePositionTrigger>();
+            return new List<Trigger> { music, ambience, reverb, volume, mapName, wind };
+        }
+
+        // A trigger box width wide at go, returned for its component.
+        private static GameObject Trap(GameObject go, float width)
+        {
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(width, 1f);
+            return go;
+        }
+
+        // A shop stand shown while the player is in front of it: the product's video, name and description.
+        private static void ShopStand(Transform root, float x)
+        {
+            GameObject zone = Trap(Wiring.Make("ShopStandZone", root, x, 1f), 2f);
+            zone.GetComponent<BoxCollider2D>().size = new Vector2(2f, 4f);
+            GameObject go = Wiring.Make("ShopStand", zone.transform, 0f, 2f);
+            go.SetActive(false);
+            ShopStand stand = go.AddComponent<ShopStand>();
+            stand.videoPlayer = go.AddComponent<VideoPlayer>();
+            stand.productName = Ui.Label(go.transform, "ProductName", null);
+            stand.description = Ui.Label(go.transform, "Description", null);
+            ShopStandProfile profile = ScriptableObject.CreateInstance<ShopStandProfile>();
+            profile.productInfo = new SerializableDictionary<ProductInfo.Product, ProductInfo>
+            {
+                { ProductInfo.Product.A, new ProductInfo { name = "Wind Charm", description = "Runs faster in the wind.", videoClip = new VideoClip() } }
+            };
+            Wiring.Set(stand, "profile", profile);
+            zone.AddComponent<ShopStandTrigger>().ShopStand = go;
+        }
+
+        // A wall of tiles the player walks through, faded out while the player is in it.
+        private static void HiddenWall(Transform root, float x)
+        {
+            GameObject go = Trap(Wiring.Make("HiddenWall", root, x, 2f), 3f);
+            go.GetComponent<BoxCollider2D>().size = new Vector2(3f, 4f);
+            go.AddComponent<Tilemap>();
+            go.AddComponent<HiddenWallTileMap>();
         }
 
         // An animator on go of half-second states, the first the default; a state with a trigger is entered from

@@ -159,6 +159,47 @@ namespace Game.Tests
             Assert.False(Part<Transform>("BreakableDoor/Piece0").gameObject.activeSelf);
         }
 
+        // zones.txt: walking left, the zones set the music, ambience and reverb parameters, switch the volume
+        // profile, save the map name, show the shop stand while in front of it, fade the hidden wall while inside
+        // and buff the speed for the wind's 5 seconds; the FallArea hurts and puts the player back at x = -23, the
+        // RePositionTrigger back on the ground last stood on (x = -35).
+        [Fact]
+        public void ZonesSetTheirEffects()
+        {
+            List<GameWorld.InputEvent> script = Script("zones");
+            GameWorld.Start(World);
+            PlayUntil(script, 440);
+            Assert.True(Part<Transform>("ShopStandZone/ShopStand").gameObject.activeSelf);
+            Assert.Equal("Wind Charm", Part<ShopStand>("ShopStandZone/ShopStand").productName.text);
+            PlayUntil(script, 470);
+            Assert.False(Part<Transform>("ShopStandZone/ShopStand").gameObject.activeSelf);
+            Assert.True(Part<UnityEngine.Tilemaps.Tilemap>("HiddenWall").color.a < 0.5f);
+            PlayUntil(script, 520);
+            Assert.Equal(1f, Part<UnityEngine.Tilemaps.Tilemap>("HiddenWall").color.a);
+            Assert.Equal(1, Game.PlayerStateMachine.Entity.BuffInfo.MoveSpeedLevel);
+
+            PlayUntil(script, 620);
+            Assert.Equal(-23f, PlayerPosition.x, 1);
+            Assert.Equal(2, Game.PlayerStateMachine.PlayerRunTimeData.PlayerHp);
+            PlayUntil(script, 850);
+            Assert.Equal(-35f, PlayerPosition.x, 0);
+            Assert.Equal(0f, PlayerPosition.y, 1);
+            Assert.Equal(0, Game.PlayerStateMachine.Entity.BuffInfo.MoveSpeedLevel);
+
+            BGMManager bgm = BGMManager.Instance;
+            Assert.Equal(2f, Parameter(bgm.CurrentBGM, "Stage"));
+            Assert.Equal(1f, Parameter((FMOD.Studio.EventInstance)Wiring.Get(bgm, "Ambient"), "Ambient_Wind"));
+            Assert.Equal(1f, Parameter((FMOD.Studio.EventInstance)Wiring.Get(bgm, "Reverb"), "Reverb_Cave"));
+            Assert.Equal("CaveProfile", VolumeManager.Instance.GlobalVolume.profile.name);
+            Assert.Equal("UI_SkyLand_07", Saved(0).SaveTriggerName);
+        }
+
+        private static float Parameter(FMOD.Studio.EventInstance instance, string name)
+        {
+            instance.getParameterByName(name, out float value);
+            return value;
+        }
+
         // A door that a common attack only shakes: it keeps its health for a swing, breaks to a strong attack, and
         // the shuriken stuck in it goes with it.
         [Fact]
