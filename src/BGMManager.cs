@@ -198,5 +198,12 @@ public class BGMManager : Singleton<BGMManager>
             Reverb.release();
             Reverb.clearHandle();
         }
+
+        if (DieSnapShot.isValid())
+        {
+            DieSnapShot.stop(STOP_MODE.ALLOWFADEOUT);
+            DieSnapShot.release();
+            DieSnapShot.clearHandle();
+        }
     }
 }

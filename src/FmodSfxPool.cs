@@ -356,7 +356,11 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
                 {
                     Singleton<FmodSfxPool>.Instance.EnqueueMainThread(() =>
                     {
-                        Singleton<FmodSfxPool>.Instance.Return(inst, FMOD.Studio.STOP_MODE.IMMEDIATE);
+                        // Only an instance still out and stopped goes back: one that Return already pooled,
+                        // or that was borrowed and started again since, is left alone.
+                        inst.getPlaybackState(out var state);
+                        if (soundInfo.Pool.inUse.Contains(soundInfo) && state == FMOD.Studio.PLAYBACK_STATE.STOPPED)
+                            Singleton<FmodSfxPool>.Instance.Return(inst, FMOD.Studio.STOP_MODE.IMMEDIATE);
                     });
                 }
             }

@@ -62,6 +62,20 @@ namespace FMODUnity.StandIn
             return count;
         }
 
+        // The event's instances that still exist (not released and stopped yet), oldest first.
+        public static List<EventInstance> Instances(string path)
+        {
+            List<EventInstance> found = new List<EventInstance>();
+            foreach (FmodInstance i in instances.Values)
+            {
+                if (i.ev.path == path)
+                {
+                    found.Add(new EventInstance(i.handle));
+                }
+            }
+            return found;
+        }
+
         internal static FmodEvent Find(GUID guid, string path)
         {
             foreach (FmodEvent e in events.Values)

@@ -11,10 +11,8 @@ using GameLayer = VelvaBex.LayerMask.GetLayer;
 
 namespace Game.Tests
 {
-    public class WorldTests : GameTest
+    public class WorldTests : WorldTest
     {
-        private const string World = WorldStage.Name;
-
         // save_point.txt: the save point at x = 8 writes the scene, its spawn point, facing right and every
         // registered object's data; loaded from the title, the player is back there facing right (though it
         // turned left before leaving) and the used save point is off.
@@ -251,14 +249,6 @@ namespace Game.Tests
             Assert.Equal(0, FmodBank.PlayingCount("event:/Object/IceMachineLoop"));
         }
 
-        // A new story game in SkyLand_07, the player at its spawn point.
-        private static void StartInWorld()
-        {
-            Assert.True(GameWorld.Boot(firstStage: World));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(World) && Game.IsGameMode()));
-        }
-
         private static DamageInfo Hit(AttackType type, float amount = 10f)
         {
             return new DamageInfo { Amount = amount, Source = Game.PlayerStateMachine.Entity, AttackType = type, KnockbackInfo = new KnockbackInfo { DirectionX = 1f } };
@@ -269,12 +259,6 @@ namespace Game.Tests
             return Part<BoxCollider2D>("LiftDoor");
         }
 
-        // The component T of the current stage's object of that name.
-        private static T Part<T>(string name) where T : Component
-        {
-            return Scenes.CurrentSceneRoot.transform.Find(name).GetComponent<T>();
-        }
-
         private static GameObject Machine()
         {
             return Find<Door>().transform.Find("Machine").gameObject;
@@ -283,13 +267,6 @@ namespace Game.Tests
         private static BoxCollider2D Blocker()
         {
             return Find<Door>().transform.Find("Blocker").GetComponent<BoxCollider2D>();
-        }
-
-        // Plays the script's events after the current frame up to the given one, and runs until that frame.
-        private static void PlayUntil(List<GameWorld.InputEvent> script, int frame)
-        {
-            List<GameWorld.InputEvent> part = script.Where(e => e.Frame > Engine.Frame && e.Frame <= frame).ToList();
-            GameWorld.Play(part, frame - (part.Count > 0 ? part[part.Count - 1].Frame : 0));
         }
     }
 }
