@@ -34,6 +34,8 @@ public class DialogueClipBehaviour : PlayableBehaviour
                 if (!this.dialogueManager.HasDialogueClip(this))
                 {
                     GameManager.Instance.DialogueManager.ShowDialogue(this);
+                    // A "waitinput" in the line stops the timeline here until input.
+                    this.dialogueManager.OnDialogueStopped += OnComplete;
                 }
             }
         }
@@ -118,12 +120,14 @@ public class DialogueClipBehaviour : PlayableBehaviour
     public void ResetDialogue()
     {
         // Clears the per-playback flags so the clip can trigger again.
+        if (this.dialogueManager != null) this.dialogueManager.OnDialogueStopped -= OnComplete;
         this.IsEnd = false;
         this.isStop = false;
         this.isWaitingForTypingComplete = false;
     }
     public void EndDialogue()
     {
+        this.dialogueManager.OnDialogueStopped -= OnComplete;
         this.IsEnd = true;
         this.isStop = false;
         this.isWaitingForTypingComplete = false;

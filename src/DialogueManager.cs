@@ -48,10 +48,9 @@ public class DialogueManager
 
     public void EndDialogue(DialogueClipBehaviour behaviour)
     {
-        if (dialogueClips.TryGetValue(behaviour.DialogueData.SpeakerID, out var stack))
+        // Only the speaker's top clip ends; a clip under a newer one ends once it is on top again.
+        if (dialogueClips.TryGetValue(behaviour.DialogueData.SpeakerID, out var stack) && stack.Count > 0 && stack.Peek() == behaviour)
         {
-            // Pops the top clip of that speaker, which need not be the behaviour passed in; an
-            // empty stack throws here.
             DialogueClipBehaviour topBehaviour = stack.Pop();
             topBehaviour.EndDialogue();
             DialogueUIManager.End(topBehaviour.DialogueData);

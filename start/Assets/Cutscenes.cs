@@ -3,6 +3,7 @@
 using Cinemachine;
 using FMODUnity;
 using UnityEngine;
+using UnityEngine.Localization.StandIn;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.Timeline;
@@ -59,12 +60,65 @@ namespace Start.Assets
             return timeline;
         }
 
-        // The talk (8 s) by the elder: the chime at 6 s, the completion at 8 s.
+        // The talk's lines as written in the dialogue sheet: speaker, name, the line with its keyword tags (<place>,
+        // <item>) and typewriter events (<?waitinput>), whether it is a bubble over the speaker (or the main box) and
+        // whether the timeline stops at its end for input. The elder's second and third lines overlap.
+        private static readonly string[,] TalkLines =
+        {
+            { "Elder", "Elder", "Listen, <?waitinput>traveller. The <place>shrine</place> remembers every <item>reward</item>.", "main", "stop" },
+            { "Elder", "Elder", "The <item>bell</item> rings for you.", "bubble", "" },
+            { "Elder", "Elder", "Go on, the <place>path</place> is open.", "bubble", "" },
+            { "Player", "Me", "I will.", "bubble", "" }
+        };
+
+        // The dialogue sheet's keyword colours.
+        public static KeywordColorConfig KeywordColors()
+        {
+            KeywordColorConfig colors = ScriptableObject.CreateInstance<KeywordColorConfig>();
+            colors.Map["place"] = new Color(1f, 0.84f, 0f);
+            colors.Map["item"] = new Color(0.4f, 0.8f, 1f);
+            return colors;
+        }
+
+        // The lines imported into "DialogueTable" (the same in every locale), keyed by timeline, track and clip:
+        // the keywords coloured, the other tags kept for the typewriter.
+        public static void DialogueTable(string[] locales)
+        {
+            KeywordColorConfig colors = KeywordColors();
+            for (int i = 0; i < TalkLines.GetLength(0); i++)
+            {
+                string key = "DLG_Talk_Dialogue_" + i;
+                string line = DialogueRenderer.ToRichText(DialogueParser.Parse(TalkLines[i, 2]), colors);
+                foreach (string locale in locales)
+                {
+                    LocalizationRegistry.AddString("DialogueTable", key + "_NAME", locale, TalkLines[i, 1]);
+                    LocalizationRegistry.AddString("DialogueTable", key + "_DIALOGUE", locale, line);
+                }
+            }
+        }
+
+        // The talk by the elder: its lines one after another from 0.5 s (the third overlapping the second by 0.4 s),
+        // each as long as its text takes to show; the chime after the last and the completion 0.5 s later.
         public static TimelineAsset Talk(out InGameCommandSignalTrack signals)
         {
             TimelineAsset timeline = Timeline("Talk", out signals);
-            Signal(signals, 6.0, Play(Chime));
-            Signal(signals, 8.0, ScriptableObject.CreateInstance<TimelineCompleteCommand>());
+            DialogueTrack dialogue = timeline.CreateTrack<DialogueTrack>("Dialogue");
+            double time = 0.5;
+            for (int i = 0; i < TalkLines.GetLength(0); i++)
+            {
+                TimelineClip clip = dialogue.CreateDefaultClip();
+                DialogueData data = ((DialogueClip)clip.asset).DialogueData;
+                data.SpeakerID = TalkLines[i, 0];
+                data.DialogueType = TalkLines[i, 3] == "main" ? DialogueType.Main : DialogueType.Bubble;
+                data.StopOnComplete = TalkLines[i, 4] == "stop";
+                // The editor's import sets each line's length from its text (the clip takes it when the graph is built).
+                data.Duration = Mathf.Max(DialogueParser.Parse(TalkLines[i, 2]).DisplayTime, 0.5f);
+                clip.start = i == 2 ? time - 0.3 - 0.4 : time;
+                clip.duration = data.Duration;
+                time = clip.end + 0.3;
+            }
+            Signal(signals, time, Play(Chime));
+            Signal(signals, time + 0.5, ScriptableObject.CreateInstance<TimelineCompleteCommand>());
             return timeline;
         }
 

@@ -55,6 +55,7 @@ namespace Start.Assets
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DialogueFontKey, code, font);
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DefaultFontKey, code, font);
             }
+            Cutscenes.DialogueTable(Locales);
         }
     }
 }

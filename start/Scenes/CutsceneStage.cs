@@ -1,6 +1,6 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12); the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
+// x = 12) by the elder (x = 15); the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
 using Cinemachine;
@@ -74,14 +74,15 @@ namespace Start
             return bubble;
         }
 
-        // A text of Text Animator on a TextMeshPro text, with a typewriter typing 20 characters a second.
+        // A text of Text Animator on a TextMeshPro text, with a typewriter typing 33 characters a second (the pace the
+        // dialogue sheet's display times count on).
         private static TextAnimator_TMP Text(Transform parent, string name, out TypewriterByCharacter typewriter)
         {
             GameObject go = Wiring.MakeUI(name, parent);
             go.AddComponent<TextMeshProUGUI>();
             TextAnimator_TMP text = go.AddComponent<TextAnimator_TMP>();
             typewriter = go.AddComponent<TypewriterByCharacter>();
-            typewriter.waitForNormalChars = 0.05f;
+            typewriter.waitForNormalChars = 1f / 33f;
             return text;
         }
 
@@ -110,6 +111,7 @@ namespace Start
             // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
             // x = 12.
             TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode, Cutscenes.Talk(out InGameCommandSignalTrack talkSignals), talkSignals);
+            Speaker(root, "Elder", 15f);
             Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
@@ -153,6 +155,18 @@ namespace Start
             Wiring.Set(player, "timelineInGameBindingData", binding);
             director.SetGenericBinding(signals, player);
             return player;
+        }
+
+        // A dialogue speaker: a timeline entity whose provider's key is its speaker ID, so bubbles follow it.
+        private static GameObject Speaker(Transform root, string id, float x)
+        {
+            GameObject go = Wiring.Make(id, root, x, 0f);
+            go.SetActive(false);
+            go.AddComponent<SpriteRenderer>().sprite = Profiles.Blank();
+            go.AddComponent<TimelineBindingProvider>().BindingKey = id;
+            Wiring.Set(go.AddComponent<TimelineInGameEntity>(), "id", id);
+            go.SetActive(true);
+            return go;
         }
 
         // A director that does not play on awake and stops at the end.

@@ -63,8 +63,8 @@ namespace Game.Tests
         }
 
         // The talk (a trigger at x = 12) plays in GameMode: the pause menu pauses it and its listeners, closing the
-        // menu resumes them; holding cancel (the gamepad's east button) past 1.5 s skips it before its chime (6 s):
-        // the listeners hear it complete and stop.
+        // menu resumes them; its first line stops it for input; holding cancel (the gamepad's east button) past 1.5 s
+        // skips it before its chime: the listeners hear it complete and stop.
         [Fact]
         public void TalkPausesWithTheGameAndSkipsOnAHeldCancel()
         {
@@ -79,12 +79,13 @@ namespace Game.Tests
             Keys("escape");
             Assert.Equal(PlayState.Playing, talk.state);
 
+            Assert.True(WaitFor(() => talk.state == PlayState.Paused));
             GameWorld.Feed("<Gamepad>/buttonEast", "1");
-            Assert.True(WaitFor(() => talk.state == PlayState.Paused, 120));
+            Assert.True(WaitFor(() => listener.Heard.Contains("complete"), 120));
             GameWorld.Feed("<Gamepad>/buttonEast", "0");
             GameWorld.Run(400);
             Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Chime));
-            Assert.Equal(new[] { "pause", "resume", "complete", "stop" }, listener.Heard);
+            Assert.Equal(new[] { "pause", "resume", "pause", "complete", "stop" }, listener.Heard);
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
             Assert.Equal(0, Engine.ErrorCount);
         }
