@@ -38,7 +38,8 @@ namespace Start
             return sequence;
         }
 
-        // A block of solid tiles from cell (x0, y0) to (x1, y1) inclusive, with a box collider over it on the tile map itself.
+        // A block of solid tiles from cell (x0, y0) to (x1, y1) inclusive, with a box collider over it on the tile map itself;
+        // the cells just above its top row are the walkable nodes of the scene's TileMapPathData.
         public static void Block(Tilemap map, int x0, int y0, int x1, int y1)
         {
             Tile tile = ScriptableObject.CreateInstance<Tile>();

@@ -62,6 +62,8 @@ namespace UnityEngine.Timeline
     public interface IMarker
     {
         double time { get; set; }
+        TrackAsset parent { get; }
+        void Initialize(TrackAsset parent);
     }
 
     public abstract class Marker : ScriptableObject, IMarker
@@ -72,6 +74,18 @@ namespace UnityEngine.Timeline
         {
             get { return m_Time; }
             set { m_Time = value; }
+        }
+
+        public TrackAsset parent { get; private set; }
+
+        public virtual void OnInitialize(TrackAsset aPent)
+        {
+        }
+
+        void IMarker.Initialize(TrackAsset parentTrack)
+        {
+            parent = parentTrack;
+            OnInitialize(parentTrack);
         }
     }
 
@@ -203,10 +217,17 @@ namespace UnityEngine.Timeline
 
         public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
         {
-            T marker = ScriptableObject.CreateInstance<T>();
-            marker.time = time;
+            return (T)CreateMarker(typeof(T), time);
+        }
+
+        public IMarker CreateMarker(Type type, double time)
+        {
+            ScriptableObject marker = ScriptableObject.CreateInstance(type);
+            IMarker m = (IMarker)marker;
+            m.time = time;
+            m.Initialize(this);
             m_Markers.Add(marker);
-            return marker;
+            return m;
         }
     }
 
@@ -266,10 +287,22 @@ namespace UnityEngine.Timeline
 
         public T CreateTrack<T>(string name) where T : TrackAsset, new()
         {
-            T track = ScriptableObject.CreateInstance<T>();
-            track.name = name ?? typeof(T).Name;
-            track.parent = this;
-            m_Tracks.Add(track);
+            return (T)CreateTrack(typeof(T), null, name);
+        }
+
+        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
+        {
+            TrackAsset track = (TrackAsset)ScriptableObject.CreateInstance(type);
+            track.name = name ?? type.Name;
+            track.parent = parent != null ? (PlayableAsset)parent : this;
+            if (parent != null)
+            {
+                parent.Children.Add(track);
+            }
+            else
+            {
+                m_Tracks.Add(track);
+            }
             return track;
         }
 
