@@ -98,10 +98,13 @@ namespace Start.Assets
         }
 
         // The talk by the elder: its lines one after another from 0.5 s (the third overlapping the second by 0.4 s),
-        // each as long as its text takes to show; the chime after the last and the completion 0.5 s later.
-        public static TimelineAsset Talk(out InGameCommandSignalTrack signals)
+        // each as long as its text takes to show; the elder's camera over its two bubble lines; the chime after the
+        // last line and the completion 0.5 s later.
+        public static TimelineAsset Talk(out InGameCommandSignalTrack signals, out CinemachineSwitchCameraTrack camera)
         {
             TimelineAsset timeline = Timeline("Talk", out signals);
+            camera = timeline.CreateTrack<CinemachineSwitchCameraTrack>("ElderCamera");
+            TimelineClip cameraClip = camera.CreateDefaultClip();
             DialogueTrack dialogue = timeline.CreateTrack<DialogueTrack>("Dialogue");
             double time = 0.5;
             for (int i = 0; i < TalkLines.GetLength(0); i++)
@@ -116,6 +119,14 @@ namespace Start.Assets
                 clip.start = i == 2 ? time - 0.3 - 0.4 : time;
                 clip.duration = data.Duration;
                 time = clip.end + 0.3;
+                if (i == 1)
+                {
+                    cameraClip.start = clip.start;
+                }
+                if (i == 2)
+                {
+                    cameraClip.duration = clip.end - cameraClip.start;
+                }
             }
             Signal(signals, time, Play(Chime));
             Signal(signals, time + 0.5, ScriptableObject.CreateInstance<TimelineCompleteCommand>());

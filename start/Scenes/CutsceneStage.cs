@@ -1,6 +1,6 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12) by the elder (x = 15); the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
+// x = 12) by the elder (x = 15), with the elder's camera; a sword man (x = 30) and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
 using Cinemachine;
@@ -110,8 +110,10 @@ namespace Start
 
             // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
             // x = 12.
-            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode, Cutscenes.Talk(out InGameCommandSignalTrack talkSignals), talkSignals);
-            Speaker(root, "Elder", 15f);
+            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode,
+                Cutscenes.Talk(out InGameCommandSignalTrack talkSignals, out CinemachineSwitchCameraTrack talkCamera), talkSignals);
+            GameObject elder = Speaker(root, "Elder", 15f);
+            talk.GetComponent<PlayableDirector>().SetGenericBinding(talkCamera, ElderCamera(root, elder.transform));
             Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
@@ -132,6 +134,10 @@ namespace Start
             shrineZone.enterEvent.AddListener(shrine.Play);
             shrineZone.exitEvent = new UnityEvent();
             shrineZone.exitEvent.AddListener(() => shrineObject.SetActive(false));
+
+            // A neutral sword man at x = 30 to try a swing on (and its camera shake); the water camera.
+            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { Stage.SwordMan(root, "SkyLand_08_SwordMan", 30f, 0f).Entity });
+            Wiring.Make("WaterCamera", root).AddComponent<WaterCameraController>();
 
             // The way out to SkyLand_01, started by a trigger at x = -16.
             TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit(out InGameCommandSignalTrack exitSignals), exitSignals);
@@ -155,6 +161,22 @@ namespace Start
             Wiring.Set(player, "timelineInGameBindingData", binding);
             director.SetGenericBinding(signals, player);
             return player;
+        }
+
+        // The elder's camera (off until the talk switches to it): it frames the elder a little up and right, its
+        // position snapped to the pixel grid.
+        private static CinemachineVirtualCamera ElderCamera(Transform root, Transform elder)
+        {
+            GameObject go = Wiring.Make("ElderCamera", root);
+            go.SetActive(false);
+            CinemachineVirtualCamera vcam = go.AddComponent<CinemachineVirtualCamera>();
+            vcam.m_Lens.FieldOfView = 60f;
+            vcam.m_Follow = elder;
+            CinemachineFramingTransposer body = vcam.AddCinemachineComponent<CinemachineFramingTransposer>();
+            body.m_CameraDistance = 8f;
+            body.m_TrackedObjectOffset = new Vector3(0.3f, 1.7f, 0f);
+            go.AddComponent<CinemachinePixelSnap>();
+            return vcam;
         }
 
         // A dialogue speaker: a timeline entity whose provider's key is its speaker ID, so bubbles follow it.
