@@ -7,6 +7,7 @@ using UnityEngine.Localization.StandIn;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.Timeline;
+using UnityEngine.Video;
 using VelvaBex.SerializableDictionary;
 
 namespace Start.Assets
@@ -28,10 +29,10 @@ namespace Start.Assets
         // injected into the player at the start, and its signals: the SkyLand BGM, the bell rung and stopped, the
         // brain's custom blends, the second global volume, the render binding handed back, the strong attack learnt,
         // the reward set to 3, and the completion.
-        public static TimelineAsset Intro(out SpriteAnimationTrack playerSprite, out InGameCommandSignalTrack signals)
+        public static TimelineAsset Intro()
         {
-            TimelineAsset timeline = Timeline("Intro", out signals);
-            playerSprite = timeline.CreateTrack<SpriteAnimationTrack>("PlayerSprite");
+            TimelineAsset timeline = Timeline("Intro", out InGameCommandSignalTrack signals);
+            SpriteAnimationTrack playerSprite = timeline.CreateTrack<SpriteAnimationTrack>("PlayerSprite");
             Frames(playerSprite.CreateDefaultClip(), 0.5, 2.5);
             PlayerStateInjectionTrack injection = timeline.CreateTrack<PlayerStateInjectionTrack>("PlayerState");
             Wiring.Set(injection.CreateClip<PlayerStateInjectionClipAsset>().asset, "stateName", "OnJumpUp");
@@ -98,12 +99,13 @@ namespace Start.Assets
         }
 
         // The talk by the elder: its lines one after another from 0.5 s (the third overlapping the second by 0.4 s),
-        // each as long as its text takes to show; the elder's camera over its two bubble lines; the chime after the
-        // last line and the completion 0.5 s later.
-        public static TimelineAsset Talk(out InGameCommandSignalTrack signals, out CinemachineSwitchCameraTrack camera)
+        // each as long as its text takes to show; the elder's camera over its two bubble lines; then a vision, a 2 s
+        // video over which time slows from 1 to 0.5; the chime after it and the completion 0.5 s later; the elder's
+        // sprite animated throughout.
+        public static TimelineAsset Talk()
         {
-            TimelineAsset timeline = Timeline("Talk", out signals);
-            camera = timeline.CreateTrack<CinemachineSwitchCameraTrack>("ElderCamera");
+            TimelineAsset timeline = Timeline("Talk", out InGameCommandSignalTrack signals);
+            CinemachineSwitchCameraTrack camera = timeline.CreateTrack<CinemachineSwitchCameraTrack>("ElderCamera");
             TimelineClip cameraClip = camera.CreateDefaultClip();
             DialogueTrack dialogue = timeline.CreateTrack<DialogueTrack>("Dialogue");
             double time = 0.5;
@@ -128,15 +130,25 @@ namespace Start.Assets
                     cameraClip.duration = clip.end - cameraClip.start;
                 }
             }
+            TimelineClip vision = timeline.CreateTrack<VideoPlayableTrack>("Vision").CreateDefaultClip();
+            vision.start = time;
+            vision.duration = 2.0;
+            ((VideoPlayableClip)vision.asset).VideoClip = new VideoClip { name = "Vision", length = 2.0 };
+            TimelineClip slow = timeline.CreateTrack<GlobalTimeScaleTrack>("TimeScale").CreateDefaultClip();
+            slow.start = time;
+            slow.duration = 2.0;
+            Wiring.Set(slow.asset, "endScale", 0.5f);
+            time = vision.end;
             Signal(signals, time, Play(Chime));
             Signal(signals, time + 0.5, ScriptableObject.CreateInstance<TimelineCompleteCommand>());
+            Frames(timeline.CreateTrack<SpriteAnimationTrack>("ElderSprite").CreateDefaultClip(), 0.0, time + 0.5);
             return timeline;
         }
 
         // The way out (1 s): the move to SkyLand_01 at 0.5 s (run even after a skip), the completion just after.
-        public static TimelineAsset Exit(out InGameCommandSignalTrack signals)
+        public static TimelineAsset Exit()
         {
-            TimelineAsset timeline = Timeline("Exit", out signals);
+            TimelineAsset timeline = Timeline("Exit", out InGameCommandSignalTrack signals);
             Signal(signals, 0.5, Wiring.Set(ScriptableObject.CreateInstance<MoveSceneCommand>(), "sceneReferenceData", SceneList.Data(SceneList.FirstPlay)), true);
             Signal(signals, 0.6, ScriptableObject.CreateInstance<TimelineCompleteCommand>());
             return timeline;
@@ -144,26 +156,25 @@ namespace Start.Assets
 
         // The shrine's timelines by reward (1 s each, the chime at 0.5 s, ending by stopping): the first visit's, the
         // one of the stage reached at a reward of 3 (repeatable), and the one for a reward short of it.
-        public static TimelineTriggerSequenceData Shrine(out InGameCommandSignalTrack[] signals)
+        public static TimelineTriggerSequenceData Shrine()
         {
             TimelineTriggerSequenceData data = ScriptableObject.CreateInstance<TimelineTriggerSequenceData>();
-            signals = new InGameCommandSignalTrack[3];
-            data.FirstTimeline = ShrineTimeline("ShrineFirst", out signals[0]);
-            data.Stages.Add(new TimelineSequenceStage { RequiredReward = 3, Timeline = ShrineTimeline("ShrineStage3", out signals[1]), PlayOnce = false });
-            data.InsufficientTimeline = ShrineTimeline("ShrineInsufficient", out signals[2]);
+            data.FirstTimeline = ShrineTimeline("ShrineFirst");
+            data.Stages.Add(new TimelineSequenceStage { RequiredReward = 3, Timeline = ShrineTimeline("ShrineStage3"), PlayOnce = false });
+            data.InsufficientTimeline = ShrineTimeline("ShrineInsufficient");
             return data;
         }
 
-        private static TimelineAsset ShrineTimeline(string name, out InGameCommandSignalTrack signals)
+        private static TimelineAsset ShrineTimeline(string name)
         {
-            TimelineAsset timeline = Timeline(name, out signals);
+            TimelineAsset timeline = Timeline(name, out InGameCommandSignalTrack signals);
             timeline.durationMode = TimelineAsset.DurationMode.FixedLength;
             timeline.fixedDuration = 1.0;
             Signal(signals, 0.5, Play(Chime));
             return timeline;
         }
 
-        // A timeline with its signal track (bound to the player that plays it).
+        // A timeline with its signal track (bound by the scene to the player that plays it).
         private static TimelineAsset Timeline(string name, out InGameCommandSignalTrack signals)
         {
             TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();

@@ -1,8 +1,9 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12) by the elder (x = 15), with the elder's camera; a sword man (x = 30) and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
+// x = 12) by the elder (x = 15), with the elder's camera and a vision on the stage's canvas; a sword man (x = 30) and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using Febucci.UI;
 using Start.Assets;
@@ -14,6 +15,7 @@ using UnityEngine.StandIn;
 using UnityEngine.Tilemaps;
 using UnityEngine.Timeline;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using VelvaBex.SerializableDictionary;
 using TimelineSaveMoudle = Resources.Scripts.Timeline.Player.TimelineSaveMoudle;
 
@@ -96,12 +98,11 @@ namespace Start
 
             // The intro: once only, in the game world, started by the trigger below it (x = 4) and turned off with it
             // once played; its start point (facing right) at x = 7; its completion saves the spawn point at x = 9.
-            TimelineModulePlayer intro = Player(root, "Intro", IntroId, PlayMode.InGameCutSceneMode,
-                Cutscenes.Intro(out SpriteAnimationTrack playerSprite, out InGameCommandSignalTrack introSignals), introSignals);
+            TimelineModulePlayer intro = Player(root, "Intro", IntroId, PlayMode.InGameCutSceneMode, Cutscenes.Intro());
             Wiring.Set(intro, "IsOnece", true);
             intro.StartPoint = Wiring.Make("IntroStartPoint", root, 7f, 0f).transform;
             intro.OnTimelineIsPlayedEvent.AddListener(() => intro.gameObject.SetActive(false));
-            Binding(intro).BindingDatas[playerSprite] = new TimelineBindingData { ListenerName = "Player", BindingName = "RenderAnimationBinding" };
+            Binding(intro).BindingDatas[Track<SpriteAnimationTrack>(intro)] = new TimelineBindingData { ListenerName = "Player", BindingName = "RenderAnimationBinding" };
             TimelineSaveMoudle save = intro.gameObject.AddComponent<TimelineSaveMoudle>();
             Wiring.Set(save, "spawnPoint", Wiring.Make("IntroSpawnPoint", root, 9f, 0.05f).transform);
             Trigger introTrigger = Stage.Trigger<Trigger>(intro.transform, "IntroTrigger", 4f, 1f, 1f, 4f);
@@ -110,10 +111,12 @@ namespace Start
 
             // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
             // x = 12.
-            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode,
-                Cutscenes.Talk(out InGameCommandSignalTrack talkSignals, out CinemachineSwitchCameraTrack talkCamera), talkSignals);
+            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode, Cutscenes.Talk());
             GameObject elder = Speaker(root, "Elder", 15f);
-            talk.GetComponent<PlayableDirector>().SetGenericBinding(talkCamera, ElderCamera(root, elder.transform));
+            PlayableDirector talkDirector = talk.GetComponent<PlayableDirector>();
+            talkDirector.SetGenericBinding(Track<CinemachineSwitchCameraTrack>(talk), ElderCamera(root, elder.transform));
+            talkDirector.SetGenericBinding(Track<SpriteAnimationTrack>(talk), elder.GetComponent<SpriteRenderer>());
+            talkDirector.SetGenericBinding(Track<VideoPlayableTrack>(talk), Vision(root));
             Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
@@ -123,10 +126,11 @@ namespace Start
             PlayableDirector shrineDirector = Director(shrineObject, null);
             SequenceTriggerTimelinePlayer shrine = shrineObject.AddComponent<SequenceTriggerTimelinePlayer>();
             Wiring.Set(shrine, "id", "SkyLand_08_Shrine");
-            Wiring.Set(shrine, "sequenceData", Cutscenes.Shrine(out InGameCommandSignalTrack[] shrineSignals));
-            foreach (InGameCommandSignalTrack track in shrineSignals)
+            TimelineTriggerSequenceData shrineData = Cutscenes.Shrine();
+            Wiring.Set(shrine, "sequenceData", shrineData);
+            foreach (PlayableAsset timeline in new[] { shrineData.FirstTimeline, shrineData.Stages[0].Timeline, shrineData.InsufficientTimeline })
             {
-                shrineDirector.SetGenericBinding(track, shrine);
+                shrineDirector.SetGenericBinding(((TimelineAsset)timeline).GetOutputTracks().OfType<InGameCommandSignalTrack>().Single(), shrine);
             }
             Trigger shrineZone = Stage.Trigger<Trigger>(root, "ShrineZone", -8f, 1f, 2f, 4f);
             shrineZone.enterEvent = new UnityEvent();
@@ -140,7 +144,7 @@ namespace Start
             Wiring.Make("WaterCamera", root).AddComponent<WaterCameraController>();
 
             // The way out to SkyLand_01, started by a trigger at x = -16.
-            TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit(out InGameCommandSignalTrack exitSignals), exitSignals);
+            TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit());
             Trigger exitTrigger = Stage.Trigger<Trigger>(root, "ExitTrigger", -16f, 1f, 1f, 4f);
             exitTrigger.enterEvent = new UnityEvent();
             exitTrigger.enterEvent.AddListener(exit.Play);
@@ -149,7 +153,7 @@ namespace Start
 
         // A TimelineModulePlayer and its director (not playing on awake, stopping at the end), with an empty
         // in-game binding table; the signal track is bound to the player.
-        private static TimelineModulePlayer Player(Transform root, string name, string id, PlayMode mode, TimelineAsset timeline, InGameCommandSignalTrack signals)
+        private static TimelineModulePlayer Player(Transform root, string name, string id, PlayMode mode, TimelineAsset timeline)
         {
             GameObject go = Wiring.Make(name, root);
             PlayableDirector director = Director(go, timeline);
@@ -159,8 +163,14 @@ namespace Start
             TimelineInGameBindingData binding = ScriptableObject.CreateInstance<TimelineInGameBindingData>();
             binding.TimelineAsset = timeline;
             Wiring.Set(player, "timelineInGameBindingData", binding);
-            director.SetGenericBinding(signals, player);
+            director.SetGenericBinding(Track<InGameCommandSignalTrack>(player), player);
             return player;
+        }
+
+        // The player's timeline's track of type T.
+        private static T Track<T>(TimelineModulePlayer player) where T : TrackAsset
+        {
+            return ((TimelineAsset)player.GetComponent<PlayableDirector>().playableAsset).GetOutputTracks().OfType<T>().Single();
         }
 
         // The elder's camera (off until the talk switches to it): it frames the elder a little up and right, its
@@ -177,6 +187,17 @@ namespace Start
             body.m_TrackedObjectOffset = new Vector3(0.3f, 1.7f, 0f);
             go.AddComponent<CinemachinePixelSnap>();
             return vcam;
+        }
+
+        // The screen the talk's vision plays on (off until then): a video player on a raw image of the stage's canvas.
+        private static VideoPlayer Vision(Transform root)
+        {
+            GameObject go = Wiring.MakeUI("Vision", Ui.Canvas("StageCanvas", root).transform);
+            go.SetActive(false);
+            go.AddComponent<RawImage>();
+            VideoPlayer player = go.AddComponent<VideoPlayer>();
+            player.playOnAwake = false;
+            return player;
         }
 
         // A dialogue speaker: a timeline entity whose provider's key is its speaker ID, so bubbles follow it.
