@@ -54,6 +54,38 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // The elder's first line comes from the dialogue sheet through the tagged-text parser: in DialogueTable its
+        // keywords are coloured from the sheet's KeywordColorConfig (place gold, item blue) and its typewriter event
+        // is kept; its clip lasts as long as its 65 characters take at 33 a second.
+        [Fact]
+        public void SheetLinesAreColouredAndTimedByTheirTags()
+        {
+            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
+            NewGame();
+            Assert.True(WaitFor(() => InScene(CutsceneStage.Name)));
+            string line = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("DialogueTable", "DLG_Talk_Dialogue_0_DIALOGUE");
+            Assert.Equal("Listen, <?waitinput>traveller. The <color=#FFD600>shrine</color> remembers every <color=#66CCFF>reward</color>.", line);
+            PlayableDirector talk = Scenes.CurrentSceneRoot.transform.Find("Talk").GetComponent<PlayableDirector>();
+            TimelineClip first = ((TimelineAsset)talk.playableAsset).GetOutputTracks().OfType<DialogueTrack>().Single().GetClips().First();
+            Assert.Equal(65 / 33.0, first.duration, 3);
+        }
+
+        // Event tags take a value and time the text after them (speed divides each character's 1/33 s, waitfor adds
+        // its seconds); an open tag marks the text up to the next close tag, the innermost tag winning; a close tag
+        // with nothing open is dropped; only tags in the colour map colour their text.
+        [Fact]
+        public void ParserTimesEventsAndTagsKeywords()
+        {
+            DialogueDocument doc = DialogueParser.Parse("ab<speed=2>cd<waitfor=0.5><item>e<key>f</key></item></x>g<name>h</name>");
+            Assert.Equal(new[] { "speed:2", "waitfor:0.5" }, doc.Events.Select(e => e.TagName + ":" + e.Param));
+            Assert.Equal(2 / 33f + 6 / 66f + 0.5f, doc.DisplayTime, 4);
+            Assert.Equal(new[] { "ab:", "cd:", "e:item", "f:key", "g:", "h:name" }, doc.Segments.Select(g => g.Content + ":" + g.TagName));
+            KeywordColorConfig colors = ScriptableObject.CreateInstance<KeywordColorConfig>();
+            colors.Map["item"] = Color.red;
+            Assert.Equal("abcd<color=#FF0000>e</color>fgh", DialogueRenderer.ToRichText(doc, colors));
+            Assert.Equal("abcdefgh", DialogueRenderer.ToPlainText(doc));
+        }
+
         private static string Text(Transform parent, string path)
         {
             return parent.Find(path).GetComponent<TMPro.TMP_Text>().text;
