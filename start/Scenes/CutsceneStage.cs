@@ -28,7 +28,7 @@ namespace Start
 
         // The persistent objects' providers: "Player" (its listener the player, its bindings the sprite renderer for a
         // render binding and the transform for a physical one) and "MainCamera" (the brain, without a listener); the
-        // dialogue UI's main text box and its bubble for lines without a portrait.
+        // camera's fix-target helper; the dialogue UI's main text box and its bubble for lines without a portrait.
         public static void Persistent(PlayerStateMachine player, Camera camera, DialogueUIManager dialogueUI)
         {
             TimelineBindingProvider playerProvider = player.gameObject.AddComponent<TimelineBindingProvider>();
@@ -42,6 +42,8 @@ namespace Start
             cameraProvider.BindingKey = "MainCamera";
             cameraProvider.WithOutListener = true;
             cameraProvider.Bindings = new SerializableDictionary<string, Object> { { "CinemachineBrain", camera.GetComponent<CinemachineBrain>() } };
+
+            Wiring.Make("CameraFixTargetTriggerManager", camera.transform).AddComponent<CameraFixTargetTriggerManager>();
 
             GameObject box = Wiring.MakeUI("DialogueMainTextBox", dialogueUI.transform);
             box.SetActive(false);

@@ -1,5 +1,6 @@
-// Issue 13, job 4: the cameras of SkyLand_08: the talk's switch to the elder's camera (snapped to the pixel grid),
-// the water camera following the main camera, and the camera shake of a swing at the sword man (x = 30).
+// Issue 13, job 4: the cameras of SkyLand_08: the fix-target helpers, the talk's switch to the elder's camera
+// (snapped to the pixel grid), the water camera following the main camera, and the camera shake of a swing at the
+// sword man (x = 30).
 using System.Linq;
 using Cinemachine;
 using Start;
@@ -12,7 +13,8 @@ namespace Game.Tests
 {
     public class CameraTests : FightTest
     {
-        // On the way right (past the intro, through the talk, on to the sword man): the talk's camera track turns the
+        // The scene change made the camera's fix-target helpers (the target at the player). On the way right (past the
+        // intro, through the talk, on to the sword man): the talk's camera track turns the
         // elder's camera on for its clip (the player's camera off), the main camera then sits on the pixel grid; the
         // player's camera comes back after. The water camera keeps the main camera's x. A swing that lands shakes the
         // camera by the Attack shake at the setting's strength (half).
@@ -26,6 +28,9 @@ namespace Game.Tests
             GameObject elderCamera = root.Find("ElderCamera").gameObject;
             GameObject playerCamera = Game.MainCamera.GetComponentInChildren<CinemachineVirtualCamera>(true).gameObject;
             CinemachineBrain brain = Game.MainCamera.GetComponent<CinemachineBrain>();
+            CameraFixTargetTriggerManager fixTarget = CameraFixTargetTriggerManager.Instance;
+            Assert.NotNull(fixTarget.targetGroup);
+            Assert.Equal(PlayerPosition.x, fixTarget.cameraTarget.transform.position.x, 1);
             PlayableDirector talk = root.Find("Talk").GetComponent<PlayableDirector>();
             Assert.True(Hold("rightArrow", () => talk.state == PlayState.Playing, 1200));
             Assert.True(WaitFor(() => talk.state == PlayState.Paused));

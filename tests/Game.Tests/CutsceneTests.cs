@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         // The trigger switches to the in-game cutscene mode; the player walks to the start point and the intro plays
-        // with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
+        // (its state track makes the player jump) with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
         // the bell, set the brain's blends and the global volume, hand the animator back, teach the strong attack
         // and set the reward; the completion signal returns to GameMode, saves the spawn point and the intro as
         // played, and turns it off with its trigger; loaded again, the scene keeps it off.
@@ -36,6 +36,7 @@ namespace Game.Tests
             Assert.True(Hold("rightArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
             Assert.True(WaitFor(() => intro.state == PlayState.Playing));
             Assert.InRange(PlayerPosition.x, 6f, 7.5f);
+            Assert.True(WaitFor(() => PlayerPosition.y > 1f, 30));
             Assert.True(WaitFor(() => intro.time > 0.8));
             Assert.False(player.Animator.enabled);
             Assert.StartsWith("Frame", player.GFX.GetComponent<SpriteRenderer>().sprite.name);
