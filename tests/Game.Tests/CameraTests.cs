@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CameraTests : FightTest
+    public class CameraTests : CutsceneTest
     {
         // The scene change made the camera's fix-target helpers (the target at the player). On the way right (past the
         // intro, through the talk, on to the sword man): the talk's camera track turns the
@@ -21,9 +21,7 @@ namespace Game.Tests
         [Fact]
         public void TalkSwitchesCameraAndSwingShakesIt()
         {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
+            StartInCutsceneStage();
             Transform root = Scenes.CurrentSceneRoot.transform;
             GameObject elderCamera = root.Find("ElderCamera").gameObject;
             GameObject playerCamera = Game.MainCamera.GetComponentInChildren<CinemachineVirtualCamera>(true).gameObject;
@@ -31,7 +29,7 @@ namespace Game.Tests
             CameraFixTargetTriggerManager fixTarget = CameraFixTargetTriggerManager.Instance;
             Assert.NotNull(fixTarget.targetGroup);
             Assert.Equal(PlayerPosition.x, fixTarget.cameraTarget.transform.position.x, 1);
-            PlayableDirector talk = root.Find("Talk").GetComponent<PlayableDirector>();
+            PlayableDirector talk = Director("Talk");
             Assert.True(Hold("rightArrow", () => talk.state == PlayState.Playing, 1200));
             Assert.True(WaitFor(() => talk.state == PlayState.Paused));
             Keys("enter", "enter");

@@ -11,17 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CutsceneTests : GameTest
+    public class CutsceneTests : CutsceneTest
     {
-        private static PlayableDirector Director(string name) => Scenes.CurrentSceneRoot.transform.Find(name).GetComponent<PlayableDirector>();
-
-        private static void StartInCutsceneStage()
-        {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
-        }
-
         // The trigger switches to the in-game cutscene mode; the player walks to the start point and the intro plays
         // (its state track makes the player jump) with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
         // the bell, set the brain's blends and the global volume, hand the animator back, teach the strong attack

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class DialogueTests : GameTest
+    public class DialogueTests : CutsceneTest
     {
         // Walking right past the intro to the talk's trigger (x = 12): the elder's first line opens the main box with
         // its name and types; its "waitinput" stops the timeline while it types on; the first enter finishes the
@@ -20,11 +20,9 @@ namespace Game.Tests
         [Fact]
         public void TalkShowsTypedLinesAndWaitsForInput()
         {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
+            StartInCutsceneStage();
             Transform root = Scenes.CurrentSceneRoot.transform;
-            PlayableDirector talk = root.Find("Talk").GetComponent<PlayableDirector>();
+            PlayableDirector talk = Director("Talk");
             DialogueUIManager ui = Game.DialogueManager.DialogueUIManager;
             GameObject box = ui.transform.Find("DialogueMainTextBox").gameObject;
             TypewriterCore typewriter = box.transform.Find("Dialogue").GetComponent<TypewriterCore>();
@@ -60,12 +58,10 @@ namespace Game.Tests
         [Fact]
         public void SheetLinesAreColouredAndTimedByTheirTags()
         {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name)));
+            StartInCutsceneStage();
             string line = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("DialogueTable", "DLG_Talk_Dialogue_0_DIALOGUE");
             Assert.Equal("Listen, <?waitinput>traveller. The <color=#FFD600>shrine</color> remembers every <color=#66CCFF>reward</color>.", line);
-            PlayableDirector talk = Scenes.CurrentSceneRoot.transform.Find("Talk").GetComponent<PlayableDirector>();
+            PlayableDirector talk = Director("Talk");
             TimelineClip first = ((TimelineAsset)talk.playableAsset).GetOutputTracks().OfType<DialogueTrack>().Single().GetClips().First();
             Assert.Equal(65 / 33.0, first.duration, 3);
         }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class TimelineClipTests : GameTest
+    public class TimelineClipTests : CutsceneTest
     {
         // While the talk waits for input the elder's sprite keeps changing. After the lines the vision's clip shows
         // its video player and plays it in step with the talk while time slows down across the clip; the pause menu
@@ -18,11 +18,9 @@ namespace Game.Tests
         [Fact]
         public void VisionPlaysWithTheTalkAsTimeSlowsAndSpriteLoopsWhilePaused()
         {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
+            StartInCutsceneStage();
             Transform root = Scenes.CurrentSceneRoot.transform;
-            PlayableDirector talk = root.Find("Talk").GetComponent<PlayableDirector>();
+            PlayableDirector talk = Director("Talk");
             SpriteRenderer elder = root.Find("Elder").GetComponent<SpriteRenderer>();
             VideoPlayer vision = root.Find("StageCanvas/Vision").GetComponent<VideoPlayer>();
             Assert.True(Hold("rightArrow", () => talk.state == PlayState.Playing, 1200));
