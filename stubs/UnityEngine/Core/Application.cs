@@ -64,6 +64,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             targetFrameRate = -1;
+            systemLanguage = SystemLanguage.English;
             lastOpenedUrl = null;
         }
     }
@@ -152,5 +153,10 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
+
+        internal static void Reset()
+        {
+            vSyncCount = 1;
+        }
     }
 }

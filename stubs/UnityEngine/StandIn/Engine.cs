@@ -34,6 +34,7 @@ namespace UnityEngine.StandIn
             Application.Reset();
             Screen.Reset();
             Cursor.Reset();
+            QualitySettings.Reset();
             QuitRequested = false;
             quitHandled = false;
             ErrorCount = 0;
