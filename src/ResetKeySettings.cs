@@ -10,11 +10,13 @@ using UnityEngine.UI;
 public class ResetKeySettings : MonoSubject
 {
     /// <summary>
-    /// Every RebindActionUI subscribed to this subject resets its own binding.
+    /// Every RebindActionUI subscribed to this subject resets its own binding; the reset bindings are
+    /// saved, as a rebind's are.
     /// </summary>
     public void ResetKeySetting()
     {
         NotifyObservers(ObserverType.ResetKeySettings);
+        Singleton<GameManager>.Instance.InputManager.SaveAllBindings();
     }
 
     /// <summary>
