@@ -41,5 +41,54 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false, true, false }, states);
             Assert.Equal(0, Engine.ErrorCount);
         }
+
+        // Tab in the pause menu: the skill select; right and enter show the second skill in the info panel, enter
+        // equips it (SkillSwitched), left shows the first; tab goes back to the pause menu, and again to the select.
+        [Fact]
+        public void TheSkillSelectShowsASkillAndEquipsIt()
+        {
+            Play();
+            List<ModelEventType> events = new List<ModelEventType>();
+            Game.DataManager.OutGameData.Attach(new Events(events));
+            Keys("escape", "tab");
+            PlayerSkillSelectUI select = Assert.IsType<PlayerSkillSelectUI>(Top);
+            Keys("rightArrow", "enter");
+            PlayerSkillInfoUI info = Assert.IsType<PlayerSkillInfoUI>(Top);
+            Assert.Equal(("Multiple Throw", "Throw three shuriken in a fan."), (info.SkillTitleText.text, info.SkillInfoText.text));
+            Keys("enter");
+            Assert.Equal(new[] { ModelEventType.SkillSwitched }, events);
+            Assert.True(Game.DataManager.OutGameData.PlayerSkills[PlayerSkillType.MultiThrow]);
+            Assert.False(Game.DataManager.OutGameData.PlayerSkills[PlayerSkillType.Default]);
+            Assert.False(info.transform.Find("equip").gameObject.activeSelf);
+            Keys("leftArrow");
+            Assert.Equal("Shuriken", info.SkillTitleText.text);
+            Assert.True(info.transform.Find("equip").gameObject.activeSelf);
+
+            Keys("tab");
+            Assert.IsType<PauseUI>(Top);
+            Keys("tab");
+            Assert.Same(select, Top);
+            EquipButtonUI[] buttons = select.transform.parent.GetComponentsInChildren<EquipButtonUI>(true);
+            Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(buttons, b => b.IsEquipped));
+            Assert.False(buttons[2].gameObject.activeSelf);
+            Keys("escape");
+            Assert.Equal(PlayMode.GameMode, Game.PlayMode);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        private sealed class Events : Presenter
+        {
+            private readonly List<ModelEventType> seen;
+
+            public Events(List<ModelEventType> seen)
+            {
+                this.seen = seen;
+            }
+
+            public override void OnModelEvented<T>(T model, ModelEventType modelEventType)
+            {
+                seen.Add(modelEventType);
+            }
+        }
     }
 }
