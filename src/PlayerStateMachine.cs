@@ -440,7 +440,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         var damageInfo = new DamageInfo()
         {
             Amount = _damageAmount,
-            Source = entity,
+            Source = Entity,
             AttackType = attackType,
             KnockbackInfo = knockBackInfo
         };
@@ -477,7 +477,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         var damageInfo = new DamageInfo()
         {
             Amount = _damageAmount,
-            Source = entity,
+            Source = Entity,
             AttackType = attackType,
             KnockbackInfo = knockBackInfo
         };
@@ -2040,7 +2040,8 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         if (ThrowingShurikens.Count > 0)
         {
-            for (int i = 0; i < ThrowingShurikens.Count; i++)
+            // From the last: each one leaves the list as it is destroyed.
+            for (int i = ThrowingShurikens.Count - 1; i >= 0; i--)
             {
                 ThrowingShurikens[i].TryDestroyShuriken(ShurikenObject.ShurikenDisappearType.FadeOut);
             }
