@@ -34,7 +34,23 @@ namespace Start.Assets
             { "UI_Confirm_ExitGame", "Quit the game?", "게임을 종료하시겠습니까?", "ゲームを終了しますか？" },
             { "UI_Confirm_StoryMode", "Switch to story mode?", "스토리 모드로 바꾸시겠습니까?", "ストーリーモードに変更しますか？" },
             { "UI_Confirm_Go2Title", "Return to the main menu?", "메인 메뉴로 돌아가시겠습니까?", "メインメニューに戻りますか？" },
-            { "UI_Confirm_DeleteSave", "Delete save {0}?", "{0}번 저장을 삭제하시겠습니까?", "セーブ{0}を削除しますか？" }
+            { "UI_Confirm_DeleteSave", "Delete save {0}?", "{0}번 저장을 삭제하시겠습니까?", "セーブ{0}を削除しますか？" },
+            { "UI_Option_gameplay", "Gameplay", "게임플레이", "ゲームプレイ" },
+            { "UI_Option_video", "Video", "비디오", "ビデオ" },
+            { "UI_Option_audio", "Audio", "오디오", "オーディオ" },
+            { "UI_Option_keyboard", "Keyboard", "키보드", "キーボード" },
+            { "UI_Option_gamepad", "Gamepad", "게임패드", "ゲームパッド" },
+            { "UI_Option_Default", "Reset", "초기화", "リセット" },
+            { "UI_Option_On", "On", "켜기", "オン" },
+            { "UI_Option_Off", "Off", "끄기", "オフ" },
+            { "UI_MainMenu_CameraShake", "Off", "끄기", "オフ" },
+            { "Ui_ScreenMode_FullScreen", "Full Screen", "전체 화면", "フルスクリーン" },
+            { "Ui_ScreenMode_Window", "Window", "창 모드", "ウィンドウ" },
+            { "Ui_ScreenMode_FullScreenWindow", "Borderless", "전체 창 모드", "ボーダーレス" },
+            { "Ui_FrameLimit_Unlimit", "Unlimited", "제한 없음", "無制限" },
+            { "Ui_None", "None", "없음", "なし" },
+            { "UI_Skill_Equip", "Equip", "장착", "装備" },
+            { "UI_Skill_Tutorial", "Tutorial", "튜토리얼", "チュートリアル" }
         };
 
         private static readonly string[] LocaleNames = { "English", "Korean", "Japanese" };
@@ -55,7 +71,6 @@ namespace Start.Assets
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DialogueFontKey, code, font);
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DefaultFontKey, code, font);
             }
-            OptionTexts.Register();
         }
     }
 }

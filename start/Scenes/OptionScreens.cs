@@ -4,6 +4,7 @@
 // row) and reset. Video: brightness, screen mode, resolution, frame limit, VSync and reset. Audio: master, music
 // and effects, and reset. Keyboard and gamepad: two binding slots for each of four actions (a warning image per
 // action), shown as key icons, and reset.
+using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -37,51 +38,55 @@ namespace Start
 
         private static GamePlaySettingUI GamePlay(Transform parent)
         {
-            GameObject go = Ui.Panel("GamePlaySettingUI", parent, false);
-            GamePlaySettingUI ui = go.AddComponent<GamePlaySettingUI>();
-            GameObject storyRow = Wiring.MakeUI("StoryModeRow", go.transform);
-            OutGameButtonUI story = Toggle(storyRow.transform, "storyMode", -100f);
-            Wiring.Set(ui, "storyModeButton", story);
-            Wiring.Set(ui, "selectButtons", new List<SelectableUI>
-            {
-                Toggle(go.transform, "mouseCursorDir", 300f),
-                Slider(go.transform, "viberate", 200f),
-                Slider(go.transform, "padDeadZone", 100f),
-                Ui.Button(go.transform, "cameraShake", null, 200f, 0f),
-                story,
-                Ui.Button(go.transform, "default", "UI_Option_Default", 200f, -200f)
-            });
+            GamePlaySettingUI ui = Panel<GamePlaySettingUI>(parent, "selectButtons", (Toggle, "mouseCursorDir"), (Slider, "viberate"),
+                (Slider, "padDeadZone"), (Value, "cameraShake"), (StoryRow, "storyMode"));
+            Wiring.Set(ui, "storyModeButton", ui.transform.Find("StoryModeRow/storyMode").GetComponent<OutGameButtonUI>());
             return ui;
         }
 
         private static VideoSettingUI Video(Transform parent)
         {
-            GameObject go = Ui.Panel("VideoSettingUI", parent, false);
-            VideoSettingUI ui = go.AddComponent<VideoSettingUI>();
-            Wiring.Set(ui, "selectedUis", new List<SelectableUI>
-            {
-                Slider(go.transform, "brightness", 300f),
-                Ui.Button(go.transform, "screenMode", null, 200f, 200f),
-                Ui.Button(go.transform, "resolution", null, 200f, 100f),
-                Ui.Button(go.transform, "frameLimit", null, 200f, 0f),
-                Toggle(go.transform, "vsync", -100f),
-                Ui.Button(go.transform, "default", "UI_Option_Default", 200f, -200f)
-            });
-            return ui;
+            return Panel<VideoSettingUI>(parent, "selectedUis", (Slider, "brightness"), (Value, "screenMode"), (Value, "resolution"),
+                (Value, "frameLimit"), (Toggle, "vsync"));
         }
 
         private static AudioSettingUI Audio(Transform parent)
         {
-            GameObject go = Ui.Panel("AudioSettingUI", parent, false);
-            AudioSettingUI ui = go.AddComponent<AudioSettingUI>();
-            Wiring.Set(ui, "selectableUIs", new List<SelectableUI>
+            return Panel<AudioSettingUI>(parent, "selectableUIs", (Slider, "master"), (Slider, "bgm"), (Slider, "sfx"));
+        }
+
+        // A settings panel (off until opened) whose list field holds its rows top to bottom, each made by its maker
+        // with its key, and "default" (reset) last.
+        private static T Panel<T>(Transform parent, string listField, params (Func<Transform, string, float, SelectableUI> make, string key)[] rows)
+            where T : SettingUIBase
+        {
+            GameObject go = Ui.Panel(typeof(T).Name, parent, false);
+            T ui = go.AddComponent<T>();
+            List<SelectableUI> list = new List<SelectableUI>();
+            for (int i = 0; i < rows.Length; i++)
             {
-                Slider(go.transform, "master", 300f),
-                Slider(go.transform, "bgm", 200f),
-                Slider(go.transform, "sfx", 100f),
-                Ui.Button(go.transform, "default", "UI_Option_Default", 200f, -200f)
-            });
+                list.Add(rows[i].make(go.transform, rows[i].key, 300f - i * 100f));
+            }
+            list.Add(Reset(go.transform));
+            Wiring.Set(ui, listField, list);
             return ui;
+        }
+
+        private static OutGameButtonUI Reset(Transform parent)
+        {
+            return Ui.Button(parent, "default", "UI_Option_Default", 200f, -300f);
+        }
+
+        // A button whose text the settings command writes (a value such as a resolution or "50%").
+        private static OutGameButtonUI Value(Transform parent, string key, float y)
+        {
+            return Ui.Button(parent, key, null, 200f, y);
+        }
+
+        // Story mode's toggle in its own row, which the panel hides when story mode is not offered.
+        private static OutGameButtonUI StoryRow(Transform parent, string key, float y)
+        {
+            return Toggle(Wiring.MakeUI("StoryModeRow", parent).transform, key, y);
         }
 
         // A rebinding panel (KeyboardBindingUI or GamePadBindingUI): per action a row of its two slots, each a
@@ -111,7 +116,7 @@ namespace Start
             Wiring.Set(panel, "pannelObject", rows);
             Wiring.Set(ui, "pannelUI", panel);
             Wiring.Set(ui, "resetKeySettings", reset);
-            Wiring.Set(ui, "defaultButton", Ui.Button(go.transform, "default", "UI_Option_Default", 200f, -200f));
+            Wiring.Set(ui, "defaultButton", Reset(go.transform));
             return ui;
         }
 
@@ -134,7 +139,7 @@ namespace Start
         // A button whose text shows On (state 0) or Off (state 1).
         private static OutGameButtonUI Toggle(Transform parent, string key, float y)
         {
-            OutGameButtonUI button = Ui.Button(parent, key, null, 200f, y);
+            OutGameButtonUI button = Value(parent, key, y);
             LocalizedMultiStateTextUI states = button.gameObject.AddComponent<LocalizedMultiStateTextUI>();
             states.TextMeshProUGUI = button.buttonText;
             states.LocalizedStates = new[] { Ui.Localized("UI_Option_On"), Ui.Localized("UI_Option_Off") };

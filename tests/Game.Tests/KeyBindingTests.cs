@@ -11,13 +11,17 @@ namespace Game.Tests
 {
     public class KeyBindingTests : SettingsTest
     {
-        // KB_Jump's first slot takes C, which KB_StrongAttack loses (both its slots empty: warning, no leaving).
-        // The override comes back after a restart; "default" (the last row) puts every key back, also after one.
+        // Escape ends a rebind and nothing else. KB_Jump's first slot takes C, which KB_StrongAttack loses (both its
+        // slots empty: warning, no leaving). The override comes back after a restart; "default" (the last row) puts
+        // every key back, also after one.
         [Fact]
         public void ARebindTakesTheNextKeyAndIsSavedUntilDefault()
         {
             Assert.True(GameWorld.Boot());
             KeyboardBindingUI keyboard = Options<KeyboardBindingUI>(3);
+            Keys("enter", "escape");
+            Assert.Equal("<Keyboard>/space", KeyPath("KB_Jump"));
+            Assert.Same(keyboard, Top);
             Keys("enter", "c");
             Assert.Equal(("<Keyboard>/c", ""), (KeyPath("KB_Jump"), KeyPath("KB_StrongAttack")));
             Assert.Equal(("Key_C", null), (Icon(keyboard, "KB_Jump_0"), Icon(keyboard, "KB_StrongAttack_0")));

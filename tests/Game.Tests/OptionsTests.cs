@@ -19,6 +19,7 @@ namespace Game.Tests
             Assert.True(GameWorld.Boot());
             Options<GamePlaySettingUI>();
             OptionUI hub = Find<OptionUI>();
+            Assert.False(StoryModeRow(hub));
             Keys("escape");
             Assert.Same(hub, Top);
             SettingUIBase[] panels = hub.GetComponentsInChildren<SettingUIBase>(true);
@@ -41,6 +42,7 @@ namespace Game.Tests
             NewGame();
             Assert.True(WaitFor(() => InScene(FirstPlay) && Game.PlayMode == PlayMode.GameMode));
             Options<GamePlaySettingUI>();
+            Assert.False(StoryModeRow(Find<OptionUI>()));
             Keys("escape", "escape");
             Assert.IsType<PauseUI>(Top);
             Assert.Equal(PlayMode.PauseMode, Game.PlayMode);
@@ -178,6 +180,12 @@ namespace Game.Tests
         {
             FMODUnity.RuntimeManager.GetBus(path).getVolume(out float volume);
             return volume;
+        }
+
+        // Story mode is offered only in the pause of a game not in story mode.
+        private static bool StoryModeRow(OptionUI hub)
+        {
+            return hub.transform.Find("GamePlaySettingUI/StoryModeRow").gameObject.activeSelf;
         }
 
         // GP_Horizontal's value with the gamepad's left stick pushed right by x.
