@@ -184,6 +184,8 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         if (currentRoot.PlayerSpawnPoint != null)
         {
+            // A dead player's collider is off, and the teleport measures from its bounds.
+            Collision2D.Collider2D.enabled = true;
             if(Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint != Vector3.zero)
             {
                 currentRoot.PlayerSpawnPoint.position = Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint;
@@ -2450,6 +2452,9 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         Collision2D.Aboved -= OnAbove;
         Collision2D.OnStuck -= OnStuck;
 
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnBeforeSceneChanged.RemoveListener(OnBeforeSceneChanged);
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneChanged.RemoveListener(OnAfterSceneChanged);
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneTransition.RemoveListener(OnAfterSceneTransition);
         Singleton<GameManager>.Instance.OnBackToMainMenu -= ResetDashMovement;
 
         Singleton<GameManager>.Instance.CustomCoroutineManager.Remove(Runner);

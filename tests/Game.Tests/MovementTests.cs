@@ -213,6 +213,88 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // Job 6: TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
+        // the ground a frame. The hit-stop (StartFrameStop) holds it still for its fixed steps of real time (6 x
+        // 0.02 s), then it runs at full speed again.
+        [Fact]
+        public void TimeScaleSlowsAndHitStopHoldsThePlayer()
+        {
+            StartInStage();
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            GameWorld.Run(15);
+            Assert.Equal(0.6f, Travel(6), 2);
+            Game.TimeManager.SetTimeScale(0.5f);
+            Assert.Equal(0.5f, Player.Animator.speed);
+            Assert.Equal(0.3f, Travel(6), 2);
+
+            Game.TimeManager.SetTimeScale(1f);
+            Player.StartFrameStop(6);
+            Assert.Equal(0f, Travel(6));
+            GameWorld.Run(2);
+            Assert.Equal(0.6f, Travel(6), 2);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // Job 7: the new game turned the player off (main menu) and on again. Jumping from the pillar into the
+        // platform's lane, the player starts it and is crushed at the wall; the scene restarts once, its handlers run
+        // once (one HP reset), and the player stands at the spawn point, alive, with input unlocked.
+        [Fact]
+        public void AfterARestartThePlayerIsAtTheSpawnPointOnce()
+        {
+            StartInStage();
+            EventCount hpResets = new EventCount(ModelEventType.HpChanged);
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            Assert.True(WaitFor(() => PlayerPosition.x > 24.5f, 600));
+            HoldFor("space", 20);
+            Assert.True(WaitFor(() => Grounded && PlayerPosition.y > 2f, 120));
+            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            Assert.True(WaitFor(() => Player.CurrentStateType == Idle, 60));
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            HoldFor("space", 20);
+            Assert.True(WaitFor(() => Player.Entity.IsDead, 300));
+            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            Assert.True(WaitFor(() => Scenes.IsLoadingScene, 300));
+            Player.PlayerRunTimeData.Attach(hpResets);
+            Assert.True(WaitFor(() => !Scenes.IsLoadingScene && Player.CurrentStateType == Idle, 600));
+            Assert.Equal(1, hpResets.Count);
+            Assert.Equal(0f, PlayerPosition.x, 1);
+            Assert.Equal(0f, PlayerPosition.y, 1);
+            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -1f, 60));
+        }
+
+        // Counts the model events of one type that a model raises to it.
+        private sealed class EventCount : IPresenter
+        {
+            private readonly ModelEventType type;
+            public int Count;
+
+            public EventCount(ModelEventType type)
+            {
+                this.type = type;
+            }
+
+            public void AddView<T>(T view) where T : IView { }
+            public void RemoveView<T>(T view) where T : IView { }
+            public void AddModel<T>(T model) where T : IModel { }
+            public void OnViewEvented<T>(T view, ViewEventType viewEventType) where T : IView { }
+
+            public void OnModelEvented<T>(T model, ModelEventType modelEventType) where T : IModel
+            {
+                if (modelEventType == type)
+                {
+                    Count++;
+                }
+            }
+        }
+
+        // How far right the player gets in a number of frames.
+        private static float Travel(int frames)
+        {
+            float x = PlayerPosition.x;
+            GameWorld.Run(frames);
+            return PlayerPosition.x - x;
+        }
+
         // Passengers move by their own computed share of the platform's move: a player walking against the motion
         // keeps its own pace (6 a second) instead of being carried back.
         [Fact]
