@@ -48,6 +48,16 @@ namespace Game.Tests
             return peak;
         }
 
+        // Runs right and jumps over the pillar, on off it onto the moving platform (into its trigger), and stops there.
+        private static void OntoThePlatform()
+        {
+            GameWorld.Feed("<Keyboard>/rightArrow", "1");
+            Assert.True(WaitFor(() => PlayerPosition.x > 25.5f, 600));
+            HoldFor("space", 20);
+            Assert.True(WaitFor(() => Grounded && PlayerPosition.y < 2f, 120));
+            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+        }
+
         // Job 1: held left, the player runs up (RunReady), runs, and the ledge's face stops it (braking to Idle);
         // released mid-run to the right, it brakes and stands within a few tenths.
         [Fact]
@@ -193,11 +203,7 @@ namespace Game.Tests
         {
             StartInStage();
             PlatformController platform = Find<PlatformController>();
-            GameWorld.Feed("<Keyboard>/rightArrow", "1");
-            Assert.True(WaitFor(() => PlayerPosition.x > 25.5f, 600));
-            HoldFor("space", 20);
-            Assert.True(WaitFor(() => Grounded && PlayerPosition.y < 2f, 120));
-            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            OntoThePlatform();
             Assert.True(WaitFor(() => Player.CurrentStateType == Idle, 60));
             Assert.Equal(1f, PlayerPosition.y, 1);
             float onPlatform = PlayerPosition.x - platform.transform.position.x;
@@ -211,6 +217,25 @@ namespace Game.Tests
             Assert.True(WaitFor(() => Player.Entity.IsDead, 300));
             Assert.Equal(30.4f, PlayerPosition.x, 1);
             Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // The platform's observer answers only its kind of notice (Default): another kind leaves the platform where it
+        // is. A notice while it moves turns it back, to stop where it came from.
+        [Fact]
+        public void PlatformObserverTakesItsKindOfNoticeAndANoticeTurnsItBack()
+        {
+            StartInStage();
+            PlatformController platform = Find<PlatformController>();
+            Trigger notifier = Scenes.CurrentSceneRoot.transform.Find("MovingPlatformTrigger").GetComponent<Trigger>();
+            notifier.NotifyObservers(ObserverType.PlayerMoneyUI);
+            GameWorld.Run(60);
+            Assert.Equal(31.5f, platform.transform.position.x);
+
+            notifier.NotifyObservers();
+            Assert.True(WaitFor(() => platform.transform.position.x > 33f, 120));
+            notifier.NotifyObservers();
+            Assert.True(WaitFor(() => !platform.IsMoving, 120));
+            Assert.Equal(31.5f, platform.transform.position.x, 2);
         }
 
         // Job 6: TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
@@ -302,11 +327,7 @@ namespace Game.Tests
         {
             StartInStage();
             PlatformController platform = Find<PlatformController>();
-            GameWorld.Feed("<Keyboard>/rightArrow", "1");
-            Assert.True(WaitFor(() => PlayerPosition.x > 25.5f, 600));
-            HoldFor("space", 20);
-            Assert.True(WaitFor(() => Grounded && PlayerPosition.y < 2f, 120));
-            GameWorld.Feed("<Keyboard>/rightArrow", "0");
+            OntoThePlatform();
             Assert.True(WaitFor(() => platform.IsMoving && Player.CurrentStateType == Idle, 60));
             GameWorld.Feed("<Keyboard>/leftArrow", "1");
             GameWorld.Run(8);
