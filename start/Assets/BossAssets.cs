@@ -29,7 +29,7 @@ namespace Start.Assets
             return Controllers.Build("EliteBoss", States);
         }
 
-        // 6 health in two lives, thresholds for phases 2 and 3 at 70% and 40%; 5 stamina (five swings make it
+        // 4 health in two lives, thresholds for phases 2 and 3 at 70% and 40%; 5 stamina (five swings make it
         // groggy) that comes back at 1 a second; three hits' damage within one pattern sends it to its counter.
         public static BossProfile Profile()
         {
@@ -37,7 +37,7 @@ namespace Start.Assets
             {
                 BossProfile p = ScriptableObject.CreateInstance<BossProfile>();
                 p.name = "EliteBossProfile";
-                p.MaxHealth = 6f;
+                p.MaxHealth = 4f;
                 p.MaxStamina = 5f;
                 p.StaminaRecover = 1f;
                 p.StaminaCost = 10f;

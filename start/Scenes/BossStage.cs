@@ -1,8 +1,8 @@
 // Stands in for SkyLand_06, the elite boss's stage made in Unity's editor: ground between two walls under a
 // ceiling, a music zone at the spawn point (the stage music), the elite boss at x = 12 with its behaviour tree,
 // its intro cutscene (auto-played; its end hands the fight to the boss) and its outro (played by the boss's
-// final death; it puts the stage music back). The tree: a branch by trigger (groggy, counter, wave) whose
-// default runs one sequence of patterns per phase.
+// final death; it puts the stage music back). The tree: a branch by trigger (groggy; counter and run away,
+// twice; the wave) whose default runs one sequence of patterns per phase.
 using System.Collections.Generic;
 using Enemy;
 using Start.Assets;
@@ -142,18 +142,20 @@ namespace Start
                 EliteGroggytate groggy = Node<EliteGroggytate>("Groggy");
                 Wiring.Set(groggy, "groggyTime", 1f);
                 patterns.branches["IsGroggy"] = Sequence("GroggySequence", groggy);
-                patterns.branches["IsHit"] = Sequence("CounterSequence", Counter(), RunAway());
+                RepeatNodeBt counterTwice = Node<RepeatNodeBt>("CounterTwice");
+                Wiring.Set(counterTwice, "repeatTimes", 2);
+                counterTwice.child = Sequence("CounterSequence", Counter(), RunAway());
+                patterns.branches["IsHit"] = counterTwice;
                 EliteSpawnState spawn = Node<EliteSpawnState>("Spawn");
                 Wiring.Set(spawn, "monsterSpawner", Wave());
-                patterns.branches["IsSpawn"] = Sequence("SpawnSequence", spawn);
+                DebugLogNodeBt log = Node<DebugLogNodeBt>("LogWave");
+                log.message = "wave";
+                patterns.branches["IsSpawn"] = Sequence("SpawnSequence", log, spawn);
 
                 PhaseNode phases = Node<PhaseNode>("Phases");
-                RepeatNodeBt idleTwice = Node<RepeatNodeBt>("IdleTwice");
-                Wiring.Set(idleTwice, "repeatTimes", 2);
-                idleTwice.child = Idle();
                 phases.children.Add(Sequence("Phase1",
                     Air("AirUpper", EliteAirShootState.ShootType.Upper, false, 4f), Ground("GroundRow", EliteGroundShootState.ShootType.None),
-                    idleTwice, TeleportShoot(), Jump()));
+                    Idle(), TeleportShoot(), Jump()));
                 phases.children.Add(Sequence("Phase2",
                     Air("AirSameTime", EliteAirShootState.ShootType.SameTime, false, 3f), Ground("GroundAimed", EliteGroundShootState.ShootType.Player),
                     Idle()));

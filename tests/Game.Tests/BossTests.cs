@@ -16,6 +16,7 @@ namespace Game.Tests
     {
         private BossBlackboard boss;
         private BehaviourTreeRunner runner;
+        private BehaviourTree asset;
 
         // A new game in SkyLand_06, run until the intro has handed the fight to the boss; the player, at the spawn
         // point to the boss's left, has health enough to stand every shot.
@@ -26,8 +27,26 @@ namespace Game.Tests
             Assert.True(WaitFor(() => InScene(SceneList.BossPlay) && Find<BossBlackboard>() != null));
             boss = Find<BossBlackboard>();
             runner = boss.GetComponent<BehaviourTreeRunner>();
+            asset = runner.tree;
             Game.PlayerStateMachine.Entity.Health = 1000f;
-            Assert.True(WaitFor(() => boss.Blackboard != null));
+            Assert.True(WaitFor(() => boss.CurrentNode != null));
+        }
+
+        // A hit as the player's swing gives it (damage, attack type, knockback by facing).
+        private void Hit(float amount, AttackType type = AttackType.CommonAttack)
+        {
+            boss.RequestDamage(new DamageInfo
+            {
+                Amount = amount, AttackType = type, Source = Game.PlayerStateMachine.Entity, KnockbackInfo = new KnockbackInfo { DirectionX = 1f }
+            });
+        }
+
+        private BossRunTimeData RunTimeData => (BossRunTimeData)Wiring.Get(boss, "bossRunTimeData");
+
+        // The bullets out now.
+        private static HashSet<Arrow> Flying()
+        {
+            return new HashSet<Arrow>(Game.GetComponentsInChildren<Arrow>().Where(arrow => arrow.gameObject.activeSelf));
         }
 
         private const string BossBgm = "event:/BGM/EliteBoss";
@@ -98,7 +117,7 @@ namespace Game.Tests
             Assert.True(boss.Animator.enabled);
             Assert.True(Game.GetBossUI<BossHpUI>().gameObject.activeInHierarchy);
             Assert.True(Game.GetBossUI<BossStaminaUI>().gameObject.activeInHierarchy);
-            Assert.Equal(6f, Bar<BossHpUI>("bossHpSliderUI").MaxValue);
+            Assert.Equal(4f, Bar<BossHpUI>("bossHpSliderUI").MaxValue);
             Assert.Equal(5f, Bar<BossStaminaUI>("bossStaminaSliderUI").MaxValue);
             Assert.True(Playing(BossBgm) && !Playing(BossStage.StageBgm));
             GameWorld.Run(2);
@@ -106,6 +125,175 @@ namespace Game.Tests
             Assert.Equal(NodeBT.BTNodeState.Running, runner.tree.rootNodeNode.State);
             Assert.Equal("AirUpper", Node);
             Assert.Equal(0, Engine.ErrorCount);
+        }
+    
+        // Job 2: phase 1's sequence runs air (3 shots), ground (2), idle, teleport (2 aimed shots) and jump (1)
+        // patterns; the third finished pattern asked for the wave, which comes once the sequence is done and shows
+        // after its stamp. The tree that ran is a clone: the asset's root never started.
+        [Fact]
+        public void PhaseOnePatternsRunInOrderThenTheWaveComes()
+        {
+            StartFight();
+            Assert.Equal(new[] { "AirUpper 3", "GroundRow 2", "Idle 0", "TeleportShoot 2", "JumpShoot 1", "LogWave 0" }, Patterns("Spawn"));
+            Assert.True(WaitFor(() => Find<SpawnManager>() != null && Find<SpawnManager>().spawnDatas[0].Phase.activeSelf, 200));
+
+            Assert.NotSame(asset, runner.tree);
+            Assert.False(asset.rootNodeNode.Started);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+    
+        // Three hits within one pattern (over the counter threshold, while not pairing) send the boss to its counter
+        // branch, run twice: a counter shot, then a run away to the point farthest off, again; then the phase goes
+        // on (phase 3 by now). The repeat counted down the clone's count, not the asset's.
+        [Fact]
+        public void HitsInAPatternSendTheBossToCounterAndRunAwayTwice()
+        {
+            StartFight();
+            Hit(1f);
+            Hit(1f);
+            Hit(1f);
+            Assert.True(WaitFor(() => Node == "CounterShoot", 5));
+            NodeBT runAway = runner.tree.nodes.First(n => n is EliteRunAwayState);
+            Assert.True(WaitFor(() => runAway.State == NodeBT.BTNodeState.Success, 300));
+            Assert.Contains(Mathf.Round(boss.Collision2D.GetCenter().x), new[] { 6f, 18f });
+            Assert.Equal(new[] { "CounterShoot 1", "RunAway 0" }, Patterns("AirSideFlipped"));
+            Assert.Equal(0, Wiring.Get(runner.tree.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
+            Assert.Equal(2, Wiring.Get(asset.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
+        }
+
+        // Job 3: each hit takes its damage from HP and stamina; at 70% and 40% of HP the phase goes up (phase 2's
+        // sequence takes over after the running pattern); at 0 HP the spare life is spent and HP refilled; at 0 on
+        // the last life the tree stops, the boss dies (Dead layer), the bars hide and the outro brings back the stage
+        // music.
+        [Fact]
+        public void HitsTakeHpStaminaAndLivesUntilTheBossDies()
+        {
+            StartFight();
+            Hit(1f);
+            Assert.Equal((3f, 1), (boss.Health, boss.Phase));
+            Assert.True(RunTimeData.CurrentStamina < 4.5f);
+            Hit(1f);
+            Assert.Equal(2, boss.Phase);
+            Assert.True(WaitFor(() => Node == "AirSameTime"));
+            Hit(2f);
+            Assert.Equal((4f, 3, 0), (boss.Health, boss.Phase, RunTimeData.CurrentLife));
+            Assert.False(boss.IsDead);
+
+            Hit(4f);
+            Assert.True(boss.IsDead);
+            Assert.Equal(VelvaBex.LayerMask.GetLayer.Dead, boss.gameObject.layer);
+            Assert.False(Game.GetBossUI<BossHpUI>().gameObject.activeSelf);
+            Assert.False(Game.GetBossUI<BossStaminaUI>().gameObject.activeSelf);
+            string last = Node;
+            Assert.True(WaitFor(() => Playing(BossStage.StageBgm) && !Playing(BossBgm)));
+            Assert.Equal(last, Node);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // Job 4: the HP bar, its life stack and the stamina bar show BossRunTimeData: full at the start, lowered by
+        // a hit, the life greyed out when it is spent and the HP bar full again.
+        [Fact]
+        public void BarsFollowTheBossRunTimeData()
+        {
+            StartFight();
+            SliderUI hp = Bar<BossHpUI>("bossHpSliderUI");
+            SliderUI stamina = Bar<BossStaminaUI>("bossStaminaSliderUI");
+            StackLifeUI lives = Game.GetBossUI<StackLifeUI>();
+            Assert.Equal((4f, 1), (hp.CurrentValue, lives.CurrentLife));
+            Hit(2f);
+            Assert.Equal(2f, hp.CurrentValue);
+            Assert.Equal(RunTimeData.CurrentStamina, stamina.CurrentValue);
+            Assert.True(stamina.CurrentValue < 3.5f);
+            Hit(2f);
+            Assert.Equal((4f, 0), (hp.CurrentValue, lives.CurrentLife));
+            Assert.Equal(Color.gray, lives.GetComponentInChildren<UnityEngine.UI.Image>().color);
+        }
+
+        // An empty stamina gauge makes the boss groggy: the groggy branch stuns it, and at its end the stamina is full.
+        [Fact]
+        public void EmptyStaminaStunsTheBossUntilItIsRefilled()
+        {
+            StartFight();
+            boss.defenceComponent.RequestDefence(new DamageInfo { Amount = -5f });
+            Assert.True(boss.IsGroggy);
+            Assert.True(WaitFor(() => Node == "Groggy"));
+            Assert.True(WaitFor(() => Node != "Groggy", 300));
+            Assert.False(boss.IsGroggy);
+            Assert.Equal(5f, RunTimeData.CurrentStamina);
+        }
+
+        // A shuriken dash onto a boss carrying stacks spends them and skips the running pattern: the next one starts.
+        [Fact]
+        public void ShurikenDashOnStacksSkipsToTheNextPattern()
+        {
+            StartFight();
+            Assert.True(WaitFor(() => Node == "Idle", 400));
+            boss.EnemyWeakPointComponent.AddStick(new WeakPointInfo());
+            Assert.Equal(1, boss.WeakPoint);
+            Hit(1f, AttackType.ShurikenDashAttack);
+            Assert.Equal(0, boss.WeakPoint);
+            Assert.True(WaitFor(() => Node == "TeleportShoot", 5));
+        }
+
+        // Stopping the runner (the boss switched off) resets its tree, the branch node too.
+        [Fact]
+        public void StoppingTheRunnerStopsTheBranchNode()
+        {
+            StartFight();
+            NodeBT patterns = runner.tree.rootNodeNode.child;
+            Assert.True(patterns.Started);
+            runner.enabled = false;
+            Assert.False(patterns.Started);
+            Assert.Equal(NodeBT.BTNodeState.Stop, patterns.State);
+        }
+
+        // Phase 2's simultaneous air shot fires all three entries. Phase 3's flipped side shot fires its entries last
+        // to first, each at its own entry's frame (the first, going right, at frame 5); its ground volley waits the
+        // longest post delay of its entries (0.4 s) before the reload; its jump to a landing point higher than the
+        // jump starts with a finite speed, and gravity is the profile's again after it.
+        [Fact]
+        public void PatternsTakeEachEntrysOwnDataAndPutGravityBack()
+        {
+            StartFight();
+            boss.Phase = 2;
+            Assert.Contains("AirSameTime 3", Patterns("GroundAimed"));
+            boss.Phase = 3;
+            Patterns("AirSideFlipped");
+            HashSet<Arrow> before = Flying();
+            Assert.True(WaitFor(() => Flying().Except(before).Any()));
+            Assert.True(Flying().Except(before).First().rigid.velocity.x > 0f);
+            Assert.Equal(5, boss.GetCurrentAnimationFrame());
+
+            Assert.True(WaitFor(() => Node == "GroundSameTime", 300));
+            before = Flying();
+            Assert.True(WaitFor(() => Flying().Except(before).Any()));
+            int volley = Engine.Frame;
+            Assert.True(WaitFor(() => boss.IsPairing));
+            Assert.True(Engine.Frame - volley >= 23);
+
+            EliteJumpShootState jump = (EliteJumpShootState)runner.tree.nodes.Last(n => n is EliteJumpShootState);
+            jump.EndPosition = jump.StartPosition + Vector3.up * 4f;
+            Assert.True(WaitFor(() => boss.CurrentNode == jump, 300));
+            GameWorld.Run(1);
+            Assert.False(float.IsNaN(boss.Velocity.x));
+            Assert.True(WaitFor(() => jump.State == NodeBT.BTNodeState.Success, 300));
+            Assert.Equal(boss.Profile.Gravity, boss.Gravity);
+        }
+
+        // Job 5: what the running tree's nodes log reaches the boss's debug log view, newest line first.
+        [Fact]
+        public void NodeLogsReachTheLogViewNewestFirst()
+        {
+            StartFight();
+            ScrollView log = boss.GetComponentInChildren<UIDocument>().rootVisualElement.Q<ScrollView>();
+            List<string> posted = new List<string>();
+            runner.tree.Traverse(runner.tree.rootNodeNode, node => node.OnLogPosted += entry => posted.Add(entry.ToString()));
+            int before = log.Children().Count();
+            Patterns("TeleportShoot");
+            List<string> lines = log.Children().Select(line => ((Label)line).text).ToList();
+            Assert.NotEmpty(posted);
+            Assert.Equal(before + posted.Count, lines.Count);
+            Assert.Equal(Enumerable.Reverse(posted), lines.Take(posted.Count));
         }
     }
 }
