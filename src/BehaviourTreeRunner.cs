@@ -7,13 +7,13 @@ public class BehaviourTreeRunner : MonoBehaviour
     public Blackboard blackboard;
 
     /// <summary>
-    /// The debug document whose BTLogView shows what the running tree's nodes log; none in play.
+    /// A debug document; its BTLogView, when it has one, shows what the running tree's nodes log.
     /// </summary>
     [SerializeField] private UIDocument logDocument;
 
     /// <summary>
-    /// Order matters: the tree is reset first, then bound, then the root is set running before the
-    /// update coroutine starts.
+    /// Order matters: the shared asset is cloned, the clone reset, then bound, then the root is set
+    /// running before the update coroutine starts.
     /// </summary>
     private void Start()
     {

@@ -47,7 +47,7 @@ namespace Start
         // The boss as its prefab is laid out: entity, ray collision, tree runner and timeline binding on the root (on
         // the enemy layer, its box from 0.2 to 2.2 above the pivot, so the jump shot fired from the pivot clears
         // it); sprite, animator (on at the fight's start), the rotating arm and the attack points on GFX. The runner
-        // is off until the intro's end, with the debug log view of a document it writes to.
+        // is off until the intro's end; its debug document holds a split view with the tree's log view.
         private static BossBlackboard Boss(Transform parent)
         {
             GameObject go = Wiring.Make("EliteBoss", parent, Home.x, Home.y - 1.2f, GameLayer.Enemy);
@@ -84,10 +84,11 @@ namespace Start
             runner.tree = Tree();
             runner.blackboard = boss;
             runner.enabled = false;
-            UIDocument log = Wiring.Make("BTDebug", go.transform).AddComponent<UIDocument>();
-            log.rootVisualElement.Add(new BTSplitView());
-            log.rootVisualElement.Add(new BTLogView());
-            Wiring.Set(runner, "logDocument", log);
+            UIDocument debug = Wiring.Make("BTDebug", go.transform).AddComponent<UIDocument>();
+            BTSplitView split = new BTSplitView();
+            split.Add(new BTLogView());
+            debug.rootVisualElement.Add(split);
+            Wiring.Set(runner, "logDocument", debug);
             ((UnityEngine.Events.UnityEvent)Wiring.Get(boss, "onTimelineComplete")).AddListener(() => runner.enabled = true);
 
             TimelineBindingProvider provider = go.AddComponent<TimelineBindingProvider>();
@@ -261,10 +262,7 @@ namespace Start
         private static EliteCounterShootState Counter()
         {
             EliteCounterShootState counter = Node<EliteCounterShootState>("CounterShoot");
-            counter.TeleportPoints = new List<EliteTeleportInfo>
-            {
-                new EliteTeleportInfo { Position = new Vector2(-4f, 2f) }, new EliteTeleportInfo { Position = new Vector2(4f, 2f) }
-            };
+            counter.TeleportPoints = Sides(4f, 2f);
             Wiring.Set(counter, "speed", 10f);
             Wiring.Set(counter, "attackFrame", 2);
             return counter;
@@ -273,12 +271,18 @@ namespace Start
         private static EliteRunAwayState RunAway()
         {
             EliteRunAwayState runAway = Node<EliteRunAwayState>("RunAway");
-            runAway.TeleportPoints = new List<EliteTeleportInfo>
-            {
-                new EliteTeleportInfo { Position = new Vector2(-6f, 0f) }, new EliteTeleportInfo { Position = new Vector2(6f, 0f) }
-            };
+            runAway.TeleportPoints = Sides(6f, 0f);
             Wiring.Set(runAway, "postDelay", 0.3f);
             return runAway;
+        }
+
+        // Two stands off home (as offsets from it): x to the left and to the right, y up.
+        private static List<EliteTeleportInfo> Sides(float x, float y)
+        {
+            return new List<EliteTeleportInfo>
+            {
+                new EliteTeleportInfo { Position = new Vector2(-x, y) }, new EliteTeleportInfo { Position = new Vector2(x, y) }
+            };
         }
 
         // The wave the boss calls: a spawner prefab whose one wave is a sword man at x = 20, stamped in.
