@@ -23,7 +23,7 @@ namespace Start.Assets
         };
         private static readonly string[] ObjectSounds =
         {
-            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal"
+            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal", "Windmill"
         };
         private static readonly string[] CommonEnemySounds = { "Death", "Hit", "StackHit1", "StackHit2", "StackHit3" };
         private static readonly string[] SwordManSounds = { "Attack", "AttackCombo", "AttackSteam", "AttackVoice", "Chase", "DeadVoice" };
@@ -60,14 +60,17 @@ namespace Start.Assets
                 Fill(profile.UI, "UI", UiSounds);
                 Fill(profile.Player, "Player", PlayerSounds);
                 Fill(profile.Object, "Object", ObjectSounds);
+                Fill(profile.Object, "Object", WorldStage.ObjectSounds);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
+                EnemyAssets.Sounds(profile);
                 BossAssets.FillSounds(profile.EliteBoss);
+                Cutscenes.TimelineTable(profile.Timeline);
                 return profile;
             });
         }
 
-        private static void Fill(SerializableDictionary<string, EventReference> table, string folder, string[] names)
+        internal static void Fill(SerializableDictionary<string, EventReference> table, string folder, string[] names)
         {
             foreach (string name in names)
             {
