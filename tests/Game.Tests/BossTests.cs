@@ -46,7 +46,7 @@ namespace Game.Tests
         // The bullets out now.
         private static HashSet<Arrow> Flying()
         {
-            return new HashSet<Arrow>(Game.GetComponentsInChildren<Arrow>().Where(arrow => arrow.gameObject.activeSelf));
+            return new HashSet<Arrow>(Game.GetComponentsInChildren<Arrow>());
         }
 
         private const string BossBgm = "event:/BGM/EliteBoss";
@@ -83,17 +83,9 @@ namespace Game.Tests
                     current = boss.CurrentNode;
                     shots = 0;
                 }
-                foreach (Arrow arrow in Game.GetComponentsInChildren<Arrow>(true))
-                {
-                    if (!arrow.gameObject.activeSelf)
-                    {
-                        flying.Remove(arrow);
-                    }
-                    else if (flying.Add(arrow))
-                    {
-                        shots++;
-                    }
-                }
+                HashSet<Arrow> now = Flying();
+                shots += now.Except(flying).Count();
+                flying = now;
             }
             return patterns;
         }
