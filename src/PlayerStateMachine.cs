@@ -1372,7 +1372,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
                 // The frame-stop length is chosen from the airborne or grounded setting depending
                 // on whether the player is on the ground.
-                stopFrame = Collision2D.CollisionInfo.below == false ? combatProfile.GroundShurikenDashFrameStopAmount : combatProfile.AirShurikenDashFrameStopAmount;
+                stopFrame = Collision2D.CollisionInfo.below == false ? combatProfile.AirShurikenDashFrameStopAmount : combatProfile.GroundShurikenDashFrameStopAmount;
 
                 StartFrameStop(stopFrame);
             }

@@ -42,7 +42,7 @@ namespace Start.Assets
                 }
                 AddressableRegistry.Register("EffectProfile", effects);
 
-                AddressableRegistry.Register("FadeOutProfile", ScriptableObject.CreateInstance<FadeOutEffectProfile>());
+                AddressableRegistry.Register("FadeOutProfile", CombatAssets.FadeOut());
                 AddressableRegistry.Register("OilProfile", ScriptableObject.CreateInstance<OilProfile>());
                 ProjectileProfile projectiles = ScriptableObject.CreateInstance<ProjectileProfile>();
                 projectiles.Dic_Projecttile = new SerializableDictionary<string, Projectile>();

@@ -42,6 +42,10 @@ namespace Start.Assets
             attacks.ChromaticAberrationTime = new List<float> { 0.1f, 0.2f, 0.3f };
             attacks.ChromaticAberrationIntensity = new List<float> { 0.3f, 0.6f, 1f };
 
+            // A shuriken dash into an enemy stops the frame for 3 fixed steps on the ground, 6 in the air.
+            p.GroundShurikenDashFrameStopAmount = 3;
+            p.AirShurikenDashFrameStopAmount = 6;
+
             // The weak-point tiers (one to three shuriken stacks): more damage, push and hit stop each.
             PlayerWeakPointAttackInfo weak = p.WeakPointAttackInfo;
             weak.Damages = new[] { 2f, 3f, 5f };

@@ -72,6 +72,7 @@ namespace Start
             manager.SceneTranslationManager.SceneTranslationUI = fade;
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
+            CombatHud.Build(manager, hud);
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
         }
 

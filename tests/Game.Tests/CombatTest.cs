@@ -22,8 +22,8 @@ namespace Game.Tests
             Dummy = Find<EnemySwordMan>();
         }
 
-        // Plays start/inputs/name.txt in a fresh world that opens SkyLand_04, up to frame to (its events from there
-        // on are left for Resume).
+        // Plays start/inputs/name.txt in a fresh world that opens SkyLand_04, up to frame to (its later events are
+        // left for Resume).
         protected void Play(string name, int to)
         {
             GameWorld.Start(CombatStage.Name);
@@ -35,8 +35,20 @@ namespace Game.Tests
         // Goes on with the script up to frame to.
         protected void Resume(int to)
         {
-            List<GameWorld.InputEvent> part = script.Where(e => e.Frame > Engine.Frame && e.Frame < to).ToList();
+            List<GameWorld.InputEvent> part = script.Where(e => e.Frame > Engine.Frame && e.Frame <= to).ToList();
             GameWorld.Play(part, to - (part.Count > 0 ? part[part.Count - 1].Frame : 0));
+        }
+
+        // Goes on with the script up to frame to, counting the frames in which the player's time stands still.
+        protected int FramesStopped(int to)
+        {
+            int stopped = 0;
+            while (Engine.Frame < to)
+            {
+                Resume(Engine.Frame + 1);
+                stopped += Player.TimeScale == 0f ? 1 : 0;
+            }
+            return stopped;
         }
 
         // The player's states as they are entered from now on.

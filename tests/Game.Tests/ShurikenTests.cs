@@ -50,5 +50,30 @@ namespace Game.Tests
             Resume(730);
             Assert.Same(Dummy.Entity, Assert.Single(Thrown).StuckInGameEntity);
         }
+
+        // shuriken_dash.txt: E takes the player to the shuriken in the dummy for its 10 stamina, the frame stopped
+        // for the ground's 3 fixed steps (4 frames), the throw cooling down after; to the one in the wall for 5,
+        // the far-throw zone passed on the way; from the wall to the dummy, stopped for the air's 6 steps.
+        [Fact]
+        public void DashTeleportsToTheShurikenForStamina()
+        {
+            Play("shuriken_dash", 359);
+            float stamina = Player.PlayerRunTimeData.Stamina;
+            int stopped = FramesStopped(363);
+            Assert.Equal(stamina - 10f, Player.PlayerRunTimeData.Stamina, 0);
+            Assert.InRange(PlayerPosition.x, 0f, Dummy.transform.position.x);
+            Assert.Equal(4, stopped + FramesStopped(400));
+            Assert.Empty(Thrown);
+            Assert.True(Player.ThrowShurikenCoolTime > 0f);
+            Resume(469);
+            stamina = Player.PlayerRunTimeData.Stamina;
+            Resume(471);
+            Assert.Equal(-6.6f, PlayerPosition.x, 0);
+            Assert.Equal(stamina - 5f, Player.PlayerRunTimeData.Stamina, 0);
+            Assert.Equal(6f, Player.AdditiveShurikenDistance);
+            Resume(530);
+            Assert.Equal(8, FramesStopped(580));
+            Assert.InRange(PlayerPosition.x, 0f, Dummy.transform.position.x);
+        }
     }
 }
