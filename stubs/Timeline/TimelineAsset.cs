@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Timeline assets: a TimelineAsset of tracks, each track holding clips (a time range
-// and a PlayableAsset) and markers; the track attributes.
+// and a PlayableAsset) and markers, built by the start in code (CreateTrack, CreateClip, CreateMarker); the
+// track attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,8 +40,11 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class TrackClipTypeAttribute : Attribute
     {
+        public readonly Type inspectedType;
+
         public TrackClipTypeAttribute(Type clipClass)
         {
+            inspectedType = clipClass;
         }
     }
 
@@ -58,6 +62,8 @@ namespace UnityEngine.Timeline
     public interface IMarker
     {
         double time { get; set; }
+        TrackAsset parent { get; }
+        void Initialize(TrackAsset parent);
     }
 
     public abstract class Marker : ScriptableObject, IMarker
@@ -69,11 +75,26 @@ namespace UnityEngine.Timeline
             get { return m_Time; }
             set { m_Time = value; }
         }
+
+        public TrackAsset parent { get; private set; }
+
+        public virtual void OnInitialize(TrackAsset aPent)
+        {
+        }
+
+        void IMarker.Initialize(TrackAsset parentTrack)
+        {
+            parent = parentTrack;
+            OnInitialize(parentTrack);
+        }
     }
 
     [Serializable]
     public class TimelineClip
     {
+        // Length of a clip whose asset has no finite duration of its own.
+        public const double kDefaultClipDurationInSeconds = 5;
+
         internal TrackAsset parentTrack;
 
         public double start { get; set; }
@@ -161,6 +182,53 @@ namespace UnityEngine.Timeline
         {
             return Playable.Null;
         }
+
+        // A new clip goes after the track's last clip, as long as its asset's duration (5 s if it has none).
+        public TimelineClip CreateClip<T>() where T : PlayableAsset
+        {
+            return AddClip(ScriptableObject.CreateInstance<T>());
+        }
+
+        // A clip of the track's first [TrackClipType]; a track without one takes no clips.
+        public TimelineClip CreateDefaultClip()
+        {
+            TrackClipTypeAttribute clipType = (TrackClipTypeAttribute)Attribute.GetCustomAttribute(GetType(), typeof(TrackClipTypeAttribute));
+            if (clipType == null)
+            {
+                throw new InvalidOperationException($"{GetType().Name} has no TrackClipType.");
+            }
+            return AddClip((PlayableAsset)ScriptableObject.CreateInstance(clipType.inspectedType));
+        }
+
+        private TimelineClip AddClip(PlayableAsset asset)
+        {
+            double length = asset.duration;
+            TimelineClip clip = new TimelineClip
+            {
+                parentTrack = this,
+                asset = asset,
+                displayName = asset.GetType().Name,
+                start = duration,
+                duration = double.IsInfinity(length) || length <= 0 ? TimelineClip.kDefaultClipDurationInSeconds : length
+            };
+            m_Clips.Add(clip);
+            return clip;
+        }
+
+        public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
+        {
+            return (T)CreateMarker(typeof(T), time);
+        }
+
+        public IMarker CreateMarker(Type type, double time)
+        {
+            ScriptableObject marker = ScriptableObject.CreateInstance(type);
+            IMarker m = (IMarker)marker;
+            m.time = time;
+            m.Initialize(this);
+            m_Markers.Add(marker);
+            return m;
+        }
     }
 
     // The timeline's own marker track: its markers notify the receivers on the director's GameObject.
@@ -215,6 +283,27 @@ namespace UnityEngine.Timeline
             }
             Add(m_Tracks);
             return all;
+        }
+
+        public T CreateTrack<T>(string name) where T : TrackAsset, new()
+        {
+            return (T)CreateTrack(typeof(T), null, name);
+        }
+
+        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
+        {
+            TrackAsset track = (TrackAsset)ScriptableObject.CreateInstance(type);
+            track.name = name ?? type.Name;
+            track.parent = parent != null ? (PlayableAsset)parent : this;
+            if (parent != null)
+            {
+                parent.Children.Add(track);
+            }
+            else
+            {
+                m_Tracks.Add(track);
+            }
+            return track;
         }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)
