@@ -11,6 +11,9 @@ namespace Start.Assets
 {
     public static class EnemyAssets
     {
+        public const string Arrow = "Arrow";
+        public const string CannonBall = "CannonBall";
+
         // Trigger, clip length in seconds, loops: every animation the common enemies' patterns fire.
         private static readonly (string, float, bool)[] States =
         {
@@ -48,7 +51,7 @@ namespace Start.Assets
         }
 
         // A profile of the given health, sight 10 ahead and 4 behind, a leash of 8 around its start, and attacks
-        // that take one health in their frames 2 to 4; each type then sets what it does differently.
+        // that take one health in their frames 2 to 4 and push half a unit; each type then sets what it does differently.
         public static EnemyProfile Profile(string name, EnemyType type, float health, params EnemyAttackType[] attacks)
         {
             return Engine.BuildAsset(() =>
@@ -77,12 +80,92 @@ namespace Start.Assets
                     EnemyAttackCheckInfo check = new EnemyAttackCheckInfo
                     {
                         MeleeDamage = 1f, RangeDamage = 1f, AttackReadyTime = 0.2f, AttackConfirmTime = 0.1f, AttackCheckStartFrame = 2,
-                        AttackCheckEndFrame = 5, AttackPostDelayTime = 0.3f, AttackRange = new Vector2(2f, 2f), AttackPoint = new Vector2(1f, 0f)
+                        AttackCheckEndFrame = 5, AttackPostDelayTime = 0.3f, AttackRange = new Vector2(2f, 2f), AttackPoint = new Vector2(1f, 0f),
+                        KnockBackMovementInfo = new KnockbackInfo { Power = 0.5f, Duration = 0.2f, Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f) }
                     };
                     p.AttackInfoList.Add(new EnemyAttackInfo { AttackType = attack, AttackCheckInfo = check, AttackMovementInfo = Move(0.5f, 0.2f) });
                 }
                 return p;
             });
+        }
+
+        // The enemies' projectiles in the projectile pool's profile: an arrow that flies straight and hurts the player
+        // it meets, and a cannon ball that sticks where it lands and blows up half a second later.
+        public static void Projectiles(SerializableDictionary<string, Projectile> projectiles)
+        {
+            GameObject arrow = Body(Arrow, 0f);
+            Arrow shot = arrow.AddComponent<Arrow>();
+            shot.rigid = arrow.GetComponent<Rigidbody2D>();
+            Wiring.Set(shot, "collider2D", arrow.GetComponent<Collider2D>());
+            Wiring.Set(shot, "destroyEffectKey", "Eff_AttackHit");
+            projectiles[Arrow] = shot;
+
+            GameObject ball = Body(CannonBall, 1f);
+            StickyBomb bomb = ball.AddComponent<StickyBomb>();
+            bomb.rigid = ball.GetComponent<Rigidbody2D>();
+            bomb.radius = 1.5f;
+            ball.GetComponent<Collider2D>().isTrigger = true;
+            Wiring.Set(bomb, "collider2D", ball.GetComponent<Collider2D>());
+            Wiring.Set(bomb, "destroyEffectKey", "Eff_AttackHit");
+            Wiring.Set(bomb, "blitObject", Wiring.Make("Blit", ball.transform));
+            projectiles[CannonBall] = bomb;
+        }
+
+        // The buff man's line to each enemy it shields.
+        public static LineRenderer BuffLine()
+        {
+            return Engine.BuildAsset(() =>
+            {
+                GameObject go = new GameObject("BuffLine");
+                BuffLineRenderer line = go.AddComponent<BuffLineRenderer>();
+                line.line = go.AddComponent<LineRenderer>();
+                line.material = new Material(Shader.Find("Sprites/Default"));
+                return line.line;
+            });
+        }
+
+        // A prefab that is only a placeholder sprite (the buff man's shield).
+        public static GameObject Sprite(string name)
+        {
+            return Engine.BuildAsset(() =>
+            {
+                GameObject go = new GameObject(name);
+                go.AddComponent<SpriteRenderer>().sprite = Profiles.Blank();
+                return go;
+            });
+        }
+
+        // The piece the HP bar's cut throws off: it flies, spins and fades.
+        public static GameObject CutOut()
+        {
+            return Engine.BuildAsset(() =>
+            {
+                GameObject go = Sprite("CutOut");
+                CuttedImage piece = go.AddComponent<CuttedImage>();
+                piece.VelocityXRange = -4f;
+                piece.VelocityYRange = 4f;
+                piece.Velocity = Vector2.one;
+                piece.RoatationSpeed = 5f;
+                piece.FadeTime = 0.5f;
+                piece.FadeWaitTime = 0.3f;
+                piece.FadeSpeed = 1f;
+                return go;
+            });
+        }
+
+        // The buff man's animator: idle, and the crack it shows when hit.
+        public static RuntimeAnimatorController BuffManController()
+        {
+            return Controllers.Build("BuffMan", new[] { ("Idle", 1f, true), ("Destroy", 0.5f, false) });
+        }
+
+        private static GameObject Body(string name, float gravity)
+        {
+            GameObject go = new GameObject(name);
+            go.AddComponent<CircleCollider2D>().radius = 0.2f;
+            go.AddComponent<Rigidbody2D>().gravityScale = gravity;
+            go.AddComponent<SpriteRenderer>().sprite = Profiles.Blank();
+            return go;
         }
 
         public static EnemyMovementInfo Move(float distance, float time)

@@ -17,7 +17,8 @@ namespace Start.Assets
             "Eff_AttackHit", "Eff_Enemy_Death", "Eff_Player_ClimbStartDust", "Eff_PlayerThirdStack", "Eff_Player_Run",
             "Eff_Player_KunaiStick", "Eff_Player_KunaiDestroy", "Eff_Player_KunaiHit", "Eff_HpBarHit", "Eff_Freezing",
             "Eff_Accel", "Eff_Player_Jump", "Eff_Player_Hit", "Eff_Player_DoubleJump", "Eff_Player_DashDust",
-            "Eff_Player_DashAttack", "Eff_Player_Attack_3", "Eff_WeaknessExposure_ver", "Eff_Enemy_Death1", "Eff_Enemy_Death2"
+            "Eff_Player_DashAttack", "Eff_Player_Attack_3", "Eff_WeaknessExposure_ver", "Eff_Enemy_Death1", "Eff_Enemy_Death2",
+            "Eff_Enemy_CopperTank_CannonSmoke", "Eff_RifleMan_Shot", "Eff_Enemy_Bullet_Ground", "Eff_Enemy_Drill_Attack", "Eff_Enemy_BamBoom_Explosion"
         };
 
         public static void Register()
@@ -46,6 +47,7 @@ namespace Start.Assets
                 AddressableRegistry.Register("OilProfile", ScriptableObject.CreateInstance<OilProfile>());
                 ProjectileProfile projectiles = ScriptableObject.CreateInstance<ProjectileProfile>();
                 projectiles.Dic_Projecttile = new SerializableDictionary<string, Projectile>();
+                EnemyAssets.Projectiles(projectiles.Dic_Projecttile);
                 AddressableRegistry.Register("ProjectileProfile", projectiles);
                 SimpleRigidbody2DSpawnerProfile spawners = ScriptableObject.CreateInstance<SimpleRigidbody2DSpawnerProfile>();
                 spawners.Dic_Spawner = new SerializableDictionary<string, SimpleRigidbody2DSpawner>();

@@ -1,20 +1,45 @@
 // Stands in for SkyLand_05, the enemy stage made in Unity's editor: one long ground with the spawn point at
-// x = 0 and a station of enemies every 50 units, so that the enemy culling (about 41 units around the camera)
-// keeps only the station the player stands at awake. Each enemy is laid out as its prefab is: the state
-// machine, entity and ray collision on the root, on the enemy layer, the sprite and animator on GFX.
+// x = 0 and a station every 50 units, so that the enemy culling (about 41 units around the camera) keeps only
+// the station the player stands at awake. Beside the spawn: a practice dummy with its floating HP bar (x = 6)
+// and a buff man (x = -16) shielding a second dummy (x = -11). To the right: a patrolling sword man (x = 50), a
+// bow man with a sword man behind it that its alarm calls (x = 100), a gun man (x = 150), a rifle man
+// (x = 200). To the left: a spike man (x = -50), a bomb man before a breakable wall (x = -100), two waves of
+// sword men behind a spawn trigger and a door (x = -150), and a sword man that a repeating spawner brings
+// back (x = -200). Each enemy is laid out as its prefab is: the state machine, entity and ray collision on the
+// root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
 using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
 using Start.Assets;
 using UnityEngine;
 using UnityEngine.Tilemaps;
+using UnityEngine.StandIn;
+using VelvaBex.SerializableDictionary;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
 
 namespace Start
 {
     public static class EnemyStage
     {
+        public const string DummyId = "SkyLand_05_Dummy";
+        public const string BuffManId = "SkyLand_05_BuffMan";
+        public const string BuffedId = "SkyLand_05_BuffedDummy";
         public const string PatrolId = "SkyLand_05_SwordMan";
+        public const string BowManId = "SkyLand_05_BowMan";
+        public const string AllyId = "SkyLand_05_Ally";
+        public const string GunManId = "SkyLand_05_GunMan";
+        public const string RifleManId = "SkyLand_05_RifleMan";
+        public const string SpikeManId = "SkyLand_05_SpikeMan";
+        public const string BombManId = "SkyLand_05_BombMan";
+        public const string WavesId = "SkyLand_05_Waves";
+        public const string RespawnId = "SkyLand_05_Respawned";
+
+        // The states every sword man's Start hooks into, with the alarm response.
+        private static readonly EnemyStateType[] SwordManStates =
+        {
+            EnemyStateType.Idle, EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm,
+            EnemyStateType.Attack, EnemyStateType.AttackPost, EnemyStateType.BackStep, EnemyStateType.LeashBack, EnemyStateType.AlarmAction
+        };
 
         public static void Build()
         {
@@ -22,21 +47,189 @@ namespace Start
             Transform root = sequence.transform;
             Stage.Block(ground, -230, -3, 230, -1);
             List<EnemyInGameEntity> enemies = new List<EnemyInGameEntity>();
+            List<InGameEntity> entities = new List<InGameEntity>();
 
-            // Station 1 (x = 50): a wild sword man that patrols three tiles either side of where it stands.
-            EnemySwordMan patrol = Enemy<EnemySwordMan>(root, PatrolId, 50f, EnemyAssets.Profile("SwordMan", EnemyType.Melee, 3f,
-                EnemyAttackType.Melee, EnemyAttackType.Melee, EnemyAttackType.Melee), e_EnemyCharacterType.Wild,
-                EnemyStateType.Idle, EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm,
-                EnemyStateType.Attack, EnemyStateType.AttackPost, EnemyStateType.BackStep, EnemyStateType.LeashBack);
+            EnemyDummy dummy = Enemy<EnemyDummy>(root, DummyId, 6f, EnemyAssets.Profile("Dummy", EnemyType.Melee, 5f, EnemyAttackType.Melee),
+                e_EnemyCharacterType.Peaceful, EnemyStateType.Idle);
+            HpBar(dummy);
+            EnemyDummy buffed = Enemy<EnemyDummy>(root, BuffedId, -11f, dummy.Profile, e_EnemyCharacterType.Peaceful, EnemyStateType.Idle);
+            entities.Add(BuffMan(root, -16f, buffed));
+            enemies.Add(dummy.Entity);
+            enemies.Add(buffed.Entity);
+
+            // A wild sword man that patrols three tiles either side of where it stands.
+            EnemySwordMan patrol = Enemy<EnemySwordMan>(root, PatrolId, 50f, SwordManProfile(3f), e_EnemyCharacterType.Wild, SwordManStates);
             Wiring.Set(patrol, "isScout", true);
             Wiring.Set(patrol, "scoutDistance", 3);
             enemies.Add(patrol.Entity);
 
+            enemies.Add(BowMan(root, 100f).Entity);
+            enemies.Add(Enemy<EnemySwordMan>(root, AllyId, 104f, SwordManProfile(3f), e_EnemyCharacterType.Neutral, SwordManStates).Entity);
+            enemies.Add(GunMan(root, 150f).Entity);
+            enemies.Add(RifleMan(root, 200f).Entity);
+            enemies.Add(SpikeMan(root, -50f).Entity);
+            enemies.Add(BombMan(root, -100f).Entity);
+
             Wiring.Set(sequence, "enemyStateMachines", enemies);
+            Wiring.Set(sequence, "entities", entities);
+        }
+
+        // A sword man's profile: attack entries for its single strike and its two-hit combo.
+        private static EnemyProfile SwordManProfile(float health)
+        {
+            return EnemyAssets.Profile("SwordMan", EnemyType.Melee, health, EnemyAttackType.Melee, EnemyAttackType.Melee, EnemyAttackType.Melee);
+        }
+
+        // Shoots an arrow when the player is within 8 ahead, strikes when within 3, and raises the alarm first.
+        private static EnemyBowMan BowMan(Transform root, float x)
+        {
+            EnemyProfile profile = EnemyAssets.Profile("BowMan", EnemyType.Range, 2f, EnemyAttackType.Range, EnemyAttackType.Melee);
+            profile.AttackRange = new Vector2(16f, 4f);
+            profile.RangeCloseDistance = 3f;
+            profile.ProjectileName = EnemyAssets.Arrow;
+            profile.ProjectileSpeed = 12f;
+            EnemyBowMan bowMan = Enemy<EnemyBowMan>(root, BowManId, x, profile, e_EnemyCharacterType.Wild, EnemyStateType.Idle, EnemyStateType.Check,
+                EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack, EnemyStateType.AttackPost,
+                EnemyStateType.AttackCancel, EnemyStateType.RunAway, EnemyStateType.Retarget, EnemyStateType.LeashBack);
+            bowMan.transform.localScale = new Vector3(-1f, 1f, 1f);
+            Wiring.Set(bowMan, "rotationPart", Rotation(bowMan));
+            Wiring.Set(bowMan, "attackPoint", AttackPoint(bowMan).gameObject);
+            return bowMan;
+        }
+
+        // Lobs a cannon ball at where the player will be; too close, it runs away and aims again.
+        private static EnemyGunMan GunMan(Transform root, float x)
+        {
+            EnemyProfile profile = EnemyAssets.Profile("GunMan", EnemyType.Throw, 2f, EnemyAttackType.Throw);
+            profile.AttackRange = new Vector2(20f, 4f);
+            profile.RangeCloseDistance = 4f;
+            profile.ProjectileName = EnemyAssets.CannonBall;
+            profile.ThrowGravity = 1f;
+            profile.ThrowHeight = 3f;
+            profile.RunAwayWeight = 100f;
+            profile.RunAwayDistance = 6;
+            EnemyGunMan gunMan = Enemy<EnemyGunMan>(root, GunManId, x, profile, e_EnemyCharacterType.Wild, EnemyStateType.Idle, EnemyStateType.Check,
+                EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack, EnemyStateType.AttackPost,
+                EnemyStateType.RunAway, EnemyStateType.AlarmAction, EnemyStateType.LeashBack);
+            gunMan.transform.localScale = new Vector3(-1f, 1f, 1f);
+            Wiring.Set(gunMan, "rotationPart", Rotation(gunMan));
+            Wiring.Set(gunMan, "attackPointObject", AttackPoint(gunMan).gameObject);
+            return gunMan;
+        }
+
+        // Reloads, aims a blinking laser and fires a ray; too close, it runs away; dead, it fades out.
+        private static EnemyRifleMan RifleMan(Transform root, float x)
+        {
+            EnemyProfile profile = EnemyAssets.Profile("RifleMan", EnemyType.Rifle, 2f, EnemyAttackType.Ray, EnemyAttackType.Melee);
+            profile.AttackRange = new Vector2(20f, 4f);
+            profile.RangeCloseDistance = 3f;
+            profile.DisappearDelayTime = 0.5f;
+            profile.AttackInfoList[0].AttackCheckInfo.AttackConfirmTime = 0.5f;
+            EnemyRifleMan rifleMan = Enemy<EnemyRifleMan>(root, RifleManId, x, profile, e_EnemyCharacterType.Wild, EnemyStateType.Idle,
+                EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack,
+                EnemyStateType.AttackPost, EnemyStateType.RunAway, EnemyStateType.LeashBack);
+            rifleMan.transform.localScale = new Vector3(-1f, 1f, 1f);
+            Transform point = AttackPoint(rifleMan);
+            rifleMan.rotationPart = Rotation(rifleMan);
+            Wiring.Set(rifleMan, "AttackPointObject", point.gameObject);
+            Wiring.Set(rifleMan, "LineRenderer", Wiring.Make("Laser", point).AddComponent<LineRenderer>());
+            GameObject range = Wiring.Make("RangeLine", point);
+            range.SetActive(false);
+            Wiring.Set(rifleMan, "AttackRangeLineRenderer", range.AddComponent<LineRenderer>());
+            return rifleMan;
+        }
+
+        // Charges four units with its drill, which breaks the shurikens in front of it.
+        private static EnemySpikeMan SpikeMan(Transform root, float x)
+        {
+            EnemyProfile profile = EnemyAssets.Profile("SpikeMan", EnemyType.Melee, 3f, EnemyAttackType.Melee);
+            profile.AttackRange = new Vector2(8f, 2f);
+            profile.AttackInfoList[0].AttackMovementInfo = EnemyAssets.Move(4f, 0.4f);
+            profile.ShurikenBlockingRange = new Vector2(2f, 2f);
+            profile.ShurikenBlockingPoint = new Vector2(1f, 0f);
+            return Enemy<EnemySpikeMan>(root, SpikeManId, x, profile, e_EnemyCharacterType.Wild, EnemyStateType.Idle, EnemyStateType.Check,
+                EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack, EnemyStateType.AttackPost,
+                EnemyStateType.BackStep, EnemyStateType.LeashBack);
+        }
+
+        // Chases the player; in range it arms for a second and explodes over three units around it.
+        private static EnemyBombMan BombMan(Transform root, float x)
+        {
+            EnemyProfile profile = EnemyAssets.Profile("BombMan", EnemyType.Melee, 1f, EnemyAttackType.Melee);
+            profile.AttackInfoList[0].AttackCheckInfo.AttackConfirmTime = 1f;
+            profile.AttackInfoList[0].AttackCheckInfo.AttackRange = new Vector2(3f, 3f);
+            return Enemy<EnemyBombMan>(root, BombManId, x, profile, e_EnemyCharacterType.Wild, EnemyStateType.Idle, EnemyStateType.Check,
+                EnemyStateType.Chase, EnemyStateType.AttackConfirm, EnemyStateType.Attack, EnemyStateType.LeashBack);
+        }
+
+        // The buff man: shields the listed enemy (invincible, no shuriken hits) with a line drawn to it, until it
+        // dies.
+        private static EnemyInGameBuffMan BuffMan(Transform root, float x, EnemyStateMachine buffed)
+        {
+            GameObject go = Wiring.Make("BuffMan", root, x, 0.05f, GameLayer.Enemy);
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(0.8f, 1.8f);
+            box.offset = new Vector2(0f, 0.9f);
+            EnemyInGameBuffMan buffMan = go.AddComponent<EnemyInGameBuffMan>();
+            Wiring.Set(buffMan, "id", BuffManId);
+            Wiring.Set(buffMan, "buffManProfile", EnemyAssets.Profile("BuffMan", EnemyType.Melee, 1f));
+            Wiring.Set(buffMan, "enemies", new List<EnemyStateMachine> { buffed });
+            Wiring.Set(buffMan, "lineRendererRef", EnemyAssets.BuffLine());
+            Wiring.Set(buffMan, "shieldEffect", EnemyAssets.Sprite("Shield"));
+            Wiring.Set(buffMan, "shieldEffectSizeOffset", new List<float> { 1f, 1.5f, 2f });
+            GameObject gfx = Wiring.Make("GFX", go.transform, 0f, 0f, GameLayer.Enemy);
+            SpriteRenderer sprite = gfx.AddComponent<SpriteRenderer>();
+            sprite.sprite = Profiles.Blank();
+            Animator animator = gfx.AddComponent<Animator>();
+            animator.runtimeAnimatorController = EnemyAssets.BuffManController();
+            Wiring.Set(buffMan, "animator", animator);
+            Wiring.Set(buffMan, "spriteRenderers", new List<SpriteRenderer> { sprite });
+            return buffMan;
+        }
+
+        // The floating HP bar over an enemy (under a UI object, so that the enemy is its grandparent): three fill
+        // sprites and a background, the fill cut by a SpriteCutter; wired to the entity's hits and death as the
+        // inspector's UnityEvents are.
+        private static EnemyUIBar HpBar(EnemyStateMachine enemy)
+        {
+            GameObject ui = Wiring.Make("UI", enemy.transform, 0f, 2.3f);
+            GameObject go = Wiring.Make("HpBar", ui.transform);
+            EnemyUIBar bar = go.AddComponent<EnemyUIBar>();
+            SpriteRenderer fill = go.AddComponent<SpriteRenderer>();
+            fill.sprite = Profiles.Blank();
+            SpriteRenderer[] fills = { fill, Wiring.Make("Fill1", go.transform).AddComponent<SpriteRenderer>(), Wiring.Make("Fill2", go.transform).AddComponent<SpriteRenderer>() };
+            SpriteCutter cutter = go.AddComponent<SpriteCutter>();
+            cutter.spriteRenderer = fill;
+            cutter.cutOutPrefab = EnemyAssets.CutOut();
+            cutter.slopeAmount = 2f;
+            cutter.effectSlopeAmount = 1f;
+            Wiring.Set(bar, "fillRenderers", fills);
+            Wiring.Set(bar, "backgroundRenderer", Wiring.Make("Background", go.transform).AddComponent<SpriteRenderer>());
+            Wiring.Set(bar, "spriteCutter", cutter);
+            Wiring.Set(bar, "ActiveTime", 2f);
+            enemy.Entity.onDamaged.AddListener(d => bar.OnDamaged(enemy.Entity.HealthRatio, d));
+            enemy.Entity.onDead.AddListener(bar.OnDead);
+            return bar;
+        }
+
+        // The aiming parts of a ranged enemy: the holder that turns with its aim and the one that does not.
+        private static RotationPart Rotation(EnemyStateMachine enemy)
+        {
+            RotationPart part = new RotationPart();
+            part.NonRotationHolder = Wiring.Make("NonRotationHolder", enemy.GFXObject.transform);
+            part.RotationHolder = Wiring.Make("RotationHolder", enemy.GFXObject.transform);
+            part.RotationHolder.SetActive(false);
+            return part;
+        }
+
+        // Where a ranged enemy's shots leave from: ahead of its body at chest height.
+        private static Transform AttackPoint(EnemyStateMachine enemy)
+        {
+            return Wiring.Make("AttackPoint", enemy.GFXObject.transform, 0.7f, 1.2f).transform;
         }
 
         // A common enemy of type T as its prefab is laid out, with a controller of its own name.
-        private static T Enemy<T>(Transform parent, string id, float x, EnemyProfile profile, e_EnemyCharacterType character,
+        public static T Enemy<T>(Transform parent, string id, float x, EnemyProfile profile, e_EnemyCharacterType character,
             params EnemyStateType[] states) where T : EnemyStateMachine
         {
             GameObject go = Wiring.Make(typeof(T).Name, parent, x, 0.05f, GameLayer.Enemy);

@@ -1,0 +1,54 @@
+// Issue 10, the common enemy AI: the sword man of SkyLand_05 patrols, sees the player, chases, strikes in its
+// attack frames, gives up past its leash and walks home, and dies; and the rules its body runs on.
+using System.Collections.Generic;
+using Enemy;
+using Enemy.StateMachine;
+using Start;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using GameLayer = VelvaBex.LayerMask.GetLayer;
+
+namespace Game.Tests
+{
+    public class EnemyAiTests : EnemyTest
+    {
+        [Fact]
+        public void SwordManPatrolsChasesStrikesGoesHomeAndDies()
+        {
+            List<EnemyStateType> states = new List<EnemyStateType>();
+            float left = 50f, right = 50f, home = 0f;
+            PlayScript("enemy_ai", () =>
+            {
+                EnemySwordMan e = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
+                Watch(() => e, states)();
+                if (!states.Contains(EnemyStateType.Chase))
+                {
+                    left = Mathf.Min(left, e.transform.position.x);
+                    right = Mathf.Max(right, e.transform.position.x);
+                }
+                if (states.Contains(EnemyStateType.LeashBack) && e.CurrentStateType == EnemyStateType.Check && home == 0f)
+                {
+                    home = e.transform.position.x;
+                }
+            });
+            EnemySwordMan swordMan = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
+            Assert.True(left < 49.5f && right > 50.5f);
+            Assert.Equal(new[]
+            {
+                EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack,
+                EnemyStateType.AttackPost
+            }, states.GetRange(0, 6));
+            Assert.True(states.IndexOf(EnemyStateType.LeashBack) > states.IndexOf(EnemyStateType.Idle));
+            Assert.InRange(home, 48.5f, 51.5f);
+            // Its strikes took the player's health, and the pushes went on copies of the profile's knockback.
+            Assert.True(Player.Entity.Health < 3f);
+            Assert.Equal(0f, swordMan.Profile.AttackInfoList[0].AttackCheckInfo.KnockBackMovementInfo.DirectionX);
+            Assert.True(swordMan.Entity.IsDead);
+            Assert.Equal(GameLayer.Dead, swordMan.gameObject.layer);
+            Assert.False(swordMan.gameObject.activeSelf);
+            Assert.True(Player.PlayerRunTimeData.SkillPoint > 0f);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+    }
+}
