@@ -49,8 +49,9 @@ namespace Start
             List<EnemyInGameEntity> enemies = new List<EnemyInGameEntity>();
             List<InGameEntity> entities = new List<InGameEntity>();
 
-            EnemyDummy dummy = Enemy<EnemyDummy>(root, DummyId, 6f, EnemyAssets.Profile("Dummy", EnemyType.Melee, 5f, EnemyAttackType.Melee),
-                e_EnemyCharacterType.Peaceful, EnemyStateType.Idle);
+            EnemyProfile dummyProfile = EnemyAssets.Profile("Dummy", EnemyType.Melee, 5f, EnemyAttackType.Melee);
+            dummyProfile.LeashRange = 1;
+            EnemyDummy dummy = Enemy<EnemyDummy>(root, DummyId, 6f, dummyProfile, e_EnemyCharacterType.Peaceful, EnemyStateType.Idle, EnemyStateType.Hit);
             HpBar(dummy);
             EnemyDummy buffed = Enemy<EnemyDummy>(root, BuffedId, -11f, dummy.Profile, e_EnemyCharacterType.Peaceful, EnemyStateType.Idle);
             entities.Add(BuffMan(root, -16f, buffed));

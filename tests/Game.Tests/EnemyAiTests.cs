@@ -50,5 +50,38 @@ namespace Game.Tests
             Assert.True(Player.PlayerRunTimeData.SkillPoint > 0f);
             Assert.Equal(0, Engine.ErrorCount);
         }
+    
+        // A buff of speed 2 makes a fall run twice as fast (gravity four times over the same time), not sixteen.
+        [Fact]
+        public void SpeedBuffScalesAFallOnce()
+        {
+            StartInStage();
+            EnemyDummy dummy = Enemy<EnemyDummy>(EnemyStage.DummyId);
+            dummy.Entity.BuffComponent.RequestBuff(new BuffInfo { Speed = 2f });
+            dummy.transform.position = new Vector3(6f, 5.05f, 0f);
+            GameWorld.Run(10);
+            // Ten frames of 20 * 4 gravity: 80 / 60 / 60 * 55 = 1.22 down.
+            Assert.InRange(dummy.transform.position.y, 3.7f, 3.95f);
+        }
+
+        // A stun holds the Hit state, animator frozen, for its whole time (30 frames for 0.5 s), then lets it go.
+        [Fact]
+        public void StunHoldsTheHitStateForItsTime()
+        {
+            StartInStage();
+            EnemyDummy dummy = Enemy<EnemyDummy>(EnemyStage.DummyId);
+            dummy.StunEnemy(0f, 0.5f);
+            Assert.True(WaitFor(() => dummy.CurrentStateType == EnemyStateType.Hit, 5));
+            int frames = 0;
+            while (dummy.CurrentStateType == EnemyStateType.Hit && frames < 100)
+            {
+                Assert.Equal(0f, dummy.Animator.speed);
+                GameWorld.Run(1);
+                frames++;
+            }
+            Assert.InRange(frames, 29, 32);
+            Assert.Equal(EnemyStateType.Idle, dummy.CurrentStateType);
+            Assert.Equal(1f, dummy.Animator.speed);
+        }
     }
 }

@@ -35,6 +35,14 @@ namespace Game.Tests
             }
         }
 
+        // A new story game in SkyLand_05, the player at the spawn point.
+        protected static void StartInStage()
+        {
+            Xunit.Assert.True(GameWorld.Boot(firstStage: SceneList.EnemyPlay));
+            NewGame();
+            Xunit.Assert.True(WaitFor(() => InScene(SceneList.EnemyPlay) && Game.PlayMode == PlayMode.GameMode));
+        }
+
         protected static T Enemy<T>(string id) where T : EnemyStateMachine
         {
             return (T)Game.CurrentGameSequenceManager.EnemyStateMachines.Find(e => e.ID == id).EnemyStateMachine;
