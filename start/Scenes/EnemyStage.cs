@@ -65,7 +65,7 @@ namespace Start
             enemies.Add(patrol.Entity);
 
             enemies.Add(BowMan(root, 100f).Entity);
-            enemies.Add(Enemy<EnemySwordMan>(root, AllyId, 104f, SwordManProfile(3f), e_EnemyCharacterType.Neutral, SwordManStates).Entity);
+            enemies.Add(Enemy<EnemySwordMan>(root, AllyId, 108f, SwordManProfile(3f), e_EnemyCharacterType.Neutral, SwordManStates).Entity);
             enemies.Add(GunMan(root, 150f).Entity);
             enemies.Add(RifleMan(root, 200f).Entity);
             enemies.Add(SpikeMan(root, -50f).Entity);

@@ -37,5 +37,35 @@ namespace Game.Tests
             Assert.Equal(4f, buffed.Entity.Health);
             Assert.Equal(0, Engine.ErrorCount);
         }
+    
+        // From afar the bow man shoots an arrow that hits the player; close up it drops the shot and strikes.
+        [Fact]
+        public void BowManShootsFromAfarAndStrikesUpClose()
+        {
+            bool arrow = false;
+            float afterArrow = 0f;
+            List<int> strikes = new List<int>();
+            List<EnemyStateType> states = new List<EnemyStateType>();
+            PlayScript("bow_man", () =>
+            {
+                EnemyBowMan bowMan = Enemy<EnemyBowMan>(EnemyStage.BowManId);
+                Watch(() => bowMan, states)();
+                arrow |= Object.FindObjectOfType<Arrow>() != null;
+                if (Engine.Frame == 1365)
+                {
+                    afterArrow = Player.Entity.Health;
+                }
+                if (bowMan.CurrentStateType == EnemyStateType.Attack && !strikes.Contains(bowMan.AttackIndex))
+                {
+                    strikes.Add(bowMan.AttackIndex);
+                }
+            });
+            Assert.True(arrow);
+            Assert.Equal(2f, afterArrow);
+            Assert.Equal(new[] { 0, 1 }, strikes);
+            Assert.Contains(EnemyStateType.AttackCancel, states);
+            Assert.Equal(1f, Player.Entity.Health);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
     }
 }
