@@ -1,6 +1,7 @@
 // Stands in for PersistableGameScene made in Unity's editor: GameManager and everything its inspector fields
 // point at — the player with its profiles and parts, the main camera with its brain and virtual camera, the
-// UI canvas (scene fade, dialogue, timer, boss UI, pause menu), BGM, sound pool, camera shake and volumes.
+// UI canvas (scene fade, dialogue, timer, boss UI, pause menu), BGM, sound pool, camera shake and volumes, the
+// debug overlay.
 using System.Collections.Generic;
 using Cinemachine;
 using Start.Assets;
@@ -47,12 +48,15 @@ namespace Start
 
             Canvas canvas = Ui.Canvas("UICanvas");
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
+            KeyIcons.Hint(hud.transform, "Interactive");
             SceneTranslationUI fade = Fade(canvas.transform);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
+            Wiring.Set(dialogueUI, "dialgoueMainTextBox", Ui.Panel("DialogueMainTextBox", dialogue.transform, false).AddComponent<DialgoueMainTextBox>());
             TimeAttackTimerUI timer = Timer(canvas.transform);
             GameObject bossUI = Ui.Panel("BossUIHolder", canvas.transform, false);
+            BossUi.Build(bossUI.transform);
             PauseInputManager pause = Pause(canvas.transform);
 
             manager.MainCamera = camera;
@@ -65,14 +69,16 @@ namespace Start
             Wiring.Set(manager, "GameModeObjects", new List<GameObject> { hud });
             manager.GameSettingManager.MainMenuScene = SceneList.Data(SceneList.MainMenu);
             manager.GameSettingManager.FirstGameScene = SceneList.Data(SceneList.FirstStage);
-            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstStage);
+            manager.GameSettingManager.FirstGamePlayScene = SceneList.Data(SceneList.FirstPlay);
             Wiring.Set(manager.UIManager, "mainCanvas", canvas);
             Wiring.Set(manager.UIManager, "pauseUI", pause);
             manager.DialogueManager.DialogueUIManager = dialogueUI;
+            CutsceneStage.Persistent(player, camera, dialogueUI);
             manager.SceneTranslationManager.SceneTranslationUI = fade;
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
+            DebugTool.Build();
         }
 
         private static Volume Volume(Transform parent, string name, float weight)
@@ -141,12 +147,14 @@ namespace Start
             {
                 GameObject go = new GameObject("Shuriken");
                 go.layer = GameLayer.ThrowShuriken;
-                go.AddComponent<CircleCollider2D>().radius = 0.2f;
+                CircleCollider2D circle = go.AddComponent<CircleCollider2D>();
+                circle.radius = 0.2f;
                 Rigidbody2D body = go.AddComponent<Rigidbody2D>();
                 body.gravityScale = 0f;
                 SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
                 sprite.sprite = Profiles.Blank();
                 ShurikenObject shuriken = go.AddComponent<ShurikenObject>();
+                shuriken.coll = circle;
                 Wiring.Set(shuriken, "MoveSpeed", 30f);
                 Wiring.Set(shuriken, "ThrowRange", 12f);
                 Wiring.Set(shuriken, "fadeOutDuration", 0.3f);
@@ -167,6 +175,7 @@ namespace Start
             Camera camera = go.AddComponent<Camera>();
             camera.fieldOfView = 60f;
             go.AddComponent<CinemachineBrain>();
+            go.AddComponent<CameraBridge>();
 
             GameObject vcamObject = Wiring.Make("CM vcam", go.transform);
             CinemachineVirtualCamera vcam = vcamObject.AddComponent<CinemachineVirtualCamera>();
@@ -214,7 +223,8 @@ namespace Start
         }
 
         // The pause menu: one panel holds PauseInputManager and PauseUI (resume, options, back to the title), so it
-        // is off until the pause opens it and off again when it closes; the confirm prompt opens on the canvas.
+        // is off until the pause opens it and off again when it closes, with the options screens and the skill select
+        // below it; the confirm prompt opens on the canvas.
         private static PauseInputManager Pause(Transform canvas)
         {
             GameObject group = Ui.Panel("PauseGroup", canvas);
@@ -228,8 +238,9 @@ namespace Start
                 Ui.Button(panel.transform, "mainMenu", "UI_Pause_MainMenu", 0f, -100f)
             });
             Wiring.Set(pause, "pausePanel", panel);
-            Wiring.Set(pause, "skillSelectPanel", Ui.Panel("SkillSelectPanel", panel.transform));
+            SkillSelect.Build(pause, panel.transform);
             Wiring.Set(pause, "pauseUI", pauseUI);
+            Wiring.Set(pauseUI, "optionUI", OptionScreens.Build(panel.transform));
             return pause;
         }
     }
