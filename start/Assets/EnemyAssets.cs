@@ -153,6 +153,22 @@ namespace Start.Assets
             });
         }
 
+        // The stamp a wave's enemy comes down with: it plays its one animation and is gone.
+        public static GameObject Stamp()
+        {
+            return Engine.BuildAsset(() =>
+            {
+                GameObject go = Sprite("Stamp");
+                EnemySpawnStamp stamp = go.AddComponent<EnemySpawnStamp>();
+                RuntimeAnimatorController controller = new RuntimeAnimatorController();
+                controller.AddState("Stamp", "Stamp", 1f);
+                stamp.animator = go.AddComponent<Animator>();
+                stamp.animator.runtimeAnimatorController = controller;
+                stamp.aniName = "Stamp";
+                return go;
+            });
+        }
+
         // The buff man's animator: idle, and the crack it shows when hit.
         public static RuntimeAnimatorController BuffManController()
         {

@@ -7,7 +7,9 @@
 // sword men behind a spawn trigger and a door (x = -150), and a sword man that a repeating spawner brings
 // back (x = -200). Each enemy is laid out as its prefab is: the state machine, entity and ray collision on the
 // root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using Enemy;
 using Enemy.StateMachine;
 using Start.Assets;
@@ -33,6 +35,9 @@ namespace Start
         public const string BombManId = "SkyLand_05_BombMan";
         public const string WavesId = "SkyLand_05_Waves";
         public const string RespawnId = "SkyLand_05_Respawned";
+        public const string FirstWaveId = "SkyLand_05_FirstWave";
+        public const string SecondWaveId = "SkyLand_05_SecondWave";
+        public const string WavesDoorId = "SkyLand_05_Door";
 
         // The states every sword man's Start hooks into, with the alarm response.
         private static readonly EnemyStateType[] SwordManStates =
@@ -70,9 +75,62 @@ namespace Start
             enemies.Add(RifleMan(root, 200f).Entity);
             enemies.Add(SpikeMan(root, -50f).Entity);
             enemies.Add(BombMan(root, -100f).Entity);
+            enemies.Add(Respawner(root, -150f).Entity);
+            SpawnManager waves = Waves(root, -200f, enemies);
+            MonsterSpawnerTrigger trigger = Stage.Trigger<MonsterSpawnerTrigger>(root, "WavesTrigger", -190f, 1f, 2f, 4f);
+            Wiring.Set(trigger, "monsterSpawner", waves);
+            InteractiveSaveTrigger save = Stage.Trigger<InteractiveSaveTrigger>(root, "SavePoint", -207f, 1f, 1f, 2f);
+            Wiring.Set(save, "spawnPoint", Wiring.Make("SaveSpawnPoint", save.transform, 0f, -0.95f).transform);
 
             Wiring.Set(sequence, "enemyStateMachines", enemies);
             Wiring.Set(sequence, "entities", entities);
+            Wiring.Set(sequence, "triggers", new List<Trigger> { trigger, save });
+            Wiring.Set(sequence, "doors", new List<Door> { waves.SpawnderDoors[0] });
+            Wiring.Set(sequence, "spawnManagers", new List<SpawnManager> { waves });
+        }
+
+        // Two waves of sword men behind the spawn trigger, shown with a stamp each: the first wave's sword man is
+        // selected, so that falling to half its health brings the second; clearing both opens the door past them.
+        // Their enemies stay hidden (not spawned) until their wave comes.
+        private static SpawnManager Waves(Transform root, float x, List<EnemyInGameEntity> enemies)
+        {
+            GameObject go = Wiring.Make("Waves", root, x, 0f);
+            SpawnManager waves = go.AddComponent<SpawnManager>();
+            Wiring.Set(waves, "id", WavesId);
+            waves.Stamp = EnemyAssets.Stamp();
+            waves.IsOnField = false;
+            waves.spawnDatas = new List<SpawnData>();
+            foreach ((string id, float health) in new[] { (FirstWaveId, 2f), (SecondWaveId, 1f) })
+            {
+                GameObject phase = Wiring.Make("Phase" + waves.spawnDatas.Count, go.transform);
+                EnemySwordMan swordMan = Enemy<EnemySwordMan>(phase.transform, id, 0f, SwordManProfile(health), e_EnemyCharacterType.Wild, SwordManStates);
+                swordMan.IsSpawned = false;
+                enemies.Add(swordMan.Entity);
+                waves.spawnDatas.Add(new SpawnData
+                {
+                    Phase = phase, EnemyPrefab = new List<EnemyStateMachine> { swordMan }, SpawnPoint = new List<Vector2> { new Vector2(x, 0f) }
+                });
+            }
+            waves.selectedEnemy = new[] { new SelectedEnemy { enemyStateMachine = waves.spawnDatas[0].EnemyPrefab[0], hpRatio = 0.5f } };
+            Door door = WorldStage.Door(root, x - 12f, false);
+            door.ID = WavesDoorId;
+            waves.SpawnderDoors = new List<Door> { door };
+            return waves;
+        }
+
+        // A neutral sword man of one health that its RepeatingMonsterSpawner brings back two seconds after each death,
+        // faded in from its prefab.
+        private static EnemySwordMan Respawner(Transform root, float x)
+        {
+            EnemySwordMan swordMan = Enemy<EnemySwordMan>(root, RespawnId, x, SwordManProfile(1f), e_EnemyCharacterType.Neutral, SwordManStates);
+            RepeatingMonsterSpawner spawner = Wiring.Make("RepeatingMonsterSpawner", root, x, 0f).AddComponent<RepeatingMonsterSpawner>();
+            spawner.enemyDataList.Add(new EnemyData { stateMachine = swordMan, respawnPosition = swordMan.transform.position });
+            // The prefab table is keyed by the spawner's own (private) enemy type enum, as the inspector shows it.
+            IDictionary prefabs = (IDictionary)Wiring.Get(spawner, "enemyPrefabDictionary");
+            System.Type types = typeof(RepeatingMonsterSpawner).GetNestedType("EnemyType", BindingFlags.NonPublic);
+            prefabs[System.Enum.Parse(types, "SwordMan")] = Engine.BuildAsset(() =>
+                Enemy<EnemySwordMan>(null, RespawnId, 0f, swordMan.Profile, e_EnemyCharacterType.Neutral, SwordManStates).gameObject);
+            return swordMan;
         }
 
         // A sword man's profile: attack entries for its single strike and its two-hit combo.

@@ -43,7 +43,7 @@ namespace Start
 
         // A machine door: the invisible blocker across the way (HardWall, so it is not climbed) and the machine
         // above it, whose hit collider turns HardWall while the door moves.
-        private static Door Door(Transform root, float x, bool open)
+        internal static Door Door(Transform root, float x, bool open)
         {
             GameObject go = Wiring.Make("Door", root, x, 0f, GameLayer.Wall);
             Animator animator = go.AddComponent<Animator>();

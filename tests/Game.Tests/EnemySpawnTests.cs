@@ -1,0 +1,61 @@
+// Issue 10, waves and respawn: the spawn trigger starts the SpawnManager's waves, the next one coming when the
+// selected enemy falls to its ratio, the door opening at the end, and a cleared spawner staying cleared after a
+// reload; a RepeatingMonsterSpawner brings a dead enemy back.
+using System.Collections.Generic;
+using Enemy;
+using Enemy.StateMachine;
+using Start;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EnemySpawnTests : EnemyTest
+    {
+        [Fact]
+        public void TriggerRunsTheWavesAndTheEndStaysAfterAReload()
+        {
+            List<e_EnemyCharacterType> first = new List<e_EnemyCharacterType>();
+            bool stamp = false, blockedDuring = false, openAfter = false, comeBack = false;
+            int hit = 0, dead = 0, second = 0;
+            PlayScript("waves", () =>
+            {
+                EnemySwordMan one = Enemy<EnemySwordMan>(EnemyStage.FirstWaveId);
+                EnemySwordMan two = Enemy<EnemySwordMan>(EnemyStage.SecondWaveId);
+                Collider2D blocker = (Collider2D)Wiring.Get(Object.FindObjectOfType<Door>(), "invisibleCollider");
+                if (Engine.Frame < 2900)
+                {
+                    if (one.gameObject.activeInHierarchy && (first.Count == 0 || first[first.Count - 1] != one.CharacterType))
+                    {
+                        first.Add(one.CharacterType);
+                    }
+                    stamp |= Object.FindObjectOfType<EnemySpawnStamp>() != null;
+                    hit = hit == 0 && one.Entity.Health == 1f ? Engine.Frame : hit;
+                    dead = dead == 0 && one.Entity.IsDead ? Engine.Frame : dead;
+                    if (second == 0 && two.gameObject.activeInHierarchy)
+                    {
+                        second = Engine.Frame;
+                        blockedDuring = blocker.enabled;
+                    }
+                    openAfter = !blocker.enabled;
+                }
+                else
+                {
+                    comeBack |= one.gameObject.activeInHierarchy || two.gameObject.activeInHierarchy;
+                }
+            });
+            Assert.Equal(new[] { e_EnemyCharacterType.Peaceful, e_EnemyCharacterType.Wild }, first);
+            Assert.True(stamp);
+            // The second wave comes 1 s (PhaseChangingTime) and the stamp's 1.2 s after the first wave's sword man
+            // fell to half health, not as long after its death.
+            Assert.InRange(second - hit, 130, 134);
+            Assert.True(second < dead + 130);
+            Assert.True(blockedDuring);
+            Assert.True(openAfter);
+            Assert.True(PlayerPosition.x > -189f);
+            Assert.False(comeBack);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+    }
+}
