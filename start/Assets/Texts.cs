@@ -56,6 +56,7 @@ namespace Start.Assets
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DefaultFontKey, code, font);
             }
             OptionTexts.Register();
+            Cutscenes.DialogueTable(Locales);
         }
     }
 }

@@ -53,7 +53,6 @@ namespace Start
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
-            Wiring.Set(dialogueUI, "dialgoueMainTextBox", Ui.Panel("DialogueMainTextBox", dialogue.transform, false).AddComponent<DialgoueMainTextBox>());
             TimeAttackTimerUI timer = Timer(canvas.transform);
             GameObject bossUI = Ui.Panel("BossUIHolder", canvas.transform, false);
             BossUi.Build(bossUI.transform);
