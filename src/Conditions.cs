@@ -136,10 +136,8 @@ internal sealed class ConditionWrapper : IDisposable
     public ConditionWrapper(ConditionAsset asset, EventBusManager bus, Action<string> onCompleted)
     {
         _inst = ConditionFactory.Create(asset, bus);
-        // Begin subscribes before the Completed handler is attached, so a completion fired
-        // synchronously in between would not set IsMet.
-        _inst.Begin();
         _inst.Completed += id => { IsMet = true; onCompleted?.Invoke(id); };
+        _inst.Begin();
     }
 
     public void Reset()

@@ -907,8 +907,7 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
             return false;
         }
         
-        // Close on last page or single page
-        Close();
+        // Close on last page or single page: the stack pops this view, and ReleaseFocus closes it
         return true;
     }
 

@@ -58,6 +58,7 @@ namespace Start.Assets
                 AddressableRegistry.Register("ConfirmPannel", ConfirmPannel());
                 return 0;
             });
+            TutorialAssets.Register();
         }
 
         private static ResolutionOption Resolution(string label, int width, int height)

@@ -15,7 +15,7 @@ namespace Start.Assets
     {
         public const string MainMenuBgm = "event:/BGM/MainMenu";
 
-        private static readonly string[] UiSounds = { "OutClick", "OutGameStart", "OutHover", "ShowPopup" };
+        private static readonly string[] UiSounds = { "OutClick", "OutGameStart", "OutHover", "ShowPopup", "ShowMapName" };
         private static readonly string[] PlayerSounds =
         {
             "Attack", "Dash", "DieSnapShot", "Hit", "Jump", "JumpDouble", "Land", "Revival", "RunReady",
@@ -23,7 +23,8 @@ namespace Start.Assets
         };
         private static readonly string[] ObjectSounds =
         {
-            "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerActLoop", "TimerTimeDown", "WindBuffRenewal"
+            "DoorGearClose", "DoorGearOpen", "ElevatorSteam", "ShurikenBounceSteam", "ShurikenBounceStone", "SteamLoop", "TimerAct", "TimerActLoop",
+            "TimerCameraMove", "TimerEnd", "TimerStop", "TimerTimeDown", "WindBuffRenewal"
         };
         private static readonly string[] CommonEnemySounds = { "Death", "Hit", "StackHit1", "StackHit2", "StackHit3" };
         private static readonly string[] SwordManSounds = { "Attack", "AttackCombo", "AttackSteam", "AttackVoice", "Chase", "DeadVoice" };

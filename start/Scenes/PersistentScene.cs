@@ -48,6 +48,7 @@ namespace Start
             Canvas canvas = Ui.Canvas("UICanvas");
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
             SceneTranslationUI fade = Fade(canvas.transform);
+            TutorialStage.PersistentUi(canvas.transform, fade);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);

@@ -15,6 +15,7 @@ namespace Start
         public const string Persistent = "PersistableGameScene";
         public const string FirstPlay = "SkyLand_01";
         public const string SecondPlay = "SkyLand_02";
+        public const string TutorialPlay = "SkyLand_09";
 
         // The stage that a new game opens (GameSettingManager.FirstGameScene in the inspector): SkyLand_01 unless the
         // start is told another.
@@ -30,6 +31,7 @@ namespace Start
             SceneRegistry.Register(Persistent, "Assets/Scenes/Programming/PersistableGameScene.unity", 1, PersistentScene.Build);
             Add(FirstPlay, "Assets/Scenes/Stage/SkyLand_01.unity", 2, new Rect(-22f, -10f, 63f, 40f), PlayScenes.First);
             Add(SecondPlay, "Assets/Scenes/Stage/SkyLand_02.unity", 3, new Rect(-22f, -10f, 83f, 40f), PlayScenes.Second);
+            Add(TutorialPlay, "Assets/Scenes/Stage/SkyLand_09.unity", 10, new Rect(-22f, -10f, 165f, 40f), TutorialStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));
         }

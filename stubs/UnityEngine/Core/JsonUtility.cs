@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.JsonUtility: reads JSON into the public and [SerializeField] fields of a type,
-// as Unity's serializer sees it (fields only, [NonSerialized] skipped), through Newtonsoft.Json.
+// Stand-in for UnityEngine.JsonUtility: reads JSON into (and writes it from) the public and [SerializeField]
+// fields of a type, as Unity's serializer sees it (fields only, [NonSerialized] skipped), through Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -28,6 +28,12 @@ namespace UnityEngine
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             return JsonConvert.DeserializeObject(json, type, settings);
+        }
+
+        // Writes the same fields back, as Unity does for an inspector-made config; null gives an empty string.
+        public static string ToJson(object obj)
+        {
+            return obj == null ? string.Empty : JsonConvert.SerializeObject(obj, settings);
         }
 
         // The fields Unity's serializer sees: public or [SerializeField], not [NonSerialized], readonly or delegates.

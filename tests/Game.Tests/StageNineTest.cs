@@ -1,0 +1,39 @@
+// Shared by the issue-14 tests: a new story game in SkyLand_09 (the full tutorial from x = 4, the time-attack course
+// from x = 45), its tutorial hub, and the UI pieces found under the persistent canvas and the stage.
+using System.Collections.Generic;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public abstract class StageNineTest : FightTest
+    {
+        protected const string StageNine = SceneList.TutorialPlay;
+
+        protected TutorialHub Hub { get; private set; }
+
+        protected static Enemy.EnemySwordMan Swordsman => Find<Enemy.EnemySwordMan>();
+
+        protected void StartInStageNine()
+        {
+            Assert.True(GameWorld.Boot(firstStage: StageNine));
+            NewGame();
+            Assert.True(WaitFor(() => InScene(StageNine) && Game.PlayMode == PlayMode.GameMode));
+            Hub = Scenes.CurrentSceneRoot.transform.Find("TutorialHub").GetComponent<TutorialHub>();
+        }
+
+        protected int Step()
+        {
+            return (int)Wiring.Get(Hub, "index");
+        }
+
+        // Every T under the persistent canvas and the current stage, live or not.
+        protected static List<T> All<T>() where T : Component
+        {
+            List<T> found = new List<T>(Scenes.SceneTranslationUI.transform.parent.GetComponentsInChildren<T>(true));
+            found.AddRange(Scenes.CurrentSceneRoot.GetComponentsInChildren<T>(true));
+            return found;
+        }
+    }
+}
