@@ -1,5 +1,5 @@
 // Stands in for the tutorial's prefabs and data made in the editor: the notice views and their item rows (loaded by
-// key), the key and image icons, the pop-up page view and the hub's notice canvas, a pop-up video clip, and the
+// key), the images among the key icons, the pop-up page view and the hub's notice canvas, a pop-up video clip, and the
 // NoticeTable strings the notices and pages are localized from.
 using System.Collections.Generic;
 using TMPro;
@@ -33,9 +33,6 @@ namespace Start.Assets
 
         private static readonly string[] AreaNames = { "Time Trial", "타임 어택", "タイムアタック" };
 
-        // The hub and the pop-up read these; icons are keyed by binding display string (keyboard, gamepad) or by name.
-        public static NoticeViewIconData IconData { get; private set; }
-
         public static void Register()
         {
             for (int l = 0; l < Texts.Locales.Length; l++)
@@ -48,15 +45,8 @@ namespace Start.Assets
             }
             Engine.BuildAsset(() =>
             {
-                IconData = ScriptableObject.CreateInstance<NoticeViewIconData>();
-                IconData.commonIconDictionary["Shuriken"] = Icon("Icon_Shuriken");
-                IconData.commonIconDictionary["Icon_Attack"] = Icon("Icon_Attack");
-                IconData.keyboardIconDictionary["Space"] = Icon("Icon_Space");
-                IconData.keyboardIconDictionary["LMB"] = Icon("Icon_LMB");
-                IconData.keyboardIconDictionary["Left Shift"] = Icon("Icon_Shift");
-                IconData.gamepadIconDictionary["A"] = Icon("Icon_PadA");
-                IconData.gamepadIconDictionary["X"] = Icon("Icon_PadX");
-                AddressableRegistry.Register("NoticeViewIconData", IconData);
+                KeyIcons.Icons.commonIconDictionary["Shuriken"] = Icon("Icon_Shuriken");
+                KeyIcons.Icons.commonIconDictionary["Icon_Attack"] = Icon("Icon_Attack");
 
                 GameObject item = Item();
                 AddressableRegistry.Register("TutorialHub_NoticeViewItem", item);

@@ -23,6 +23,10 @@ namespace Start
         public const string MarkId = "SkyLand_09_TutorialMark";
         public const string AreaKey = "UI_TimeAttack";
 
+        // The stage's sounds in the profile's Object and UI tables.
+        public static readonly string[] ObjectSounds = { "TimerAct", "TimerCameraMove", "TimerEnd", "TimerStop" };
+        public static readonly string[] UiSounds = { "ShowMapName" };
+
         public static void Build()
         {
             GameSequenceManager sequence = Stage.Root(SceneList.TutorialPlay, PlayMode.GameMode, new Vector2(0f, 0.05f), out Tilemap ground);

@@ -126,14 +126,14 @@ namespace Game.Tests
         {
             StartInStageNine();
             Assert.True(Hold("rightArrow", () => Notices().Count == 1 && Notices()[0].GetComponent<CanvasGroup>().alpha == 1f));
-            Assert.Equal(new[] { "Press |Icon_Space", " to jump|" }, Rows());
+            Assert.Equal(new[] { "Press |Key_Space", " to jump|" }, Rows());
 
             GameWorld.Press("<Gamepad>/buttonEast");
-            Assert.True(WaitFor(() => Rows().Contains("Press |Icon_PadA"), 30));
-            Assert.Equal(new[] { "Press |Icon_PadA", " to jump|", " then run|Icon_Shuriken" }, Rows());
+            Assert.True(WaitFor(() => Rows().Contains("Press |Pad_A"), 30));
+            Assert.Equal(new[] { "Press |Pad_A", " to jump|", " then run|Icon_Shuriken" }, Rows());
             GameWorld.Press("<Keyboard>/f");
             LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.Locales.First(l => l.Identifier.Code == "ko");
-            Assert.True(WaitFor(() => Rows().SequenceEqual(new[] { " 점프|Icon_Space" }), 30));
+            Assert.True(WaitFor(() => Rows().SequenceEqual(new[] { " 점프|Key_Space" }), 30));
 
             GameWorld.Run(30);
             Keys("escape");
@@ -167,7 +167,7 @@ namespace Game.Tests
             Assert.Equal(("Attack", "Swing your sword."), (Text(view, "titleText"), Text(view, "descriptionText")));
             Assert.Equal("Icon_Attack", Content(view).sprite.name);
             NoticeViewItem row = Assert.Single(view.GetComponentsInChildren<NoticeViewItem>());
-            Assert.Equal((" Swing", "Icon_LMB"), (row.Text.text, row.KeyBox.image.sprite.name));
+            Assert.Equal((" Swing", "Key_LMB"), (row.Text.text, row.KeyBox.image.sprite.name));
             Assert.Equal(new[] { Color.yellow, Color.gray }, Dots(view));
             int cancels = 0;
             Game.EventBusManager.Subscribe<InputEvent>(e => cancels += e.Key == "Cancel" ? 1 : 0);
