@@ -75,6 +75,7 @@ namespace Start.Assets
                 KeyIcons.Register();
                 return 0;
             });
+            TutorialAssets.Register();
         }
 
         private static ResolutionOption Resolution(string label, int width, int height)

@@ -50,6 +50,7 @@ namespace Start
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
             KeyIcons.Hint(hud.transform, "Interactive");
             SceneTranslationUI fade = Fade(canvas.transform);
+            TutorialStage.PersistentUi(canvas.transform, fade);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
