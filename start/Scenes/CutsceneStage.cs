@@ -1,6 +1,6 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12); the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
+// x = 12) by the elder (x = 15), with the elder's camera; a sword man (x = 30) and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
 // persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
 using System.Collections.Generic;
 using Cinemachine;
@@ -74,14 +74,15 @@ namespace Start
             return bubble;
         }
 
-        // A text of Text Animator on a TextMeshPro text, with a typewriter typing 20 characters a second.
+        // A text of Text Animator on a TextMeshPro text, with a typewriter typing 33 characters a second (the pace the
+        // dialogue sheet's display times count on).
         private static TextAnimator_TMP Text(Transform parent, string name, out TypewriterByCharacter typewriter)
         {
             GameObject go = Wiring.MakeUI(name, parent);
             go.AddComponent<TextMeshProUGUI>();
             TextAnimator_TMP text = go.AddComponent<TextAnimator_TMP>();
             typewriter = go.AddComponent<TypewriterByCharacter>();
-            typewriter.waitForNormalChars = 0.05f;
+            typewriter.waitForNormalChars = 1f / 33f;
             return text;
         }
 
@@ -109,7 +110,10 @@ namespace Start
 
             // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
             // x = 12.
-            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode, Cutscenes.Talk(out InGameCommandSignalTrack talkSignals), talkSignals);
+            TimelineModulePlayer talk = Player(root, "Talk", "SkyLand_08_Talk", PlayMode.GameMode,
+                Cutscenes.Talk(out InGameCommandSignalTrack talkSignals, out CinemachineSwitchCameraTrack talkCamera), talkSignals);
+            GameObject elder = Speaker(root, "Elder", 15f);
+            talk.GetComponent<PlayableDirector>().SetGenericBinding(talkCamera, ElderCamera(root, elder.transform));
             Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
             talkTrigger.enterEvent = new UnityEvent();
             talkTrigger.enterEvent.AddListener(talk.Play);
@@ -130,6 +134,10 @@ namespace Start
             shrineZone.enterEvent.AddListener(shrine.Play);
             shrineZone.exitEvent = new UnityEvent();
             shrineZone.exitEvent.AddListener(() => shrineObject.SetActive(false));
+
+            // A neutral sword man at x = 30 to try a swing on (and its camera shake); the water camera.
+            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { Stage.SwordMan(root, "SkyLand_08_SwordMan", 30f, 0f).Entity });
+            Wiring.Make("WaterCamera", root).AddComponent<WaterCameraController>();
 
             // The way out to SkyLand_01, started by a trigger at x = -16.
             TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit(out InGameCommandSignalTrack exitSignals), exitSignals);
@@ -153,6 +161,34 @@ namespace Start
             Wiring.Set(player, "timelineInGameBindingData", binding);
             director.SetGenericBinding(signals, player);
             return player;
+        }
+
+        // The elder's camera (off until the talk switches to it): it frames the elder a little up and right, its
+        // position snapped to the pixel grid.
+        private static CinemachineVirtualCamera ElderCamera(Transform root, Transform elder)
+        {
+            GameObject go = Wiring.Make("ElderCamera", root);
+            go.SetActive(false);
+            CinemachineVirtualCamera vcam = go.AddComponent<CinemachineVirtualCamera>();
+            vcam.m_Lens.FieldOfView = 60f;
+            vcam.m_Follow = elder;
+            CinemachineFramingTransposer body = vcam.AddCinemachineComponent<CinemachineFramingTransposer>();
+            body.m_CameraDistance = 8f;
+            body.m_TrackedObjectOffset = new Vector3(0.3f, 1.7f, 0f);
+            go.AddComponent<CinemachinePixelSnap>();
+            return vcam;
+        }
+
+        // A dialogue speaker: a timeline entity whose provider's key is its speaker ID, so bubbles follow it.
+        private static GameObject Speaker(Transform root, string id, float x)
+        {
+            GameObject go = Wiring.Make(id, root, x, 0f);
+            go.SetActive(false);
+            go.AddComponent<SpriteRenderer>().sprite = Profiles.Blank();
+            go.AddComponent<TimelineBindingProvider>().BindingKey = id;
+            Wiring.Set(go.AddComponent<TimelineInGameEntity>(), "id", id);
+            go.SetActive(true);
+            return go;
         }
 
         // A director that does not play on awake and stops at the end.
