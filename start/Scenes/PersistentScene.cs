@@ -50,6 +50,7 @@ namespace Start
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
             KeyIcons.Hint(hud.transform, "Interactive");
             SceneTranslationUI fade = Fade(canvas.transform);
+            TutorialStage.PersistentUi(canvas.transform, fade);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
@@ -76,6 +77,7 @@ namespace Start
             manager.SceneTranslationManager.SceneTranslationUI = fade;
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
+            CombatHud.Build(manager, hud);
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
             DebugTool.Build();
         }
