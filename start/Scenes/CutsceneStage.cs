@@ -1,7 +1,9 @@
 // Stands in for SkyLand_08, the stage of cutscenes made in Unity's editor: ground from x = -20 to 60 and the
 // spawn point at 0; the intro (a trigger at x = 4 starts it, its start point at x = 7); the talk (a trigger at
-// x = 12) by the elder (x = 15), with the elder's camera and a vision on the stage's canvas; a sword man (x = 30) and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at x = -16). Also the parts of the
-// persistent scene the timelines bind to: the player's and the main camera's TimelineBindingProviders.
+// x = 12) by the elder (x = 15), with the elder's camera and a vision on the stage's canvas; a sword man (x = 30)
+// and the water camera; the shrine's reward-staged cutscenes (x = -8); the way out to SkyLand_01 (a trigger at
+// x = -16). Also the parts of the persistent scene the timelines use: the player's and the main camera's
+// TimelineBindingProviders, the camera's fix-target helper and the dialogue UI's text box and bubble.
 using System.Collections.Generic;
 using System.Linq;
 using Cinemachine;
@@ -107,9 +109,7 @@ namespace Start
             Binding(intro).BindingDatas[Track<SpriteAnimationTrack>(intro)] = new TimelineBindingData { ListenerName = "Player", BindingName = "RenderAnimationBinding" };
             TimelineSaveMoudle save = intro.gameObject.AddComponent<TimelineSaveMoudle>();
             Wiring.Set(save, "spawnPoint", Wiring.Make("IntroSpawnPoint", root, 9f, 0.05f).transform);
-            Trigger introTrigger = Stage.Trigger<Trigger>(intro.transform, "IntroTrigger", 4f, 1f, 1f, 4f);
-            introTrigger.enterEvent = new UnityEvent();
-            introTrigger.enterEvent.AddListener(intro.Play);
+            Starter(intro.transform, "IntroTrigger", 4f, intro.Play);
 
             // The talk: in GameMode (the player keeps moving and may pause the game), skippable, started by a trigger at
             // x = 12.
@@ -119,9 +119,7 @@ namespace Start
             talkDirector.SetGenericBinding(Track<CinemachineSwitchCameraTrack>(talk), ElderCamera(root, elder.transform));
             talkDirector.SetGenericBinding(Track<SpriteAnimationTrack>(talk), elder.GetComponent<SpriteRenderer>());
             talkDirector.SetGenericBinding(Track<VideoPlayableTrack>(talk), Vision(root));
-            Trigger talkTrigger = Stage.Trigger<Trigger>(root, "TalkTrigger", 12f, 1f, 1f, 4f);
-            talkTrigger.enterEvent = new UnityEvent();
-            talkTrigger.enterEvent.AddListener(talk.Play);
+            Starter(root, "TalkTrigger", 12f, talk.Play);
 
             // The shrine at x = -8, shown while the player stands in its zone, plays its timeline by the reward on each entry.
             GameObject shrineObject = Wiring.Make("Shrine", root, -8f, 0f);
@@ -147,10 +145,15 @@ namespace Start
 
             // The way out to SkyLand_01, started by a trigger at x = -16.
             TimelineModulePlayer exit = Player(root, "Exit", "SkyLand_08_Exit", PlayMode.InGameCutSceneMode, Cutscenes.Exit());
-            Trigger exitTrigger = Stage.Trigger<Trigger>(root, "ExitTrigger", -16f, 1f, 1f, 4f);
-            exitTrigger.enterEvent = new UnityEvent();
-            exitTrigger.enterEvent.AddListener(exit.Play);
+            Starter(root, "ExitTrigger", -16f, exit.Play);
+        }
 
+        // A trigger at x that plays a timeline when the player enters it.
+        private static void Starter(Transform parent, string name, float x, UnityAction play)
+        {
+            Trigger trigger = Stage.Trigger<Trigger>(parent, name, x, 1f, 1f, 4f);
+            trigger.enterEvent = new UnityEvent();
+            trigger.enterEvent.AddListener(play);
         }
 
         // A TimelineModulePlayer and its director (not playing on awake, stopping at the end), with an empty
