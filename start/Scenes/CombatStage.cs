@@ -56,7 +56,7 @@ namespace Start
         // WeakRange layer two levels below it, off until a shuriken stack opens it.
         private static EnemySwordMan Dummy(Transform parent, string id, float x, float health)
         {
-            EnemySwordMan enemy = Stage.SwordMan(parent, id, x, 0f);
+            EnemySwordMan enemy = Stage.SwordMan(parent, id, x, 0.05f);
             enemy.CharacterType = e_EnemyCharacterType.CCTV;
             EnemyProfile profile = Profiles.SwordMan();
             profile.f_maximumHealth = health;

@@ -75,5 +75,48 @@ namespace Game.Tests
             Assert.Equal(8, FramesStopped(580));
             Assert.InRange(PlayerPosition.x, 0f, Dummy.transform.position.x);
         }
+    
+        // weak_point.txt: with a shuriken in the dummy and the player in its weak range, the mouse over the dummy
+        // selects it and shows the mark on its centre; the left button dashes the player through it for the first
+        // tier's 2, a ShurikenDashAttack from the player, and the weak point is spent.
+        [Fact]
+        public void WeakPointMarkShowsAndTheDashAttackTakesIt()
+        {
+            Play("weak_point", 395);
+            Assert.Same(Dummy.Entity, Player.NowSelectedEntity);
+            Assert.True(Player.WeakMarkObject.ActiveSelf);
+            Assert.True(Vector3.Distance(Dummy.Collision2D.GetCenter(), Player.WeakMarkObject.transform.position) < 0.05f);
+            List<DamageInfo> hits = Hits(Dummy.Entity);
+            Resume(450);
+            DamageInfo hit = Assert.Single(hits);
+            Assert.Equal(2f, hit.Amount);
+            Assert.Equal(AttackType.ShurikenDashAttack, hit.AttackType);
+            Assert.Same(Player.Entity, hit.Source);
+            Assert.True(PlayerPosition.x > Dummy.transform.position.x);
+            Assert.Equal(0, Dummy.Entity.WeakPoint);
+            Assert.False(Player.WeakMarkObject.ActiveSelf);
+        }
+
+        // Three shurikens in the dummy (the top weak point, 3): the unlocked strong attack adds the third tier's 5
+        // to its own 2 and pushes by that tier's 1.5.
+        [Fact]
+        public void StrongAttackOnThreeStacksTakesTheTopTier()
+        {
+            Play("weak_point", 355);
+            for (int i = 0; i < 2; i++)
+            {
+                GameWorld.Press("<Mouse>/rightButton");
+                GameWorld.Run(30);
+            }
+            Assert.Equal(3, Dummy.Entity.WeakPoint);
+            List<DamageInfo> hits = Hits(Dummy.Entity);
+            Player.PlayerRunTimeData.CanStrongAttack = true;
+            GameWorld.Press("<Keyboard>/c");
+            GameWorld.Run(40);
+            DamageInfo hit = Assert.Single(hits);
+            Assert.Equal(7f, hit.Amount);
+            Assert.Equal(1.5f, hit.KnockbackInfo.Power);
+            Assert.Equal(AttackType.ShurikenDashAttack, hit.AttackType);
+        }
     }
 }
