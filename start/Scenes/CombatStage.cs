@@ -1,9 +1,9 @@
-// Stands in for SkyLand_04, a training stage made in Unity's editor for the player's combat. Ground from x = -20 to
-// 80, the spawn point at x = 0 with a zone that unlocks the throw just left of it (x = -2 to -1), and a sword man posing as a training dummy
-// (CCTV: it stands and takes hits) at x = 1.8, with the weak-point range that its shuriken stacks open. To the
-// left a zone where shurikens fly 6 farther (x = -5 to -3), then a low wall (x = -9 to -7, up to y = 5) for
-// shurikens to stick in; up to the right a hard wall (x = 6 to
-// 7, y = 3 to 8) that they bounce off.
+// Stands in for SkyLand_04, a training stage made in Unity's editor for the player's combat. Ground from x = -20
+// to 80; the spawn point at x = 0, with a zone that unlocks the throw just left of it (x = -2 to -1); a sword man
+// posing as a training dummy (CCTV: it stands and takes hits) at x = 1.8, with the weak-point range that its
+// shuriken stacks open. To the left a zone where shurikens fly 6 farther (x = -5 to -3), then a low wall (x = -9
+// to -7, up to y = 5) for them to stick in; up to the right a hard wall (x = 6 to 7, y = 3 to 8) that they
+// bounce off, and beyond it a straw dummy (x = 10) that dies at the first hit.
 using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
@@ -18,6 +18,7 @@ namespace Start
     {
         public const string Name = "SkyLand_04";
         public const string DummyId = "SkyLand_04_Dummy";
+        public const string StrawId = "SkyLand_04_Straw";
 
         public static void Build()
         {
@@ -37,8 +38,11 @@ namespace Start
             Wiring.Set(farThrow, "additiveDistance", 6f);
 
             EnemySwordMan dummy = Dummy(root, DummyId, 1.8f, 20f);
+            // Farther right a straw dummy that one swing kills, worth a full skill gauge.
+            EnemySwordMan straw = Dummy(root, StrawId, 10f, 1f);
+            straw.Profile.RefundSkillPoint = 100f;
             Wiring.Set(sequence, "triggers", new List<Trigger> { unlock, farThrow });
-            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { dummy.Entity });
+            Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { dummy.Entity, straw.Entity });
         }
 
         // An action that sets one of the player's skill flags (PlayerDataInject), run when asked.

@@ -118,5 +118,33 @@ namespace Game.Tests
             Assert.Equal(1.5f, hit.KnockbackInfo.Power);
             Assert.Equal(AttackType.ShurikenDashAttack, hit.AttackType);
         }
+    
+        // multi_throw.txt: Q does nothing before the straw dummy's kill fills the skill gauge; then it spends the
+        // gauge and slows time to 0.1 with stamina full; each right click throws one shuriken for 10 stamina (a little
+        // comes back meanwhile), E ends
+        // the throwing, the player goes to each shuriken in turn, and time runs at 1 again.
+        [Fact]
+        public void MultiThrowSlowsTimeThrowsThenDashesToEach()
+        {
+            Play("multi_throw", 425);
+            Assert.NotEqual(PlayerStateType.MultiThrow, Player.CurrentStateType);
+            Resume(475);
+            Assert.Equal(100f, Player.PlayerRunTimeData.SkillPoint);
+            Resume(485);
+            Assert.Equal(PlayerStateType.MultiThrow, Player.CurrentStateType);
+            Assert.Equal(0f, Player.PlayerRunTimeData.SkillPoint);
+            Assert.Equal(0.1f, Game.TimeManager.TimeScale);
+            Assert.Equal(100f, Player.PlayerRunTimeData.Stamina, 0);
+            Resume(598);
+            List<ShurikenObject> thrown = new List<ShurikenObject>(Thrown);
+            Assert.Equal(3, thrown.Count);
+            Assert.All(thrown, s => Assert.True(s.IsHit));
+            Assert.InRange(Player.PlayerRunTimeData.Stamina, 70f, 73f);
+            Assert.Equal(0.1f, Game.TimeManager.TimeScale);
+            Resume(660);
+            Assert.All(thrown, s => Assert.True(s == null));
+            Assert.Equal(1f, Game.TimeManager.TimeScale);
+            Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
+        }
     }
 }
