@@ -184,6 +184,9 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         if (currentRoot.PlayerSpawnPoint != null)
         {
+            // A dead player's collider is off (PlayerDeadState), and the bounds of a disabled collider are
+            // empty; the teleport measures from them, so the collider is on again first.
+            Collision2D.Collider2D.enabled = true;
             if(Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint != Vector3.zero)
             {
                 currentRoot.PlayerSpawnPoint.position = Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint;

@@ -3,7 +3,8 @@
 // posing as a training dummy (CCTV: it stands and takes hits) at x = 1.8, with the weak-point range that its
 // shuriken stacks open. To the left a zone where shurikens fly 6 farther (x = -5 to -3), then a low wall (x = -9
 // to -7, up to y = 5) for them to stick in; up to the right a hard wall (x = 6 to 7, y = 3 to 8) that they
-// bounce off, and beyond it a straw dummy (x = 10) that dies at the first hit.
+// bounce off, and beyond it a straw dummy (x = 10) that dies at the first hit; then a save point, a pit and a
+// spike (below).
 using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
@@ -24,7 +25,8 @@ namespace Start
         {
             GameSequenceManager sequence = Stage.Root(Name, PlayMode.GameMode, new Vector2(0f, 0.05f), out Tilemap ground);
             Transform root = sequence.transform;
-            Stage.Block(ground, -20, -3, 80, -1);
+            Stage.Block(ground, -20, -3, 17, -1);
+            Stage.Block(ground, 22, -3, 80, -1);
             Stage.Block(ground, -22, -3, -21, 12);
             Stage.Block(root.Find("Grid/Wall").GetComponent<Tilemap>(), -9, 0, -8, 4);
             GameObject hardWall = Wiring.Make("HardWall", root, 6.5f, 5.5f, GameLayer.HardWall);
@@ -41,7 +43,25 @@ namespace Start
             // Farther right a straw dummy that one swing kills, worth a full skill gauge.
             EnemySwordMan straw = Dummy(root, StrawId, 10f, 1f);
             straw.Profile.RefundSkillPoint = 100f;
-            Wiring.Set(sequence, "triggers", new List<Trigger> { unlock, farThrow });
+            // The way on: a save point (x = 14), a pit (x = 18 to 21) whose bottom takes a health and puts the
+            // player back at x = 16, and beyond it a set spike (x = 26).
+            InteractiveSaveTrigger save = Stage.Trigger<InteractiveSaveTrigger>(root, "SavePoint", 14f, 1f, 2f, 2f);
+            Wiring.Set(save, "triggerName", "UI_SkyLand");
+            Wiring.Set(save, "spawnPoint", Wiring.Make("SaveSpawnPoint", save.transform, 0f, -0.95f).transform);
+            Wiring.Set(save, "lookRight", true);
+            GameObject pit = Wiring.Make("FallArea", root, 20f, -3f);
+            BoxCollider2D pitBox = pit.AddComponent<BoxCollider2D>();
+            pitBox.isTrigger = true;
+            pitBox.size = new Vector2(4f, 2f);
+            FallArea fall = pit.AddComponent<FallArea>();
+            Wiring.Set(fall, "spawnPoint", Wiring.Make("FallSpawnPoint", root, 16f, 0.05f).transform);
+            Wiring.Set(fall, "FallDamage", 1);
+            GameObject spike = Wiring.Make("SettedSpike", root, 26f, 0.5f, GameLayer.Spike);
+            CircleCollider2D spikeCircle = spike.AddComponent<CircleCollider2D>();
+            spikeCircle.isTrigger = true;
+            spikeCircle.radius = 0.5f;
+            spike.AddComponent<SettedSpike>();
+            Wiring.Set(sequence, "triggers", new List<Trigger> { unlock, farThrow, save });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { dummy.Entity, straw.Entity });
         }
 
