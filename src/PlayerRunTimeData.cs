@@ -167,7 +167,7 @@ public class PlayerRunTimeData : Model
 
     public void SetReward(int _value)
     {
-        Estus = _value;
+        Reward = _value;
         OnEvent(ModelEventType.RewardChanged);
     }
 
