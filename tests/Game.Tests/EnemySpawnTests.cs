@@ -57,5 +57,36 @@ namespace Game.Tests
             Assert.False(comeBack);
             Assert.Equal(0, Engine.ErrorCount);
         }
+    
+        // Each death brings a new copy of the sword man two seconds later, faded in, listed with the sequence's
+        // enemies in place of the dead one; the copies are gone once the scene changes.
+        [Fact]
+        public void DeadSwordManComesBackUntilTheSceneChanges()
+        {
+            List<EnemySwordMan> seen = new List<EnemySwordMan>();
+            List<int> frames = new List<int>();
+            bool fadedIn = true;
+            PlayScript("respawn", () =>
+            {
+                foreach (EnemySwordMan swordMan in Object.FindObjectsOfType<EnemySwordMan>())
+                {
+                    if (swordMan.Entity.ID == EnemyStage.RespawnId && !seen.Contains(swordMan))
+                    {
+                        seen.Add(swordMan);
+                        frames.Add(Engine.Frame);
+                        fadedIn &= seen.Count == 1 || swordMan.GFX.color.a < 0.1f;
+                        Assert.Contains(swordMan.Entity, Game.CurrentGameSequenceManager.EnemyStateMachines);
+                    }
+                }
+            });
+            Assert.Equal(3, seen.Count);
+            Assert.True(fadedIn);
+            Assert.True(seen[0].Entity.IsDead && seen[1].Entity.IsDead);
+            Assert.True(seen[1].IsRepeated && seen[2].IsRepeated);
+            Assert.InRange(frames[2] - frames[1], 180, 200);
+            Assert.True(InScene(SceneList.MainMenu));
+            Assert.True(seen[2] == null);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
     }
 }
