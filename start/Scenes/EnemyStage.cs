@@ -191,7 +191,9 @@ namespace Start
             Transform point = AttackPoint(rifleMan);
             rifleMan.rotationPart = Rotation(rifleMan);
             Wiring.Set(rifleMan, "AttackPointObject", point.gameObject);
-            Wiring.Set(rifleMan, "LineRenderer", Wiring.Make("Laser", point).AddComponent<LineRenderer>());
+            LineRenderer laser = Wiring.Make("Laser", point).AddComponent<LineRenderer>();
+            laser.enabled = false;
+            Wiring.Set(rifleMan, "LineRenderer", laser);
             GameObject range = Wiring.Make("RangeLine", point);
             range.SetActive(false);
             Wiring.Set(rifleMan, "AttackRangeLineRenderer", range.AddComponent<LineRenderer>());
@@ -201,7 +203,7 @@ namespace Start
         // Charges four units with its drill, which breaks the shurikens in front of it.
         private static EnemySpikeMan SpikeMan(Transform root, float x)
         {
-            EnemyProfile profile = EnemyAssets.Profile("SpikeMan", EnemyType.Melee, 3f, EnemyAttackType.Melee);
+            EnemyProfile profile = EnemyAssets.Profile("SpikeMan", EnemyType.Melee, 4f, EnemyAttackType.Melee);
             profile.AttackRange = new Vector2(8f, 2f);
             profile.AttackInfoList[0].AttackMovementInfo = EnemyAssets.Move(4f, 0.4f);
             profile.ShurikenBlockingRange = new Vector2(2f, 2f);

@@ -67,5 +67,130 @@ namespace Game.Tests
             Assert.Equal(1f, Player.Entity.Health);
             Assert.Equal(0, Engine.ErrorCount);
         }
+    
+        // The sword man's first attack is a single strike (entry 2), its next the two-hit combo (entries 0 and 1).
+        [Fact]
+        public void SwordManStrikesOnceThenInACombo()
+        {
+            List<int> strikes = new List<int>();
+            PlayScript("enemy_ai", () =>
+            {
+                EnemySwordMan swordMan = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
+                if (swordMan.CurrentStateType == EnemyStateType.Attack && (strikes.Count == 0 || strikes[strikes.Count - 1] != swordMan.AttackIndex))
+                {
+                    strikes.Add(swordMan.AttackIndex);
+                }
+            });
+            Assert.Equal(new[] { 2, 0, 1 }, strikes.GetRange(0, 3));
+        }
+
+        // The spike man's charge carries it four units into the player; below 30% of its health it steps back for
+        // the whole back-step animation (24 frames), then dies to the next swing.
+        [Fact]
+        public void SpikeManChargesAndStepsBackWhenHurt()
+        {
+            float start = 0f, charged = 0f, healthAtBackStep = 0f;
+            int backStep = 0;
+            PlayScript("spike_man", () =>
+            {
+                EnemySpikeMan spikeMan = Enemy<EnemySpikeMan>(EnemyStage.SpikeManId);
+                if (spikeMan.CurrentStateType == EnemyStateType.AttackConfirm && charged == 0f)
+                {
+                    start = spikeMan.transform.position.x;
+                }
+                if (spikeMan.CurrentStateType == EnemyStateType.AttackPost && charged == 0f)
+                {
+                    charged = spikeMan.transform.position.x - start;
+                }
+                if (spikeMan.CurrentStateType == EnemyStateType.BackStep)
+                {
+                    backStep++;
+                    healthAtBackStep = spikeMan.Entity.HealthRatio;
+                }
+            });
+            Assert.InRange(charged, 3.9f, 4.1f);
+            Assert.True(Player.Entity.Health < 3f);
+            Assert.InRange(backStep, 25, 35);
+            Assert.Equal(0.25f, healthAtBackStep);
+            Assert.True(Enemy<EnemySpikeMan>(EnemyStage.SpikeManId).Entity.IsDead);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // In range the bomb man arms (its glow on) and blows up: one health off the player, and itself dead.
+        [Fact]
+        public void BombManArmsAndBlowsItselfUp()
+        {
+            int armed = 0, exploded = 0;
+            PlayScript("bomb_man", () =>
+            {
+                EnemyBombMan bombMan = Enemy<EnemyBombMan>(EnemyStage.BombManId);
+                armed = armed == 0 && bombMan.material.GetFloat("_HitEffectGlow") == 1f ? Engine.Frame : armed;
+                exploded = exploded == 0 && bombMan.Entity.IsDead ? Engine.Frame : exploded;
+            }, 240);
+            EnemyBombMan bomb = Enemy<EnemyBombMan>(EnemyStage.BombManId);
+            // Armed as it chases, it confirms within the fuse's second (pulled earlier each frame in range), then
+            // holds its confirm animation and confirm time (1.2 s) before the blast.
+            Assert.InRange(exploded - armed, 100, 125);
+            Assert.Equal(2f, Player.Entity.Health);
+            Assert.False(bomb.gameObject.activeSelf);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // The gun man's ball flies an arc above three units high and lands by the player, whom its blast hurts;
+        // walked up to, the gun man runs away.
+        [Fact]
+        public void GunManLobsItsBallAtThePlayerAndRunsFromCloseUp()
+        {
+            float top = 0f, landed = 0f, landedPlayer = 0f;
+            List<EnemyStateType> states = new List<EnemyStateType>();
+            PlayScript("gun_man", () =>
+            {
+                EnemyGunMan gunMan = Enemy<EnemyGunMan>(EnemyStage.GunManId);
+                Watch(() => gunMan, states)();
+                StickyBomb ball = Object.FindObjectOfType<StickyBomb>();
+                if (ball != null && landed == 0f)
+                {
+                    top = Mathf.Max(top, ball.transform.position.y);
+                    if (ball.rigid.isKinematic)
+                    {
+                        landed = ball.transform.position.x;
+                        landedPlayer = PlayerPosition.x;
+                    }
+                }
+            });
+            Assert.True(top > 3f);
+            Assert.InRange(landed - landedPlayer, -1.5f, 1.5f);
+            Assert.True(Player.Entity.Health < 3f);
+            Assert.Contains(EnemyStateType.RunAway, states);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
+        // The rifle man reloads, aims its laser with the animator held, and fires a ray that hits; killed, it fades
+        // out before it is switched off.
+        [Fact]
+        public void RifleManAimsFiresAndFadesOnDeath()
+        {
+            bool laserWhileAiming = false, faded = false;
+            float afterShot = 0f;
+            PlayScript("rifle_man", () =>
+            {
+                EnemyRifleMan rifleMan = Enemy<EnemyRifleMan>(EnemyStage.RifleManId);
+                if (rifleMan.CurrentStateType == EnemyStateType.AttackConfirm && !rifleMan.Animator.enabled)
+                {
+                    laserWhileAiming = ((LineRenderer)Wiring.Get(rifleMan, "LineRenderer")).enabled;
+                }
+                if (Engine.Frame == 2328)
+                {
+                    afterShot = Player.Entity.Health;
+                }
+                faded |= rifleMan.Entity.IsDead && rifleMan.gameObject.activeSelf && rifleMan.GFX.color.a < 0.5f;
+            }, 200);
+            EnemyRifleMan rifle = Enemy<EnemyRifleMan>(EnemyStage.RifleManId);
+            Assert.True(laserWhileAiming);
+            Assert.Equal(2f, afterShot);
+            Assert.True(faded);
+            Assert.False(rifle.gameObject.activeSelf);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
     }
 }
