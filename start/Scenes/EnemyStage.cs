@@ -3,10 +3,10 @@
 // the station the player stands at awake. Beside the spawn: a practice dummy with its floating HP bar (x = 6)
 // and a buff man (x = -16) shielding a second dummy (x = -11). To the right: a patrolling sword man (x = 50), a
 // bow man with a sword man behind it that its alarm calls (x = 100), a gun man (x = 150), a rifle man
-// (x = 200). To the left: a spike man (x = -50), a bomb man before a breakable wall (x = -100), two waves of
-// sword men behind a spawn trigger and a door (x = -150), and a sword man that a repeating spawner brings
-// back (x = -200). Each enemy is laid out as its prefab is: the state machine, entity and ray collision on the
-// root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
+// (x = 200). To the left: a spike man (x = -50), a bomb man (x = -100), a sword man that a repeating spawner
+// brings back (x = -150), and two waves of sword men behind a spawn trigger (x = -190), a save point (x = -207)
+// and a door (x = -212). Each enemy is laid out as its prefab is: the state machine, entity and ray collision
+// on the root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

@@ -18,6 +18,7 @@ namespace Game.Tests
         {
             List<EnemyStateType> states = new List<EnemyStateType>();
             float left = 50f, right = 50f, home = 0f;
+            int dead = 0, gone = 0;
             PlayScript("enemy_ai", () =>
             {
                 EnemySwordMan e = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
@@ -31,6 +32,8 @@ namespace Game.Tests
                 {
                     home = e.transform.position.x;
                 }
+                dead = dead == 0 && e.Entity.IsDead ? Engine.Frame : dead;
+                gone = gone == 0 && dead != 0 && !e.gameObject.activeSelf ? Engine.Frame : gone;
             });
             EnemySwordMan swordMan = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
             Assert.True(left < 49.5f && right > 50.5f);
@@ -46,7 +49,8 @@ namespace Game.Tests
             Assert.Equal(0f, swordMan.Profile.AttackInfoList[0].AttackCheckInfo.KnockBackMovementInfo.DirectionX);
             Assert.True(swordMan.Entity.IsDead);
             Assert.Equal(GameLayer.Dead, swordMan.gameObject.layer);
-            Assert.False(swordMan.gameObject.activeSelf);
+            // Switched off once its half-second death animation has played.
+            Assert.InRange(gone - dead, 29, 33);
             Assert.True(Player.PlayerRunTimeData.SkillPoint > 0f);
             Assert.Equal(0, Engine.ErrorCount);
         }
