@@ -14,7 +14,9 @@ using Enemy;
 using Enemy.StateMachine;
 using Start.Assets;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.Tilemaps;
+using UnityEngine.Timeline;
 using UnityEngine.StandIn;
 using VelvaBex.SerializableDictionary;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
@@ -90,7 +92,8 @@ namespace Start
         }
 
         // Two waves of sword men behind the spawn trigger, shown with a stamp each: the first wave's sword man is
-        // selected, so that falling to half its health brings the second; clearing both opens the door past them.
+        // selected, so that falling to half its health brings the second; clearing both opens the door past them
+        // and plays the end cut-scene.
         // Their enemies stay hidden (not spawned) until their wave comes.
         private static SpawnManager Waves(Transform root, float x, List<EnemyInGameEntity> enemies)
         {
@@ -115,7 +118,25 @@ namespace Start
             Door door = WorldStage.Door(root, x - 12f, false);
             door.ID = WavesDoorId;
             waves.SpawnderDoors = new List<Door> { door };
+            waves.timeLine = EndScene(go.transform);
             return waves;
+        }
+
+        // The cut-scene that the end of the waves plays: an empty timeline on its director, in game mode.
+        private static TimelineModulePlayer EndScene(Transform parent)
+        {
+            GameObject go = Wiring.Make("WavesEnd", parent);
+            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            PlayableDirector director = go.AddComponent<PlayableDirector>();
+            director.playOnAwake = false;
+            director.playableAsset = timeline;
+            TimelineModulePlayer player = go.AddComponent<TimelineModulePlayer>();
+            Wiring.Set(player, "id", WavesId + "_End");
+            Wiring.Set(player, "playMode", PlayMode.GameMode);
+            TimelineInGameBindingData binding = ScriptableObject.CreateInstance<TimelineInGameBindingData>();
+            binding.TimelineAsset = timeline;
+            Wiring.Set(player, "timelineInGameBindingData", binding);
+            return player;
         }
 
         // A neutral sword man of one health that its RepeatingMonsterSpawner brings back two seconds after each death,

@@ -18,9 +18,15 @@ namespace Game.Tests
         {
             List<e_EnemyCharacterType> first = new List<e_EnemyCharacterType>();
             bool stamp = false, blockedDuring = false, openAfter = false, comeBack = false;
-            int hit = 0, dead = 0, second = 0;
+            int hit = 0, dead = 0, second = 0, endScenes = 0;
+            bool listening = false;
             PlayScript("waves", () =>
             {
+                if (!listening)
+                {
+                    Object.FindObjectOfType<TimelineModulePlayer>().OnTimelineStartEvent.AddListener(() => endScenes++);
+                    listening = true;
+                }
                 EnemySwordMan one = Enemy<EnemySwordMan>(EnemyStage.FirstWaveId);
                 EnemySwordMan two = Enemy<EnemySwordMan>(EnemyStage.SecondWaveId);
                 Collider2D blocker = (Collider2D)Wiring.Get(Object.FindObjectOfType<Door>(), "invisibleCollider");
@@ -53,6 +59,7 @@ namespace Game.Tests
             Assert.True(second < dead + 130);
             Assert.True(blockedDuring);
             Assert.True(openAfter);
+            Assert.Equal(1, endScenes);
             Assert.True(PlayerPosition.x > -189f);
             Assert.False(comeBack);
             Assert.Equal(0, Engine.ErrorCount);
