@@ -3,10 +3,10 @@
 // the station the player stands at awake. Beside the spawn: a practice dummy with its floating HP bar (x = 6)
 // and a buff man (x = -16) shielding a second dummy (x = -11). To the right: a patrolling sword man (x = 50), a
 // bow man with a sword man behind it that its alarm calls (x = 100), a gun man (x = 150), a rifle man
-// (x = 200). To the left: a spike man (x = -50), a bomb man before a breakable wall (x = -100), two waves of
-// sword men behind a spawn trigger and a door (x = -150), and a sword man that a repeating spawner brings
-// back (x = -200). Each enemy is laid out as its prefab is: the state machine, entity and ray collision on the
-// root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
+// (x = 200). To the left: a spike man (x = -50), a bomb man (x = -100), a sword man that a repeating spawner
+// brings back (x = -150), and two waves of sword men behind a spawn trigger (x = -190), a save point (x = -207)
+// and a door (x = -212). Each enemy is laid out as its prefab is: the state machine, entity and ray collision
+// on the root, on the enemy layer, the sprite and animator on GFX; a negative x scale on the root faces it left.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -14,7 +14,9 @@ using Enemy;
 using Enemy.StateMachine;
 using Start.Assets;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.Tilemaps;
+using UnityEngine.Timeline;
 using UnityEngine.StandIn;
 using VelvaBex.SerializableDictionary;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
@@ -90,7 +92,8 @@ namespace Start
         }
 
         // Two waves of sword men behind the spawn trigger, shown with a stamp each: the first wave's sword man is
-        // selected, so that falling to half its health brings the second; clearing both opens the door past them.
+        // selected, so that falling to half its health brings the second; clearing both opens the door past them
+        // and plays the end cut-scene.
         // Their enemies stay hidden (not spawned) until their wave comes.
         private static SpawnManager Waves(Transform root, float x, List<EnemyInGameEntity> enemies)
         {
@@ -115,7 +118,25 @@ namespace Start
             Door door = WorldStage.Door(root, x - 12f, false);
             door.ID = WavesDoorId;
             waves.SpawnderDoors = new List<Door> { door };
+            waves.timeLine = EndScene(go.transform);
             return waves;
+        }
+
+        // The cut-scene that the end of the waves plays: an empty timeline on its director, in game mode.
+        private static TimelineModulePlayer EndScene(Transform parent)
+        {
+            GameObject go = Wiring.Make("WavesEnd", parent);
+            TimelineAsset timeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            PlayableDirector director = go.AddComponent<PlayableDirector>();
+            director.playOnAwake = false;
+            director.playableAsset = timeline;
+            TimelineModulePlayer player = go.AddComponent<TimelineModulePlayer>();
+            Wiring.Set(player, "id", WavesId + "_End");
+            Wiring.Set(player, "playMode", PlayMode.GameMode);
+            TimelineInGameBindingData binding = ScriptableObject.CreateInstance<TimelineInGameBindingData>();
+            binding.TimelineAsset = timeline;
+            Wiring.Set(player, "timelineInGameBindingData", binding);
+            return player;
         }
 
         // A neutral sword man of one health that its RepeatingMonsterSpawner brings back two seconds after each death,
@@ -191,7 +212,9 @@ namespace Start
             Transform point = AttackPoint(rifleMan);
             rifleMan.rotationPart = Rotation(rifleMan);
             Wiring.Set(rifleMan, "AttackPointObject", point.gameObject);
-            Wiring.Set(rifleMan, "LineRenderer", Wiring.Make("Laser", point).AddComponent<LineRenderer>());
+            LineRenderer laser = Wiring.Make("Laser", point).AddComponent<LineRenderer>();
+            laser.enabled = false;
+            Wiring.Set(rifleMan, "LineRenderer", laser);
             GameObject range = Wiring.Make("RangeLine", point);
             range.SetActive(false);
             Wiring.Set(rifleMan, "AttackRangeLineRenderer", range.AddComponent<LineRenderer>());
@@ -201,7 +224,7 @@ namespace Start
         // Charges four units with its drill, which breaks the shurikens in front of it.
         private static EnemySpikeMan SpikeMan(Transform root, float x)
         {
-            EnemyProfile profile = EnemyAssets.Profile("SpikeMan", EnemyType.Melee, 3f, EnemyAttackType.Melee);
+            EnemyProfile profile = EnemyAssets.Profile("SpikeMan", EnemyType.Melee, 4f, EnemyAttackType.Melee);
             profile.AttackRange = new Vector2(8f, 2f);
             profile.AttackInfoList[0].AttackMovementInfo = EnemyAssets.Move(4f, 0.4f);
             profile.ShurikenBlockingRange = new Vector2(2f, 2f);

@@ -18,9 +18,15 @@ namespace Game.Tests
         {
             List<e_EnemyCharacterType> first = new List<e_EnemyCharacterType>();
             bool stamp = false, blockedDuring = false, openAfter = false, comeBack = false;
-            int hit = 0, dead = 0, second = 0;
+            int hit = 0, dead = 0, second = 0, endScenes = 0;
+            bool listening = false;
             PlayScript("waves", () =>
             {
+                if (!listening)
+                {
+                    Object.FindObjectOfType<TimelineModulePlayer>().OnTimelineStartEvent.AddListener(() => endScenes++);
+                    listening = true;
+                }
                 EnemySwordMan one = Enemy<EnemySwordMan>(EnemyStage.FirstWaveId);
                 EnemySwordMan two = Enemy<EnemySwordMan>(EnemyStage.SecondWaveId);
                 Collider2D blocker = (Collider2D)Wiring.Get(Object.FindObjectOfType<Door>(), "invisibleCollider");
@@ -53,8 +59,40 @@ namespace Game.Tests
             Assert.True(second < dead + 130);
             Assert.True(blockedDuring);
             Assert.True(openAfter);
+            Assert.Equal(1, endScenes);
             Assert.True(PlayerPosition.x > -189f);
             Assert.False(comeBack);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+    
+        // Each death brings a new copy of the sword man two seconds later, faded in, listed with the sequence's
+        // enemies in place of the dead one; the copies are gone once the scene changes.
+        [Fact]
+        public void DeadSwordManComesBackUntilTheSceneChanges()
+        {
+            List<EnemySwordMan> seen = new List<EnemySwordMan>();
+            List<int> frames = new List<int>();
+            bool fadedIn = true;
+            PlayScript("respawn", () =>
+            {
+                foreach (EnemySwordMan swordMan in Object.FindObjectsOfType<EnemySwordMan>())
+                {
+                    if (swordMan.Entity.ID == EnemyStage.RespawnId && !seen.Contains(swordMan))
+                    {
+                        seen.Add(swordMan);
+                        frames.Add(Engine.Frame);
+                        fadedIn &= seen.Count == 1 || swordMan.GFX.color.a < 0.1f;
+                        Assert.Contains(swordMan.Entity, Game.CurrentGameSequenceManager.EnemyStateMachines);
+                    }
+                }
+            });
+            Assert.Equal(3, seen.Count);
+            Assert.True(fadedIn);
+            Assert.True(seen[0].Entity.IsDead && seen[1].Entity.IsDead);
+            Assert.True(seen[1].IsRepeated && seen[2].IsRepeated);
+            Assert.InRange(frames[2] - frames[1], 180, 200);
+            Assert.True(InScene(SceneList.MainMenu));
+            Assert.True(seen[2] == null);
             Assert.Equal(0, Engine.ErrorCount);
         }
     }
