@@ -43,11 +43,11 @@ public class DeathUI : MonoBehaviour
 
     public IEnumerator PlayerDeadRoutineOutro(float loadingDuration)
     {
-        // The wait is skipped once loading has taken waitingTime or longer, but when it does
-        // happen it is the full waitingTime, not what is left.
+        // The wait is skipped once loading has taken waitingTime or longer; otherwise it is what
+        // is left of waitingTime.
         if (waitingTime - loadingDuration > 0)
         {
-            yield return new WaitForSeconds(waitingTime);
+            yield return new WaitForSeconds(waitingTime - loadingDuration);
         }
         
         var timer = routineTime;

@@ -80,7 +80,19 @@ public class SceneTranslationManager
             yield break;
         }
 
+        // The death screen shows the death count before the reload and fades out after it.
+        var deathUI = SceneTranslationUI != null ? SceneTranslationUI.deathUI : null;
+        if (deathUI != null)
+        {
+            yield return deathUI.PlayerDeadRoutineIntro();
+        }
+
+        var loadStart = Time.realtimeSinceStartup;
         yield return MoveScene(root.SceneName, true, true);
+        if (deathUI != null)
+        {
+            yield return deathUI.PlayerDeadRoutineOutro(Time.realtimeSinceStartup - loadStart);
+        }
     }
 
     private IEnumerator MoveScene(string sceneName, bool isLoad, bool withFade)

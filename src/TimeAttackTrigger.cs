@@ -99,11 +99,6 @@ public class TimeAttackTrigger : TimeAttackTimerBase
                 startDoor.Notify(this, ObserverType.Default);
             }    
             ani.Play("timer_run");
-
-            Singleton<FmodSfxPool>.Instance.SoundProfile.Object.TryGetValue("TimerAct", out var closetSoundEvent);
-            Singleton<FmodSfxPool>.Instance.Borrow(closetSoundEvent, transform).start();
-            
-            dest.StartTimer();
             StartTimeAttack();
         }
     }
@@ -198,8 +193,7 @@ public class TimeAttackTrigger : TimeAttackTimerBase
     }
     
     /// <summary>
-    /// Both dest and the UI start their timers here. In the no-cutscene path, dest.StartTimer is
-    /// called again.
+    /// Both dest and the UI start their timers here; the countdown itself runs on dest.
     /// </summary>
     private void StartTimeAttack()
     {
@@ -211,7 +205,6 @@ public class TimeAttackTrigger : TimeAttackTimerBase
         
         dest.StartTimer();
         Singleton<GameManager>.Instance.timerUI.StartTimer();
-        StartTimerAnimation();
     }
 
     protected override void OnTimeOver(DamageInfo damageInfo)

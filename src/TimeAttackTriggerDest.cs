@@ -122,6 +122,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
         
         ani.Play("timer_idle");
         coll.enabled = false;
+        Singleton<GameManager>.Instance.timerUI.HideTimer();
     }
 
     /// <summary>
@@ -197,6 +198,6 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
     private void OnDisable()
     {
         Singleton<FmodSfxPool>.Instance.ReturnStoppableSound(this.transform, FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnTimeOver);
+        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnDeadAfterSavePoint);
     }
 }

@@ -42,7 +42,7 @@ namespace Start
             Add(BossPlay, "Assets/Scenes/Stage/SkyLand_06.unity", 7, new Rect(-22f, -10f, 65f, 30f), BossStage.Build);
             Add(WorldStage.Name, "Assets/Scenes/Stage/SkyLand_07.unity", 8, new Rect(-62f, -10f, 185f, 40f), WorldStage.Build);
             Add(CutscenePlay, "Assets/Scenes/Stage/SkyLand_08.unity", 9, new Rect(-22f, -10f, 85f, 40f), CutsceneStage.Build);
-            Add(TutorialPlay, "Assets/Scenes/Stage/SkyLand_09.unity", 10, new Rect(-22f, -10f, 165f, 40f), TutorialStage.Build);
+            Add(TutorialPlay, "Assets/Scenes/Stage/SkyLand_09.unity", 10, new Rect(-102f, -10f, 165f, 40f), TutorialStage.Build);
             Add(SceneryPlay, "Assets/Scenes/Stage/SkyLand_10.unity", 11, new Rect(-22f, -10f, 123f, 40f), SceneryStage.Build);
             // The second section of the first stage streams in beside it: its own sequence, in no build slot.
             AddData(PlayScenes.FarSection, "Assets/Scenes/Stage/SkyLand_01.unity", new Rect(41f, -10f, 163f, 40f));

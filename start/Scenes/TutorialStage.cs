@@ -1,9 +1,9 @@
 // Stands in for SkyLand_09 made in Unity's editor: the full tutorial and a time-attack course. From the spawn point
-// (x = 0) right: the map-name zone (x = 2), the tutorial hub's start zone (x = 4), its mark (x = 12) and a sword man
-// (x = 25) with a notice anchor above him; then the time-attack start (x = 45) behind which the start door (x = 48)
-// is shut, the linked save point (x = 55), a dead zone hung over the path (x = 60, reached only by a jump), the
-// destination (x = 70) and its goal door (x = 73). The persistent canvas also gets the death screen, the map-name
-// pop-up and the tail fade from here.
+// (x = 0) right: the tutorial hub's start zone (x = 4), its mark (x = 12) and a sword man (x = 25) with a notice
+// anchor above him. From the spawn point left: the map-name zone (x = -3), the time-attack start (x = -8) beyond
+// which the start door (x = -11) is shut, the linked save point (x = -18), a dead zone hung over the path (x = -23,
+// reached only by a jump), the destination (x = -33) and its goal door (x = -36). The persistent canvas also gets
+// the death screen, the map-name pop-up and the tail fade from here.
 using System.Collections.Generic;
 using Enemy;
 using Start.Assets;
@@ -31,11 +31,11 @@ namespace Start
         {
             GameSequenceManager sequence = Stage.Root(SceneList.TutorialPlay, PlayMode.GameMode, new Vector2(0f, 0.05f), out Tilemap ground);
             Transform root = sequence.transform;
-            Stage.Block(ground, -20, -3, 140, -1);
-            Stage.Block(ground, -22, -3, -21, 12);
-            Stage.Block(ground, 141, -3, 142, 12);
+            Stage.Block(ground, -100, -3, 60, -1);
+            Stage.Block(ground, -102, -3, -101, 12);
+            Stage.Block(ground, 61, -3, 62, 12);
 
-            ShowMapNameTrigger mapName = Stage.Trigger<ShowMapNameTrigger>(root, "MapName", 2f, 1f, 1f, 4f);
+            ShowMapNameTrigger mapName = Stage.Trigger<ShowMapNameTrigger>(root, "MapName", -3f, 1f, 1f, 4f);
             Wiring.Set(mapName, "mapName", AreaKey);
             Wiring.Set(mapName, "waitingTime", 0.5f);
             TutorialTrigger mark = Stage.Trigger<TutorialTrigger>(root, "TutorialMark", 12f, 1f, 1f, 4f);
@@ -43,22 +43,22 @@ namespace Start
             EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 25f, 0f);
             Hub(root);
 
-            Door startDoor = Door(root, "StartDoor", 48f);
-            Door goalDoor = Door(root, "GoalDoor", 73f);
-            InteractiveSaveTrigger save = Stage.Trigger<InteractiveSaveTrigger>(root, "CourseSavePoint", 55f, 1f, 2f, 4f);
+            Door startDoor = Door(root, "StartDoor", -11f);
+            Door goalDoor = Door(root, "GoalDoor", -36f);
+            InteractiveSaveTrigger save = Stage.Trigger<InteractiveSaveTrigger>(root, "CourseSavePoint", -18f, 1f, 2f, 4f);
             Wiring.Set(save, "triggerName", AreaKey);
             Wiring.Set(save, "spawnPoint", Wiring.Make("CourseSpawnPoint", save.transform, 0f, -0.95f).transform);
-            Wiring.Set(save, "lookRight", true);
-            GameObject deadZone = Wiring.Make("HangingDeadZone", root, 60f, 3.5f);
+            Wiring.Set(save, "lookRight", false);
+            GameObject deadZone = Wiring.Make("HangingDeadZone", root, -23f, 3.5f);
             BoxCollider2D deadBox = deadZone.AddComponent<BoxCollider2D>();
             deadBox.isTrigger = true;
             deadBox.size = new Vector2(2f, 1f);
             deadZone.AddComponent<DeadZone>();
 
-            TimeAttackTriggerDest dest = Timer<TimeAttackTriggerDest>(root, "TimerDest", 70f);
+            TimeAttackTriggerDest dest = Timer<TimeAttackTriggerDest>(root, "TimerDest", -33f);
             dest.doors = new List<Door> { goalDoor };
             Wiring.Set(dest, "interactiveSaveTrigger", save);
-            TimeAttackTrigger start = Timer<TimeAttackTrigger>(root, "TimerStart", 45f);
+            TimeAttackTrigger start = Timer<TimeAttackTrigger>(root, "TimerStart", -8f);
             start.setSecond = 10;
             Wiring.Set(start, "dest", dest);
             Wiring.Set(start, "startDoor", startDoor);

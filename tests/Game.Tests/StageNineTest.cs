@@ -1,5 +1,5 @@
 // Shared by the issue-14 tests: a new story game in SkyLand_09 (the full tutorial from x = 4, the time-attack course
-// from x = 45), its tutorial hub, and the UI pieces found under the persistent canvas and the stage.
+// from x = -8 leftwards), its tutorial hub, and the UI pieces found under the persistent canvas and the stage.
 using System.Collections.Generic;
 using Start;
 using UnityEngine;
