@@ -42,10 +42,17 @@ namespace Start.Assets
             attacks.ChromaticAberrationTime = new List<float> { 0.1f, 0.2f, 0.3f };
             attacks.ChromaticAberrationIntensity = new List<float> { 0.3f, 0.6f, 1f };
 
+            // A shuriken dash into an enemy stops the frame for 3 fixed steps on the ground, 6 in the air.
+            p.GroundShurikenDashFrameStopAmount = 3;
+            p.AirShurikenDashFrameStopAmount = 6;
+
             // The weak-point tiers (one to three shuriken stacks): more damage, push and hit stop each.
             PlayerWeakPointAttackInfo weak = p.WeakPointAttackInfo;
             weak.Damages = new[] { 2f, 3f, 5f };
             weak.KnockbackInfos = new[] { Knockback(0.5f), Knockback(1f), Knockback(1.5f) };
+            // The dash attack: to the enemy in 0.15 s, on past it for as long, splashing a box around it.
+            weak.AttackMovementInfo = new PlayerMovementInfo { Distance = 1f, Time = 0.15f, PostTime = 0.15f, Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+            weak.AttackCheckInfo = new PlayerAttackCheckInfo { AttackRange = new Vector2(3f, 2f), AttackOffset = new Vector2(0f, 0.9f) };
         }
 
         // A push of power units over a tenth of a second.

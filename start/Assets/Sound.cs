@@ -61,6 +61,8 @@ namespace Start.Assets
                 Fill(profile.Player, "Player", PlayerSounds);
                 Fill(profile.Object, "Object", ObjectSounds);
                 WorldStage.AddSounds(profile);
+                Fill(profile.Object, "Object", TutorialStage.ObjectSounds);
+                Fill(profile.UI, "UI", TutorialStage.UiSounds);
                 Fill(profile.CommonEnemy, "CommonEnemy", CommonEnemySounds);
                 Fill(profile.SwordMan, "SwordMan", SwordManSounds);
                 EnemyAssets.Sounds(profile);

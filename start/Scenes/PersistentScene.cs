@@ -50,10 +50,10 @@ namespace Start
             GameObject hud = Ui.Panel("InGameHUD", canvas.transform);
             KeyIcons.Hint(hud.transform, "Interactive");
             SceneTranslationUI fade = Fade(canvas.transform);
+            TutorialStage.PersistentUi(canvas.transform, fade);
             GameObject dialogue = Ui.Panel("DialogueUI", canvas.transform);
             DialogueUIManager dialogueUI = dialogue.AddComponent<DialogueUIManager>();
             Wiring.Set(dialogueUI, "bubbleParent", dialogue.transform);
-            Wiring.Set(dialogueUI, "dialgoueMainTextBox", Ui.Panel("DialogueMainTextBox", dialogue.transform, false).AddComponent<DialgoueMainTextBox>());
             TimeAttackTimerUI timer = Timer(canvas.transform);
             GameObject bossUI = Ui.Panel("BossUIHolder", canvas.transform, false);
             BossUi.Build(bossUI.transform);
@@ -77,6 +77,7 @@ namespace Start
             manager.SceneTranslationManager.SceneTranslationUI = fade;
             GameObject distortion = Wiring.Make("DistortionLine", managerObject.transform);
             Wiring.Set(manager.ObjectPoolingManager.PlayerRunTimeEffectManager, "lineRenderer", distortion.AddComponent<LineRenderer>());
+            CombatHud.Build(manager, hud);
             Wiring.Set(manager.GPURopeManager, "ropePhysicsCompute", new ComputeShader());
             DebugTool.Build();
         }
