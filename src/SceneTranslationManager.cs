@@ -14,8 +14,8 @@ using UnityEngine.SceneManagement;
 /// player at the spawn point. IsLoadingScene stays true from the first event to the last, and a move
 /// asked for while another runs is dropped.
 /// Events, in order: OnBeforeSceneTransition (before the fade in), OnBeforeSceneChanged (screen
-/// dark, old scene still loaded), OnAfterSceneChanged (new scene loaded and set up),
-/// OnAfterSceneTransition (after the fade out, loading over).
+/// dark, old scene still loaded; the object pools then take back what is out), OnAfterSceneChanged
+/// (new scene loaded and set up), OnAfterSceneTransition (after the fade out, loading over).
 /// </summary>
 [Serializable]
 public class SceneTranslationManager
@@ -111,6 +111,7 @@ public class SceneTranslationManager
         }
 
         OnBeforeSceneChanged.Invoke(CurrentSceneRoot);
+        yield return Singleton<GameManager>.Instance.ObjectPoolingManager.OnSceneChanged();
         yield return UnloadContentScenes();
 
         // The new scene's sequences are registered as soon as it is loaded, before any of its objects

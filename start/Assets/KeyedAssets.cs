@@ -45,13 +45,13 @@ namespace Start.Assets
                 foreach (string name in Effects)
                 {
                     GameObject effect = new GameObject(name);
-                    effect.AddComponent<ParticleSystem>();
+                    PoolAssets.OneShot(effect.AddComponent<ParticleSystem>());
                     effects.Dic_Effect[name] = effect;
                 }
                 AddressableRegistry.Register("EffectProfile", effects);
 
                 AddressableRegistry.Register("FadeOutProfile", FadeOuts.Profile());
-                AddressableRegistry.Register("OilProfile", ScriptableObject.CreateInstance<OilProfile>());
+                AddressableRegistry.Register("OilProfile", PoolAssets.Oil());
                 ProjectileProfile projectiles = ScriptableObject.CreateInstance<ProjectileProfile>();
                 projectiles.Dic_Projecttile = new SerializableDictionary<string, Projectile>();
                 CombatAssets.Add(effects, projectiles);
@@ -60,6 +60,7 @@ namespace Start.Assets
                 AddressableRegistry.Register("ProjectileProfile", projectiles);
                 SimpleRigidbody2DSpawnerProfile spawners = ScriptableObject.CreateInstance<SimpleRigidbody2DSpawnerProfile>();
                 spawners.Dic_Spawner = new SerializableDictionary<string, SimpleRigidbody2DSpawner>();
+                PoolAssets.AddDebris(spawners.Dic_Spawner);
                 AddressableRegistry.Register("SimpleRigidbody2DSpawnerProfile", spawners);
 
                 GameObject chargePoint = new GameObject("ShurikenChargedPoint");

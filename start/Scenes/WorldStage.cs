@@ -89,6 +89,7 @@ namespace Start
             Wiring.Set(box, "ani", Animated(box.gameObject, "ElectroBox", (null, "aircon_idle"), (null, "aircon_boom")));
             box.gameObject.SetActive(true);
             Enemy.EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 66f, 0f);
+            swordMan.DeadParticleName = PoolAssets.Debris;
             InteractiveSaveTrigger lastSave = Stage.Trigger<InteractiveSaveTrigger>(root, "LastSavePoint", 70f, 1f, 1f, 2f);
             Wiring.Set(lastSave, "spawnPoint", Wiring.Make("SaveSpawnPoint", lastSave.transform, 0f, -0.95f).transform);
 

@@ -4,6 +4,7 @@ using FMOD.Studio;
 using FMODUnity;
 using FMODUnity.StandIn;
 using Start;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -60,6 +61,62 @@ namespace Game.Tests
             EventInstance a = pool.Borrow(sound, Game.PlayerStateMachine.transform);
             EventInstance b = pool.Borrow(sound, Game.PlayerStateMachine.transform);
             Assert.NotEqual(a.handle, b.handle);
+        }
+
+        // pools.txt: the sword man's hits and death take an effect and oil from their pools; the effect goes back
+        // when its particles stop; the debris falls to the floor and bounces; back at the title the pools take
+        // back what is still out (the oil, the debris).
+        [Fact]
+        public void PooledObjectsAreHandedOutAndTakenBack()
+        {
+            List<GameWorld.InputEvent> script = Script("pools");
+            GameWorld.Start(World);
+            PlayUntil(script, 1100);
+            Assert.Contains("Eff_AttackHit(Clone)", Out());
+            Assert.Contains("HitOil(Clone)", Out());
+            PlayUntil(script, 1280);
+            Assert.DoesNotContain("Eff_AttackHit(Clone)", Out());
+
+            PlayUntil(script, 1300);
+            Transform piece = Game.transform.Find("Debris(Clone)/Piece");
+            float lowest = piece.position.y;
+            PlayUntil(script, 1340);
+            lowest = Mathf.Min(lowest, piece.position.y);
+            Assert.InRange(lowest, 0f, 0.2f);
+            PlayUntil(script, 1350);
+            Assert.True(piece.position.y > lowest + 0.2f);
+            Assert.Contains("DeadOil(Clone)", Out());
+
+            PlayUntil(script, 1440);
+            Assert.True(WaitFor(() => GameWorld.MainMenuUp, 50));
+            Assert.Equal(new[] { "DistortionLine" }, Out());
+        }
+
+        // A projectile from its profile goes back to its pool when switched off, and the next one handed out is
+        // the same.
+        [Fact]
+        public void ProjectileReturnsWhenSwitchedOff()
+        {
+            StartInWorld();
+            ProjectilePoolingManager pool = Game.ObjectPoolingManager.ProjectilePoolingManager;
+            Projectile arrow = pool.Pop("Arrow");
+            Assert.True(arrow.gameObject.activeSelf);
+            arrow.gameObject.SetActive(false);
+            Assert.Same(arrow, pool.Pop("Arrow"));
+        }
+
+        // The names of GameManager's active children: the pooled objects out, and the distortion line.
+        private static List<string> Out()
+        {
+            List<string> names = new List<string>();
+            foreach (Transform child in Game.transform)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    names.Add(child.name);
+                }
+            }
+            return names;
         }
 
         private const string Hum = "event:/Object/IceMachineLoop";
