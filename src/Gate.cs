@@ -17,6 +17,7 @@ public class Gate : MonoBehaviour
         {
             for (int i = 0; i < enemies.Length; i++)
             {
+                enemies[i].Entity.onDead.AddListener(_ => CallBackDead());
             }
                 CallBackIndex = enemies.Length;
 

@@ -5,6 +5,8 @@
 // SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
 // a stamina box (x = 40), the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
 // (x = 56), an ice machine (x = 62.5) with a sword man in its room (x = 66), and a second save point (x = 70).
+// A gate (x = 68) opens once the sword man is dead. Near the spawn, an EventTrigger (x = -1.5) starts the
+// waterfall's distance emitter (x = -6) and a steam vent (x = -2) puffs in time with its animation.
 // To the left, the zones: music (x = -3), ambience (x = -5), reverb (x = -7), volume profile (x = -9), map
 // name (x = -11), a shop stand (x = -13), a hidden wall (x = -15 to -17), the wind (x = -20), then a pit
 // (x = -28 to -25) whose FallArea puts the player back at x = -23, and beyond it a second pit (x = -38 to -35)
@@ -14,9 +16,12 @@ using System.Collections.Generic;
 using System.Reflection;
 using Start.Assets;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Playables;
 using UnityEngine.Rendering;
 using UnityEngine.StandIn;
 using UnityEngine.Tilemaps;
+using UnityEngine.Timeline;
 using UnityEngine.Video;
 using VelvaBex.SerializableDictionary;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
@@ -90,6 +95,7 @@ namespace Start
             box.gameObject.SetActive(true);
             Enemy.EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 66f, 0f);
             swordMan.DeadParticleName = PoolAssets.Debris;
+            Gate(root, 68f, swordMan);
             InteractiveSaveTrigger lastSave = Stage.Trigger<InteractiveSaveTrigger>(root, "LastSavePoint", 70f, 1f, 1f, 2f);
             Wiring.Set(lastSave, "spawnPoint", Wiring.Make("SaveSpawnPoint", lastSave.transform, 0f, -0.95f).transform);
 
@@ -364,7 +370,19 @@ namespace Start
             Wiring.Set(fall.GetComponent<FallArea>(), "spawnPoint", Wiring.Make("FallSpawnPoint", root, -23f, 0.05f).transform);
             Wiring.Set(fall.GetComponent<FallArea>(), "FallDamage", 1);
             Trap(Wiring.Make("RePositionArea", root, -36.5f, -5f), 3f).AddComponent<RePositionTrigger>();
-            return new List<Trigger> { music, ambience, reverb, volume, mapName, wind };
+            EventTrigger start = Stage.Trigger<EventTrigger>(root, "WaterfallStart", -1.5f, 1f, 1f, 4f);
+            DistanceSoundEmitter waterfall = Wiring.Make("Waterfall", root, -6f, 1f).AddComponent<DistanceSoundEmitter>();
+            waterfall.EventReference = Sound.Event("event:/Object/Waterfall", 0f, "Distance_Volume");
+            waterfall.maxDistance = 10f;
+            start.OnEnterEvent = new UnityEvent();
+            start.OnEnterEvent.AddListener(waterfall.Play);
+            GameObject vent = Wiring.Make("SteamVent", root, -2f, 0f);
+            AmbientSfxPlayer puff = vent.AddComponent<AmbientSfxPlayer>();
+            Wiring.Set(puff, "animator", Animated(vent, "Vent", (null, "Puff")));
+            Wiring.Set(puff, "aniName", "Vent_Puff");
+            Wiring.Set(puff, "index", new List<float> { 2f });
+            Wiring.Set(puff, "eventInstance", Sound.Event("event:/Object/SteamPuff", 0.2f, "Distance_Volume"));
+            return new List<Trigger> { music, ambience, reverb, volume, mapName, wind, start };
         }
 
         // A trigger box width wide at go, returned for its component.
@@ -403,6 +421,20 @@ namespace Start
             go.GetComponent<BoxCollider2D>().size = new Vector2(3f, 4f);
             go.AddComponent<Tilemap>();
             go.AddComponent<HiddenWallTileMap>();
+        }
+
+        // A gate across the way, played open (a timeline) once every enemy it waits for is dead.
+        private static void Gate(Transform root, float x, Enemy.EnemySwordMan enemy)
+        {
+            GameObject go = Wiring.Make("Gate", root, x, 0f);
+            go.SetActive(false);
+            Gate gate = go.AddComponent<Gate>();
+            gate.enemies = new Enemy.StateMachine.EnemyStateMachine[] { enemy };
+            gate.timeline = go.AddComponent<PlayableDirector>();
+            gate.OpenTimeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            gate.OpenTimeline.name = "GateOpen";
+            gate.CloseTImeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            go.SetActive(true);
         }
 
         // An animator on go of half-second states, the first the default; a state with a trigger is entered from

@@ -21,7 +21,13 @@ namespace Game.Tests
         {
             List<GameWorld.InputEvent> script = Script("sound");
             GameWorld.Start(World);
+            PlayUntil(script, 350);
+            Assert.Equal(PLAYBACK_STATE.PLAYING, State(Only("event:/Object/Waterfall")));
+            Only("event:/Object/Waterfall").getParameterByName("Distance_Volume", out float near);
+            Assert.Equal(1f - Mathf.Sqrt(5f) / 10f, near, 2);
+            Assert.Equal(PLAYBACK_STATE.PLAYING, State(Only("event:/Object/SteamPuff")));
             PlayUntil(script, 520);
+            Assert.Single(FmodBank.Instances("event:/Object/SteamPuff"));
             Assert.Equal(PLAYBACK_STATE.PLAYING, State(Only(WorldStage.StageBgm)));
             RuntimeManager.GetBus("bus:/BGM").getVolume(out float bus);
             Assert.Equal(Game.GameSettingManager.GetBGMVolume(), bus);

@@ -5,6 +5,7 @@ using System.Linq;
 using FMODUnity.StandIn;
 using Start;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.StandIn;
 using Xunit;
 using GameLayer = VelvaBex.LayerMask.GetLayer;
@@ -247,6 +248,18 @@ namespace Game.Tests
             PlayUntil(script.Where(e => e.Frame < 1110).ToList(), 1400);
             Assert.True(Game.PlayerStateMachine.PlayerRunTimeData.PlayerHp < 3);
             Assert.Equal(0, FmodBank.PlayingCount("event:/Object/IceMachineLoop"));
+        }
+
+        // The gate waits for its sword man: killed, the gate plays its open timeline.
+        [Fact]
+        public void GateOpensWhenItsEnemyDies()
+        {
+            StartInWorld();
+            PlayableDirector gate = Part<PlayableDirector>("Gate");
+            Assert.NotEqual(PlayState.Playing, gate.state);
+            Part<Enemy.EnemySwordMan>("SwordMan").Entity.Kill();
+            Assert.Equal(PlayState.Playing, gate.state);
+            Assert.Equal("GateOpen", gate.playableAsset.name);
         }
 
         private static DamageInfo Hit(AttackType type, float amount = 10f)
