@@ -1,9 +1,9 @@
 // Stands in for SkyLand_07, a stage laid out in Unity's editor for the world objects. From the spawn point
 // (x = 0) to the right: a machine door (x = 8, open) with the DoorContactTrigger behind it (x = 11, closes it
 // once), a lever (x = 12) that opens and closes it, a save point (x = 14), a reward taken with the interact key
-// (x = 18), an elevator's call point (x = 22) whose lift (x = 26) rises 6 once its door has closed, a
-// SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
-// a stamina box (x = 40), the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
+// (x = 18), an elevator's call point (x = 22) whose lift (x = 26) rises 6 once its door has closed, a shrine
+// (x = 29) whose InputableTrigger notifies a RewardObserver once, a SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
+// a stamina box (x = 40) with a crate beside it (x = 41) that a hit knocks away, the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
 // (x = 56), an ice machine (x = 62.5) with a sword man in its room (x = 66), and a second save point (x = 70).
 // A gate (x = 68) opens once the sword man is dead. Near the spawn, an EventTrigger (x = -1.5) starts the
 // waterfall's distance emitter (x = -6) and a steam vent (x = -2) puffs in time with its animation.
@@ -72,6 +72,12 @@ namespace Start
 
             InteractableObjectTrigger reward = Interaction(root, "Reward", 18f, 0);
             InteractableObjectTrigger elevator = Elevator(root, 22f, 26f);
+            InputableTrigger shrine = Stage.Trigger<InputableTrigger>(root, "Shrine", 29f, 1f, 1f, 4f);
+            Wiring.Set(shrine, "once", true);
+            Wiring.Set(shrine, "ownerObject", shrine.gameObject);
+            Wiring.Set(shrine, "spriteRenderer", shrine.gameObject.AddComponent<SpriteRenderer>());
+            Wiring.Set(shrine, "interactiveInGameUI", Prompt(shrine.transform));
+            Wiring.Set(shrine, "observers", new List<Observer> { shrine.gameObject.AddComponent<RewardObserver>() });
             SceneTrigger exit = Stage.Trigger<SceneTrigger>(root, "SceneTrigger", 32f, 1f, 2f, 4f);
             Wiring.Set(exit, "sceneReferenceData", SceneList.Data(SceneList.FirstPlay));
             Wiring.Set(exit, "spawnPoint", exit.transform);
@@ -81,6 +87,10 @@ namespace Start
             StaminaAddObjectInGame stamina = Hittable<StaminaAddObjectInGame>(root, "StaminaBox", 40f, 0.5f);
             stamina.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
             stamina.gameObject.SetActive(true);
+            InteractiveObject crate = Wiring.Make("Crate", root, 41f, 0.05f, GameLayer.InteractiveObject).AddComponent<InteractiveObject>();
+            Wiring.Set(crate, "interactableType", InteractableType.AffectedByAttack);
+            crate.gameObject.AddComponent<BoxCollider2D>().offset = new Vector2(0f, 0.5f);
+            crate.gameObject.AddComponent<SimpleRigidbody2D>().Drag = 3f;
             FoxPrison fox = FoxPrison(root, 44f);
             ExplosiveBarrel barrel = Barrel(root, 50.5f);
             FireExtinguisher extinguisher = Extinguisher(root, 56f);
@@ -100,11 +110,11 @@ namespace Start
             Wiring.Set(lastSave, "spawnPoint", Wiring.Make("SaveSpawnPoint", lastSave.transform, 0f, -0.95f).transform);
 
             List<Trigger> triggers = Zones(root);
-            triggers.AddRange(new Trigger[] { contact, save, reward, elevator, exit, lastSave });
+            triggers.AddRange(new Trigger[] { contact, save, reward, elevator, shrine, exit, lastSave });
 
             Wiring.Set(sequence, "triggers", triggers);
             Wiring.Set(sequence, "doors", new List<Door> { door });
-            Wiring.Set(sequence, "entities", new List<InGameEntity> { lever, breakable, stamina, fox, barrel, extinguisher, box });
+            Wiring.Set(sequence, "entities", new List<InGameEntity> { lever, breakable, stamina, crate, fox, barrel, extinguisher, box });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { swordMan.Entity });
         }
 

@@ -66,7 +66,8 @@ namespace Game.Tests
         }
 
         // interact.txt: the interact key takes the reward (counted and saved, its item gone), runs the elevator (its
-        // door closes, the lift rises 6, the door opens) and, at the SceneTrigger, moves to SkyLand_01.
+        // door closes, the lift rises 6, the door opens), gives the shrine's reward once and, at the SceneTrigger,
+        // moves to SkyLand_01.
         [Fact]
         public void InteractTakesTheRewardRunsTheElevatorAndMovesScene()
         {
@@ -85,7 +86,10 @@ namespace Game.Tests
             Assert.Equal(6.5f, Find<ElevatorPlatform>().transform.position.y, 2);
             Assert.False(LiftDoor().enabled);
 
-            PlayUntil(script, 1120);
+            PlayUntil(script, 1010);
+            Assert.Equal(2, Saved(0).Reward);
+            Assert.False(Part<BoxCollider2D>("Shrine").enabled);
+            PlayUntil(script, 1150);
             Assert.True(InScene(FirstPlay));
         }
 
@@ -120,10 +124,11 @@ namespace Game.Tests
             Assert.True(WaitFor(() => Find<ElevatorPlatform>().transform.position.y > 6f, 200));
         }
 
-        // breakables.txt: one swing each breaks the door (its pieces fly), takes the stamina box's gift, swings the
-        // fox's cage (10 of its 300 health) and drops charge points, starts the barrel, whose burst lights one fire
-        // on each of the 5 free floor cells, starts the extinguisher, whose fog hides the player, and starts the
-        // ice machine, which stuns the sword man in its room. Loaded after the next save point, the door is broken.
+        // breakables.txt: one swing each breaks the door (its pieces fly), takes the stamina box's gift and knocks
+        // the crate beside it away (it lands on the floor again), swings the fox's cage (10 of its 300 health) and
+        // drops charge points, starts the barrel, whose burst lights one fire on each of the 5 free floor cells,
+        // starts the extinguisher, whose fog hides the player, and starts the ice machine, which stuns the sword
+        // man in its room. Loaded after the next save point, the door is broken.
         [Fact]
         public void BreakablesBreakAndTheDoorStaysBroken()
         {
@@ -139,8 +144,10 @@ namespace Game.Tests
             data.Stamina = 0f;
             PlayUntil(script, 860);
             Assert.InRange(data.Stamina, 100f, 150f);
+            Assert.True(Part<Transform>("Crate").position.x > 42f);
 
             PlayUntil(script, 960);
+            Assert.InRange(Part<Transform>("Crate").position.y, 0f, 0.3f);
             Assert.Equal(290f, Part<FoxPrison>("FoxPrison").Health);
             Assert.NotEqual(44f, Part<Transform>("FoxChain").position.x, 1);
             Assert.NotNull(Find<ShurikenChargePoint>());
