@@ -211,9 +211,12 @@ namespace Start
             GameObject death = Ui.Panel("DeathUI", canvas);
             Image background = death.AddComponent<Image>();
             background.material = new Material(Shader.Find("Custom/DeathFade"));
+            background.material.SetFloat("_FadeAmount", 1f);
             DeathUI deathUI = death.AddComponent<DeathUI>();
+            TextMeshProUGUI count = Ui.Label(death.transform, "DeathCount", null);
+            count.color = Color.clear;
             Wiring.Set(deathUI, "backgroundImage", background);
-            Wiring.Set(deathUI, "deathCount", Ui.Label(death.transform, "DeathCount", null));
+            Wiring.Set(deathUI, "deathCount", count);
             Wiring.Set(deathUI, "routineCurve", AnimationCurve.Linear(0f, -0.1f, 1f, 1f));
             fade.deathUI = deathUI;
 
@@ -233,7 +236,9 @@ namespace Start
 
             GameObject tail = Ui.Panel("TailFade", canvas);
             tail.AddComponent<CanvasGroup>().alpha = 0f;
-            tail.AddComponent<FadeUIObserer>();
+            FadeUIObserer tailFade = tail.AddComponent<FadeUIObserer>();
+            Wiring.Set(tailFade, "waitingTime", 0.1f);
+            Wiring.Set(tailFade, "fadeDuration", 0.3f);
         }
     }
 }
