@@ -184,6 +184,9 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         if (currentRoot.PlayerSpawnPoint != null)
         {
+            // A dead player's collider is off (PlayerDeadState), and the bounds of a disabled collider are
+            // empty; the teleport measures from them, so the collider is on again first.
+            Collision2D.Collider2D.enabled = true;
             if(Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint != Vector3.zero)
             {
                 currentRoot.PlayerSpawnPoint.position = Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint;
@@ -201,6 +204,9 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
                 // Snaps down onto ground within 10 units so the player does not start the scene in
                 // a falling state.
                 Collision2D.StickToGround(10f);
+                // The teleport turns the player the way it moved; a saved facing is put back.
+                if (Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint != Vector3.zero)
+                    Flip(Singleton<GameManager>.Instance.DataManager.OutGameData.PlayerDirectionX);
             }
         }
 
@@ -1372,7 +1378,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
                 // The frame-stop length is chosen from the airborne or grounded setting depending
                 // on whether the player is on the ground.
-                stopFrame = Collision2D.CollisionInfo.below == false ? combatProfile.GroundShurikenDashFrameStopAmount : combatProfile.AirShurikenDashFrameStopAmount;
+                stopFrame = Collision2D.CollisionInfo.below == false ? combatProfile.AirShurikenDashFrameStopAmount : combatProfile.GroundShurikenDashFrameStopAmount;
 
                 StartFrameStop(stopFrame);
             }
@@ -2413,6 +2419,11 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
     {
         // Time.timeScale을 조절하기때문에 이벤트 구독보단 GameManager에서 시간을 컨트롤 
         Singleton<GameManager>.Instance.TimeManager.SubscribeTimeObject(transform, this);
+        // The scene listeners stay while the player is off (their menu mode branches need them), so an earlier
+        // enable's are taken out before they are added again.
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnBeforeSceneChanged.RemoveListener(OnBeforeSceneChanged);
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneChanged.RemoveListener(OnAfterSceneChanged);
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneTransition.RemoveListener(OnAfterSceneTransition);
         Singleton<GameManager>.Instance.SceneTranslationManager.OnBeforeSceneChanged.AddListener(OnBeforeSceneChanged);
         Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneChanged.AddListener(OnAfterSceneChanged);
         Singleton<GameManager>.Instance.SceneTranslationManager.OnAfterSceneTransition.AddListener(OnAfterSceneTransition);
