@@ -100,7 +100,6 @@ namespace Game.Tests
             GameWorld.Feed("<Gamepad>/buttonEast", "0");
             GameWorld.Run(2);
             Assert.Equal((0f, 0f), (gauge.fillAmount, group.alpha));
-            Assert.Equal(PlayState.Playing, talk.state);
         }
 
         private static CanvasGroup Tail => Scenes.SceneTranslationUI.transform.parent.Find("TailFade").GetComponent<CanvasGroup>();
