@@ -61,17 +61,26 @@ namespace Start.Assets
             for (int l = 0; l < Locales.Length; l++)
             {
                 LocalizationRegistry.AddLocale(Locales[l], LocaleNames[l]);
-                for (int i = 0; i < Ui.GetLength(0); i++)
-                {
-                    LocalizationRegistry.AddString("UITable", Ui[i, 0], Locales[l], Ui[i, l + 1]);
-                }
                 string code = Locales[l];
                 TMP_FontAsset font = Engine.BuildAsset(() => ScriptableObject.CreateInstance<TMP_FontAsset>());
                 font.name = "Font_" + code;
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DialogueFontKey, code, font);
                 LocalizationRegistry.AddAsset(LocalizedUtil.FontTable, LocalizedUtil.DefaultFontKey, code, font);
             }
+            AddStrings("UITable", Ui);
             Cutscenes.DialogueTable(Locales);
+        }
+
+        // Rows of a key and its text in each locale, in the order of Locales.
+        public static void AddStrings(string table, string[,] rows)
+        {
+            for (int l = 0; l < Locales.Length; l++)
+            {
+                for (int i = 0; i < rows.GetLength(0); i++)
+                {
+                    LocalizationRegistry.AddString(table, rows[i, 0], Locales[l], rows[i, l + 1]);
+                }
+            }
         }
     }
 }

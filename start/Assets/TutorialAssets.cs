@@ -2,10 +2,8 @@
 // key), the images among the key icons, the pop-up page view and the hub's notice canvas, a pop-up video clip, and the
 // NoticeTable strings the notices and pages are localized from.
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets.StandIn;
-using UnityEngine.Localization.StandIn;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -22,7 +20,6 @@ namespace Start.Assets
             { "Notice_Jump", "Press {Key:Jump} to jump", "{Key:Jump} 점프", "{Key:Jump}でジャンプ" },
             { "Notice_Jump_Pad", "Press {Key:Jump} to jump\n{Image:Shuriken} then run", "{Key:Jump} 점프\n{Image:Shuriken} 달리기", "{Key:Jump}でジャンプ\n{Image:Shuriken}走る" },
             { "Notice_Swing", "{Key:Attack} Swing at him", "{Key:Attack} 베기", "{Key:Attack}で斬る" },
-            { "Notice_Hint", "Jump over it", "뛰어넘기", "飛び越えよう" },
             { "PopUp_Title_1", "Attack", "공격", "攻撃" },
             { "PopUp_Text_1", "Swing your sword.", "칼을 휘두르세요.", "剣を振ろう。" },
             { "PopUp_Item_1", "{Key:Attack} Swing", "{Key:Attack} 베기", "{Key:Attack}斬る" },
@@ -31,18 +28,10 @@ namespace Start.Assets
             { "PopUp_Item_2", "{Key:Dash} Dash\nGo", "{Key:Dash} 대시\n가기", "{Key:Dash}ダッシュ\n行け" }
         };
 
-        private static readonly string[] AreaNames = { "Time Trial", "타임 어택", "タイムアタック" };
-
         public static void Register()
         {
-            for (int l = 0; l < Texts.Locales.Length; l++)
-            {
-                for (int i = 0; i < Notices.GetLength(0); i++)
-                {
-                    LocalizationRegistry.AddString("NoticeTable", Notices[i, 0], Texts.Locales[l], Notices[i, l + 1]);
-                }
-                LocalizationRegistry.AddString("UITable", TutorialStage.AreaKey, Texts.Locales[l], AreaNames[l]);
-            }
+            Texts.AddStrings("NoticeTable", Notices);
+            Texts.AddStrings("UITable", new[,] { { TutorialStage.AreaKey, "Time Trial", "타임 어택", "タイムアタック" } });
             Engine.BuildAsset(() =>
             {
                 KeyIcons.Icons.commonIconDictionary["Shuriken"] = Icon("Icon_Shuriken");

@@ -49,11 +49,7 @@ namespace Start
             Wiring.Set(save, "triggerName", AreaKey);
             Wiring.Set(save, "spawnPoint", Wiring.Make("CourseSpawnPoint", save.transform, 0f, -0.95f).transform);
             Wiring.Set(save, "lookRight", false);
-            GameObject deadZone = Wiring.Make("HangingDeadZone", root, -23f, 3.5f);
-            BoxCollider2D deadBox = deadZone.AddComponent<BoxCollider2D>();
-            deadBox.isTrigger = true;
-            deadBox.size = new Vector2(2f, 1f);
-            deadZone.AddComponent<DeadZone>();
+            Zone<DeadZone>(root, "HangingDeadZone", -23f, 3.5f, 2f, 1f);
 
             TimeAttackTriggerDest dest = Timer<TimeAttackTriggerDest>(root, "TimerDest", -33f);
             dest.doors = new List<Door> { goalDoor };
@@ -105,11 +101,17 @@ namespace Start
             finished.AddListener(() => hubObject.SetActive(false));
             Wiring.Set(hub, "onTutorialFinished", finished);
 
-            GameObject start = Wiring.Make("TutorialStart", root, 4f, 1f);
-            BoxCollider2D box = start.AddComponent<BoxCollider2D>();
+            Wiring.Set(Zone<ActiveTrigger>(root, "TutorialStart", 4f, 1f, 1f, 4f), "activeObj", hubObject);
+        }
+
+        // A trigger box with the component that reacts to what enters it.
+        private static T Zone<T>(Transform root, string name, float x, float y, float width, float height) where T : Component
+        {
+            GameObject go = Wiring.Make(name, root, x, y);
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(1f, 4f);
-            Wiring.Set(start.AddComponent<ActiveTrigger>(), "activeObj", hubObject);
+            box.size = new Vector2(width, height);
+            return go.AddComponent<T>();
         }
 
         public static StepAsset Step(params ActionAsset[] actions)

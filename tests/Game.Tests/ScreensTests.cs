@@ -43,13 +43,8 @@ namespace Game.Tests
             DeathUI death = All<DeathUI>()[0];
             TMP_Text count = (TMP_Text)Wiring.Get(death, "deathCount");
             Material fade = ((Image)Wiring.Get(death, "backgroundImage")).material;
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -7.5f));
-            GameWorld.Press("<Keyboard>/f");
-            Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -21.5f));
-            GameWorld.Feed("<Keyboard>/leftArrow", "1");
-            GameWorld.Press("<Keyboard>/space", 10);
-            GameWorld.Feed("<Keyboard>/leftArrow", "0");
+            StartTheRun();
+            JumpIntoTheDeadZone();
 
             Assert.True(WaitFor(() => count.text == "1", 120));
             Assert.Equal((1f, -0.1f), (count.color.a, fade.GetFloat("_FadeAmount")));

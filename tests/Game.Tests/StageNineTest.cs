@@ -28,6 +28,24 @@ namespace Game.Tests
             return (int)Wiring.Get(Hub, "index");
         }
 
+        // Walks left onto the time-attack start and interacts with it.
+        protected static void StartTheRun()
+        {
+            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -7.5f));
+            GameWorld.Press("<Keyboard>/f");
+        }
+
+        // Once the camera sweep is over, runs left past the linked save point and jumps into the dead zone hung over
+        // the course.
+        protected static void JumpIntoTheDeadZone()
+        {
+            Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
+            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -21.5f));
+            GameWorld.Feed("<Keyboard>/leftArrow", "1");
+            GameWorld.Press("<Keyboard>/space", 10);
+            GameWorld.Feed("<Keyboard>/leftArrow", "0");
+        }
+
         // Every T under the persistent canvas and the current stage, live or not.
         protected static List<T> All<T>() where T : Component
         {

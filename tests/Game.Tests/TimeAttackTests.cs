@@ -50,8 +50,7 @@ namespace Game.Tests
         public void TimeOutLocksTheCourse()
         {
             StartInStageNine();
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -7.5f));
-            GameWorld.Press("<Keyboard>/f");
+            StartTheRun();
             Assert.True(WaitFor(() => Dest.isTimeOver, 1200));
             Assert.Equal("00:00", TimerText);
             Assert.False(Dest.GetComponent<BoxCollider2D>().enabled);
@@ -66,13 +65,8 @@ namespace Game.Tests
         public void DyingAfterTheLinkedSavePointLocksTheCourse()
         {
             StartInStageNine();
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -7.5f));
-            GameWorld.Press("<Keyboard>/f");
-            Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -22f));
-            GameWorld.Feed("<Keyboard>/leftArrow", "1");
-            GameWorld.Press("<Keyboard>/space", 10);
-            GameWorld.Feed("<Keyboard>/leftArrow", "0");
+            StartTheRun();
+            JumpIntoTheDeadZone();
             Assert.True(WaitFor(() => Player.Entity.IsDead, 60));
             Assert.True(Saved<bool>("SkyLand_09_TimerDest_IsTimeOver"));
             Assert.True(WaitFor(() => Scenes.IsLoadingScene, 120));
@@ -91,8 +85,7 @@ namespace Game.Tests
         public void ARunWithoutTheSweepStartsOnce()
         {
             StartInStageNine();
-            Assert.True(Hold("leftArrow", () => PlayerPosition.x < -7.5f));
-            GameWorld.Press("<Keyboard>/f");
+            StartTheRun();
             Assert.True(GameWorld.Boot(firstStage: StageNine));
             Keys("enter", "enter");
             Assert.True(WaitFor(() => InScene(StageNine) && Player.InAreaTrigger == Starter));
