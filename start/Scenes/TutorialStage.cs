@@ -1,6 +1,6 @@
 // Stands in for SkyLand_09 made in Unity's editor: the full tutorial and a time-attack course. From the spawn point
-// (x = 0) right: the tutorial hub's start zone (x = 4), its mark (x = 12) and a sword man (x = 25) with a notice
-// anchor above him. From the spawn point left: the map-name zone (x = -3), the time-attack start (x = -8) beyond
+// (x = 0) right: the tutorial hub's start zone (x = 4), its mark (x = 12), a sword man (x = 25) with a notice
+// anchor above him and a trigger whose ActionAssetRunner unlocks the shuriken throw (x = 30). From the spawn point left: the map-name zone (x = -3), the time-attack start (x = -8) beyond
 // which the start door (x = -11) is shut, the linked save point (x = -18), a dead zone hung over the path (x = -23,
 // reached only by a jump), the destination (x = -33) and its goal door (x = -36). The persistent canvas also gets
 // the death screen, the map-name pop-up and the tail fade from here.
@@ -42,6 +42,10 @@ namespace Start
             Wiring.Set(mark, "conditionType", ConditionType.HitTarget);
             EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 25f, 0f);
             Hub(root);
+            Trigger unlock = Stage.Trigger<Trigger>(root, "ShurikenUnlock", 30f, 1f, 1f, 4f);
+            ActionAssetRunner runner = unlock.gameObject.AddComponent<ActionAssetRunner>();
+            Wiring.Set(runner, "actionAsset", Action(ActionType.PlayerDataInject, new PlayerDataInjectConfig { DataKey = "CanThrowShuriken", DataValue = "true" }));
+            unlock.enterEvent.AddListener(runner.ExecuteAction);
 
             Door startDoor = Door(root, "StartDoor", -11f);
             Door goalDoor = Door(root, "GoalDoor", -36f);
@@ -61,7 +65,7 @@ namespace Start
             Wiring.Set(start, "threshold", 4f);
             Wiring.Set(start, "camTargets", new[] { new TimeAttackTriggerTarget { Transform = dest.transform, Distance = 2f, WaitTime = 0.3f } });
 
-            Wiring.Set(sequence, "triggers", new List<Trigger> { mapName, mark, save, start, dest });
+            Wiring.Set(sequence, "triggers", new List<Trigger> { mapName, mark, unlock, save, start, dest });
             Wiring.Set(sequence, "doors", new List<Door> { startDoor, goalDoor });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { swordMan.Entity });
         }

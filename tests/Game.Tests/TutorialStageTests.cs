@@ -21,7 +21,8 @@ namespace Game.Tests
         // Step 0 shows its notice and waits for a jump before its next action runs (estus 2), then for the mark; step 1
         // opens the pop-up (pause mode) and sets the sword man to freeze when he gives chase; its close makes him
         // invincible; the swing that lands (no damage) starts step 2, a bubble over him; the next swing ends his
-        // invincibility and the tutorial, once, and the hub turns off.
+        // invincibility and the tutorial, once, and the hub turns off. Further right, a trigger's ActionAssetRunner
+        // unlocks the shuriken throw and saves it.
         [Fact]
         public void StepsRunTheirActionsInOrderUntilTheTutorialFinishes()
         {
@@ -59,6 +60,10 @@ namespace Game.Tests
             Assert.Equal(1, finished);
             Assert.False(Hub.gameObject.activeSelf);
             Assert.False(Swordsman.Entity.IsInvincible);
+
+            Assert.False(Player.PlayerRunTimeData.CanThrowShuriken);
+            Assert.True(Hold("rightArrow", () => Player.PlayerRunTimeData.CanThrowShuriken));
+            Assert.True(((PlayerRunTimeData)ES3.Load<Dictionary<string, object>>("InGameData", "GameSaveData0")["Player_RunTimeData"]).CanThrowShuriken);
             Assert.Equal(0, Engine.ErrorCount);
         }
 
