@@ -42,7 +42,7 @@ namespace Start
         }
 
         // An action that sets one of the player's skill flags (PlayerDataInject), run when asked.
-        private static ActionAssetRunner Unlock(GameObject go, string flag)
+        internal static ActionAssetRunner Unlock(GameObject go, string flag)
         {
             ActionAssetRunner runner = go.AddComponent<ActionAssetRunner>();
             Wiring.Set(runner, "actionAsset", new ActionAsset

@@ -1,7 +1,7 @@
 // Stands in for SkyLand_05, the enemy stage made in Unity's editor: one long ground with the spawn point at
 // x = 0 and a station every 50 units, so that the enemy culling (about 41 units around the camera) keeps only
-// the station the player stands at awake. Beside the spawn: a practice dummy with its floating HP bar (x = 6)
-// and a buff man (x = -16) shielding a second dummy (x = -11). To the right: a patrolling sword man (x = 50), a
+// the station the player stands at awake. Beside the spawn: a practice dummy with its floating HP bar (x = 6),
+// a zone that unlocks the shuriken throw (x = -3) and a buff man (x = -16) shielding a second dummy (x = -11). To the right: a patrolling sword man (x = 50), a
 // bow man with a sword man behind it that its alarm calls (x = 100), a gun man (x = 150), a rifle man
 // (x = 200). To the left: a spike man (x = -50), a bomb man (x = -100), a sword man that a repeating spawner
 // brings back (x = -150), and two waves of sword men behind a spawn trigger (x = -190), a save point (x = -207)
@@ -81,12 +81,16 @@ namespace Start
             SpawnManager waves = Waves(root, -200f, enemies);
             MonsterSpawnerTrigger trigger = Stage.Trigger<MonsterSpawnerTrigger>(root, "WavesTrigger", -190f, 1f, 2f, 4f);
             Wiring.Set(trigger, "monsterSpawner", waves);
+            // Just left of the spawn point, a zone that unlocks the shuriken throw.
+            Trigger unlock = Stage.Trigger<Trigger>(root, "UnlockThrow", -3f, 1f, 1f, 4f);
+            unlock.enterEvent = new UnityEngine.Events.UnityEvent();
+            unlock.enterEvent.AddListener(CombatStage.Unlock(unlock.gameObject, "CanThrowShuriken").ExecuteAction);
             InteractiveSaveTrigger save = Stage.Trigger<InteractiveSaveTrigger>(root, "SavePoint", -207f, 1f, 1f, 2f);
             Wiring.Set(save, "spawnPoint", Wiring.Make("SaveSpawnPoint", save.transform, 0f, -0.95f).transform);
 
             Wiring.Set(sequence, "enemyStateMachines", enemies);
             Wiring.Set(sequence, "entities", entities);
-            Wiring.Set(sequence, "triggers", new List<Trigger> { trigger, save });
+            Wiring.Set(sequence, "triggers", new List<Trigger> { trigger, save, unlock });
             Wiring.Set(sequence, "doors", new List<Door> { waves.SpawnderDoors[0] });
             Wiring.Set(sequence, "spawnManagers", new List<SpawnManager> { waves });
         }

@@ -84,13 +84,15 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 0, 1 }, strikes.GetRange(0, 3));
         }
 
-        // The spike man's charge carries it four units into the player; below 30% of its health it steps back for
-        // the whole back-step animation (24 frames), then dies to the next swing.
+        // The spike man's charge carries it four units into the player. A shuriken stuck in it as it winds up (a
+        // weak point) makes it step back after the charge, and so does falling below 30% of its health, each time
+        // for the whole back-step animation (24 frames); then it dies to the next swing.
         [Fact]
-        public void SpikeManChargesAndStepsBackWhenHurt()
+        public void SpikeManChargesAndStepsBack()
         {
-            float start = 0f, charged = 0f, healthAtBackStep = 0f;
-            int backStep = 0;
+            float start = 0f, charged = 0f;
+            List<float> backSteps = new List<float>();
+            int frames = 0;
             PlayScript("spike_man", () =>
             {
                 EnemySpikeMan spikeMan = Enemy<EnemySpikeMan>(EnemyStage.SpikeManId);
@@ -104,14 +106,21 @@ namespace Game.Tests
                 }
                 if (spikeMan.CurrentStateType == EnemyStateType.BackStep)
                 {
-                    backStep++;
-                    healthAtBackStep = spikeMan.Entity.HealthRatio;
+                    if (frames == 0)
+                    {
+                        backSteps.Add(spikeMan.Entity.HealthRatio);
+                    }
+                    frames++;
+                }
+                else if (frames > 0)
+                {
+                    Assert.InRange(frames, 25, 35);
+                    frames = 0;
                 }
             });
             Assert.InRange(charged, 3.9f, 4.1f);
             Assert.True(Player.Entity.Health < 3f);
-            Assert.InRange(backStep, 25, 35);
-            Assert.Equal(0.25f, healthAtBackStep);
+            Assert.Equal(new[] { 1f, 0.25f }, backSteps);
             Assert.True(Enemy<EnemySpikeMan>(EnemyStage.SpikeManId).Entity.IsDead);
             Assert.Equal(0, Engine.ErrorCount);
         }
