@@ -314,35 +314,11 @@ namespace Start
             return Wiring.Make("AttackPoint", enemy.GFXObject.transform, 0.7f, 1.2f).transform;
         }
 
-        // A common enemy of type T as its prefab is laid out, with a controller of its own name.
-        public static T Enemy<T>(Transform parent, string id, float x, EnemyProfile profile, e_EnemyCharacterType character,
+        // A common enemy of type T, just above the ground, with a controller of its own name.
+        private static T Enemy<T>(Transform parent, string id, float x, EnemyProfile profile, e_EnemyCharacterType character,
             params EnemyStateType[] states) where T : EnemyStateMachine
         {
-            GameObject go = Wiring.Make(typeof(T).Name, parent, x, 0.05f, GameLayer.Enemy);
-            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-            box.size = new Vector2(0.8f, 1.8f);
-            box.offset = new Vector2(0f, 0.9f);
-            EnemyCollision collision = go.AddComponent<EnemyCollision>();
-            EnemyInGameEntity entity = go.AddComponent<EnemyInGameEntity>();
-            Wiring.Set(entity, "id", id);
-            T enemy = go.AddComponent<T>();
-
-            GameObject gfx = Wiring.Make("GFX", go.transform, 0f, 0f, GameLayer.Enemy);
-            SpriteRenderer sprite = gfx.AddComponent<SpriteRenderer>();
-            sprite.sprite = Profiles.Blank();
-            Animator animator = gfx.AddComponent<Animator>();
-            animator.runtimeAnimatorController = EnemyAssets.Controller(typeof(T).Name.Replace("Enemy", ""));
-
-            enemy.Entity = entity;
-            enemy.Collision2D = collision;
-            enemy.Animator = animator;
-            enemy.GFXObject = gfx;
-            enemy.GFX = sprite;
-            enemy.CharacterType = character;
-            Wiring.Set(enemy, "enemyProfile", profile);
-            enemy.commonEnemyProfile = Profiles.CommonEnemy();
-            Wiring.Set(enemy, "List_e_States", new List<EnemyStateType>(states));
-            return enemy;
+            return Stage.Enemy<T>(parent, id, x, 0.05f, EnemyAssets.Controller(typeof(T).Name.Replace("Enemy", "")), profile, character, states);
         }
     }
 }

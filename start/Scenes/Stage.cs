@@ -61,40 +61,44 @@ namespace Start
             box.offset = new Vector2((x0 + x1 + 1) * 0.5f, (y0 + y1 + 1) * 0.5f);
         }
 
-        // A common sword man as its prefab is laid out: its state machine, entity and ray collision on the root
-        // (on the enemy layer, where the player's swings look for it), the sprite and animator on GFX. Neutral,
-        // it stands until it is hit.
+        // A common sword man as its prefab is laid out. Neutral, it stands until it is hit.
         public static EnemySwordMan SwordMan(Transform parent, string id, float x, float y)
         {
-            GameObject go = Wiring.Make("SwordMan", parent, x, y, GameLayer.Enemy);
+            return Enemy<EnemySwordMan>(parent, id, x, y, Controllers.SwordMan(), Profiles.SwordMan(), e_EnemyCharacterType.Neutral,
+                EnemyStateType.Idle, EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm,
+                EnemyStateType.Attack, EnemyStateType.AttackPost, EnemyStateType.Hit, EnemyStateType.Die, EnemyStateType.BackStep,
+                EnemyStateType.LeashBack);
+        }
+
+        // A common enemy of type T as its prefab is laid out: its state machine, entity and ray collision on the root
+        // (on the enemy layer, where the player's swings look for it), the sprite and animator on GFX.
+        public static T Enemy<T>(Transform parent, string id, float x, float y, RuntimeAnimatorController controller, EnemyProfile profile,
+            e_EnemyCharacterType character, params EnemyStateType[] states) where T : EnemyStateMachine
+        {
+            GameObject go = Wiring.Make(typeof(T).Name.Replace("Enemy", ""), parent, x, y, GameLayer.Enemy);
             BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(0.8f, 1.8f);
             box.offset = new Vector2(0f, 0.9f);
             EnemyCollision collision = go.AddComponent<EnemyCollision>();
             EnemyInGameEntity entity = go.AddComponent<EnemyInGameEntity>();
             Wiring.Set(entity, "id", id);
-            EnemySwordMan enemy = go.AddComponent<EnemySwordMan>();
+            T enemy = go.AddComponent<T>();
 
             GameObject gfx = Wiring.Make("GFX", go.transform, 0f, 0f, GameLayer.Enemy);
             SpriteRenderer sprite = gfx.AddComponent<SpriteRenderer>();
             sprite.sprite = Profiles.Blank();
             Animator animator = gfx.AddComponent<Animator>();
-            animator.runtimeAnimatorController = Controllers.SwordMan();
+            animator.runtimeAnimatorController = controller;
 
             enemy.Entity = entity;
             enemy.Collision2D = collision;
             enemy.Animator = animator;
             enemy.GFXObject = gfx;
             enemy.GFX = sprite;
-            enemy.CharacterType = e_EnemyCharacterType.Neutral;
-            Wiring.Set(enemy, "enemyProfile", Profiles.SwordMan());
+            enemy.CharacterType = character;
+            Wiring.Set(enemy, "enemyProfile", profile);
             enemy.commonEnemyProfile = Profiles.CommonEnemy();
-            Wiring.Set(enemy, "List_e_States", new List<EnemyStateType>
-            {
-                EnemyStateType.Idle, EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm,
-                EnemyStateType.Attack, EnemyStateType.AttackPost, EnemyStateType.Hit, EnemyStateType.Die, EnemyStateType.BackStep,
-                EnemyStateType.LeashBack
-            });
+            Wiring.Set(enemy, "List_e_States", new List<EnemyStateType>(states));
             return enemy;
         }
 
