@@ -121,13 +121,14 @@ namespace Game.Tests
     
         // Job 2: phase 1's sequence runs air (3 shots), ground (2), idle, teleport (2 aimed shots) and jump (1)
         // patterns; the third finished pattern asked for the wave, which comes once the sequence is done and shows
-        // after its stamp. The tree that ran is a clone: the asset's root never started.
+        // its enemy after its stamp. The tree that ran is a clone: the asset's root never started.
         [Fact]
         public void PhaseOnePatternsRunInOrderThenTheWaveComes()
         {
             StartFight();
             Assert.Equal(new[] { "AirUpper 3", "GroundRow 2", "Idle 0", "TeleportShoot 2", "JumpShoot 1", "LogWave 0" }, Patterns("Spawn"));
             Assert.True(WaitFor(() => Find<SpawnManager>() != null && Find<SpawnManager>().spawnDatas[0].Phase.activeSelf, 200));
+            Assert.True(WaitFor(() => Find<SpawnManager>().spawnDatas[0].EnemyPrefab[0].gameObject.activeInHierarchy, 200));
 
             Assert.NotSame(asset, runner.tree);
             Assert.False(asset.rootNodeNode.Started);
