@@ -18,6 +18,7 @@ public class PlayerSkillPointUI : MonoPresenter
     {
         AddModel(Singleton<GameManager>.Instance.PlayerStateMachine.PlayerRunTimeData);
         AddModel(Singleton<GameManager>.Instance.GameSettingManager.GameSettingData);
+        AddModel(Singleton<GameManager>.Instance.DataManager.OutGameData);
     }
 
     public override void OnModelEvented<T>(T model, ModelEventType modelEventType)
