@@ -52,7 +52,7 @@ namespace Start.Assets
             weak.KnockbackInfos = new[] { Knockback(0.5f), Knockback(1f), Knockback(1.5f) };
             // The dash attack: to the enemy in 0.15 s, on past it for as long, splashing a box around it.
             weak.AttackMovementInfo = new PlayerMovementInfo { Distance = 1f, Time = 0.15f, PostTime = 0.15f, Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
-            weak.AttackCheckInfo = new PlayerAttackCheckInfo { AttackRange = new Vector2(3f, 2f), AttackOffset = new Vector2(0f, 0.9f) };
+            weak.AttackCheckInfo = new PlayerAttackCheckInfo { AttackRange = new Vector2(3f, 4f), AttackOffset = new Vector2(0f, 0.9f) };
         }
 
         // A push of power units over a tenth of a second.

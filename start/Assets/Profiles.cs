@@ -18,7 +18,9 @@ namespace Start.Assets
                 p.dashPhysicsCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
                 p.accelerationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
                 p.deAccelerationCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
-                p.ShurikenBalloonGravity = -30f;
+                // After a balloon hit, a teleport lifts the player at 15 under a gravity of 30 (about 4 units up).
+                p.ShurikenBalloonUpSpeed = 15f;
+                p.ShurikenBalloonGravity = 30f;
                 return p;
             });
         }

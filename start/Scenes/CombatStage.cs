@@ -1,10 +1,10 @@
 // Stands in for SkyLand_04, a training stage made in Unity's editor for the player's combat. Ground from x = -20
 // to 80; the spawn point at x = 0, with a zone that unlocks the throw just left of it (x = -2 to -1); a sword man
 // posing as a training dummy (CCTV: it stands and takes hits) at x = 1.8, with the weak-point range that its
-// shuriken stacks open. To the left a zone where shurikens fly 6 farther (x = -5 to -3), then a low wall (x = -9
-// to -7, up to y = 5) for them to stick in; up to the right a hard wall (x = 6 to 7, y = 3 to 8) that they
-// bounce off, and beyond it a straw dummy (x = 10) that dies at the first hit; then a save point, a pit and a
-// spike (below).
+// shuriken stacks open, and a shuriken balloon just behind it. To the left a zone where shurikens fly 6 farther
+// (x = -5 to -3), then a low wall (x = -9 to -7, up to y = 5) for them to stick in; up to the right a hard wall
+// (x = 6 to 7, y = 3 to 8) that they bounce off, and beyond it a straw dummy (x = 10) that dies at the first hit;
+// then a save point, a pit and a spike (below).
 using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
@@ -63,6 +63,33 @@ namespace Start
             spike.AddComponent<SettedSpike>();
             Wiring.Set(sequence, "triggers", new List<Trigger> { unlock, farThrow, save });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { dummy.Entity, straw.Entity });
+            Wiring.Set(sequence, "entities", new List<InGameEntity> { Balloon(root, 3.4f, 2.6f) });
+        }
+
+        // A shuriken balloon floating above head height just behind the dummy, where a dash attack through the dummy
+        // reaches it: a hit gives 20 stamina and a lift to the next teleport; it pops and comes back after a second.
+        private static ShurikenBalloon Balloon(Transform parent, float x, float y)
+        {
+            GameObject go = Wiring.Make("ShurikenBalloon", parent, x, y, GameLayer.InteractiveWall);
+            CircleCollider2D circle = go.AddComponent<CircleCollider2D>();
+            circle.radius = 0.4f;
+            SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
+            sprite.sprite = Profiles.Blank();
+            Animator animator = go.AddComponent<Animator>();
+            RuntimeAnimatorController controller = new RuntimeAnimatorController();
+            controller.name = "ShurikenBalloon";
+            controller.AddState("Idle", "Animation_Inari's Circle_Idle", 1f, 12f, true);
+            controller.AddState("Animation_Inari's Circle_Destroy", "Animation_Inari's Circle_Destroy", 0.3f);
+            controller.AddAnyStateTransition("Animation_Inari's Circle_Destroy").When("destroy");
+            controller.SetDefault("Idle");
+            animator.runtimeAnimatorController = controller;
+            ShurikenBalloon balloon = go.AddComponent<ShurikenBalloon>();
+            Wiring.Set(balloon, "id", Name + "_ShurikenBalloon");
+            Wiring.Set(balloon, "spriteRenderer", sprite);
+            Wiring.Set(balloon, "collider2D", circle);
+            Wiring.Set(balloon, "animator", animator);
+            balloon.ResetTime = 1f;
+            return balloon;
         }
 
         // An action that sets one of the player's skill flags (PlayerDataInject), run when asked.

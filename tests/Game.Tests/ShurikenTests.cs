@@ -146,5 +146,28 @@ namespace Game.Tests
             Assert.Equal(1f, Game.TimeManager.TimeScale);
             Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
         }
+    
+        // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
+        // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
+        // a second and a half later the balloon is back.
+        [Fact]
+        public void BalloonGivesStaminaAndLiftsTheNextTeleport()
+        {
+            Play("balloon", 398);
+            ShurikenBalloon balloon = Find<ShurikenBalloon>();
+            Player.PlayerRunTimeData.Stamina = 50f;
+            Resume(445);
+            Assert.InRange(Player.PlayerRunTimeData.Stamina, 70f, 78f);
+            Assert.False(balloon.GetComponent<SpriteRenderer>().enabled);
+            Assert.True(balloon.GetComponent<Collider2D>().isTrigger);
+            Resume(511);
+            Assert.Equal(15f, Player.Velocity.y);
+            Resume(520);
+            Assert.Equal(PlayerStateType.AirJump, Player.CurrentStateType);
+            Assert.True(Player.Velocity.y > 0f);
+            Resume(540);
+            Assert.True(balloon.GetComponent<SpriteRenderer>().enabled);
+            Assert.False(balloon.GetComponent<Collider2D>().isTrigger);
+        }
     }
 }
