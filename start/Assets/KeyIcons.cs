@@ -17,10 +17,12 @@ namespace Start.Assets
         };
         private static readonly string[] GamepadNames = { "A", "B", "X", "Y", "LB", "RB", "LT", "RT", "LS", "RS", "Start", "Select" };
 
+        public static NoticeViewIconData Icons { get; private set; }
+
         // Called inside KeyedAssets' asset build.
         public static void Register()
         {
-            NoticeViewIconData icons = ScriptableObject.CreateInstance<NoticeViewIconData>();
+            NoticeViewIconData icons = Icons = ScriptableObject.CreateInstance<NoticeViewIconData>();
             icons.name = "NoticeViewIconData";
             foreach (string name in KeyboardNames)
             {

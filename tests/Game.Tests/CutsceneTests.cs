@@ -11,19 +11,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CutsceneTests : GameTest
+    public class CutsceneTests : CutsceneTest
     {
-        private static PlayableDirector Director(string name) => Scenes.CurrentSceneRoot.transform.Find(name).GetComponent<PlayableDirector>();
-
-        private static void StartInCutsceneStage()
-        {
-            Assert.True(GameWorld.Boot(firstStage: CutsceneStage.Name));
-            NewGame();
-            Assert.True(WaitFor(() => InScene(CutsceneStage.Name) && Game.PlayMode == PlayMode.GameMode));
-        }
-
         // The trigger switches to the in-game cutscene mode; the player walks to the start point and the intro plays
-        // with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
+        // (its state track makes the player jump) with the player's sprite bound through the "Player" provider; its signals change the BGM, ring and stop
         // the bell, set the brain's blends and the global volume, hand the animator back, teach the strong attack
         // and set the reward; the completion signal returns to GameMode, saves the spawn point and the intro as
         // played, and turns it off with its trigger; loaded again, the scene keeps it off.
@@ -36,6 +27,7 @@ namespace Game.Tests
             Assert.True(Hold("rightArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
             Assert.True(WaitFor(() => intro.state == PlayState.Playing));
             Assert.InRange(PlayerPosition.x, 6f, 7.5f);
+            Assert.True(WaitFor(() => PlayerPosition.y > 1f, 30));
             Assert.True(WaitFor(() => intro.time > 0.8));
             Assert.False(player.Animator.enabled);
             Assert.StartsWith("Frame", player.GFX.GetComponent<SpriteRenderer>().sprite.name);
@@ -63,8 +55,8 @@ namespace Game.Tests
         }
 
         // The talk (a trigger at x = 12) plays in GameMode: the pause menu pauses it and its listeners, closing the
-        // menu resumes them; holding cancel (the gamepad's east button) past 1.5 s skips it before its chime (6 s):
-        // the listeners hear it complete and stop.
+        // menu resumes them; its first line stops it for input; holding cancel (the gamepad's east button) past 1.5 s
+        // skips it before its chime: the listeners hear it complete and stop.
         [Fact]
         public void TalkPausesWithTheGameAndSkipsOnAHeldCancel()
         {
@@ -79,12 +71,13 @@ namespace Game.Tests
             Keys("escape");
             Assert.Equal(PlayState.Playing, talk.state);
 
+            Assert.True(WaitFor(() => talk.state == PlayState.Paused));
             GameWorld.Feed("<Gamepad>/buttonEast", "1");
-            Assert.True(WaitFor(() => talk.state == PlayState.Paused, 120));
+            Assert.True(WaitFor(() => listener.Heard.Contains("complete"), 120));
             GameWorld.Feed("<Gamepad>/buttonEast", "0");
             GameWorld.Run(400);
             Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Chime));
-            Assert.Equal(new[] { "pause", "resume", "complete", "stop" }, listener.Heard);
+            Assert.Equal(new[] { "pause", "resume", "pause", "complete", "stop" }, listener.Heard);
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
             Assert.Equal(0, Engine.ErrorCount);
         }
