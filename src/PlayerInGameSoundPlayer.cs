@@ -15,7 +15,7 @@ public class PlayerInGameSoundPlayer : SFXEmitter<PlayerSoundType, PlayerSoundPr
 
     protected override IEnumerable<KeyValuePair<PlayerSoundType, EventReference>> GetSoundEntries(PlayerSoundProfile profile)
     {
-        // This reads Profile rather than the argument. The first entry per type wins in Init.
-        return Profile.playerSoundInfos.Select(info => new KeyValuePair<PlayerSoundType, EventReference>(info.playerSoundType, info.eventReference));
+        // The first entry per type wins in Init.
+        return profile.playerSoundInfos.Select(info => new KeyValuePair<PlayerSoundType, EventReference>(info.playerSoundType, info.eventReference));
     }
 }

@@ -1,7 +1,8 @@
 // Stands in for the player's combat parts of the persistent scene made in Unity's editor: the afterimage settings
 // of the player's effect manager, and the in-game HUD as its prefabs are laid out: five hearts, the stamina gauge
 // (shown once the throw is unlocked), the skill gauge with the equipped skill's icon and a row of the others, the
-// record panel, the Estus count, a shader bar, a cooldown icon and a shuriken icon.
+// record panel, the Estus count, a shader bar, a cooldown icon and a shuriken icon; the pointers to a shuriken
+// out of view.
 using System.Collections.Generic;
 using Start.Assets;
 using UnityEngine;
@@ -83,6 +84,22 @@ namespace Start
             GameObject shurikenObject = Wiring.MakeUI("PlayerShurikenUIItem", parent);
             shurikenObject.AddComponent<Image>();
             shurikenObject.AddComponent<PlayerShurikenUIItem>().MaxValue = 1f;
+
+            // The pointers to a stuck shuriken out of view: an arrow in the world on a rectangle around the camera,
+            // and a cursor at the screen's edge.
+            GameObject aim = Wiring.Make("ShurikenAimKM");
+            ShurikenAimKM aimKM = aim.AddComponent<ShurikenAimKM>();
+            aimKM.render = aim.AddComponent<SpriteRenderer>();
+            aimKM.render.sprite = Profiles.Blank();
+            aimKM.cam = manager.MainCamera;
+            Wiring.Set(aimKM, "width", 18f);
+            Wiring.Set(aimKM, "height", 9f);
+            GameObject cursorObject = Wiring.MakeUI("ShurikenCursor", parent);
+            ShurikenCursorController cursor = cursorObject.AddComponent<ShurikenCursorController>();
+            Wiring.Set(cursor, "canvas", parent.GetComponentInParent<Canvas>());
+            Wiring.Set(cursor, "cursor", cursorObject.GetComponent<RectTransform>());
+            Wiring.Set(cursor, "cursorImg", cursorObject.AddComponent<Image>());
+            Wiring.Set(cursor, "viewRatioY", 0.05f);
         }
 
         // A gauge whose fill image shows the value over the maximum.

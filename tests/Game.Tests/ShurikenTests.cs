@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Start;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -168,6 +169,25 @@ namespace Game.Tests
             Resume(540);
             Assert.True(balloon.GetComponent<SpriteRenderer>().enabled);
             Assert.False(balloon.GetComponent<Collider2D>().isTrigger);
+        }
+    
+        // shuriken_pointer.txt: with the shuriken in the wall out of view on the left, the world arrow shows left of
+        // the player and the cursor at the screen's left edge; back in view, both are gone, the shuriken still out.
+        [Fact]
+        public void PointersShowAShurikenOutOfView()
+        {
+            Play("shuriken_pointer", 530);
+            ShurikenAimKM arrow = Find<ShurikenAimKM>();
+            ShurikenCursorController cursor = Find<ShurikenCursorController>();
+            Image cursorImage = (Image)Wiring.Get(cursor, "cursorImg");
+            Assert.True(arrow.render.enabled);
+            Assert.True(arrow.transform.position.x < PlayerPosition.x - 5f);
+            Assert.True(cursorImage.enabled);
+            Assert.True(((RectTransform)Wiring.Get(cursor, "cursor")).anchoredPosition.x < 0f);
+            Resume(680);
+            Assert.Single(Thrown);
+            Assert.False(arrow.render.enabled);
+            Assert.False(cursorImage.enabled);
         }
     }
 }
