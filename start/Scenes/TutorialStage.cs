@@ -1,6 +1,6 @@
 // Stands in for SkyLand_09 made in Unity's editor: the full tutorial and a time-attack course. From the spawn point
-// (x = 0) right: the tutorial hub's start zone (x = 4), its mark (x = 12) and a sword man (x = 25) with a notice
-// anchor above him. From the spawn point left: the map-name zone (x = -3), the time-attack start (x = -8) beyond
+// (x = 0) right: the tutorial hub's start zone (x = 4), its mark (x = 12), a sword man (x = 25) with a notice
+// anchor above him and a trigger whose ActionAssetRunner unlocks the shuriken throw (x = 30). From the spawn point left: the map-name zone (x = -3), the time-attack start (x = -8) beyond
 // which the start door (x = -11) is shut, the linked save point (x = -18), a dead zone hung over the path (x = -23,
 // reached only by a jump), the destination (x = -33) and its goal door (x = -36). The persistent canvas also gets
 // the death screen, the map-name pop-up and the tail fade from here.
@@ -42,6 +42,10 @@ namespace Start
             Wiring.Set(mark, "conditionType", ConditionType.HitTarget);
             EnemySwordMan swordMan = Stage.SwordMan(root, SwordManId, 25f, 0f);
             Hub(root);
+            Trigger unlock = Stage.Trigger<Trigger>(root, "ShurikenUnlock", 30f, 1f, 1f, 4f);
+            ActionAssetRunner runner = unlock.gameObject.AddComponent<ActionAssetRunner>();
+            Wiring.Set(runner, "actionAsset", Action(ActionType.PlayerDataInject, new PlayerDataInjectConfig { DataKey = "CanThrowShuriken", DataValue = "true" }));
+            unlock.enterEvent.AddListener(runner.ExecuteAction);
 
             Door startDoor = Door(root, "StartDoor", -11f);
             Door goalDoor = Door(root, "GoalDoor", -36f);
@@ -49,11 +53,7 @@ namespace Start
             Wiring.Set(save, "triggerName", AreaKey);
             Wiring.Set(save, "spawnPoint", Wiring.Make("CourseSpawnPoint", save.transform, 0f, -0.95f).transform);
             Wiring.Set(save, "lookRight", false);
-            GameObject deadZone = Wiring.Make("HangingDeadZone", root, -23f, 3.5f);
-            BoxCollider2D deadBox = deadZone.AddComponent<BoxCollider2D>();
-            deadBox.isTrigger = true;
-            deadBox.size = new Vector2(2f, 1f);
-            deadZone.AddComponent<DeadZone>();
+            Zone<DeadZone>(root, "HangingDeadZone", -23f, 3.5f, 2f, 1f);
 
             TimeAttackTriggerDest dest = Timer<TimeAttackTriggerDest>(root, "TimerDest", -33f);
             dest.doors = new List<Door> { goalDoor };
@@ -65,7 +65,7 @@ namespace Start
             Wiring.Set(start, "threshold", 4f);
             Wiring.Set(start, "camTargets", new[] { new TimeAttackTriggerTarget { Transform = dest.transform, Distance = 2f, WaitTime = 0.3f } });
 
-            Wiring.Set(sequence, "triggers", new List<Trigger> { mapName, mark, save, start, dest });
+            Wiring.Set(sequence, "triggers", new List<Trigger> { mapName, mark, unlock, save, start, dest });
             Wiring.Set(sequence, "doors", new List<Door> { startDoor, goalDoor });
             Wiring.Set(sequence, "enemyStateMachines", new List<EnemyInGameEntity> { swordMan.Entity });
         }
@@ -105,11 +105,17 @@ namespace Start
             finished.AddListener(() => hubObject.SetActive(false));
             Wiring.Set(hub, "onTutorialFinished", finished);
 
-            GameObject start = Wiring.Make("TutorialStart", root, 4f, 1f);
-            BoxCollider2D box = start.AddComponent<BoxCollider2D>();
+            Wiring.Set(Zone<ActiveTrigger>(root, "TutorialStart", 4f, 1f, 1f, 4f), "activeObj", hubObject);
+        }
+
+        // A trigger box with the component that reacts to what enters it.
+        private static T Zone<T>(Transform root, string name, float x, float y, float width, float height) where T : Component
+        {
+            GameObject go = Wiring.Make(name, root, x, y);
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(1f, 4f);
-            Wiring.Set(start.AddComponent<ActiveTrigger>(), "activeObj", hubObject);
+            box.size = new Vector2(width, height);
+            return go.AddComponent<T>();
         }
 
         public static StepAsset Step(params ActionAsset[] actions)
@@ -211,9 +217,12 @@ namespace Start
             GameObject death = Ui.Panel("DeathUI", canvas);
             Image background = death.AddComponent<Image>();
             background.material = new Material(Shader.Find("Custom/DeathFade"));
+            background.material.SetFloat("_FadeAmount", 1f);
             DeathUI deathUI = death.AddComponent<DeathUI>();
+            TextMeshProUGUI count = Ui.Label(death.transform, "DeathCount", null);
+            count.color = Color.clear;
             Wiring.Set(deathUI, "backgroundImage", background);
-            Wiring.Set(deathUI, "deathCount", Ui.Label(death.transform, "DeathCount", null));
+            Wiring.Set(deathUI, "deathCount", count);
             Wiring.Set(deathUI, "routineCurve", AnimationCurve.Linear(0f, -0.1f, 1f, 1f));
             fade.deathUI = deathUI;
 
@@ -233,7 +242,9 @@ namespace Start
 
             GameObject tail = Ui.Panel("TailFade", canvas);
             tail.AddComponent<CanvasGroup>().alpha = 0f;
-            tail.AddComponent<FadeUIObserer>();
+            FadeUIObserer tailFade = tail.AddComponent<FadeUIObserer>();
+            Wiring.Set(tailFade, "waitingTime", 0.1f);
+            Wiring.Set(tailFade, "fadeDuration", 0.3f);
         }
     }
 }
