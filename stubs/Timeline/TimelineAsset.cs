@@ -78,14 +78,9 @@ namespace UnityEngine.Timeline
 
         public TrackAsset parent { get; private set; }
 
-        public virtual void OnInitialize(TrackAsset aPent)
-        {
-        }
-
         void IMarker.Initialize(TrackAsset parentTrack)
         {
             parent = parentTrack;
-            OnInitialize(parentTrack);
         }
     }
 
