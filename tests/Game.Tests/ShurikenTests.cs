@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Start;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -145,6 +146,48 @@ namespace Game.Tests
             Assert.All(thrown, s => Assert.True(s == null));
             Assert.Equal(1f, Game.TimeManager.TimeScale);
             Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
+        }
+    
+        // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
+        // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
+        // a second and a half later the balloon is back.
+        [Fact]
+        public void BalloonGivesStaminaAndLiftsTheNextTeleport()
+        {
+            Play("balloon", 398);
+            ShurikenBalloon balloon = Find<ShurikenBalloon>();
+            Player.PlayerRunTimeData.Stamina = 50f;
+            Resume(445);
+            Assert.InRange(Player.PlayerRunTimeData.Stamina, 70f, 78f);
+            Assert.False(balloon.GetComponent<SpriteRenderer>().enabled);
+            Assert.True(balloon.GetComponent<Collider2D>().isTrigger);
+            Resume(511);
+            Assert.Equal(15f, Player.Velocity.y);
+            Resume(520);
+            Assert.Equal(PlayerStateType.AirJump, Player.CurrentStateType);
+            Assert.True(Player.Velocity.y > 0f);
+            Resume(540);
+            Assert.True(balloon.GetComponent<SpriteRenderer>().enabled);
+            Assert.False(balloon.GetComponent<Collider2D>().isTrigger);
+        }
+    
+        // shuriken_pointer.txt: with the shuriken in the wall out of view on the left, the world arrow shows left of
+        // the player and the cursor at the screen's left edge; back in view, both are gone, the shuriken still out.
+        [Fact]
+        public void PointersShowAShurikenOutOfView()
+        {
+            Play("shuriken_pointer", 530);
+            ShurikenAimKM arrow = Find<ShurikenAimKM>();
+            ShurikenCursorController cursor = Find<ShurikenCursorController>();
+            Image cursorImage = (Image)Wiring.Get(cursor, "cursorImg");
+            Assert.True(arrow.render.enabled);
+            Assert.True(arrow.transform.position.x < PlayerPosition.x - 5f);
+            Assert.True(cursorImage.enabled);
+            Assert.True(((RectTransform)Wiring.Get(cursor, "cursor")).anchoredPosition.x < 0f);
+            Resume(680);
+            Assert.Single(Thrown);
+            Assert.False(arrow.render.enabled);
+            Assert.False(cursorImage.enabled);
         }
     }
 }
