@@ -62,8 +62,6 @@ namespace UnityEngine.Timeline
     public interface IMarker
     {
         double time { get; set; }
-        TrackAsset parent { get; }
-        void Initialize(TrackAsset parent);
     }
 
     public abstract class Marker : ScriptableObject, IMarker
@@ -74,13 +72,6 @@ namespace UnityEngine.Timeline
         {
             get { return m_Time; }
             set { m_Time = value; }
-        }
-
-        public TrackAsset parent { get; private set; }
-
-        void IMarker.Initialize(TrackAsset parentTrack)
-        {
-            parent = parentTrack;
         }
     }
 
@@ -212,17 +203,10 @@ namespace UnityEngine.Timeline
 
         public T CreateMarker<T>(double time) where T : ScriptableObject, IMarker
         {
-            return (T)CreateMarker(typeof(T), time);
-        }
-
-        public IMarker CreateMarker(Type type, double time)
-        {
-            ScriptableObject marker = ScriptableObject.CreateInstance(type);
-            IMarker m = (IMarker)marker;
-            m.time = time;
-            m.Initialize(this);
+            T marker = ScriptableObject.CreateInstance<T>();
+            marker.time = time;
             m_Markers.Add(marker);
-            return m;
+            return marker;
         }
     }
 
@@ -282,22 +266,10 @@ namespace UnityEngine.Timeline
 
         public T CreateTrack<T>(string name) where T : TrackAsset, new()
         {
-            return (T)CreateTrack(typeof(T), null, name);
-        }
-
-        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
-        {
-            TrackAsset track = (TrackAsset)ScriptableObject.CreateInstance(type);
-            track.name = name ?? type.Name;
-            track.parent = parent != null ? (PlayableAsset)parent : this;
-            if (parent != null)
-            {
-                parent.Children.Add(track);
-            }
-            else
-            {
-                m_Tracks.Add(track);
-            }
+            T track = ScriptableObject.CreateInstance<T>();
+            track.name = name ?? typeof(T).Name;
+            track.parent = this;
+            m_Tracks.Add(track);
             return track;
         }
 
