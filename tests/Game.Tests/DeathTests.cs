@@ -21,7 +21,9 @@ namespace Game.Tests
             Resume(700);
             Assert.Equal(PlayerStateType.Dead, Player.CurrentStateType);
             Assert.Equal(1, Saved(0).PlayerDeadCount);
+            SceneRoot root = Scenes.CurrentSceneRoot;
             Resume(900);
+            Assert.NotSame(root, Scenes.CurrentSceneRoot);
             Assert.True(InScene(CombatStage.Name));
             Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
             Assert.False(Player.Entity.IsDead);

@@ -19,10 +19,15 @@ namespace Game.Tests
             List<EnemyStateType> states = new List<EnemyStateType>();
             float left = 50f, right = 50f, home = 0f;
             int dead = 0, gone = 0;
+            List<int> strikes = new List<int>();
             PlayScript("enemy_ai", () =>
             {
                 EnemySwordMan e = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
                 Watch(() => e, states)();
+                if (e.CurrentStateType == EnemyStateType.Attack && (strikes.Count == 0 || strikes[strikes.Count - 1] != e.AttackIndex))
+                {
+                    strikes.Add(e.AttackIndex);
+                }
                 if (!states.Contains(EnemyStateType.Chase))
                 {
                     left = Mathf.Min(left, e.transform.position.x);
@@ -42,6 +47,8 @@ namespace Game.Tests
                 EnemyStateType.Check, EnemyStateType.Chase, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack,
                 EnemyStateType.AttackPost
             }, states.GetRange(0, 6));
+            // Its first attack a single strike (entry 2), its next the two-hit combo (entries 0 and 1).
+            Assert.Equal(new[] { 2, 0, 1 }, strikes.GetRange(0, 3));
             Assert.True(states.IndexOf(EnemyStateType.LeashBack) > states.IndexOf(EnemyStateType.Idle));
             Assert.InRange(home, 48.5f, 51.5f);
             // Its strikes took the player's health, and the pushes went on copies of the profile's knockback.

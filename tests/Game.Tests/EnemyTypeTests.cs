@@ -1,4 +1,5 @@
-// Issue 10, what each enemy type does of its own, each through its input script in SkyLand_05.
+// Issue 10, what each enemy type does of its own (and the bow man's alarm), each through its input script in
+// SkyLand_05.
 using System.Collections.Generic;
 using Enemy;
 using Enemy.StateMachine;
@@ -38,18 +39,28 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
     
-        // From afar the bow man shoots an arrow that hits the player; close up it drops the shot and strikes.
+        // Seeing the player, the bow man raises the alarm: the sword man in its line of sight comes to it, while the
+        // bow man carries on with its shot. From afar it shoots an arrow that hits the player; close up it drops the
+        // shot and strikes.
         [Fact]
-        public void BowManShootsFromAfarAndStrikesUpClose()
+        public void BowManAlarmsShootsFromAfarAndStrikesUpClose()
         {
             bool arrow = false;
-            float afterArrow = 0f;
+            float afterArrow = 0f, closest = 108f;
+            InGameEntity called = null;
             List<int> strikes = new List<int>();
-            List<EnemyStateType> states = new List<EnemyStateType>();
+            List<EnemyStateType> states = new List<EnemyStateType>(), ally = new List<EnemyStateType>();
             PlayScript("bow_man", () =>
             {
                 EnemyBowMan bowMan = Enemy<EnemyBowMan>(EnemyStage.BowManId);
+                EnemySwordMan swordMan = Enemy<EnemySwordMan>(EnemyStage.AllyId);
                 Watch(() => bowMan, states)();
+                Watch(() => swordMan, ally)();
+                if (swordMan.CurrentStateType == EnemyStateType.AlarmAction)
+                {
+                    called = swordMan.Target;
+                }
+                closest = Mathf.Min(closest, swordMan.transform.position.x);
                 arrow |= Object.FindObjectOfType<Arrow>() != null;
                 if (Engine.Frame == 1365)
                 {
@@ -60,6 +71,10 @@ namespace Game.Tests
                     strikes.Add(bowMan.AttackIndex);
                 }
             });
+            Assert.Equal(new[] { EnemyStateType.Idle, EnemyStateType.AlarmAction, EnemyStateType.Chase }, ally.GetRange(0, 3));
+            Assert.Same(Enemy<EnemyBowMan>(EnemyStage.BowManId).Entity, called);
+            Assert.True(closest < 103f);
+            Assert.Equal(new[] { EnemyStateType.Idle, EnemyStateType.AttackReady, EnemyStateType.AttackConfirm, EnemyStateType.Attack }, states.GetRange(0, 4));
             Assert.True(arrow);
             Assert.Equal(2f, afterArrow);
             Assert.Equal(new[] { 0, 1 }, strikes);
@@ -68,22 +83,6 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
     
-        // The sword man's first attack is a single strike (entry 2), its next the two-hit combo (entries 0 and 1).
-        [Fact]
-        public void SwordManStrikesOnceThenInACombo()
-        {
-            List<int> strikes = new List<int>();
-            PlayScript("enemy_ai", () =>
-            {
-                EnemySwordMan swordMan = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
-                if (swordMan.CurrentStateType == EnemyStateType.Attack && (strikes.Count == 0 || strikes[strikes.Count - 1] != swordMan.AttackIndex))
-                {
-                    strikes.Add(swordMan.AttackIndex);
-                }
-            });
-            Assert.Equal(new[] { 2, 0, 1 }, strikes.GetRange(0, 3));
-        }
-
         // The spike man's charge carries it four units into the player. A shuriken stuck in it as it winds up (a
         // weak point) makes it step back after the charge, and so does falling below 30% of its health, each time
         // for the whole back-step animation (24 frames); then it dies to the next swing.

@@ -16,7 +16,7 @@ namespace Game.Tests
     {
         // save_point.txt: the save point at x = 8 writes the scene, its spawn point, facing right and every
         // registered object's data; loaded from the title, the player is back there facing right (though it
-        // turned left before leaving) and the used save point is off; after a death, back there again.
+        // turned left before leaving) and the used save point is off.
         [Fact]
         public void SavePointSavesAndTheLoadComesBackThere()
         {
@@ -36,12 +36,6 @@ namespace Game.Tests
             Assert.Equal(8f, PlayerPosition.x, 1);
             Assert.Equal(1, Game.PlayerStateMachine.GetFaceDirection());
             Assert.Null(Find<InteractiveSaveTrigger>());
-
-            Assert.True(Hold("rightArrow", () => PlayerPosition.x > 11f));
-            Game.PlayerStateMachine.Entity.Kill();
-            Assert.True(WaitFor(() => Scenes.IsLoadingScene));
-            Assert.True(WaitFor(() => InScene(FirstPlay) && !Game.PlayerStateMachine.Entity.IsDead));
-            Assert.Equal(8f, PlayerPosition.x, 1);
         }
     
         // doors.txt: the open door (x = 8) closes when the DoorContactTrigger behind it is entered, blocks the way
