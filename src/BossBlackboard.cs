@@ -144,10 +144,10 @@ public class BossBlackboard : Blackboard
 
         Animator.enabled = true;
         Blackboard = this;
-        // The listener is added after SetMaxDefence, so the setup's own change does not reach the
-        // stamina handler before the run-time data is set up.
-        defenceComponent.SetMaxDefence(Profile.MaxStamina);
+        // The listener is added before SetMaxDefence, so changes made during setup also reach the
+        // stamina handler.
         defenceComponent.onDefenceChanged.AddListener(OnStaminaChanged);
+        defenceComponent.SetMaxDefence(Profile.MaxStamina);
         // Run-time data is set up before the UI models are bound to it.
         bossRunTimeData.Initialize(this, Profile.MaxLife);
         Singleton<GameManager>.Instance.SetActiveBossUI(true);
@@ -351,7 +351,7 @@ public class BossBlackboard : Blackboard
 
         // One phase step per hit at most. Example: with thresholds [0.7, 0.4], phase 1 becomes
         // phase 2 once HealthRatio is 0.7 or less.
-        if (Phase <= Profile.PhaseChangeHealthPercentages.Count &&
+        if (Phase < Profile.PhaseChangeHealthPercentages.Count &&
             Profile.PhaseChangeHealthPercentages[Phase - 1] >= HealthRatio)
         {
             Phase++;   

@@ -23,8 +23,8 @@ public class BossProfile : ScriptableObject
     public float CounterDamagedThreshold;
     public int MaxLife;
     /// <summary>
-    /// One threshold per phase change, as a health ratio from 0 to 1, in falling order. The boss can
-    /// reach phase Count + 1 at most.
+    /// One threshold per phase, as a health ratio from 0 to 1, in falling order. The boss can reach
+    /// phase Count at most.
     /// </summary>
     public List<float> PhaseChangeHealthPercentages = new();
     public float ShurikenDashHitEffectTime;

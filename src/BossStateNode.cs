@@ -83,9 +83,9 @@ public abstract class BossStateNode : NodeBT
         {
             dirX = boss.Collision2D.CollisionInfo.faceDir;
 
-            // The stored rotation is multiplied by faceDir so the step is measured in the same
-            // mirrored frame as targetAngle.
-            currentAngle = Mathf.MoveTowardsAngle (boss.RotationPart.RotationAngle * dirX, targetAngle, boss.Profile.RangeLerpAngleSpeed* Time.deltaTime);
+            // Steps from its own angle: the stored rotation is already in the mirrored frame of
+            // targetAngle.
+            currentAngle = Mathf.MoveTowardsAngle (currentAngle, targetAngle, boss.Profile.RangeLerpAngleSpeed* Time.deltaTime);
 
             boss.RotationPart.SetRotation(currentAngle, false);
 

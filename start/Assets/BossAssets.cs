@@ -29,8 +29,9 @@ namespace Start.Assets
             return Controllers.Build("EliteBoss", States);
         }
 
-        // 4 health in two lives, thresholds for phases 2 and 3 at 70% and 40%; 5 stamina (five swings make it
-        // groggy) that comes back at 1 a second; three hits' damage within one pattern sends it to its counter.
+        // 4 health in two lives; three phases, the first two ending at 70% and 40% (phase 3 lasts to the end); 4
+        // stamina that comes back at a quarter a second (the swings of boss.txt make it groggy); three hits' damage
+        // within one pattern sends it to its counter.
         public static BossProfile Profile()
         {
             return Engine.BuildAsset(() =>
@@ -38,14 +39,14 @@ namespace Start.Assets
                 BossProfile p = ScriptableObject.CreateInstance<BossProfile>();
                 p.name = "EliteBossProfile";
                 p.MaxHealth = 4f;
-                p.MaxStamina = 5f;
-                p.StaminaRecover = 1f;
+                p.MaxStamina = 4f;
+                p.StaminaRecover = 0.25f;
                 p.StaminaCost = 10f;
                 p.Gravity = 30f;
                 p.RangeLerpAngleSpeed = 720f;
                 p.CounterDamagedThreshold = 2.5f;
                 p.MaxLife = 1;
-                p.PhaseChangeHealthPercentages.AddRange(new[] { 0.7f, 0.4f });
+                p.PhaseChangeHealthPercentages.AddRange(new[] { 0.7f, 0.4f, 0f });
                 p.WeakPointRangeScale = new[] { 1f, 1.2f, 1.4f };
                 p.ShurikenDashHitEffectTime = 0.1f;
                 p.DashAttackHitEffectTime = 0.1f;

@@ -73,6 +73,8 @@ namespace Start
 
             boss.Collision2D = collision;
             boss.Profile = BossAssets.Profile();
+            // The defence gauge is topped at the profile's stamina.
+            Wiring.Set(boss.defenceComponent, "maximumDefenceLimit", boss.Profile.MaxStamina);
             boss.RotationPart = arm;
             boss.AttackPoint = Wiring.Make("AttackPoint", gfx.transform, 1f, 1.4f);
             boss.AttackPointCounter = Wiring.Make("AttackPointCounter", gfx.transform, 1f, 1.8f);

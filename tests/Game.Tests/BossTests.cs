@@ -110,7 +110,7 @@ namespace Game.Tests
             Assert.True(Game.GetBossUI<BossHpUI>().gameObject.activeInHierarchy);
             Assert.True(Game.GetBossUI<BossStaminaUI>().gameObject.activeInHierarchy);
             Assert.Equal(4f, Bar<BossHpUI>("bossHpSliderUI").MaxValue);
-            Assert.Equal(5f, Bar<BossStaminaUI>("bossStaminaSliderUI").MaxValue);
+            Assert.Equal(4f, Bar<BossStaminaUI>("bossStaminaSliderUI").MaxValue);
             Assert.True(Playing(BossBgm) && !Playing(BossStage.StageBgm));
             GameWorld.Run(2);
             Assert.True(runner.enabled);
@@ -164,7 +164,7 @@ namespace Game.Tests
             StartFight();
             Hit(1f);
             Assert.Equal((3f, 1), (boss.Health, boss.Phase));
-            Assert.True(RunTimeData.CurrentStamina < 4.5f);
+            Assert.True(RunTimeData.CurrentStamina < 3.5f);
             Hit(1f);
             Assert.Equal(2, boss.Phase);
             Assert.True(WaitFor(() => Node == "AirSameTime"));
@@ -202,17 +202,56 @@ namespace Game.Tests
             Assert.Equal(Color.gray, lives.GetComponentInChildren<UnityEngine.UI.Image>().color);
         }
 
-        // An empty stamina gauge makes the boss groggy: the groggy branch stuns it, and at its end the stamina is full.
+        // boss.txt: facing left, the boss turns its aim and ends its teleport shots; the player's swings take it through
+        // its three phases and wear the stamina bar to 0 (it comes back at StaminaRecover, the defence gauge never above
+        // MaxStamina): the groggy branch stuns it, and at its end the stamina is full.
         [Fact]
-        public void EmptyStaminaStunsTheBossUntilItIsRefilled()
+        public void SwingsFromTheScriptMakeTheBossGroggyUntilItIsRefilled()
         {
-            StartFight();
-            boss.defenceComponent.RequestDefence(new DamageInfo { Amount = -5f });
-            Assert.True(boss.IsGroggy);
-            Assert.True(WaitFor(() => Node == "Groggy"));
-            Assert.True(WaitFor(() => Node != "Groggy", 300));
-            Assert.False(boss.IsGroggy);
-            Assert.Equal(5f, RunTimeData.CurrentStamina);
+            GameWorld.Start(SceneList.BossPlay);
+            List<GameWorld.InputEvent> events = Script("boss");
+            List<string> nodes = new List<string>();
+            List<int> phases = new List<int>();
+            float lowest = float.MaxValue, highestDefence = 0f, at480 = 0f, at540 = 0f, afterGroggy = 0f;
+            bool leftAim = false, groggyAtZero = false;
+            int next = 0;
+            while (Engine.Frame < events[events.Count - 1].Frame + 120)
+            {
+                while (next < events.Count && events[next].Frame <= Engine.Frame + 1)
+                {
+                    GameWorld.Feed(events[next].Path, events[next].Value);
+                    next++;
+                }
+                Engine.Step();
+                boss = Find<BossBlackboard>();
+                if (boss == null || boss.CurrentNode == null || boss.IsDead)
+                {
+                    continue;
+                }
+                float stamina = Bar<BossStaminaUI>("bossStaminaSliderUI").CurrentValue;
+                at480 = Engine.Frame == 480 ? stamina : at480;
+                at540 = Engine.Frame == 540 ? stamina : at540;
+                lowest = Mathf.Min(lowest, stamina);
+                highestDefence = Mathf.Max(highestDefence, boss.defenceComponent.Defence);
+                leftAim |= Node == "TeleportShoot" && boss.Collision2D.CollisionInfo.faceDir < 0 && boss.RotationPart.RotationAngle < -1f;
+                groggyAtZero |= stamina == 0f && boss.IsGroggy;
+                if (nodes.Count == 0 || nodes[nodes.Count - 1] != Node)
+                {
+                    afterGroggy = nodes.LastOrDefault() == "Groggy" ? stamina : afterGroggy;
+                    nodes.Add(Node);
+                    phases.Add(boss.Phase);
+                }
+            }
+            Assert.True(leftAim);
+            Assert.Equal("JumpShoot", nodes.ElementAtOrDefault(nodes.IndexOf("TeleportShoot") + 1));
+            Assert.Equal(boss.Profile.StaminaRecover, at540 - at480, 2);
+            Assert.True(highestDefence <= boss.Profile.MaxStamina);
+            Assert.Equal(new[] { 1, 2, 3 }, phases.Distinct());
+            Assert.Equal(0f, lowest);
+            Assert.True(groggyAtZero);
+            Assert.Equal(boss.Profile.MaxStamina, afterGroggy);
+            Assert.True(boss.IsDead);
+            Assert.Equal(0, Engine.ErrorCount);
         }
 
         // A shuriken dash onto a boss carrying stacks spends them and skips the running pattern: the next one starts.
