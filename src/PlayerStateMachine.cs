@@ -284,28 +284,25 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         }
 
         #region 대미지 처리
-        // Only hits without knockback reduce HP here. Knockback hits only move the player along
-        // the knockback curve before blink and the Hit state.
-        if (_damageInfo.KnockbackInfo == null)
+        // Every hit reduces HP. Knockback hits also move the player along the knockback curve
+        // before blink and the Hit state.
+        PlayerRunTimeData.AddPlayerHp(-(int)_damageInfo.Amount);
+
+        if (Singleton<CameraShakeManager>.Instance != null)
+            Singleton<CameraShakeManager>.Instance.GenerateCameraShake(CameraShakeType.Damaged);
+
+        CreateEffect("Eff_Player_Hit", 0, false, true);
+        Singleton<FmodSfxPool>.Instance.PlaySound("Hit", transform, Singleton<FmodSfxPool>.Instance.SoundProfile.Player);
+        #region 데미지 처리-넉백 없음
+
+        if (PlayerRunTimeData.PlayerHp <= 0)
         {
-            PlayerRunTimeData.AddPlayerHp(-(int)_damageInfo.Amount);
-
-            if (Singleton<CameraShakeManager>.Instance != null)
-                Singleton<CameraShakeManager>.Instance.GenerateCameraShake(CameraShakeType.Damaged);
-
-            CreateEffect("Eff_Player_Hit", 0, false, true);
-            Singleton<FmodSfxPool>.Instance.PlaySound("Hit", transform, Singleton<FmodSfxPool>.Instance.SoundProfile.Player);
-            #region 데미지 처리-넉백 없음
-
-            if (PlayerRunTimeData.PlayerHp <= 0)
-            {
-                // Death returns before the blink effect and the Hit state are applied.
-                LateChangeState(PlayerStateType.Dead, true);
-                return;
-            }
-            #endregion
+            // Death returns before the blink effect and the Hit state are applied.
+            LateChangeState(PlayerStateType.Dead, true);
+            return;
         }
-        else
+        #endregion
+        if (_damageInfo.KnockbackInfo != null)
         {
             #region 데미지 처리-넉백 있음
             var movePos = _damageInfo.KnockbackInfo.DirectionX * Vector3.right;

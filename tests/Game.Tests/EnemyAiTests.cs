@@ -44,8 +44,9 @@ namespace Game.Tests
             }, states.GetRange(0, 6));
             Assert.True(states.IndexOf(EnemyStateType.LeashBack) > states.IndexOf(EnemyStateType.Idle));
             Assert.InRange(home, 48.5f, 51.5f);
-            // Its strikes took the player's health, and the pushes went on copies of the profile's knockback.
+            // Its strike (a knockback hit) took a heart, and the pushes went on copies of the profile's knockback.
             Assert.True(Player.Entity.Health < 3f);
+            Assert.Equal(2, Player.PlayerRunTimeData.PlayerHp);
             Assert.Equal(0f, swordMan.Profile.AttackInfoList[0].AttackCheckInfo.KnockBackMovementInfo.DirectionX);
             Assert.True(swordMan.Entity.IsDead);
             Assert.Equal(GameLayer.Dead, swordMan.gameObject.layer);
