@@ -9,10 +9,10 @@ using UnityEngine.InputSystem;
 /// game's assemblies (unless an asset is set in the inspector): the "Player" map holds the KB_ and
 /// MS_ actions of the keyboard and mouse and the GP_ actions of the gamepad, each with two binding
 /// slots in its control scheme's group; the "UI" map holds Navigate, Submit, Cancel and Tab.
-/// The Player map is on from Initialize and its actions raise the player events; the UI map is on
-/// while a UI owner or a timeline player takes input. The last device that drove an action is the
-/// current device. Binding overrides are saved with Easy Save in the file InputBindingData, beside
-/// the game's settings.
+/// The Player map is on from Initialize (off while a UI owner takes input) and its actions raise the
+/// player events; the UI map is on while a UI owner or a timeline player takes input. The last device
+/// that drove an action is the current device. Binding overrides are saved with Easy Save in the file
+/// InputBindingData, beside the game's settings.
 /// </summary>
 [Serializable]
 public class InputManager
@@ -388,6 +388,17 @@ public class InputManager
         else
         {
             uiMap.Disable();
+        }
+
+        // The player's actions wait while a UI owner holds the input; a button still held when they come
+        // back waits for its release.
+        if (uiControllable != null)
+        {
+            PlayerMap.Disable();
+        }
+        else
+        {
+            PlayerMap.Enable();
         }
     }
 

@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.False(Settings.MouseDirAttack);
             Assert.Equal(0.9f, Settings.GamepadVibeAmount, 3);
             Assert.Equal(0.6f, Settings.GamePadDeadZoneSensitivity, 3);
-            Assert.Equal(0f, StickX(0.35f));
+            Assert.Equal(0.4f, StickDeadzone(), 3);
 
             Keys("downArrow", "enter", "enter");
             Assert.Equal(CameraShakeSetting.Half, Settings.CameraShakeSetting);
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Equal(1f, Settings.GamepadVibeAmount);
             Assert.Equal(0.7f, Settings.GamePadDeadZoneSensitivity);
             Assert.Equal(CameraShakeSetting.Full, Settings.CameraShakeSetting);
-            Assert.True(StickX(0.35f) > 0f);
+            Assert.Equal(0.3f, StickDeadzone(), 3);
             Assert.Equal(0, Engine.ErrorCount);
         }
 
@@ -188,15 +188,12 @@ namespace Game.Tests
             return hub.transform.Find("GamePlaySettingUI/StoryModeRow").gameObject.activeSelf;
         }
 
-        // GP_Horizontal's value with the gamepad's left stick pushed right by x.
-        private static float StickX(float x)
+        // The dead zone on GP_Horizontal's stick binding (its axisDeadzone's min); the stick is read only in play,
+        // with no menu holding the input.
+        private static float StickDeadzone()
         {
-            GameWorld.Feed("<Gamepad>/leftStick", x.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0");
-            GameWorld.Run(1);
-            float value = Game.InputManager.InputActionAsset.FindAction("GP_Horizontal").ReadValue<float>();
-            GameWorld.Feed("<Gamepad>/leftStick", "0,0");
-            GameWorld.Run(1);
-            return value;
+            string processors = Game.InputManager.InputActionAsset.FindAction("GP_Horizontal").bindings[0].effectiveProcessors;
+            return float.Parse(processors.Substring("axisDeadzone(min=".Length).TrimEnd(')'), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -39,6 +39,15 @@ namespace Game.Tests
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
             Assert.Equal(1f, Game.TimeManager.TimeScale);
             Assert.Equal(new[] { true, false, true, false }, states);
+
+            // Pad A (submit and jump) on "resume" leaves the player on the ground; a press after it jumps.
+            GameWorld.Press("<Gamepad>/start");
+            GameWorld.Run(8);
+            GameWorld.Press("<Gamepad>/buttonSouth");
+            GameWorld.Run(8);
+            Assert.Equal(PlayerStateType.Idle, Game.PlayerStateMachine.CurrentStateType);
+            GameWorld.Press("<Gamepad>/buttonSouth");
+            Assert.Equal(PlayerStateType.Jump, Game.PlayerStateMachine.CurrentStateType);
             Assert.Equal(0, Engine.ErrorCount);
         }
 
