@@ -159,8 +159,8 @@ public class PlayerSkillInfoUI : MonoPresenter, IInputControllableUI
     {
         if (!_hasFocus) return false;
         
-        // Cancel returns to the previous UI on the pause stack instead of closing everything.
-        pauseInputManager.PopFromUiStack();
+        // Cancel returns to the previous UI on the pause stack instead of closing everything: the
+        // stack's owner pops this one.
         return true;
     }
     

@@ -52,7 +52,8 @@ namespace Game.Tests
         }
 
         // Tab in the pause menu: the skill select; right and enter show the second skill in the info panel, enter
-        // equips it (SkillSwitched), left shows the first; tab goes back to the pause menu, and again to the select.
+        // equips it (SkillSwitched), left shows the first; escape goes back to the select, tab to the pause menu, and
+        // again to the select.
         [Fact]
         public void TheSkillSelectShowsASkillAndEquipsIt()
         {
@@ -72,6 +73,9 @@ namespace Game.Tests
             Keys("leftArrow");
             Assert.Equal("Shuriken", info.SkillTitleText.text);
             Assert.True(info.transform.Find("equip").gameObject.activeSelf);
+            // Escape in the info goes back one level, to the skill select.
+            Keys("escape");
+            Assert.Same(select, Top);
 
             Keys("tab");
             Assert.IsType<PauseUI>(Top);
