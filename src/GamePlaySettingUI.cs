@@ -246,7 +246,7 @@ public class GamePlaySettingUI : SettingUIBase
         }
     }
 
-    private void ApplyAxisDeadzone(InputAction action, int bindingIndex, float minDeadzone)
+    private static void ApplyAxisDeadzone(InputAction action, int bindingIndex, float minDeadzone)
     {
         // A missing action or an index of -1 from the lookup leaves the binding untouched.
         if (action == null || bindingIndex == -1)
@@ -260,7 +260,7 @@ public class GamePlaySettingUI : SettingUIBase
         });
     }
 
-    private void ApplyCurrentDeadzoneSetting()
+    public static void ApplyCurrentDeadzoneSetting()
     {
         float sensitivity = Singleton<GameManager>.Instance.GameSettingManager.GameSettingData.GamePadDeadZoneSensitivity;
         float deadZoneOffset = 1f - sensitivity;

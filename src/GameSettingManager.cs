@@ -79,6 +79,7 @@ public class GameSettingManager : Presenter
             Application.targetFrameRate = data.FrameLimit == FrameLimit.None ? -1 : (int)data.FrameLimit;
             Singleton<BGMManager>.Instance.SetBGMVolume(data.MusicVolume);
             Singleton<FmodSfxPool>.Instance.SetSFXVolume(data.SfxVolume);
+            GamePlaySettingUI.ApplyCurrentDeadzoneSetting();
 
             // ScreenResolutionIndex must be within the loaded resolutions list.
             SetResolution(screenResolutionData.resolutions[data.ScreenResolutionIndex].width, screenResolutionData.resolutions[data.ScreenResolutionIndex].height, data.ScreenMode);

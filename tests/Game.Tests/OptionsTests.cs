@@ -154,6 +154,7 @@ namespace Game.Tests
             Assert.Equal(0.48f, Bus("bus:/SFX"), 3);
             Material brightness = (Material)Wiring.Get(Singleton<VolumeManager>.Instance, "brightnessMaterial");
             Assert.Equal(0.6f, brightness.GetFloat("_Brightness"), 3);
+            Assert.Equal(0.4f, StickDeadzone(), 3);
         }
 
         // A settings file without the settings key: the defaults, with the system language's locale (Japanese is
