@@ -39,11 +39,21 @@ namespace Game.Tests
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
             Assert.Equal(1f, Game.TimeManager.TimeScale);
             Assert.Equal(new[] { true, false, true, false }, states);
+
+            // Pad A (submit and jump) on "resume" leaves the player on the ground; a press after it jumps.
+            GameWorld.Press("<Gamepad>/start");
+            GameWorld.Run(8);
+            GameWorld.Press("<Gamepad>/buttonSouth");
+            GameWorld.Run(8);
+            Assert.Equal(PlayerStateType.Idle, Game.PlayerStateMachine.CurrentStateType);
+            GameWorld.Press("<Gamepad>/buttonSouth");
+            Assert.Equal(PlayerStateType.Jump, Game.PlayerStateMachine.CurrentStateType);
             Assert.Equal(0, Engine.ErrorCount);
         }
 
         // Tab in the pause menu: the skill select; right and enter show the second skill in the info panel, enter
-        // equips it (SkillSwitched), left shows the first; tab goes back to the pause menu, and again to the select.
+        // equips it (SkillSwitched), left shows the first; escape goes back to the select, tab to the pause menu, and
+        // again to the select.
         [Fact]
         public void TheSkillSelectShowsASkillAndEquipsIt()
         {
@@ -63,6 +73,9 @@ namespace Game.Tests
             Keys("leftArrow");
             Assert.Equal("Shuriken", info.SkillTitleText.text);
             Assert.True(info.transform.Find("equip").gameObject.activeSelf);
+            // Escape in the info goes back one level, to the skill select.
+            Keys("escape");
+            Assert.Same(select, Top);
 
             Keys("tab");
             Assert.IsType<PauseUI>(Top);
