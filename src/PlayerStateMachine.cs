@@ -192,6 +192,12 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
                 currentRoot.PlayerSpawnPoint.position = Singleton<GameManager>.Instance.DataManager.OutGameData.SpawnPoint;
                 Flip(Singleton<GameManager>.Instance.DataManager.OutGameData.PlayerDirectionX);
             }
+            // A SceneTrigger's check point places the player in the scene it moved to, once.
+            if (PlayerRunTimeData.CheckPointInfo.isInfo)
+            {
+                currentRoot.PlayerSpawnPoint.position = PlayerRunTimeData.CheckPointInfo.checkPoint;
+                PlayerRunTimeData.CheckPointInfo.isInfo = false;
+            }
 
             if (currentRoot.PlayMode == PlayMode.MenuMode)
             {

@@ -2,7 +2,7 @@
 // (x = 0) to the right: a machine door (x = 8, open) with the DoorContactTrigger behind it (x = 11, closes it
 // once), a lever (x = 12) that opens and closes it, a save point (x = 14), a reward taken with the interact key
 // (x = 18), an elevator's call point (x = 22) whose lift (x = 26) rises 6 once its door has closed, a shrine
-// (x = 29) whose InputableTrigger notifies a RewardObserver once, a SceneTrigger (x = 32) whose interact moves to SkyLand_01; then the breakables: a door across the way (x = 36),
+// (x = 29) whose InputableTrigger notifies a RewardObserver once, a SceneTrigger (x = 32) whose interact moves to SkyLand_01 at x = -10; then the breakables: a door across the way (x = 36),
 // a stamina box (x = 40) with a crate beside it (x = 41) that a hit knocks away, the fox's cage hanging at x = 44, an explosive barrel (x = 50.5), a fire extinguisher
 // (x = 56), an ice machine (x = 62.5) with a sword man in its room (x = 66), and a second save point (x = 70).
 // A gate (x = 68) opens once the sword man is dead. Near the spawn, an EventTrigger (x = -1.5) starts the
@@ -80,7 +80,7 @@ namespace Start
             Wiring.Set(shrine, "observers", new List<Observer> { shrine.gameObject.AddComponent<RewardObserver>() });
             SceneTrigger exit = Stage.Trigger<SceneTrigger>(root, "SceneTrigger", 32f, 1f, 2f, 4f);
             Wiring.Set(exit, "sceneReferenceData", SceneList.Data(SceneList.FirstPlay));
-            Wiring.Set(exit, "spawnPoint", exit.transform);
+            Wiring.Set(exit, "spawnPoint", Wiring.Make("SkyLand_01_SpawnPoint", root, -10f, 0.05f).transform);
             Wiring.Set(exit, "interactiveInGameUI", Prompt(exit.transform));
 
             InteractiveDoor breakable = BreakableDoor(root, 36f);

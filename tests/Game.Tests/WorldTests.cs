@@ -73,7 +73,7 @@ namespace Game.Tests
 
         // interact.txt: the interact key takes the reward (counted and saved, its item gone), runs the elevator (its
         // door closes, the lift rises 6, the door opens), gives the shrine's reward once and, at the SceneTrigger,
-        // moves to SkyLand_01.
+        // moves to SkyLand_01, the player at the trigger's spawn point (x = -10), not at the save point's place.
         [Fact]
         public void InteractTakesTheRewardRunsTheElevatorAndMovesScene()
         {
@@ -97,6 +97,7 @@ namespace Game.Tests
             Assert.False(Part<BoxCollider2D>("Shrine").enabled);
             PlayUntil(script, 1150);
             Assert.True(InScene(FirstPlay));
+            Assert.Equal(-10f, PlayerPosition.x, 1);
         }
 
         // Loaded again after the reward was taken, the point offers nothing: no prompt, no second reward.
