@@ -23,6 +23,7 @@ namespace Start.Assets
             { "UI_Load_Load", "Load", "불러오기", "ロード" },
             { "UI_Load_Delete", "Delete", "삭제", "削除" },
             { "UI_SkyLand", "Sky Land", "하늘 섬", "空の島" },
+            { "UI_SkyLand_07", "Sky Land: Waterfall", "하늘 섬: 폭포", "空の島：滝" },
             { "UI_Mode_Story", "Story Mode", "스토리 모드", "ストーリーモード" },
             { "UI_Mode_Normal", "Normal Mode", "일반 모드", "ノーマルモード" },
             { "UI_Credit_Title", "Credits", "크레딧", "クレジット" },

@@ -232,7 +232,7 @@ namespace Start
             TextMeshProUGUI text = Ui.Label(itemObject.transform, "MapName", null);
             LocalizedMultiStateTextUI states = itemObject.AddComponent<LocalizedMultiStateTextUI>();
             states.TextMeshProUGUI = text;
-            states.LocalizedStates = new[] { Ui.Localized("UI_SkyLand"), Ui.Localized(AreaKey) };
+            states.LocalizedStates = new[] { Ui.Localized("UI_SkyLand"), Ui.Localized(AreaKey), Ui.Localized("UI_SkyLand_07") };
             Animator animator = itemObject.AddComponent<Animator>();
             animator.runtimeAnimatorController = Controller("MapInfoUI", ("MapInfoUI_Open", "Open", 2f));
             Wiring.Set(item, "textTMP", text);

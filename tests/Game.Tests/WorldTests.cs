@@ -173,7 +173,7 @@ namespace Game.Tests
         }
 
         // zones.txt: walking left, the zones set the music, ambience and reverb parameters, switch the volume
-        // profile, save the map name, show the shop stand while in front of it, fade the hidden wall while inside
+        // profile, save the map name and show it, show the shop stand while in front of it, fade the hidden wall while inside
         // and buff the speed for the wind's 5 seconds; the FallArea hurts and puts the player back at x = -23, the
         // RePositionTrigger back on the ground last stood on (x = -35).
         [Fact]
@@ -190,6 +190,7 @@ namespace Game.Tests
             PlayUntil(script, 520);
             Assert.Equal(1f, Part<UnityEngine.Tilemaps.Tilemap>("HiddenWall").color.a);
             Assert.Equal(1, Game.PlayerStateMachine.Entity.BuffInfo.MoveSpeedLevel);
+            Assert.Equal("Sky Land: Waterfall", ((TMPro.TMP_Text)Wiring.Get(Find<MapInfoItem>(), "textTMP")).text);
 
             PlayUntil(script, 620);
             Assert.Equal(-23f, PlayerPosition.x, 1);
