@@ -193,7 +193,7 @@ public class TimeAttackTrigger : TimeAttackTimerBase
     }
     
     /// <summary>
-    /// Both dest and the UI start their timers here; the countdown itself runs on dest.
+    /// Both dest and the UI start their timers here.
     /// </summary>
     private void StartTimeAttack()
     {
@@ -205,6 +205,7 @@ public class TimeAttackTrigger : TimeAttackTimerBase
         
         dest.StartTimer();
         Singleton<GameManager>.Instance.timerUI.StartTimer();
+        StartTimerAnimation();
     }
 
     protected override void OnTimeOver(DamageInfo damageInfo)

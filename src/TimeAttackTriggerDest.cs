@@ -122,7 +122,6 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
         
         ani.Play("timer_idle");
         coll.enabled = false;
-        Singleton<GameManager>.Instance.timerUI.HideTimer();
     }
 
     /// <summary>

@@ -13,9 +13,9 @@ namespace Game.Tests
     public class TimeAttackTests : StageNineTest
     {
         // The start shows its prompt; interacting saves (the spawn point moves to it), sweeps the camera to the
-        // destination and back, opens the start door and starts the timer UI and one countdown, which rolls the
-        // destination's digits. At the destination in time, the interaction opens the goal door, hides the timer
-        // and saves the course as done.
+        // destination and back, opens the start door and starts the timer UI and a countdown on each post (a tick
+        // sound each), which rolls their digits. At the destination in time, the interaction opens the goal door,
+        // hides the timer and saves the course as done.
         [Fact]
         public void TheCourseRunsFromThePromptToTheGoalInTime()
         {
@@ -31,7 +31,7 @@ namespace Game.Tests
             Assert.Equal(1f, TimerGroup.alpha);
             Assert.Equal("00:09", TimerText);
             Assert.True(WaitFor(() => FmodBank.PlayingCount("event:/Object/TimerTimeDown") > 0, 90));
-            Assert.Equal(1, FmodBank.PlayingCount("event:/Object/TimerTimeDown"));
+            Assert.Equal(2, FmodBank.PlayingCount("event:/Object/TimerTimeDown"));
             Assert.NotEqual(0.9f, Dest.GetComponentInChildren<SpriteRenderer>().material.GetFloat("_OffsetUvY"), 2);
 
             Assert.True(Hold("leftArrow", () => PlayerPosition.x < -32.5f));
@@ -45,7 +45,9 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Left to run out, the time locks the course: the destination's collider goes off and it offers no prompt.
+        // Left to run out, the time locks the course: both posts have counted down (their tens of seconds rolled
+        // from 1 to 0), the start's time-out hides the timer and returns its loop sound; the destination's collider
+        // goes off and it offers no prompt.
         [Fact]
         public void TimeOutLocksTheCourse()
         {
@@ -53,8 +55,11 @@ namespace Game.Tests
             StartTheRun();
             Assert.True(WaitFor(() => Dest.isTimeOver, 1200));
             Assert.Equal("00:00", TimerText);
+            Assert.Equal(5f / 6f, TensOfSeconds(Starter), 2);
+            Assert.Equal(5f / 6f, TensOfSeconds(Dest), 2);
             Assert.False(Dest.GetComponent<BoxCollider2D>().enabled);
             Assert.True(WaitFor(() => TimerGroup.alpha == 0f, 60));
+            Assert.Equal(0, FmodBank.PlayingCount("event:/Object/TimerActLoop"));
             Assert.True(Hold("leftArrow", () => PlayerPosition.x < -34f, 600));
             Assert.Null(Player.InAreaTrigger);
         }
@@ -101,6 +106,11 @@ namespace Game.Tests
         private static TimeAttackTrigger Starter => Find<TimeAttackTrigger>();
 
         private static TimeAttackTriggerDest Dest => Find<TimeAttackTriggerDest>();
+
+        private static float TensOfSeconds(TimeAttackTimerBase timer)
+        {
+            return timer.transform.Find("Digit2").GetComponent<SpriteRenderer>().material.GetFloat("_OffsetUvY");
+        }
 
         private static CanvasGroup TimerGroup => Game.timerUI.GetComponent<CanvasGroup>();
 
