@@ -360,7 +360,8 @@ public class InputManager
     }
 
     /// <summary>
-    /// Only the player that holds the dialogue input can release it.
+    /// Only the player that holds the dialogue input can release it; it is told that cancel is up, as
+    /// its release will not reach it.
     /// </summary>
     public void DisableDialogueControls(BaseTimelinePlayer timelinePlayer)
     {
@@ -369,6 +370,7 @@ public class InputManager
             return;
         }
 
+        dialoguePlayer.HandleCancelSkip(false);
         dialoguePlayer = null;
         RefreshUIMap();
     }
