@@ -9,6 +9,7 @@ using Unity.Entities;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.Splines;
 using UnityEngine.Tilemaps;
 
@@ -33,8 +34,23 @@ namespace Start
             settings.orthoHalfHeight = Camera.main.orthographicSize;
             Layer<ParallaxObjectAuthoring>(subScene.transform, "Hills", 0f);
             Layer<ParallaxObjectAuthoring>(subScene.transform, "FarHills", 60f);
-            BakingStandIn.BakeHierarchy(subScene);
+            IReadOnlyDictionary<GameObject, Entity> baked = BakingStandIn.BakeHierarchy(subScene);
             Object.DestroyImmediate(subScene);
+            // The sub-scene's entities go when this load of the scene unloads.
+            Scene scene = root.gameObject.scene;
+            UnityAction<Scene> unloaded = null;
+            unloaded = s =>
+            {
+                if (s.Equals(scene))
+                {
+                    SceneManager.sceneUnloaded -= unloaded;
+                    foreach (Entity entity in baked.Values)
+                    {
+                        World.DefaultGameObjectInjectionWorld.EntityManager.DestroyEntity(entity);
+                    }
+                }
+            };
+            SceneManager.sceneUnloaded += unloaded;
 
             GameObject cpuRope = Wiring.Make("CPURope", root, -6f, 6f);
             cpuRope.AddComponent<LineRenderer>();

@@ -179,6 +179,8 @@ namespace Unity.Entities
 
         public bool Exists(Entity entity) => store.Exists(entity);
 
+        public void DestroyEntity(Entity entity) => store.Destroy(entity);
+
         public bool AddComponent<T>(Entity entity) where T : struct => store.Add(entity, typeof(T), null);
 
         public bool AddComponentData<T>(Entity entity, T componentData) where T : struct, IComponentData

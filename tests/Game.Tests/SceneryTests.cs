@@ -51,11 +51,14 @@ namespace Game.Tests
 
         // The baked layers: ParallaxSystem writes their LocalToWorld from the camera entity (the layer over the spawn
         // keeps (1 - scale) of the camera's move), disables the far one until the camera comes near, when it is
-        // enabled again, and disables the one left behind.
+        // enabled again, and disables the one left behind. A restart's load bakes them anew, the last load's gone.
         [Fact]
         public void BakedLayersFollowTheCameraEntityAndComeBackIntoView()
         {
             StartInSkyLand10();
+            Game.ReStartGame();
+            Assert.True(WaitFor(() => Scenes.IsLoadingScene));
+            Assert.True(WaitFor(() => InScene(SceneList.SceneryPlay) && Game.PlayMode == PlayMode.GameMode));
             EntityManager em = World.DefaultGameObjectInjectionWorld.EntityManager;
             Entity near = em.CreateEntityQuery(ComponentType.ReadOnly<ParallaxData>()).GetSingletonEntity();
             Entity far = em.CreateEntityQuery(ComponentType.ReadOnly<ParallaxData>(), ComponentType.ReadOnly<Disabled>()).GetSingletonEntity();
@@ -66,6 +69,7 @@ namespace Game.Tests
             Assert.Equal(10f * (1f - Scale(0f)), em.GetComponentData<LocalToWorld>(near).Position.x, 0);
             Assert.True(Hold("rightArrow", () => !em.HasComponent<Disabled>(far)));
             Assert.True(em.HasComponent<Disabled>(near));
+            Assert.Equal(0, UnityEngine.StandIn.Engine.ErrorCount);
         }
 
         // The CPU rope hangs its eight nodes about 0.5 apart below its anchor and sways in the wind; the GPU rope is
