@@ -67,7 +67,7 @@ namespace Game.Tests
 
         // interact.txt: the interact key takes the reward (counted and saved, its item gone), runs the elevator (its
         // door closes, the lift rises 6, the door opens), gives the shrine's reward once and, at the SceneTrigger,
-        // moves to SkyLand_01.
+        // moves to SkyLand_01, the player at the trigger's spawn point (x = -10), not at the save point's place.
         [Fact]
         public void InteractTakesTheRewardRunsTheElevatorAndMovesScene()
         {
@@ -91,6 +91,7 @@ namespace Game.Tests
             Assert.False(Part<BoxCollider2D>("Shrine").enabled);
             PlayUntil(script, 1150);
             Assert.True(InScene(FirstPlay));
+            Assert.Equal(-10f, PlayerPosition.x, 1);
         }
 
         // Loaded again after the reward was taken, the point offers nothing: no prompt, no second reward.
@@ -166,7 +167,7 @@ namespace Game.Tests
         }
 
         // zones.txt: walking left, the zones set the music, ambience and reverb parameters, switch the volume
-        // profile, save the map name, show the shop stand while in front of it, fade the hidden wall while inside
+        // profile, save the map name and show it, show the shop stand while in front of it, fade the hidden wall while inside
         // and buff the speed for the wind's 5 seconds; the FallArea hurts and puts the player back at x = -23, the
         // RePositionTrigger back on the ground last stood on (x = -35).
         [Fact]
@@ -183,6 +184,7 @@ namespace Game.Tests
             PlayUntil(script, 520);
             Assert.Equal(1f, Part<UnityEngine.Tilemaps.Tilemap>("HiddenWall").color.a);
             Assert.Equal(1, Game.PlayerStateMachine.Entity.BuffInfo.MoveSpeedLevel);
+            Assert.Equal("Sky Land: Waterfall", ((TMPro.TMP_Text)Wiring.Get(Find<MapInfoItem>(), "textTMP")).text);
 
             PlayUntil(script, 620);
             Assert.Equal(-23f, PlayerPosition.x, 1);
