@@ -80,6 +80,7 @@ public class DialgoueMainTextBox : MonoBehaviour
     public void Reset()
     {
         this.fullText = "";
+        TypewriterCore.onMessage.RemoveListener(OnTypewriterMessage);
         StopAllCoroutines();
     }
     public bool IsTypingComplete()
