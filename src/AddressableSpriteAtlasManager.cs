@@ -42,6 +42,7 @@ public class AddressableSpriteAtlasManager
 
     private Dictionary<string, SpriteAtlas> _loadedAtlases = new Dictionary<string, SpriteAtlas>();
     private List<AsyncOperationHandle<SpriteAtlas>> _atlasHandles = new List<AsyncOperationHandle<SpriteAtlas>>();
+    private AsyncOperationHandle<IList<SpriteAtlas>> _labelHandle;
     private bool _isInitialized = false;
 
     /// <summary>
@@ -78,8 +79,7 @@ public class AddressableSpriteAtlasManager
     {
         if (_useLabels)
         {
-            // The label path keeps no handle in _atlasHandles, so CleanupAtlases does not release
-            // those atlases.
+            // The label path keeps its handle in _labelHandle, which CleanupAtlases releases.
             yield return LoadAtlasesByLabel(_atlasLabel);
         }
         else
@@ -102,6 +102,7 @@ public class AddressableSpriteAtlasManager
                 RegisterAtlas(atlas);
             }
         });
+        _labelHandle = handle;
 
         yield return handle;
 
@@ -218,6 +219,11 @@ public class AddressableSpriteAtlasManager
             {
                 Addressables.Release(handle);
             }
+        }
+
+        if (_labelHandle.IsValid())
+        {
+            Addressables.Release(_labelHandle);
         }
 
         _atlasHandles.Clear();
