@@ -23,12 +23,13 @@ public class AmbientSfxPlayer : MonoBehaviour
     
     private void Start()
     {
-        // Clip info is read once; a clip change after Start is not seen by Update.
+        // Clip info is read at start and refreshed every frame in Update.
         clipInfo = animator.GetCurrentAnimatorClipInfo(0);
     }
     
     private void Update()
     {
+        clipInfo = animator.GetCurrentAnimatorClipInfo(0);
         if (clipInfo.Length <= 0 || clipInfo[0].clip.name != aniName || !animator.gameObject.activeInHierarchy) return;
 
         Singleton<FmodSfxPool>.Instance.PlayLoopSound(animator, index, eventInstance, transform);
