@@ -59,6 +59,24 @@ public class CinemachineSwitchCameraPlayableBehaviour : PlayableBehaviour
     }
 
     /// <summary>
+    /// Restores when the playhead leaves the end of the clip, since at low frame rates no processed
+    /// frame may fall in the final window.
+    /// </summary>
+    public override void OnBehaviourPause(Playable playable, FrameData info)
+    {
+        if (!_isActive || playable.GetTime() + info.deltaTime < playable.GetDuration())
+            return;
+
+        if (_clipCam != null && _clipCam != _initialCam)
+            _clipCam.gameObject.SetActive(false);
+
+        if (_initialCam != null)
+            _initialCam.gameObject.SetActive(true);
+
+        _isActive = false;
+    }
+
+    /// <summary>
     /// Restores on stop too, since the graph may stop while the clip is still active and
     /// ProcessFrame would never see it end.
     /// </summary>

@@ -62,6 +62,7 @@ namespace UnityEngine.Playables
         internal float speed;
         internal EvaluationType type;
 
+        public float deltaTime => delta;
         public float effectiveWeight => effectiveW;
         public float effectiveSpeed => speed;
         public EvaluationType evaluationType => type;
