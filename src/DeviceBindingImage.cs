@@ -21,6 +21,7 @@ public class DeviceBindingImage : MonoBehaviour
     private Image targetImage;
     private NoticeViewIconData iconData;
     private bool isIconDataLoaded = false;
+    private AsyncOperationHandle<NoticeViewIconData> iconHandle;
 
     private void Awake()
     {
@@ -38,6 +39,13 @@ public class DeviceBindingImage : MonoBehaviour
         {
             Singleton<GameManager>.Instance.InputManager.OnDeviceChanged -= OnDeviceChanged;
         }
+
+        isIconDataLoaded = false;
+        iconData = null;
+        if (iconHandle.IsValid())
+        {
+            Addressables.Release(iconHandle);
+        }
     }
 
     /// <summary>
@@ -46,7 +54,7 @@ public class DeviceBindingImage : MonoBehaviour
     /// </summary>
     private IEnumerator LoadIconDataAndSubscribe()
     {
-        AsyncOperationHandle<NoticeViewIconData> iconHandle =
+        iconHandle =
             Addressables.LoadAssetAsync<NoticeViewIconData>("NoticeViewIconData");
         yield return iconHandle;
 
@@ -59,9 +67,11 @@ public class DeviceBindingImage : MonoBehaviour
             
             UpdateImage();
         }
-        // The handle is released right after the result is stored, yet iconData keeps referring to
-        // that asset afterwards.
-        Addressables.Release(iconHandle);
+        else
+        {
+            // A failed load is released at once; a loaded asset is held until the component is disabled.
+            Addressables.Release(iconHandle);
+        }
     }
 
     private void OnDeviceChanged(InputDeviceType deviceType)
