@@ -56,9 +56,31 @@ public class DialogueClipBehaviour : PlayableBehaviour
         float elapsedTime = (float)playable.GetTime();
         float clipDuration = (float)playable.GetDuration();
 
-        // Completion fires one speed-scaled fixed step before the clip's end, so it triggers
+        // Completion fires one speed-scaled fixed step before the clip's end, so it usually triggers
         // before the clip is left. The isStop flag keeps the pause from repeating.
         if (elapsedTime >= clipDuration - Time.fixedDeltaTime * this.dialogueManager.Speed && !this.isStop)
+        {
+            if (DialogueData.StopOnComplete)
+            {
+                this.isStop = true;
+                director.Pause();
+                this.dialogueManager.DialogueUIManager.Stop();
+            }
+            else
+            {
+                this.dialogueManager.EndDialogue(this);
+            }
+        }
+    }
+    public override void OnBehaviourPause(Playable playable, FrameData info)
+    {
+        base.OnBehaviourPause(playable, info);
+        if (IsEnd || this.isStop || this.dialogueManager == null || !this.dialogueManager.HasDialogueClip(this))
+        {
+            return;
+        }
+        // Covers frames long enough to leave the clip before ProcessFrame saw its tail.
+        if (info.effectivePlayState == PlayState.Paused && playable.GetTime() + info.deltaTime >= playable.GetDuration())
         {
             if (DialogueData.StopOnComplete)
             {

@@ -61,11 +61,13 @@ namespace UnityEngine.Playables
         internal float effectiveW;
         internal float speed;
         internal EvaluationType type;
+        internal PlayState playState;
 
         public float deltaTime => delta;
         public float effectiveWeight => effectiveW;
         public float effectiveSpeed => speed;
         public EvaluationType evaluationType => type;
+        public PlayState effectivePlayState => playState;
     }
 
     public interface IPlayableBehaviour
@@ -205,6 +207,7 @@ namespace UnityEngine.Playables
                 return;
             }
             State = state;
+            info.playState = state;
             if (Graph.Playing)
             {
                 if (state == PlayState.Playing)
@@ -259,7 +262,7 @@ namespace UnityEngine.Playables
 
         internal FrameData InfoFor(PlayableNode node)
         {
-            return new FrameData { effectiveW = node.EffectiveWeight(), speed = (float)node.Speed };
+            return new FrameData { effectiveW = node.EffectiveWeight(), speed = (float)node.Speed, playState = Playing ? PlayState.Playing : PlayState.Paused };
         }
 
         internal void Play()
@@ -403,6 +406,7 @@ namespace UnityEngine.Playables
         {
             frame.effectiveW = effectiveWeight;
             frame.speed = speed;
+            frame.playState = PlayState.Playing;
             return frame;
         }
     }
