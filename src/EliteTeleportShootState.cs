@@ -61,7 +61,7 @@ public class EliteTeleportShootState : BossStateNode
         
             // The move happens between the ready and end animations, so the boss vanishes and
             // reappears at the new spot.
-            boss.OnTeleport(TeleportInfos[currentTeleportIndex].Position);
+            boss.OnTeleport((Vector3)TeleportInfos[currentTeleportIndex].Position + boss.StartPosition);
         
             boss.Change2TeleportEndAnimation();
             yield return CheckAnimationEnd();

@@ -240,7 +240,7 @@ namespace Start
             EliteTeleportShootState teleport = Node<EliteTeleportShootState>("TeleportShoot");
             teleport.TeleportInfos = new List<EliteTeleportInfo>
             {
-                new EliteTeleportInfo { Position = Home + Vector3.left * 6f }, new EliteTeleportInfo { Position = Home + Vector3.right * 4f }
+                new EliteTeleportInfo { Position = Vector3.left * 6f }, new EliteTeleportInfo { Position = Vector3.right * 4f }
             };
             Wiring.Set(teleport, "speed", 10f);
             Wiring.Set(teleport, "postDelay", 0.2f);
