@@ -209,8 +209,8 @@ namespace Enemy
                 Singleton<FmodSfxPool>.Instance.Borrow(soundRef, transform).start();
 
                 // The first attack ignores the random roll and follows isFirstAttackDouble; it
-                // also does not set IsAttacking, so the next AttackReady rolls again instead of
-                // continuing a combo.
+                // also sets IsAttacking, so a planned double attack continues its combo on the
+                // next AttackReady.
                 if (isFirstAttack)
                 {
                     isDoubleAttack = isFirstAttackDouble;
@@ -233,6 +233,8 @@ namespace Enemy
                         AttackIndex = 2;
                         ComboAttackIndex = 0;
                     }
+
+                    IsAttacking = true;
                 }
                 else if (!IsAttacking)
                 {
