@@ -105,7 +105,7 @@ namespace Enemy.State
                 endPos.x = Singleton<GameManager>.Instance.PlayerStateMachine.Collision2D.RayOrigins.bottomCenter.x + (-dir * distance);
                 if (stateMachine.Collision2D.CheckWallAndGroundEdgePoint(ref endPos, Vector3Int.right * -dir, distance))
                 {
-                    endPos += Vector3.right * -dir * offset;
+                    endPos += Vector3.right * dir * offset;
                 }
 
                 endPos = stateMachine.Collision2D.CheckGroundPath(objectPos, endPos, offset);
