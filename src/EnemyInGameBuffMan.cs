@@ -29,6 +29,7 @@ public class EnemyInGameBuffMan : EnemyInGameObject
     [FoldoutGroup("References"), SerializeField]
     private Animator animator;
     private UnityAction<DamageInfo> onDeadHandler;
+    private Dictionary<EnemyStateMachine, UnityAction<DamageInfo>> onDeadHandlers = new();
     Dictionary<EnemyStateMachine, GameObject> lineDictionary = new();
     Dictionary<EnemyStateMachine, GameObject> shieldEffects = new();
 
@@ -65,10 +66,10 @@ public class EnemyInGameBuffMan : EnemyInGameObject
             if (grandParent != null && grandParent.TryGetComponent(out SpawnManager _))
             {
                 enemy.OnActivated += HandleActivated;
-                // Only the last assigned handler is kept in the field, and OnDead removes that one
-                // from every enemy.
+                // Each enemy's handler is kept per enemy, and OnDead removes it from that enemy.
                 onDeadHandler = (info) => OnEnemyDead(enemy, info);
                 enemy.Entity.onDead.AddListener(onDeadHandler);
+                onDeadHandlers[enemy] = onDeadHandler;
             }
             else
             {
@@ -102,7 +103,8 @@ public class EnemyInGameBuffMan : EnemyInGameObject
         foreach (EnemyStateMachine enemy in enemies)
         {
             enemy.OnActivated -= HandleActivated;
-            enemy.Entity.onDead.RemoveListener(onDeadHandler);
+            if (onDeadHandlers.TryGetValue(enemy, out UnityAction<DamageInfo> handler))
+                enemy.Entity.onDead.RemoveListener(handler);
             DestroyEffects(enemy);
         }
 
@@ -175,11 +177,13 @@ public class EnemyInGameBuffMan : EnemyInGameObject
         // Enemies without a line were never buffed and have no effects to fade.
         if (!lineDictionary.TryGetValue(enemy, out GameObject line))
             return;
+        lineDictionary.Remove(enemy);
         line.TryGetComponent(out LineRenderer lr);
         // Line and shield are destroyed only after their fade tweens complete.
         lr.material.DOFade(0, fadeOutTime).OnComplete(() => Destroy(line));
 
         shieldEffects.TryGetValue(enemy, out GameObject eff);
+        shieldEffects.Remove(enemy);
         eff.TryGetComponent(out SpriteRenderer sr);
         sr.DOFade(0, fadeOutTime).OnComplete(() => Destroy(eff));
     }
