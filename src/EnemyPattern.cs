@@ -127,9 +127,9 @@ public class EnemyStateWallCheckPattern : EnemyPattern
                 stateMachine.LateChangeState(EnemyStateType.AttackReady);
                 yield break;
             }
-            else if (state.CheckCenterSightRange(stateMachine.Profile.AttackRange, VelvaBex.LayerMask.GetLayerMasks.Player))
+            else if (Physics2D.OverlapCircle(stateMachine.transform.position, stateMachine.Profile.LeashRange, VelvaBex.LayerMask.GetLayerMasks.Player) || stateMachine.Profile.LeashRange <= 0)
             {
-                stateMachine.LateChangeState(EnemyStateType.AttackReady);
+                stateMachine.LateChangeState(EnemyStateType.Chase);
                 yield break;
             }
         }
