@@ -215,14 +215,17 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
         previousNormalizedTimes.TryAdd(_transform.GetInstanceID().ToString(), 1.0f);
 
         float previousNormalizedTime = previousNormalizedTimes[_transform.GetInstanceID().ToString()];
+        bool wrapped = currentNormalizedTime < previousNormalizedTime && previousNormalizedTime < 1.0f;
 
         foreach (float index in indexes)
         {
             float triggerNormalized = index / totalFrames;
 
             // Fires once when playback crosses the trigger point. A wrap from near 1 back to 0
-            // resets previous, so the next loop can fire again.
-            if (previousNormalizedTime < triggerNormalized && currentNormalizedTime >= triggerNormalized)
+            // covers both the end of the old loop and the start of the new one.
+            if (wrapped
+                ? (previousNormalizedTime < triggerNormalized || currentNormalizedTime >= triggerNormalized)
+                : (previousNormalizedTime < triggerNormalized && currentNormalizedTime >= triggerNormalized))
             {
                 var eventInst = Borrow(eventReference, _transform);
 
