@@ -215,8 +215,9 @@ public abstract class FocusableUIPannelPattern<T> where T : IFocusableUI, IView
         if (!hasFocus)
             return;
         // Submit reselects the focused button first so its highlight matches the action run.
-        if (currentFocusedIndex >= 0 && currentFocusedIndex < selectButtons.Count)
-            HandleSelection(selectButtons[currentFocusedIndex]);
+        if (currentFocusedIndex < 0 || currentFocusedIndex >= selectButtons.Count)
+            return;
+        HandleSelection(selectButtons[currentFocusedIndex]);
         executeAction.Invoke(selectButtons[currentFocusedIndex]);
     }
 
@@ -304,7 +305,7 @@ public abstract class FocusableUIPannelPattern<T> where T : IFocusableUI, IView
         if (contentHeight <= viewportHeight)
             return;
 
-        float contentAmount = (-buttonLocalInViewport.y - contentTopInViewport.y) /
+        float contentAmount = (contentTopInViewport.y - buttonLocalInViewport.y) /
                               (contentHeight - viewportHeight);
 
         float normalized = Mathf.Clamp01(contentAmount);
