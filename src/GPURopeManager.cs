@@ -226,15 +226,19 @@ public class GPURopeManager
         ropePhysicsCompute.SetInt("SegmentCount", allSegmentData.Length);
         ropePhysicsCompute.SetFloat("MaxVelocity", maxVelocity);
 
-        // ForceBuffer テクスチャが存在する場合のみバインド・有効化する
+        // ForceBuffer テクスチャが存在する場合のみ有効化する
         var forceTex = Shader.GetGlobalTexture("_ForceTex");
-        // Without the global force texture, the ForceTexture and bounds keep whatever was last
-        // bound.
+        // Without the global force texture, a black placeholder is bound and the strength is zero.
         if (forceTex != null)
         {
             ropePhysicsCompute.SetTexture(kernelApplyForceBuffer, "ForceTexture", forceTex);
             ropePhysicsCompute.SetVector("ForceBounds", Shader.GetGlobalVector("_ForceBounds"));
             ropePhysicsCompute.SetFloat("ForceBufferStrength", forceBufferStrength);
+        }
+        else
+        {
+            ropePhysicsCompute.SetTexture(kernelApplyForceBuffer, "ForceTexture", Texture2D.blackTexture);
+            ropePhysicsCompute.SetFloat("ForceBufferStrength", 0f);
         }
 
         // Ceiling divide for 64-thread groups: for example, 130 segments gives 3 groups; the

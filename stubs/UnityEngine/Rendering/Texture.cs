@@ -24,7 +24,11 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        private static Texture2D black;
         private Color[] pixels;
+
+        // A small texture whose pixels are all (0, 0, 0, 0).
+        public static Texture2D blackTexture => black ??= new Texture2D(4, 4);
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
