@@ -256,7 +256,7 @@ public class GamePlaySettingUI : SettingUIBase
         // processors on that binding stop applying.
         action.ApplyBindingOverride(bindingIndex, new InputBinding
         {
-            overrideProcessors = $"axisDeadzone(min={minDeadzone})"
+            overrideProcessors = $"axisDeadzone(min={minDeadzone.ToString(System.Globalization.CultureInfo.InvariantCulture)})"
         });
     }
 
