@@ -274,14 +274,15 @@ public class KeyBindingSettingUI : SettingUIBase
 
     private bool HasAnyEmptySlots()
     {
-        if (currentPannelUI == null || currentPannelUI.OutGameButtons == null) return false;
+        if (pannelUIs == null) return false;
 
-        // Both keyboard and gamepad rows on the current panel are checked, but only the current
-        // panel.
+        // Both keyboard and gamepad rows are checked on every panel, not just the visible one.
         bool[] padModes = new bool[] { false, true };
-        foreach (var isGamePad in padModes)
+        foreach (var (panel, isGamePad) in pannelUIs.Values
+            .Where(p => p != null && p.OutGameButtons != null)
+            .SelectMany(p => padModes.Select(m => (p, m))))
         {
-            var panelRebindActions = currentPannelUI.OutGameButtons
+            var panelRebindActions = panel.OutGameButtons
                 .Select(b => b.GetComponent<RebindActionUI>())
                 .Where(r => r != null && r.IsGamePad == isGamePad)
                 .ToList();
