@@ -38,10 +38,9 @@ public class OneStepBranchNode : BranchNode
             {
                 if (defaultBranch == null)
                 {
-                    // The break is followed by Success, so this node ends in the Success state,
-                    // not Pause.
+                    // Leaves the update here so this node stays in the Pause state.
                     Pause();
-                    break;
+                    yield break;
                 }
                 selectedBranch = defaultBranch;
             }
