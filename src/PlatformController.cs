@@ -131,9 +131,17 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
         }
         else
         {
-            // The index may exceed the array here; the modulo in CalculatePlatformMovement wraps
-            // it.
-            fromWaypointIndex++;
+            // In cyclic mode the index may exceed the array here; the modulo in
+            // CalculatePlatformMovement wraps it. Otherwise the path is reversed in place.
+            if (Cyclic)
+            {
+                fromWaypointIndex++;
+            }
+            else
+            {
+                Array.Reverse(globalWaypoints);
+                fromWaypointIndex = globalWaypoints.Length - 2 - fromWaypointIndex;
+            }
             percentBetweenWaypoints = 1.0f - percentBetweenWaypoints;
         }
     }
