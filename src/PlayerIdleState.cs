@@ -3,7 +3,7 @@ using UnityEngine;
 using VelvaBex.Player.Animation;
 
 /// <summary>
-/// Idle stays until ground is lost or horizontal input arrives with no wall touching.
+/// Idle stays until ground is lost or horizontal input arrives with no wall touching in that direction.
 /// </summary>
 public class PlayerIdleState : PlayerGroundState
 {
@@ -22,7 +22,7 @@ public class PlayerIdleState : PlayerGroundState
                 yield break;
 
             // Input toward a touching wall keeps Idle, so the player does not run in place.
-            if (StateMachine.InputDir.x != 0 && !StateMachine.Collision2D.CollisionInfo.right && !StateMachine.Collision2D.CollisionInfo.left)
+            if (StateMachine.InputDir.x != 0 && !(StateMachine.InputDir.x > 0 ? StateMachine.Collision2D.CollisionInfo.right : StateMachine.Collision2D.CollisionInfo.left))
             {
                 StateMachine.ChangeState(PlayerStateType.RunReady);
                 yield break;
