@@ -20,6 +20,8 @@ public class PlayerMultiThrowState : PlayerState
     CinemachineFramingTransposer transposer = Singleton<CameraShakeManager>.Instance.VirtualCamera;
     private float inputBuffer;
     private float initialDistance;
+    private Tween weightTween;
+    private Tween grayscaleTween;
     public bool SkipThrow { get; set; }
     
     public override void Enter()
@@ -41,10 +43,10 @@ public class PlayerMultiThrowState : PlayerState
         var volume = Singleton<VolumeManager>.Instance;
         volume.SlowTimeVolume.weight = 0f;
 
-        DOTween.To(()=>Singleton<VolumeManager>.Instance.SlowTimeVolume.weight, x=>{
+        weightTween = DOTween.To(()=>Singleton<VolumeManager>.Instance.SlowTimeVolume.weight, x=>{
             Singleton<VolumeManager>.Instance.SlowTimeVolume.weight = x;
         }, 1f, 1f);
-        volume.grayscaleMaterial.DOFloat(1, "_Amount", 1f);
+        grayscaleTween = volume.grayscaleMaterial.DOFloat(1, "_Amount", 1f);
     }
 
     public override IEnumerator Update()
@@ -68,10 +70,10 @@ public class PlayerMultiThrowState : PlayerState
 
         yield return StateMachine.WaitWhile(() =>
             {
-                // Last() throws if no shuriken was thrown, e.g. when SkipThrow is set before the
+                // No wait if no shuriken was thrown, e.g. when SkipThrow is set before the
                 // first throw.
-                var lastShuriken = StateMachine.ThrowingShurikens.Last();
-                return !lastShuriken.IsHit;
+                return StateMachine.ThrowingShurikens.Count > 0 &&
+                       !StateMachine.ThrowingShurikens.Last().IsHit;
             });
         
         int totalIndex = StateMachine.ThrowingShurikens.Count;
@@ -109,8 +111,10 @@ public class PlayerMultiThrowState : PlayerState
     public override void Exit()
     {
         base.Exit();
-        // Post effects are snapped off without tweening, even if the fade-in tween is still
-        // running.
+        // Post effects are snapped off without tweening; a still running fade-in tween is
+        // killed first.
+        weightTween?.Kill();
+        grayscaleTween?.Kill();
         Singleton<VolumeManager>.Instance.SlowTimeVolume.weight = 0f;
         Singleton<VolumeManager>.Instance.grayscaleMaterial.SetFloat("_Amount",0);
         transposer.m_XDamping = initialDamping.Item1;
