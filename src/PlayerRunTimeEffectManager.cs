@@ -167,7 +167,7 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
         distance = distance / JustDogeFadeOutCount;
         angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
         bool isFlip = endPos.x < startPos.x;
-        float interval = 1f / Mathf.RoundToInt(distance);
+        float interval = 1f / Mathf.Max(1, Mathf.RoundToInt(distance));
         for (int i = 0; i <= Mathf.RoundToInt(distance); i++)
         {
             // A 1.8 power bunches afterimages toward the start; fade time is 1.5 times that
