@@ -57,7 +57,7 @@ public class PlayerSliderBarUI : MonoBehaviour
     {
         // Coroutines cannot start on an inactive object, so the bar jumps straight to the new
         // value without animating.
-        if(gameObject.activeSelf)
+        if(gameObject.activeInHierarchy)
         {
             if(staminaAction == BlendBar || staminaAction == FillBlendBar)
             {
@@ -69,6 +69,10 @@ public class PlayerSliderBarUI : MonoBehaviour
 
                 timerRoutine = StartCoroutine(Timer(staminaAction));
             }
+        }
+        else
+        {
+            SetBar(staminaAction == FillBlendBar ? nowBlendHp : nowHp);
         }
     }
 
