@@ -166,6 +166,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
             FollowEffectObject.SetActive(false);
             StopBlinkEffect();
+            Entity.IsInvincible = true;
         }
         if (!IsTimelinePlaying && Animator.enabled == false)
         {
@@ -372,7 +373,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
     /// <summary>
     /// Clears invincibility even when no blink is running. This also ends invincibility granted by
-    /// other code, such as the scene-change invincibility.
+    /// other code.
     /// </summary>
     private void StopBlinkEffect()
     {
