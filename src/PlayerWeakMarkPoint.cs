@@ -19,6 +19,8 @@ public class PlayerWeakMarkPoint : MonoBehaviour
     
     float alphaTransition;
 
+    bool fadingOut;
+
     public bool ActiveSelf => gameObject.activeSelf;
     /// <summary>
     /// Turns the marker on with a fade from transparent, or off either at once or after a fade.
@@ -26,12 +28,14 @@ public class PlayerWeakMarkPoint : MonoBehaviour
     /// </summary>
     public void SetActivate(bool value, bool immediate = false)
     {
-        if (value != ActiveSelf)
+        if (value != ActiveSelf || (value && fadingOut))
         {
             if (value)
             {
+                fadingOut = false;
                 gameObject.SetActive(true);
                 foreach (var spriteRenderer in spriteRenderers) {
+                    spriteRenderer.DOKill();
                     // Alpha is forced to 0 before the fade so a reactivated marker always starts
                     // invisible, whatever alpha a previous fade left behind.
                     spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, 0f);
@@ -46,6 +50,7 @@ public class PlayerWeakMarkPoint : MonoBehaviour
                 }
                 else
                 {
+                    fadingOut = true;
                     foreach (var spriteRenderer in spriteRenderers) {
                         spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, 1f);
                         // Each renderer's tween deactivates the object when it completes, so with
