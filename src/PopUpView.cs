@@ -70,6 +70,7 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
     private AsyncOperationHandle<NoticeViewIconData>? cachedIconHandle = null;
     private NoticeViewItem cachedItemPrefab = null;
     private NoticeViewIconData cachedIconData = null;
+    private AsyncOperationHandle<VideoClip>? cachedVideoHandle = null;
     
     // Item animation settings
     private const float itemFadeInDuration = 0.3f;
@@ -154,14 +155,14 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
         // Localized Title Setup
         if (!string.IsNullOrEmpty(page.titleLocKey))
         {
-            // These keys persist across pages. A later page with a plain title leaves the old key
-            // in place, so OnLocalizedChanged may write the earlier localized title over
-            // page.title.
+            // A later page with a plain title replaces this data, so OnLocalizedChanged does not
+            // write the earlier localized title over page.title.
             titleLocalizedData.SetTableType(LocalizedTableType.Notice);
             titleLocalizedData.SetKey(page.titleLocKey);
         }
         else
         {
+            titleLocalizedData = new LocalizedData();
             titleText.text = page.title;
         }
 
@@ -173,6 +174,7 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
         }
         else
         {
+            descriptionLocalizedData = new LocalizedData();
             descriptionText.text = page.description;
         }
         
@@ -755,6 +757,14 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
         }
         cachedIconHandle = null;
         cachedIconData = null;
+
+        if (cachedVideoHandle.HasValue)
+        {
+            if (videoPlayer != null) videoPlayer.clip = null;
+            Addressables.Release(cachedVideoHandle.Value);
+        }
+        cachedVideoHandle = null;
+        currentLoadedVideoKey = null;
     }
 
     public void TakeFocus()
@@ -952,13 +962,21 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
         }
         
         // Load video clip from Addressables using key
+        if (cachedVideoHandle.HasValue)
+        {
+            videoPlayer.clip = null;
+            Addressables.Release(cachedVideoHandle.Value);
+            cachedVideoHandle = null;
+        }
         var videoHandle = Addressables.LoadAssetAsync<VideoClip>(videoKey);
+        cachedVideoHandle = videoHandle;
         yield return videoHandle;
         
         if (videoHandle.Status != AsyncOperationStatus.Succeeded)
         {
             Debug.LogError($"Failed to load video: {videoKey}");
             Addressables.Release(videoHandle);
+            cachedVideoHandle = null;
             yield break;
         }
         
