@@ -5,8 +5,7 @@ using UnityEngine;
 public class RepeatNodeBt : DecoratorNodeBt
 {
     /// <summary>
-    /// This field is counted down and never restored, so the repeat count is used up once for each
-    /// clone of the node.
+    /// The number of times the child must succeed on each run of the node.
     /// </summary>
     [SerializeField]
     private int repeatTimes;
@@ -31,7 +30,8 @@ public class RepeatNodeBt : DecoratorNodeBt
     {
         // Runs the child until it has succeeded repeatTimes times. A value of 0 or less succeeds
         // immediately.
-        while (repeatTimes > 0)
+        int remaining = repeatTimes;
+        while (remaining > 0)
         {
             yield return child.UpdateBT();
 
@@ -46,8 +46,8 @@ public class RepeatNodeBt : DecoratorNodeBt
                     yield return MyWaitForUpdate.Get();
                     break;
                 case BTNodeState.Success:
-                    repeatTimes--;
-                    OnLogPosted?.Invoke(new BTLogEntry($"RepeatNodeBt: {repeatTimes}",BTLogType.Info));
+                    remaining--;
+                    OnLogPosted?.Invoke(new BTLogEntry($"RepeatNodeBt: {remaining}",BTLogType.Info));
                     break;
                 default:
                     // A child left in Stop throws here.

@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.True(WaitFor(() => runAway.State == NodeBT.BTNodeState.Success, 300));
             Assert.Contains(Mathf.Round(boss.Collision2D.GetCenter().x), new[] { 6f, 18f });
             Assert.Equal(new[] { "CounterShoot 1", "RunAway 0" }, Patterns("AirSideFlipped"));
-            Assert.Equal(0, Wiring.Get(runner.tree.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
+            Assert.Equal(2, Wiring.Get(runner.tree.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
             Assert.Equal(2, Wiring.Get(asset.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
         }
 
