@@ -67,8 +67,8 @@ public abstract class SFXEmitter<T, T2> : MonoBehaviour
                     }
                 }, true).OnUpdate(() =>
                 {
-                    // The tween ends early once the instance stops or becomes invalid, so the
-                    // delayed stop then never runs.
+                    // The tween ends early once the instance stops or becomes invalid. A stopped
+                    // instance is stopped and released here instead of by the delayed stop.
                     if (!soundInstance.isValid())
                     {
                         callbackTween.Kill();
@@ -77,6 +77,7 @@ public abstract class SFXEmitter<T, T2> : MonoBehaviour
 
                     if (soundInstance.getPlaybackState(out var playbackState) != FMOD.RESULT.OK || playbackState == FMOD.Studio.PLAYBACK_STATE.STOPPED)
                     {
+                        StopSound(_transform, soundInstance, false);
                         callbackTween.Kill();
                         return;
                     }
@@ -140,12 +141,15 @@ public abstract class SFXEmitter<T, T2> : MonoBehaviour
 
             float currentNormalizedTime = Mathf.Repeat(stateInfo.normalizedTime, 1.0f);
             float previousNormalizedTime = previousNormalizedTimes[_soundType];
+            bool wrapped = currentNormalizedTime < previousNormalizedTime;
 
             foreach (float index in _indices)
             {
                 float triggerNormalized = index / totalFrames;
 
-                if (previousNormalizedTime < triggerNormalized && currentNormalizedTime >= triggerNormalized)
+                if (wrapped
+                    ? previousNormalizedTime < 1.0f && (triggerNormalized > previousNormalizedTime || triggerNormalized <= currentNormalizedTime)
+                    : previousNormalizedTime < triggerNormalized && currentNormalizedTime >= triggerNormalized)
                 {
                     if(GetEmitter(_soundType) && _transform)
                         PlaySound(_soundType, _transform, false, true);
