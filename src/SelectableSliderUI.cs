@@ -36,6 +36,7 @@ public class SelectableSliderUI : SelectableUI
     
     public virtual void OnSliderValueChanged(float arg0)
     {
+        CurrentValue = slider.value * MaxValue;
         int str = SliderValue2Text(slider.value);
         valueText.text = str.ToString();
         OnEvented(ViewEventType.Changed);
