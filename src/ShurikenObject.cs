@@ -151,11 +151,12 @@ public class ShurikenObject : SkillObject
             e.RequestComponent<ShurikenComponent>(this, player);
         }
         else if (collision.gameObject.layer == VelvaBex.LayerMask.GetLayer.Ground ||
-                 collision.transform.parent.gameObject.CompareTag("Door") ||
+                 (collision.transform.parent != null && collision.transform.parent.gameObject.CompareTag("Door")) ||
                  collision.gameObject.layer == VelvaBex.LayerMask.GetLayer.Wall)
         {
             EventReference stick;
-            if (collision.transform.parent.gameObject.CompareTag("Door") && 
+            if (collision.transform.parent != null &&
+                collision.transform.parent.gameObject.CompareTag("Door") && 
                 collision.transform.parent.TryGetComponent(out Door door))
             {
                 door.Shuriken = this;
