@@ -92,10 +92,10 @@ public class SimpleRigidbody2D : MonoBehaviour
         float angleOffset = damageInfo.KnockbackInfo.DirectionX > 0 ? 0f : 180f;
         // 분산 추가: 한쪽으로만 뛰어가지 않게
         float variance = UnityEngine.Random.Range(0f, LaunchAngleVarianceDeg);
-        // Angle starts at 0 degrees (right) or 180 (left) plus up to LaunchAngleVarianceDeg. Going
-        // left, the variance turns the launch below horizontal, since 180 + 30 points down and to
-        // the left.
-        float angle = (angleOffset + variance) * Mathf.Deg2Rad;
+        // Angle starts at 0 degrees (right) plus up to LaunchAngleVarianceDeg, or 180 (left) minus
+        // up to LaunchAngleVarianceDeg, so the variance lifts the launch above horizontal both
+        // ways.
+        float angle = (angleOffset > 0f ? angleOffset - variance : angleOffset + variance) * Mathf.Deg2Rad;
 
         Vector2 direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)); 
         Velocity += impulseAmount * direction;
