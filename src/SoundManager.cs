@@ -208,11 +208,16 @@ public class SoundManager : MonoBehaviour
         audioSource.volume = prefab.GetComponent<AudioSource>().volume * soundVolume;
         audioSource.loop = true;
 
-        // Only the first clone for a name is kept in Dic_LoopSound, but every call adds the name
-        // to the queue.
+        // Only the latest clone for a name is kept in Dic_LoopSound; an earlier one is stopped.
+        // Every call adds the name to the queue.
         if (!Dic_LoopSound.ContainsKey(name))
         {
             Dic_LoopSound.Add(name, clone);
+        }
+        else
+        {
+            StopSound(name, Dic_LoopSound[name]);
+            Dic_LoopSound[name] = clone;
         }
         
         Q_LoopSound.Enqueue(name);
@@ -246,8 +251,13 @@ public class SoundManager : MonoBehaviour
         if(Q_LoopSound.Count > 0)
         {
             string name = Q_LoopSound.Dequeue();
-            // The entry stays in Dic_LoopSound, unlike in StopLoopSound.
-            StopSound(name, Dic_LoopSound[name]);
+            GameObject loopClone;
+            // The entry is removed from Dic_LoopSound, as in StopLoopSound.
+            if (Dic_LoopSound.TryGetValue(name, out loopClone))
+            {
+                StopSound(name, loopClone);
+                Dic_LoopSound.Remove(name);
+            }
         }
     }
 
