@@ -41,10 +41,14 @@ public class StackLifeUIElement : View
             for (int i = 0; i < maxLife; i++)
             {
                 // Indices from CurrentLife upward turn gray; e.g. 5 lives and CurrentLife 3 gray
-                // indices 3 and 4. Nothing here sets them white again.
+                // indices 3 and 4. Indices below CurrentLife are set white again.
                 if (i > stackLifeUI.CurrentLife - 1)
                 {
                     lifeImages[i].color = Color.gray;
+                }
+                else
+                {
+                    lifeImages[i].color = Color.white;
                 }
             }
         }
