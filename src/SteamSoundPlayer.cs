@@ -31,8 +31,9 @@ public class SteamSoundPlayer : MonoBehaviour
 
     private void OnDisable()
     {
-        // Assumes the player still exists on disable; the listener is removed so OnDead does not
+        // When the player exists on disable, the listener is removed so OnDead does not
         // fire for an inactive steam object.
-        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnDead);
+        if (Singleton<GameManager>.Instance.PlayerStateMachine != null)
+            Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnDead);
     }
 }
