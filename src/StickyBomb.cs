@@ -45,13 +45,14 @@ public class StickyBomb : Projectile
             // the bomb has passed over it.
             var isMovingTowardTarget = Vector3.Dot(currentOffset, rigid.velocity) <= 0f;
             var isNearTarget = currentOffset.sqrMagnitude <= 2.0f;
-            var shouldExplodeEarly = isFalling && (isMovingTowardTarget || isNearTarget);
+            var isLanded = rigid.velocity.y <= 0f && rigid.IsTouchingLayers(VelvaBex.LayerMask.GetCollisionLayerMask.Floor);
+            var shouldExplodeEarly = (isFalling && (isMovingTowardTarget || isNearTarget)) || isLanded;
 
             if (shouldExplodeEarly)
             {
                 // A floor hit within 1 unit along the flight direction is required, so the bomb
                 // only sticks when it is just above the ground.
-                var hit = Physics2D.Raycast(rigid.position, rigid.velocity.normalized, skinWidth, VelvaBex.LayerMask.GetCollisionLayerMask.Floor);
+                var hit = Physics2D.Raycast(rigid.position, isLanded ? Vector2.down : rigid.velocity.normalized, skinWidth, VelvaBex.LayerMask.GetCollisionLayerMask.Floor);
                 if (hit)
                 {
                     // Offset up

@@ -100,6 +100,16 @@ namespace UnityEngine
 
         internal bool Active => !isDestroyed && simulated && gameObject != null && gameObject.activeInHierarchy;
 
+        // True when a collider attached to this body touches one on the given layers.
+        public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
+        {
+            foreach (Collider2D c in GetComponentsInChildren<Collider2D>())
+            {
+                if (c.attachedRigidbody == this && c.IsTouchingLayers(layerMask)) return true;
+            }
+            return false;
+        }
+
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (type != RigidbodyType2D.Dynamic)
