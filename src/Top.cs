@@ -32,6 +32,7 @@ public class Top : MonoBehaviour
     public void OnTop()
     {
         gameObject.SetActive(true);
+        if (canvasGroup == null) TryGetComponent(out canvasGroup);
         canvasGroup.DOFade(1, fadeDuration).SetUpdate(true);
     }
 }
