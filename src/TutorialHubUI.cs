@@ -16,6 +16,7 @@ public class TutorialHubUI : MonoBehaviour, IManagedUI
     private List<NoticeView> noticeViews = new();
 
     private NoticeView pannelText;
+    private List<AsyncOperationHandle<GameObject>> loadedHandles = new();
     public IEnumerator AddNoticeViewAsync(NoticeConfig config, Action<NoticeView> onComplete = null)
     {
         // Anchor index 2 means centre and loads a different prefab; 0 is left and any other value
@@ -84,9 +85,9 @@ public class TutorialHubUI : MonoBehaviour, IManagedUI
             noticeViews.Add(noticeView);
             instance = noticeView;
         }
-        // The prefab handle is released once the instances exist; onComplete is not called on any
+        // The prefab handle is kept until this UI is destroyed; onComplete is not called on any
         // failure path.
-        Addressables.Release(handle);
+        loadedHandles.Add(handle);
         onComplete?.Invoke(instance);
         yield break;
     }
@@ -111,5 +112,12 @@ public class TutorialHubUI : MonoBehaviour, IManagedUI
     {
         CleanUp();
         canvasGroup.DOFade(0, 0.5f);
+    }
+
+    private void OnDestroy()
+    {
+        foreach (var h in loadedHandles)
+            Addressables.Release(h);
+        loadedHandles.Clear();
     }
 }
