@@ -45,6 +45,8 @@ public class NoticeView : MonoBehaviour
     }
     
     private Coroutine runningCoroutine;
+    private AsyncOperationHandle<GameObject> noticeItemHandle;
+    private AsyncOperationHandle<NoticeViewIconData> iconHandle;
     
     /// <summary>
     /// Device changes are found by polling every physics step instead of an event; a change
@@ -82,6 +84,7 @@ public class NoticeView : MonoBehaviour
                 Destroy(item.gameObject);
         }
         noticeItems.Clear();
+        ReleaseHandles();
         isItemsCreated = false;
         // Assumes Init has already run; currentConfig is reused, and its text is fetched again for
         // the new locale.
@@ -119,7 +122,7 @@ public class NoticeView : MonoBehaviour
         // 부모 Canvas 유무에 따라 프리팹 선택
         string prefabAddress = root != null ? "NoticeItem" : "TutorialHub_NoticeViewItem";
         
-        AsyncOperationHandle<GameObject> noticeItemHandle = Addressables.LoadAssetAsync<GameObject>(prefabAddress);
+        noticeItemHandle = Addressables.LoadAssetAsync<GameObject>(prefabAddress);
         yield return noticeItemHandle;
 
         if (noticeItemHandle.Status != AsyncOperationStatus.Succeeded)
@@ -141,7 +144,7 @@ public class NoticeView : MonoBehaviour
         }
 
 
-        AsyncOperationHandle<NoticeViewIconData> iconHandle = Addressables.LoadAssetAsync<NoticeViewIconData>("NoticeViewIconData");
+        iconHandle = Addressables.LoadAssetAsync<NoticeViewIconData>("NoticeViewIconData");
         yield return iconHandle;
 
         if (iconHandle.Status != AsyncOperationStatus.Succeeded)
@@ -250,9 +253,8 @@ public class NoticeView : MonoBehaviour
             }
         }
         
-        // 로딩된 핸들 즉시 해제 (프리팹 인스턴스는 해제해도 유지됨)
-        Addressables.Release(noticeItemHandle);
-        Addressables.Release(iconHandle);
+        // The handles stay loaded while the items use their assets; they are released when the items
+        // are rebuilt or the view is destroyed.
         
         // Input is never unblocked here; a config without blockInput leaves the raycast setting as
         // it was.
@@ -364,6 +366,17 @@ public class NoticeView : MonoBehaviour
         cg.DOFade(0, 0.2f);
     }
     
+    private void OnDestroy()
+    {
+        ReleaseHandles();
+    }
+
+    private void ReleaseHandles()
+    {
+        if (noticeItemHandle.IsValid()) Addressables.Release(noticeItemHandle);
+        if (iconHandle.IsValid()) Addressables.Release(iconHandle);
+    }
+
     public void Close()
     {
         // OnClosed runs before the object is destroyed, so listeners can still reach it.
