@@ -205,12 +205,16 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
         // compared.
         float currentNormalizedTime = Mathf.Repeat(stateInfo.normalizedTime , 1.0f);
         float previousNormalizedTime = previousNormalizedTimes[uniqueId];
+        bool wrapped = currentNormalizedTime < previousNormalizedTime && previousNormalizedTime < 1f;
         foreach (int targetFrame in targetFrames)
         {
             float targetNormalizedTime = targetFrame / (float)totalFrames;
 
             // 이전 프레임에서 이펙트를 발생시키지 않았고, 현재 프레임에서 이펙트를 발생시켜야 하는 경우
-            if (previousNormalizedTime < targetNormalizedTime && currentNormalizedTime >= targetNormalizedTime)
+            // A wrap back to the start covers both the end of the old loop and the start of the new one.
+            if (wrapped
+                ? (previousNormalizedTime < targetNormalizedTime || currentNormalizedTime >= targetNormalizedTime)
+                : (previousNormalizedTime < targetNormalizedTime && currentNormalizedTime >= targetNormalizedTime))
             {
                 Component clone = Singleton<GameManager>.Instance.ObjectPoolingManager.EffectPoolingManager.Pop("Eff_Player_Run");
                 clone.transform.position = effPos.position;

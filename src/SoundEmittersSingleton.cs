@@ -160,6 +160,7 @@ public abstract class SoundEmittersSingleton<T> : Singleton<SoundEmittersSinglet
             // 현재 애니메이션 진행 비율 (0~1)
             float currentNormalizedTime = Mathf.Repeat(stateInfo.normalizedTime, 1f);
             float previousNormalizedTime = previousNormalizedTimes[playerSound];
+            bool wrapped = currentNormalizedTime < previousNormalizedTime && previousNormalizedTime < 1f;
 
             // 지정한 프레임에 도달했는지 확인
             foreach (float frame in indices)
@@ -167,8 +168,10 @@ public abstract class SoundEmittersSingleton<T> : Singleton<SoundEmittersSinglet
                 float targetNormalizedTime = frame / totalFrames;
 
                 // 이전 프레임보다 작으면서, 현재 프레임보다 크면 트리거 (해당 루프에서만 실행)
-                if (previousNormalizedTime < targetNormalizedTime &&
-                    currentNormalizedTime >= targetNormalizedTime)
+                // A wrap back to the start covers both the end of the old loop and the start of the new one.
+                if (wrapped
+                    ? (previousNormalizedTime < targetNormalizedTime || currentNormalizedTime >= targetNormalizedTime)
+                    : (previousNormalizedTime < targetNormalizedTime && currentNormalizedTime >= targetNormalizedTime))
                 {
                     var emitter = GetEmitterOrNull(playerSound);
                     emitter?.Play();
