@@ -77,6 +77,20 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // Job 1: stopped against the ledge's face, a one-frame tap away from it starts a run (RunReady): only input
+        // toward the touching wall keeps Idle.
+        [Fact]
+        public void ATapAwayFromTheWallStartsARun()
+        {
+            StartInStage();
+            Assert.True(Hold("leftArrow", () => Player.CurrentStateType == Idle && Body.CollisionInfo.left, 300));
+            GameWorld.Run(30);
+            states.Clear();
+            GameWorld.Press("<Keyboard>/rightArrow", 1);
+            Assert.Contains(RunReady, states);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // Job 2: a tap jumps lower than a held jump, both come down through Falling to Landing. Off the one-way
         // platform's edge, a jump just after leaving it is a full jump (coyote time) that keeps the air jump; the
         // air jump then works once.
@@ -236,6 +250,18 @@ namespace Game.Tests
             notifier.NotifyObservers();
             Assert.True(WaitFor(() => !platform.IsMoving, 120));
             Assert.Equal(31.5f, platform.transform.position.x, 2);
+
+            // Started again, it sets off from where it stopped (no jump to the far end); two notices mid-run turn it
+            // back and out again, to stop at the wall, with no error.
+            notifier.NotifyObservers();
+            Assert.True(WaitFor(() => platform.IsMoving, 60));
+            Assert.InRange(platform.transform.position.x, 31.5f, 31.6f);
+            Assert.True(WaitFor(() => platform.transform.position.x > 33f, 120));
+            notifier.NotifyObservers();
+            notifier.NotifyObservers();
+            Assert.True(WaitFor(() => !platform.IsMoving, 180));
+            Assert.Equal(37.5f, platform.transform.position.x, 2);
+            Assert.Equal(0, Engine.ErrorCount);
         }
 
         // Job 6: TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
