@@ -154,6 +154,25 @@ namespace Game.Tests
             Assert.Equal(2, Wiring.Get(asset.nodes.First(n => n is RepeatNodeBt), "repeatTimes"));
         }
 
+        // The counter branch a second time: once the first counter and run away are done, three more hits (at the
+        // start of phase 3's ground pattern, stamina regained so the boss is not groggy) send the boss to
+        // CounterShoot again; the repeat had used up its count on the first run.
+        [Fact]
+        public void ASecondRoundOfHitsSendsTheBossToCounterAgain()
+        {
+            StartFight();
+            Hit(1f);
+            Hit(1f);
+            Hit(1f);
+            Assert.True(WaitFor(() => Node == "CounterShoot", 5));
+            Assert.True(WaitFor(() => Node == "AirSideFlipped", 1500));
+            Assert.True(WaitFor(() => Node == "GroundSameTime" && RunTimeData.CurrentStamina > 3f, 1500));
+            Hit(1f);
+            Hit(1f);
+            Hit(1f);
+            Assert.True(WaitFor(() => Node == "CounterShoot", 5));
+        }
+
         // Job 3: each hit takes its damage from HP and stamina; at 70% and 40% of HP the phase goes up (phase 2's
         // sequence takes over after the running pattern); at 0 HP the spare life is spent and HP refilled; at 0 on
         // the last life the tree stops, the boss dies (Dead layer), the bars hide and the outro brings back the stage

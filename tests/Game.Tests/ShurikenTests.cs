@@ -147,6 +147,20 @@ namespace Game.Tests
             Assert.Equal(1f, Game.TimeManager.TimeScale);
             Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
         }
+
+        // multi_throw.txt up to Q: E at once, with no shuriken thrown, still ends the multi throw; time runs at 1
+        // again and the player is back in Idle.
+        [Fact]
+        public void SkillKeyBeforeAnyThrowEndsTheMultiThrow()
+        {
+            Play("multi_throw", 485);
+            Assert.Equal(PlayerStateType.MultiThrow, Player.CurrentStateType);
+            GameWorld.Press("<Keyboard>/e");
+            GameWorld.Run(30);
+            Assert.Empty(Thrown);
+            Assert.Equal(PlayerStateType.Idle, Player.CurrentStateType);
+            Assert.Equal(1f, Game.TimeManager.TimeScale);
+        }
     
         // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
         // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
