@@ -63,6 +63,29 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
     
+        // A sword man whose first attack is the double one goes on to its combo: entry 0, then entry 1.
+        [Fact]
+        public void SwordMansFirstDoubleAttackGoesOnToItsCombo()
+        {
+            List<int> strikes = new List<int>();
+            EnemyStateType last = EnemyStateType.Idle;
+            PlayScript("enemy_ai", () =>
+            {
+                EnemySwordMan e = Enemy<EnemySwordMan>(EnemyStage.PatrolId);
+                if (strikes.Count == 0)
+                {
+                    Wiring.Set(e, "isFirstAttackDouble", true);
+                }
+                if (e.CurrentStateType == EnemyStateType.Attack && last != EnemyStateType.Attack)
+                {
+                    strikes.Add(e.AttackIndex);
+                }
+                last = e.CurrentStateType;
+            });
+            Assert.Equal(new[] { 0, 1 }, strikes.GetRange(0, 2));
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // A buff of speed 2 makes a fall run twice as fast (gravity four times over the same time), not sixteen.
         [Fact]
         public void SpeedBuffScalesAFallOnce()

@@ -173,6 +173,28 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // A ball that comes down short of its target (here moved ten units on past the player) sticks where it lands
+        // and blows up all the same.
+        [Fact]
+        public void GunMansBallLandingShortOfItsTargetStillExplodes()
+        {
+            StickyBomb ball = null;
+            bool stuck = false, exploded = false;
+            PlayScript("gun_man", () =>
+            {
+                if (ball == null && Object.FindObjectOfType<StickyBomb>() != null)
+                {
+                    ball = Object.FindObjectOfType<StickyBomb>();
+                    ball.TargetPosition += new Vector3(-10f, 0f, 0f);
+                }
+                stuck |= ball != null && ball.rigid.isKinematic;
+                exploded |= ball != null && !ball.gameObject.activeSelf;
+            });
+            Assert.True(stuck);
+            Assert.True(exploded);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // The rifle man reloads, aims its laser with the animator held, and fires a ray that hits; killed, it fades
         // out before it is switched off.
         [Fact]
