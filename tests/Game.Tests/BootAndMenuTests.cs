@@ -1,4 +1,4 @@
-// Issue 4, jobs 1, 4 and 5: the start boots to the main menu; credits and language; exit asks, then quits.
+// The start boots to the main menu; credits and language; exit asks, then quits.
 using FMODUnity.StandIn;
 using Start;
 using Start.Assets;

@@ -1,4 +1,4 @@
-// Issue 11, the elite boss in SkyLand_06: the intro's end starts the fight (bars, music, tree), the tree runs its
+// The elite boss in SkyLand_06: the intro's end starts the fight (bars, music, tree), the tree runs its
 // patterns by sequence, repeat, trigger and phase, hits move HP, stamina, phase and lives, the bars follow, and the
 // nodes' log reaches the debug log view.
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace Game.Tests
             return patterns;
         }
 
-        // Job 1: until the intro ends the boss stands still (animator and tree off, no bars, the stage music from
+        // Until the intro ends the boss stands still (animator and tree off, no bars, the stage music from
         // the spawn's music zone); its end enables the boss, shows both bars full, switches to the EliteBoss music
         // and starts the tree from its root.
         [Fact]
@@ -119,7 +119,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
     
-        // Job 2: phase 1's sequence runs air (3 shots), ground (2), idle, teleport (2 aimed shots) and jump (1)
+        // Phase 1's sequence runs air (3 shots), ground (2), idle, teleport (2 aimed shots) and jump (1)
         // patterns; the third finished pattern asked for the wave, which comes once the sequence is done and shows
         // its enemy after its stamp. The tree that ran is a clone: the asset's root never started.
         [Fact]
@@ -173,7 +173,7 @@ namespace Game.Tests
             Assert.True(WaitFor(() => Node == "CounterShoot", 5));
         }
 
-        // Job 3: each hit takes its damage from HP and stamina; at 70% and 40% of HP the phase goes up (phase 2's
+        // Each hit takes its damage from HP and stamina; at 70% and 40% of HP the phase goes up (phase 2's
         // sequence takes over after the running pattern); at 0 HP the spare life is spent and HP refilled; at 0 on
         // the last life the tree stops, the boss dies (Dead layer), the bars hide and the outro brings back the stage
         // music.
@@ -202,7 +202,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 4: the HP bar, its life stack and the stamina bar show BossRunTimeData: full at the start, lowered by
+        // The HP bar, its life stack and the stamina bar show BossRunTimeData: full at the start, lowered by
         // a hit, the life greyed out when it is spent and the HP bar full again.
         [Fact]
         public void BarsFollowTheBossRunTimeData()
@@ -331,7 +331,7 @@ namespace Game.Tests
             Assert.Equal(boss.Profile.Gravity, boss.Gravity);
         }
 
-        // Job 5: what the running tree's nodes log reaches the boss's debug log view, newest line first.
+        // What the running tree's nodes log reaches the boss's debug log view, newest line first.
         [Fact]
         public void NodeLogsReachTheLogViewNewestFirst()
         {

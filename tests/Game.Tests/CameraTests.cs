@@ -1,4 +1,4 @@
-// Issue 13, job 4: the cameras of SkyLand_08: the fix-target helpers, the talk's switch to the elder's camera
+// The cameras of SkyLand_08: the fix-target helpers, the talk's switch to the elder's camera
 // (snapped to the pixel grid), the water camera following the main camera, and the camera shake of a swing at the
 // sword man (x = 30).
 using System.Linq;

@@ -1,4 +1,4 @@
-// Shared by the issue-9 tests: a new story game in SkyLand_04 (the combat stage), whose training dummy stands at
+// Shared by the combat tests: a new story game in SkyLand_04 (the combat stage), whose training dummy stands at
 // x = 1.8, and the hits an entity takes.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Shared by the issue-13 tests: a new story game in SkyLand_08, the stage of cutscenes (the intro's trigger at
+// Shared by the cutscene tests: a new story game in SkyLand_08, the stage of cutscenes (the intro's trigger at
 // x = 4, the talk's at x = 12 by the elder at x = 15, a sword man at x = 30, the shrine at x = -8, the way out at
 // x = -16), and its timeline directors by name.
 using Start;

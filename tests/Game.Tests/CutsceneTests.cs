@@ -1,4 +1,4 @@
-// Issue 13, job 1: the cutscenes of SkyLand_08 on TimelineModulePlayer: the intro (a trigger at x = 4, its start
+// The cutscenes of SkyLand_08 on TimelineModulePlayer: the intro (a trigger at x = 4, its start
 // point at x = 7), played once in the game world with its signals' commands.
 using Cinemachine;
 using FMODUnity.StandIn;

@@ -1,4 +1,4 @@
-// Issue 9, job 7: the player's damage and death in the combat stage: the pit, the spike, the restart at the
+// The player's damage and death in the combat stage: the pit, the spike, the restart at the
 // checkpoint; knockback and projectiles.
 using Start;
 using UnityEngine;

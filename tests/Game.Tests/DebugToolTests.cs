@@ -1,4 +1,4 @@
-// Issue 15, job 5: the debug overlay. Backquote opens it over the play scene with the UI action map on; its buttons
+// The debug overlay. Backquote opens it over the play scene with the UI action map on; its buttons
 // and toggles are clicked with the mouse where the overlay lays them out.
 using System.Collections.Generic;
 using Start;

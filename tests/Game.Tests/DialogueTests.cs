@@ -1,4 +1,4 @@
-// Issue 13, jobs 3 and 6: the talk's dialogue in SkyLand_08 (the elder at x = 15): lines from "DialogueTable" in
+// The talk's dialogue in SkyLand_08 (the elder at x = 15): lines from "DialogueTable" in
 // the main box or a bubble over the speaker, typed, waiting for input; the dialogue sheet's tagged text.
 using System.Linq;
 using Febucci.UI.Core;

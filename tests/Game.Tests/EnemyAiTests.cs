@@ -1,4 +1,4 @@
-// Issue 10, the common enemy AI: the sword man of SkyLand_05 patrols, sees the player, chases, strikes in its
+// The common enemy AI: the sword man of SkyLand_05 patrols, sees the player, chases, strikes in its
 // attack frames, gives up past its leash and walks home, and dies; and the rules its body runs on.
 using System.Collections.Generic;
 using Enemy;

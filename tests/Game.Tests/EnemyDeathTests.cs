@@ -1,4 +1,4 @@
-// Issue 3, enemy death: the player's swings kill the sword man, and a dead entity ignores hits and dies once.
+// Enemy death: the player's swings kill the sword man, and a dead entity ignores hits and dies once.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 using Xunit;

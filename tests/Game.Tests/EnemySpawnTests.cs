@@ -1,4 +1,4 @@
-// Issue 10, waves and respawn: the spawn trigger starts the SpawnManager's waves, the next one coming when the
+// Waves and respawn: the spawn trigger starts the SpawnManager's waves, the next one coming when the
 // selected enemy falls to its ratio, the door opening at the end, and a cleared spawner staying cleared after a
 // reload; a RepeatingMonsterSpawner brings a dead enemy back.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Shared by the issue-10 tests: each plays one of start/inputs/*.txt in SkyLand_05 (the enemy stage) as the start
+// Shared by the enemy tests: each plays one of start/inputs/*.txt in SkyLand_05 (the enemy stage) as the start
 // does, with a look at the game after every frame of play, and finds the stage's enemies by their IDs.
 using System;
 using System.Collections.Generic;

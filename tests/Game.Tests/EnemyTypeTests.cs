@@ -1,4 +1,4 @@
-// Issue 10, what each enemy type does of its own (and the bow man's alarm), each through its input script in
+// What each enemy type does of its own (and the bow man's alarm), each through its input script in
 // SkyLand_05.
 using System.Collections.Generic;
 using Enemy;

@@ -1,4 +1,4 @@
-// Issue 10, the dummy and the enemy HP bar: a swing on the practice dummy plays its hit sound and shows its
+// The dummy and the enemy HP bar: a swing on the practice dummy plays its hit sound and shows its
 // floating bar, cut at the health left, which hides again after its active time.
 using Enemy;
 using FMODUnity.StandIn;

@@ -1,4 +1,4 @@
-// Shared by the issue-3 tests (player damage, enemy death, tutorial): a new story game in SkyLand_01, whose stretch
+// Shared by the fight tests (player damage, enemy death, tutorial): a new story game in SkyLand_01, whose stretch
 // to the right holds the tutorial's start zone (x = 13), its mark (x = 17) and a neutral sword man (x = 25), and a
 // record of an entity's health events in the order they are raised.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 9, job 9: the in-game HUD follows the player's run-time data.
+// The in-game HUD follows the player's run-time data.
 using System.Collections.Generic;
 using System.Linq;
 using Start;

@@ -1,4 +1,4 @@
-// Issue 7, jobs 7 and 8: key rebinding on the keyboard and gamepad panels (conflicts, warnings, saved overrides,
+// Key rebinding on the keyboard and gamepad panels (conflicts, warnings, saved overrides,
 // default) and the key icons that follow the device in use.
 using System.Linq;
 using Start;

@@ -1,4 +1,4 @@
-// Issue 9, jobs 1 and 2: the melee combo, the air attack and the strong attack on the training dummy.
+// The melee combo, the air attack and the strong attack on the training dummy.
 using System.Collections.Generic;
 using System.Linq;
 using Cinemachine;

@@ -1,4 +1,4 @@
-// Issue 8, the player's movement in SkyLand_03: ground (top at y = 0), the ledge on the left (face at x = -9, top at
+// The player's movement in SkyLand_03: ground (top at y = 0), the ledge on the left (face at x = -9, top at
 // y = 5), the ceiling block (x 4 to 7, bottom at y = 3), the one-way platform (x 10 to 14, top at y = 3) and the
 // moving platform (x 30 to 33) that slides to the wall at x = 39 once its trigger is entered.
 using System.Collections.Generic;
@@ -58,7 +58,7 @@ namespace Game.Tests
             GameWorld.Feed("<Keyboard>/rightArrow", "0");
         }
 
-        // Job 1: held left, the player runs up (RunReady), runs, and the ledge's face stops it (braking to Idle);
+        // Held left, the player runs up (RunReady), runs, and the ledge's face stops it (braking to Idle);
         // released mid-run to the right, it brakes and stands within a few tenths.
         [Fact]
         public void RunStopsAtAWallAndOnRelease()
@@ -77,7 +77,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 1: stopped against the ledge's face, a one-frame tap away from it starts a run (RunReady): only input
+        // Stopped against the ledge's face, a one-frame tap away from it starts a run (RunReady): only input
         // toward the touching wall keeps Idle.
         [Fact]
         public void ATapAwayFromTheWallStartsARun()
@@ -91,7 +91,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 2: a tap jumps lower than a held jump, both come down through Falling to Landing. Off the one-way
+        // A tap jumps lower than a held jump, both come down through Falling to Landing. Off the one-way
         // platform's edge, a jump just after leaving it is a full jump (coyote time) that keeps the air jump; the
         // air jump then works once.
         [Fact]
@@ -124,7 +124,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 3: at the ledge's face, a jump soon after landing grabs the wall on the way down (Climb); a jump from it
+        // At the ledge's face, a jump soon after landing grabs the wall on the way down (Climb); a jump from it
         // pushes off to the right. Grabbed again with up held, the player climbs to the corner and the up-corner jump
         // lifts it onto the ledge. Under the ceiling's left edge, a jump is nudged aside and passes it. On the one-way
         // platform, sit and jump drop through it.
@@ -181,7 +181,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 4: the dash key carries the player the dash distance (5) along its facing within the dash's frames (6
+        // The dash key carries the player the dash distance (5) along its facing within the dash's frames (6
         // fixed steps), its collider a trigger meanwhile so bodies are passed, leaving afterimages that fade. Once
         // the dash state is left (input cuts its recovery to Idle short), a press within the cooldown (0.5 s) does nothing,
         // one after it dashes again.
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 5: off the pillar onto the moving platform, the player enters the trigger over its lane, whose observer
+        // Off the pillar onto the moving platform, the player enters the trigger over its lane, whose observer
         // starts it: after its wait it slides six to the wall, carrying the player standing on it. Off it again and
         // back into the trigger (a jump leaves it at the top), the player is caught between the returning platform
         // and the pillar: crushed, it dies.
@@ -264,7 +264,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 6: TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
+        // TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
         // the ground a frame. The hit-stop (StartFrameStop) holds it still for its fixed steps of real time (6 x
         // 0.02 s), then it runs at full speed again.
         [Fact]
@@ -286,7 +286,7 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
-        // Job 7: the new game turned the player off (main menu) and on again. Jumping from the pillar into the
+        // The new game turned the player off (main menu) and on again. Jumping from the pillar into the
         // platform's lane, the player starts it and is crushed at the wall; the scene restarts once, its handlers run
         // once (one HP reset), and the player stands at the spawn point, alive, with input unlocked.
         [Fact]

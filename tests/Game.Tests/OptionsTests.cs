@@ -1,4 +1,4 @@
-// Issue 7, jobs 2 to 6: the options hub from the main menu and the pause menu, the gameplay, video and audio
+// The options hub from the main menu and the pause menu, the gameplay, video and audio
 // settings, and the settings saved with Easy Save and applied at start-up.
 using System.Collections.Generic;
 using Cinemachine;

@@ -1,4 +1,4 @@
-// Issue 7, jobs 1 and 9: the pause menu in play (resume, cancel after its 0.2 s guard) and its skill select.
+// The pause menu in play (resume, cancel after its 0.2 s guard) and its skill select.
 using System.Collections.Generic;
 using FMOD.Studio;
 using Start;

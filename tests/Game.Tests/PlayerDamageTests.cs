@@ -1,4 +1,4 @@
-// Issue 3, player damage: the sword man's cut through InGameEntity's health rules (events in order,
+// Player damage: the sword man's cut through InGameEntity's health rules (events in order,
 // invincibility, AcceptHealthChange refusing a hit).
 using System.Collections.Generic;
 using Start;

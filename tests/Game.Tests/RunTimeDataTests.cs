@@ -1,4 +1,4 @@
-// Issue 9, job 8: the player's run-time data: money from charge points, the skill gauge, unlocks and the reward,
+// The player's run-time data: money from charge points, the skill gauge, unlocks and the reward,
 // saved and loaded with the slot.
 using System.Linq;
 using Start;

@@ -1,4 +1,4 @@
-// Issue 4, jobs 2 and 3: a new game writes its slot and opens the first play scene; the slot screen lists the
+// A new game writes its slot and opens the first play scene; the slot screen lists the
 // saves, loads one at its saved spawn point, sends an empty slot to mode select, and deletes a slot when asked.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 4, jobs 6 and 7: moves between scenes (trigger, observer, restart on death, back to the title from the
+// Moves between scenes (trigger, observer, restart on death, back to the title from the
 // pause menu) and the streaming of a scene's sequences around the camera.
 using System.Linq;
 using FMODUnity.StandIn;

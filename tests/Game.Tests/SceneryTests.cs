@@ -1,4 +1,4 @@
-// Issue 15, jobs 1 to 4 in SkyLand_10: the fake-perspective parallax, its Mono path (ParallaxSystemMono) and its
+// The scenery of SkyLand_10: the fake-perspective parallax, its Mono path (ParallaxSystemMono) and its
 // Entities path (ParallaxSystem over baked ParallaxData, fed the camera by CameraBridge); the ropes; SimpleAnimator.
 using FMODUnity.StandIn;
 using Start;
@@ -112,7 +112,7 @@ namespace Game.Tests
             Assert.False(windmill.IsPlaying);
         }
 
-        // Issue 15, job 6: GameManager starts the atlas manager, which preloads every atlas of the "atlas" label.
+        // GameManager starts the atlas manager, which preloads every atlas of the "atlas" label.
         [Fact]
         public void SpriteAtlasesArePreloadedAtBoot()
         {

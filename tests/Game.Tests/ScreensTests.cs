@@ -1,4 +1,4 @@
-// Issue 14, job 6: the map-name pop-up, the death screen, the scene fades (SkyLand_09) and the cut-scene skip
+// The map-name pop-up, the death screen, the scene fades (SkyLand_09) and the cut-scene skip
 // gauge (SkyLand_08's talk).
 using Start;
 using TMPro;

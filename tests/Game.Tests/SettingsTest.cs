@@ -1,4 +1,4 @@
-// Shared by the issue-7 tests (pause, options, settings, key rebinding, key icons, skill select): the UI that holds
+// Shared by the settings tests (pause, options, settings, key rebinding, key icons, skill select): the UI that holds
 // the input now, a game started in SkyLand_01, and the options screens reached from the menu or the pause.
 using System.Linq;
 using Start;

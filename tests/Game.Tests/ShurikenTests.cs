@@ -1,4 +1,4 @@
-// Issue 9, jobs 3 to 6 and 10: the shuriken throw, the shuriken dash, the weak point and dash attack, the
+// The shuriken throw, the shuriken dash, the weak point and dash attack, the
 // multi-throw and the shuriken balloon, in the combat stage.
 using System.Collections.Generic;
 using Start;

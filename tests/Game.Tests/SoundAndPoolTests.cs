@@ -1,4 +1,4 @@
-// Issue 12, sound and pools: FmodSfxPool and BGMManager as the stage's objects use them, and the object pools.
+// Sound and pools: FmodSfxPool and BGMManager as the stage's objects use them, and the object pools.
 using System.Collections.Generic;
 using FMOD.Studio;
 using FMODUnity;

@@ -1,4 +1,4 @@
-// Shared by the issue-14 tests: a new story game in SkyLand_09 (the full tutorial from x = 4, the time-attack course
+// Shared by the stage-nine tests: a new story game in SkyLand_09 (the full tutorial from x = 4, the time-attack course
 // from x = -8 leftwards), its tutorial hub, and the UI pieces found under the persistent canvas and the stage.
 using System.Collections.Generic;
 using Start;

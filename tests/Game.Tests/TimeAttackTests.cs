@@ -1,4 +1,4 @@
-// Issue 14, job 5: the time-attack course of SkyLand_09, left of the spawn point: its start (x = -8) behind which
+// The time-attack course of SkyLand_09, left of the spawn point: its start (x = -8) behind which
 // the start door (x = -11) is shut, the linked save point (x = -18), a dead zone hung over the path (x = -23), the
 // destination (x = -33) and its goal door (x = -36); ten seconds to run it.
 using FMODUnity.StandIn;

@@ -1,4 +1,4 @@
-// Issue 13, job 5: the talk's video, time-scale and sprite-animation tracks in SkyLand_08.
+// The talk's video, time-scale and sprite-animation tracks in SkyLand_08.
 using System.Collections.Generic;
 using Start;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 14, jobs 1 to 4: the full tutorial of SkyLand_09 (steps and their actions, the conditions met from the
+// The full tutorial of SkyLand_09 (steps and their actions, the conditions met from the
 // game's events, the hit-target mark, notices and the pop-up pages).
 using System.Collections.Generic;
 using System.Linq;

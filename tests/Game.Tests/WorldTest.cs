@@ -1,4 +1,4 @@
-// Shared by the issue-12 tests (the world's objects, sound and pools): SkyLand_07, its parts by name, and input
+// Shared by the world tests (the world's objects, sound and pools): SkyLand_07, its parts by name, and input
 // scripts played up to a frame.
 using System.Collections.Generic;
 using System.Linq;

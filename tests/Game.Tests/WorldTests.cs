@@ -1,4 +1,4 @@
-// Issue 12, the world: the save point (SkyLand_01), and the doors, interaction points, breakables and zones of
+// The world: the save point (SkyLand_01), and the doors, interaction points, breakables and zones of
 // SkyLand_07.
 using System.Collections.Generic;
 using System.Linq;
