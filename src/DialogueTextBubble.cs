@@ -390,7 +390,7 @@ public class DialogueTextBubble : MonoBehaviour
             // ColorMask 이슈 해결 (일부 셰이더에서 Stencil 작동 실패 방지)
             if (mat.HasProperty("_ColorMask"))
             {
-                mat.SetInt("_ColorMask", (int)15);
+                mat.SetInt("_ColorMask", 15);
             }
         }
     }

@@ -112,7 +112,7 @@ public class EliteJumpShootState : BossStateNode
 
         yield return new MyWaitForSeconds(this.attackTime);
 
-        direction = Singleton<GameManager>.Instance.PlayerStateMachine.transform.position - ((Component)this.boss).transform.position;
+        direction = Singleton<GameManager>.Instance.PlayerStateMachine.transform.position - this.boss.transform.position;
 
         InstiateArrow();
 
@@ -139,7 +139,7 @@ public class EliteJumpShootState : BossStateNode
         var rotation = Quaternion.Euler(0, 0, angle);
 
         Projectile projectile = Singleton<GameManager>.Instance.ObjectPoolingManager.ProjectilePoolingManager.Pop(this.ProjectileName);
-        projectile.transform.position = ((Component)this.boss).transform.position;
+        projectile.transform.position = this.boss.transform.position;
         projectile.transform.rotation = rotation;
         projectile.Shoot(1, this.speed, this.boss);
     }

@@ -108,7 +108,7 @@ public class EliteTeleportShootState : BossStateNode
         projectile.transform.position = boss.AttackPoint.transform.position;
         projectile.transform.rotation = angleAxis;
         // The projectile's owner is the boss, passed as an InGameEntity.
-        projectile.Shoot(1, speed, (InGameEntity)boss);
+        projectile.Shoot(1, speed, boss);
     }
 
     private IEnumerator Attack()

@@ -124,7 +124,7 @@ public class ParallaxSystemMono : MonoBehaviour
             // Always computed from the stored initial transform, never the current one, so the
             // scaling and shifting do not build up frame to frame.
             Vector3d initialPos = new Vector3d(obj.initialPosition);
-            Vector2 initialScale = new Vector2((float)obj.initialScale.x, (float)obj.initialScale.y);
+            Vector2 initialScale = new Vector2(obj.initialScale.x, obj.initialScale.y);
             Vector2 spriteSize = obj.spriteSize;
 
             // 1. 공간 거리 계산 (타깃 오브젝트 - 카메라 뷰 포인트)

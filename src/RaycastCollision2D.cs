@@ -526,7 +526,7 @@ public class RaycastCollision2D : RaycastController, IRaycastMover
         }
 
         // Null when neither foot ray hits within distance.
-        return (Vector3?)result;
+        return result;
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace Enemy.State
                 // sight.
                 if (Mathf.Abs(enemy.Collision2D.GetGrondTilePoint().x - gridCellPos.x) < stateMachine.Profile.AlarmDistance
                     && !Physics2D.Linecast(stateMachine.GetColliderCenter(), enemy.GetColliderCenter(),
-                        (int)VelvaBex.LayerMask.GetLayerMasks.Wall | (int)VelvaBex.LayerMask.GetLayerMasks.HardWall | (int)VelvaBex.LayerMask.GetLayerMasks.Ground | (int)VelvaBex.LayerMask.GetLayerMasks.HardWall))
+                        VelvaBex.LayerMask.GetLayerMasks.Wall | VelvaBex.LayerMask.GetLayerMasks.HardWall | VelvaBex.LayerMask.GetLayerMasks.Ground | VelvaBex.LayerMask.GetLayerMasks.HardWall))
                 {
                     // The caller itself is skipped above so an enemy never alarms itself.
                     enemy.ReceivedAlarm(stateMachine);

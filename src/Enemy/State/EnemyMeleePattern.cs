@@ -41,7 +41,7 @@ namespace Enemy.State
                         if (!excludedHashSet.Contains(item.transform))
                         {
                             excludedHashSet.Add(item.transform);
-                            var damage = (float)stateMachine.Profile.AttackInfoList[stateMachine.AttackIndex].AttackCheckInfo.MeleeDamage;
+                            var damage = stateMachine.Profile.AttackInfoList[stateMachine.AttackIndex].AttackCheckInfo.MeleeDamage;
                             if (GameManager.Instance.PlayerStateMachine.transform == item.transform)
                             {
                                 // Zero knockback duration means plain damage; otherwise a copy of
