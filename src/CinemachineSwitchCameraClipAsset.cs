@@ -11,7 +11,6 @@ public class CinemachineSwitchCameraClipAsset : PlayableAsset, ITimelineClipAsse
 
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
-        var scriptPlayable = ScriptPlayable<CinemachineSwitchCameraPlayableBehaviour>.Create(graph);
-        return scriptPlayable;
+        return ScriptPlayable<CinemachineSwitchCameraPlayableBehaviour>.Create(graph);
     }
 }

@@ -123,8 +123,7 @@ public class Door : Observer, IDataPersistence
     {
         if (data.TryGetValue(SaveKey("isOpen"), out var isOpenObj) && isOpenObj is bool)
         {
-            var isOpen = (bool)isOpenObj;
-            this.isOpen = isOpen;
+            this.isOpen = (bool)isOpenObj;
         }
         else
         {

@@ -56,8 +56,7 @@ public class DoorContactTrigger : Trigger
     {
         if (data.TryGetValue(SaveKey("isActivated"), out var isActivatedObj) && isActivatedObj is bool)
         {
-            var isActivated = (bool)isActivatedObj;
-            this.isActivated = isActivated;
+            this.isActivated = (bool)isActivatedObj;
         }
         else
         {

@@ -268,8 +268,7 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
 
         foreach (var soundInfo in soundInfos)
         {
-            var eventInst = soundInfo.Inst;
-            Return(eventInst, stopMode);
+            Return(soundInfo.Inst, stopMode);
         }
 
         // 예외 처리 - 위의 엉성한 로직상 함수 호출이 완료된 시점에 딕셔너리에 transform 키가 남아있음.
@@ -290,8 +289,7 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
         {
             if (soundInfo.Key == guid)
             {
-                var eventInst = soundInfo.Inst;
-                Return(eventInst);
+                Return(soundInfo.Inst);
                 // Only the first matching instance for this event is returned.
                 break;
             }

@@ -53,8 +53,7 @@ public class GameSettingManager : Presenter
     {
         if (GetGameSettingDataExist())
         {
-            var gamedata = ES3.Load<GameSettingData>(GameSettingDataKey, GameSettingDataPath);
-            GameSettingData = gamedata;
+            GameSettingData = ES3.Load<GameSettingData>(GameSettingDataKey, GameSettingDataPath);
         }
         else
         {

@@ -294,13 +294,11 @@ public class InteractableObjectTrigger : Trigger
             // Values of a missing key or a non-bool type are skipped, leaving the scene default.
             if (data.TryGetValue(SaveKey("IsObjectActive"), out object IsObjectActive) && IsObjectActive is bool)
             {
-                bool isObjectActive = (bool)IsObjectActive;
-                objects[0].gameObject.SetActive(isObjectActive);
+                objects[0].gameObject.SetActive((bool)IsObjectActive);
             }
             if (data.TryGetValue(SaveKey("IsColliderEnabled"), out object IsColliderEnabled) && IsColliderEnabled is bool)
             {
-                bool isColliderEnabled = (bool)IsColliderEnabled;
-                coll.enabled = isColliderEnabled;
+                coll.enabled = (bool)IsColliderEnabled;
             }
         }
     }

@@ -170,8 +170,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
         // the starting limit.
         if (data.TryGetValue(SaveKey("IsTimeOver"), out var isTimeOverObj) && isTimeOverObj is bool)
         {
-            var _isTimeOver = (bool)isTimeOverObj;
-            isTimeOver = _isTimeOver;
+            isTimeOver = (bool)isTimeOverObj;
             minute = 0;
             second = 0;
             InitTimerSprite();
@@ -179,8 +178,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
         
         if (data.TryGetValue(SaveKey("CollEnabled"), out var collEnabledObj) && collEnabledObj is bool)
         {
-            var collEnabled = (bool)collEnabledObj;
-            coll.enabled = collEnabled;
+            coll.enabled = (bool)collEnabledObj;
 
             // The idle animation is chosen only once the collider state is restored, matching what
             // OnTimeOver leaves behind.
