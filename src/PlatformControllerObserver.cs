@@ -9,7 +9,7 @@ public class PlatformControllerObserver : Observer
     /// <summary>
     /// Only notifications matching this mask bit trigger the platform.
     /// </summary>
-    public override int ObserverMask => 16;
+    public override int ObserverMask => (int)ObserverType.Default;
 
     protected override void OnNotify()
     {
