@@ -39,9 +39,9 @@ public abstract class BossStateNode : NodeBT
     /// </summary>
     protected float PlayerAngle()
     {
-        Vector3 vector2 = GameManager.Instance.PlayerStateMachine.transform.position - boss.AttackPoint.transform.position;
+        Vector3 toPlayer = GameManager.Instance.PlayerStateMachine.transform.position - boss.AttackPoint.transform.position;
 
-        targetAngle = Mathf.Atan2(vector2.y, vector2.x) * Mathf.Rad2Deg;
+        targetAngle = Mathf.Atan2(toPlayer.y, toPlayer.x) * Mathf.Rad2Deg;
 
         return targetAngle;
     }

@@ -475,8 +475,8 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
 
                 // Out of range keeps the last value set instead of forcing 0.
                 if (d > si.MaxDist) { continue; }
-                var unitOrTen = Mathf.Clamp01(d / Mathf.Max(0.0001f, si.MaxDist));
-                float volume01 = 1f - unitOrTen;
+                var attenuation = Mathf.Clamp01(d / Mathf.Max(0.0001f, si.MaxDist));
+                float volume01 = 1f - attenuation;
                 if (si.Pid.HasValue)
                 {
                     inst.setParameterByID(si.Pid.Value, volume01);

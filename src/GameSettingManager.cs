@@ -99,8 +99,8 @@ public class GameSettingManager : Presenter
                 Screen.SetResolution(systemResolution.width, systemResolution.height, FullScreenMode.ExclusiveFullScreen);
                 break;
             case ScreenMode.Window:
-                ResolutionOption test = screenResolutionData.resolutions[resolutionIndex];
-                Screen.SetResolution(test.width, test.height, FullScreenMode.Windowed);
+                ResolutionOption resolution = screenResolutionData.resolutions[resolutionIndex];
+                Screen.SetResolution(resolution.width, resolution.height, FullScreenMode.Windowed);
                 break;
             case ScreenMode.FullScreenWindow:
                 Screen.SetResolution(systemResolution.width, systemResolution.height, FullScreenMode.FullScreenWindow);

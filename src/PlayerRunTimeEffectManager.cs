@@ -107,16 +107,16 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
 
     private IEnumerator Distortion(Vector3 startPos, Vector3 endPos, bool unscaledTime = false)
     {
-        float temptime = 0f;
+        float elapsedTime = 0f;
         float startwidth = lineRenderStartWidth;
         float endtwidth = lineRenderEndWidth;
-        int temp = 0;
-        while (temptime < Distortiontime)
+        int frameCount = 0;
+        while (elapsedTime < Distortiontime)
         {
-            temptime += unscaledTime ? Time.unscaledDeltaTime  : Time.deltaTime;
+            elapsedTime += unscaledTime ? Time.unscaledDeltaTime  : Time.deltaTime;
             // Ease-in-cubic keeps the line wide early and narrows it fast near the end of
             // Distortiontime.
-            float ratio = VelvaBex.RunTime.Graph.EaseInCubic(temptime / Distortiontime);
+            float ratio = VelvaBex.RunTime.Graph.EaseInCubic(elapsedTime / Distortiontime);
             float startLength = Mathf.Lerp(startwidth, 0, ratio);
             float endLength = Mathf.Lerp(endtwidth, 0, ratio);
             lineRenderer.startWidth = startLength;
@@ -127,7 +127,7 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
             else
                 yield return MyWaitForUpdate.Get();
 
-            temp++;
+            frameCount++;
         }
 
         // Points are collapsed to the origin once the width hits zero, so nothing is left visible.

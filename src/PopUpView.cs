@@ -565,10 +565,10 @@ public class PopUpView : MonoBehaviour, IInputControllableUI, IManagedUI
         else
         {
             targetKey = "KB_" + actionKey;
-            string test = GameManager.Instance.InputManager.GetBindingDisplayString(targetKey, isGamepad, 0, bindingGroup);
+            string keyboardDisplayString = GameManager.Instance.InputManager.GetBindingDisplayString(targetKey, isGamepad, 0, bindingGroup);
             // When there is no keyboard binding, or the shown value is "-", the mouse action is
             // tried next. Gamepad gets no such fallback.
-            if (string.IsNullOrEmpty(test) || test == "-")
+            if (string.IsNullOrEmpty(keyboardDisplayString) || keyboardDisplayString == "-")
             {
                 targetKey = "MS_" + actionKey;
             }

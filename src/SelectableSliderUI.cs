@@ -27,8 +27,8 @@ public class SelectableSliderUI : SelectableUI
         // current 1, the slider is 0.5 and the text reads 50.
         CurrentValue = Mathf.Clamp(currentValue, 0, MaxValue);
         slider.value = CurrentValue / MaxValue;
-        int str = SliderValue2Text(slider.value);
-        valueText.text = str.ToString();
+        int percent = SliderValue2Text(slider.value);
+        valueText.text = percent.ToString();
         // Removed first, so repeated calls keep a single registration.
         slider.onValueChanged.RemoveListener(OnSliderValueChanged);
         slider.onValueChanged.AddListener(OnSliderValueChanged);
@@ -37,8 +37,8 @@ public class SelectableSliderUI : SelectableUI
     public virtual void OnSliderValueChanged(float arg0)
     {
         CurrentValue = slider.value * MaxValue;
-        int str = SliderValue2Text(slider.value);
-        valueText.text = str.ToString();
+        int percent = SliderValue2Text(slider.value);
+        valueText.text = percent.ToString();
         OnEvented(ViewEventType.Changed);
     }
 
@@ -46,8 +46,8 @@ public class SelectableSliderUI : SelectableUI
     {
         base.OnUpdate(presenter);
         slider.value = CurrentValue / MaxValue;
-        int str = SliderValue2Text(slider.value);
-        valueText.text = str.ToString();
+        int percent = SliderValue2Text(slider.value);
+        valueText.text = percent.ToString();
     }
     
     int SliderValue2Text(float val)

@@ -36,17 +36,17 @@ public class VolumeTrigger : Trigger
             return;
         
         volumeManager.SwitchGlobalVolume(profile);
-        Volume temp = volumeManager.GlobalVolume;
-        Volume temp2 = volumeManager.SecondVolume;
+        Volume globalVolume = volumeManager.GlobalVolume;
+        Volume secondVolume = volumeManager.SecondVolume;
         
         // Weights are read after the switch and swapped onto the two volumes, so each volume
         // starts at its previous weight; the new global then fades to 0.999 and the second to 0
         // over changeTime.
-        float tempWeight = volumeManager.SecondVolume.weight;
-        float tempWeight2 = volumeManager.GlobalVolume.weight;
+        float secondWeight = volumeManager.SecondVolume.weight;
+        float globalWeight = volumeManager.GlobalVolume.weight;
         
-        temp.weight = tempWeight;
-        temp2.weight = tempWeight2;
+        globalVolume.weight = secondWeight;
+        secondVolume.weight = globalWeight;
         
         volumeManager.SetWeight(volumeManager.GlobalVolume, 0.999f, changeTime);
         volumeManager.SetWeight(volumeManager.SecondVolume, 0f, changeTime);
