@@ -376,8 +376,7 @@ namespace Enemy.StateMachine
         }
 
         /// <summary>
-        /// Any damage turns a Neutral enemy Wild. StrongAttack matches the first branch, so the
-        /// knockback branch only runs for CommonAttack.
+        /// Any damage turns a Neutral enemy Wild.
         /// </summary>
         protected override void OnDamaged(DamageInfo damageInfo)
         {
@@ -387,7 +386,7 @@ namespace Enemy.StateMachine
                 enemyCharacterType = e_EnemyCharacterType.Wild;
             }
 
-            if (damageInfo.AttackType == AttackType.ShurikenDashAttack || damageInfo.AttackType == AttackType.StrongAttack)
+            if (damageInfo.AttackType == AttackType.ShurikenDashAttack)
             {
                 // Spending weak-point stacks: shake and sound scale with the stack count (1 to 3),
                 // then the stacks reset.
