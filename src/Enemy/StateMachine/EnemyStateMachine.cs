@@ -656,8 +656,7 @@ namespace Enemy.StateMachine
         public override void OnTimeScaleChanged(float timeScale)
         {
             TimeScale = timeScale;
-            // Speed is rebuilt from the buff value. OnBuffChanged instead folds TimeScale into
-            // MovementSpeed, so which one ran last decides how LateUpdate scales movement.
+            // Speed is rebuilt from the buff value; only the animator takes TimeScale.
             MovementSpeed =Entity.BuffInfo.Speed;
             if (Animator != null)
             {
@@ -667,11 +666,11 @@ namespace Enemy.StateMachine
         }
         protected virtual void OnBuffChanged(BuffInfo buff)
         {
-            MovementSpeed = TimeScale * buff.Speed;
+            MovementSpeed = buff.Speed;
             Entity.IsInvincible = buff.Invisible;
             if (Animator != null)
             {
-                Animator.speed = MovementSpeed;
+                Animator.speed = MovementSpeed * TimeScale;
             }
             MovementSpeed = MovementSpeed;
         }
