@@ -93,7 +93,7 @@ namespace Enemy
             // deadline.
             StopAllCoroutines();
             attackCoroutine = null;
-            GFX.material.SetFloat("_HitEffectBlend", 0f);
+            GFX.material.SetFloat("_HitEffectGlow", 0f);
         }
 
         private void OnChaseAttackRangeIn(EnemyState enemyState)
