@@ -170,11 +170,11 @@ namespace Enemy
             private void OnAttackExit(EnemyState enemyState)
             {
                 // A weak-point change during the wind-up forces this attack early, so on exit the
-                // enemy steps back instead of finishing the combo bookkeeping; IsAttacking is left
-                // unchanged on this path.
+                // enemy steps back instead of finishing the combo bookkeeping, and the combo ends.
                 if (isChangedWeakPoint)
                 {
                     isChangedWeakPoint = false;
+                    IsAttacking = false;
                     LateChangeState(EnemyStateType.BackStep, false);
                     return;
                 }
