@@ -54,11 +54,10 @@ namespace Enemy.State
             // below zero.
             if (StateMachine.CharacterType != e_EnemyCharacterType.CCTV)
             {
-                // Unlike OnDamaged, a LeashRange of 0 here gives a zero-radius circle rather than
-                // meaning no limit.
+                // As in OnDamaged, a LeashRange of 0 or less means no limit.
                 Collider2D find = Physics2D.OverlapCircle(StateMachine.transform.position, Profile.LeashRange, VelvaBex.LayerMask.GetLayerMasks.Player);
 
-                if (find)
+                if (Profile.LeashRange <= 0f || find)
                 {
                     StateMachine.SetTarget(Singleton<GameManager>.Instance.PlayerStateMachine.Entity);
                     StateMachine.ChangeState(EnemyStateType.Chase);
