@@ -47,7 +47,7 @@ namespace Enemy.State
                         // The break ends the coroutine after the state change is requested.
                         break;
                     }
-                    else if (Mathf.Abs(stateMachine.Collision2D.GetGrondTilePoint().x - stateMachine.LeashPoint.x) < stateMachine.Profile.LeashRange)
+                    else if (stateMachine.Profile.LeashRange <= 0f || Mathf.Abs(stateMachine.Collision2D.GetGrondTilePoint().x - stateMachine.LeashPoint.x) < stateMachine.Profile.LeashRange)
                     {
                         stateMachine.SetTarget(Singleton<GameManager>.Instance.PlayerStateMachine.Entity);
                         stateMachine.LateChangeState(EnemyStateType.Chase);
