@@ -46,9 +46,8 @@ public class EliteIdleState : BossStateNode
             boss.SkipTeleport = false;
         }
 
-        // Unlike the other states, idle positions are world positions and are not added to the
-        // boss start position.
-        boss.OnTeleport(IdlePositions.PickRandom());
+        // Idle positions are offsets from the boss start position, as in the other states.
+        boss.OnTeleport(IdlePositions.PickRandom() + boss.StartPosition);
         boss.Change2TeleportEndAnimation();
         SetHardWall(false);
         yield return CheckAnimationEnd();

@@ -229,7 +229,7 @@ namespace Start
         private static EliteIdleState Idle()
         {
             EliteIdleState idle = Node<EliteIdleState>("Idle");
-            idle.IdlePositions = new List<Vector3> { Home + Vector3.right * 2f };
+            idle.IdlePositions = new List<Vector3> { Vector3.right * 2f };
             Wiring.Set(idle, "idleTime", 0.5f);
             return idle;
         }
