@@ -34,7 +34,8 @@ public class Projectile : MonoBehaviour,ITimeObject
         // Direction comes from the z rotation: a 90° rotation at speed 5 gives (0, 5).
         velocity = new Vector2(moveSpeed * Mathf.Cos(angle), moveSpeed * Mathf.Sin(angle));
         
-        // Impulse adds to any velocity left over, so the resulting speed also depends on mass.
+        // The shot starts from rest, so the resulting speed depends only on the impulse and mass.
+        rigid.velocity = Vector2.zero;
         rigid.AddForce(velocity, ForceMode2D.Impulse);
         
         Damged = damage;
