@@ -63,8 +63,8 @@ public class Projectile : MonoBehaviour,ITimeObject
 
     protected virtual void ApplyDamage(GameObject target)
     {
-        // Always damages the player by 1, whatever target is passed.
-        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.RequestDamage(new DamageInfo() { Amount = 1 });
+        // Damages the player by the shot's damage, whatever target is passed.
+        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.RequestDamage(new DamageInfo() { Amount = Damged });
     }
 
     public virtual void OnTimeScaleChanged(float timeScale)
