@@ -11,16 +11,18 @@ public class Fire : MonoBehaviour
 
     
     List<EnemyStateMachine> enemies = new List<EnemyStateMachine>();
+    private bool isPlayerInside;
     
     /// <summary>
-    /// Entering starts repeating damage every damageTime; the player always takes 1 and enemies
-    /// take enemyDamage.
+    /// Entering starts repeating damage every damageTime; the player takes playerDamage and
+    /// enemies take enemyDamage.
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
         if (other.gameObject.layer == VelvaBex.LayerMask.GetLayer.Player)
         {
-            GameManager.Instance.PlayerStateMachine.Entity.RequestDelayedDamage(new DamageInfo { Amount = 1 },damageTime);
+            GameManager.Instance.PlayerStateMachine.Entity.RequestDelayedDamage(new DamageInfo { Amount = playerDamage },damageTime);
+            isPlayerInside = true;
         }
         if (other.gameObject.layer == VelvaBex.LayerMask.GetLayer.Enemy)
         {
@@ -41,6 +43,7 @@ public class Fire : MonoBehaviour
         if (other.gameObject.layer == VelvaBex.LayerMask.GetLayer.Player)
         {
             GameManager.Instance.PlayerStateMachine.Entity.StopRequestDelayedDamage();
+            isPlayerInside = false;
         }
         if (other.gameObject.layer == VelvaBex.LayerMask.GetLayer.Enemy)
         {
@@ -68,9 +71,8 @@ public class Fire : MonoBehaviour
             }
         }
 
-        // The player's damage coroutine is stopped whenever one is running, even if it came from a
-        // different fire.
-        if (GameManager.Instance.PlayerStateMachine.Entity.delayedDamageCoroutine != null)
+        // The player's damage coroutine is stopped only while the player is inside this fire.
+        if (isPlayerInside && GameManager.Instance.PlayerStateMachine.Entity.delayedDamageCoroutine != null)
         {
             GameManager.Instance.PlayerStateMachine.Entity.StopRequestDelayedDamage();
         }
