@@ -131,7 +131,7 @@ public class FoxPrison : InteractiveObjectInGame
         // 0 도달 시
         if (TryGetComponent<HingeJoint2D>(out HingeJoint2D hinge))
         {
-            if (Health <= 0)
+            if (Health - _damageInfo.Amount <= 0)
             {
                 // Zero break limits make the hinge break on the next physics step, releasing the
                 // body.

@@ -230,7 +230,8 @@ namespace Game.Tests
             Assert.True(WaitFor(() => shuriken == null, 60));
         }
 
-        // The fox's cage opens only at 0 health: the prison falls away from the player and the fox is gone.
+        // The fox's cage opens only at 0 health: the killing hit breaks its hinge, the prison falls away from the
+        // player and the fox is gone.
         [Fact]
         public void FoxPrisonOpensAtZeroHealth()
         {
@@ -242,6 +243,7 @@ namespace Game.Tests
             prison.RequestDamage(Hit(AttackType.CommonAttack));
             GameWorld.Run(2);
             Assert.Equal(RigidbodyType2D.Dynamic, Part<Rigidbody2D>("Prison").bodyType);
+            Assert.True(prison.GetComponent<HingeJoint2D>() == null);
             Assert.True(Part<Rigidbody2D>("Prison").velocity.x > 0f);
             Assert.False(Part<Transform>("Fox").gameObject.activeSelf);
         }
