@@ -54,7 +54,8 @@ public class DialgoueMainTextBox : MonoBehaviour
 
     public void Open()
     {
-        // Open and Close must be paired, or the listener is added more than once.
+        // Removing first keeps the listener single when Open runs again before Close.
+        TypewriterCore.onMessage.RemoveListener(OnTypewriterMessage);
         TypewriterCore.onMessage.AddListener(OnTypewriterMessage);
         gameObject.SetActive(true);
     }
@@ -81,6 +82,7 @@ public class DialgoueMainTextBox : MonoBehaviour
     {
         this.fullText = "";
         TypewriterCore.onMessage.RemoveListener(OnTypewriterMessage);
+        gameObject.SetActive(false);
         StopAllCoroutines();
     }
     public bool IsTypingComplete()

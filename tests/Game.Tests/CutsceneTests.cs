@@ -56,8 +56,8 @@ namespace Game.Tests
 
         // The talk (a trigger at x = 12) plays in GameMode: the pause menu pauses it and its listeners, closing the
         // menu resumes them; its first line stops it for input; holding cancel (the gamepad's east button) past 1.5 s
-        // skips it before its chime: the listeners hear it complete and stop. Walked onto again, it plays anew and its
-        // first line stops it for input again.
+        // skips it before its chime: the listeners hear it complete and stop, and its main box is hidden. Walked onto
+        // again, it plays anew and its first line stops it for input again.
         [Fact]
         public void TalkPausesWithTheGameAndSkipsOnAHeldCancel()
         {
@@ -80,6 +80,7 @@ namespace Game.Tests
             Assert.Equal(0, FmodBank.PlayingCount("event:/Timeline/" + Cutscenes.Chime));
             Assert.Equal(new[] { "pause", "resume", "pause", "complete", "stop" }, listener.Heard);
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
+            Assert.False(Game.DialogueManager.DialogueUIManager.transform.Find("DialogueMainTextBox").gameObject.activeSelf);
 
             // The skip does not carry over: walked onto again, the talk plays on, and its first line stops it again.
             Assert.True(Hold("rightArrow", () => PlayerPosition.x > 14f));
