@@ -226,7 +226,8 @@ public class DialogueTextBubble : MonoBehaviour
         dialogueText.TMProComponent.font = dialogueFont;
         nameText.font = dialogueFont;
         nameText.SetText(data.GetName());
-        // Hide removes this listener, so each Show and Hide pair balances it.
+        // Removing first keeps the listener single when a showing bubble is shown again.
+        typewriterCore.onMessage.RemoveListener(OnTypewriterMessage);
         typewriterCore.onMessage.AddListener(OnTypewriterMessage);
         typewriterCore.ShowText(fullText);
         // Layout is forced before the first size pass so TextMeshProUGUI reports real rendered
