@@ -11,8 +11,6 @@ public class LocalizedTextMesh : MonoBehaviour
 
     void Start()
     {
-        // The handler is subscribed but never removed, so it may still run after this object is
-        // destroyed; that is why it checks for null.
         UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocaleChanged += OnLocalizedChanged;
         
         // This runs with no null check, unlike the locale handler, so TextMeshPro must be assigned
@@ -20,6 +18,11 @@ public class LocalizedTextMesh : MonoBehaviour
         TextMeshPro.font = LocalizedUtil.GetDialogueFont();
         TextMeshPro.SetText(LocalizedData.LocalizedText);
         TextMeshPro.UpdateFontAsset();
+    }
+
+    void OnDestroy()
+    {
+        UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocaleChanged -= OnLocalizedChanged;
     }
     
     private void OnLocalizedChanged(UnityEngine.Localization.Locale locale)
