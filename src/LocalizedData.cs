@@ -20,8 +20,8 @@ public class LocalizedData
     {
         get
         {
-            // Keyed by the selected locale's LocaleName. null means keep the component's current
-            // font size, and it also throws if no locale is selected.
+            // Keyed by the selected locale's LocaleName. null means the component's own font size,
+            // and it also throws if no locale is selected.
             if (fontSizeData.ContainsKey(LocalizationSettings.SelectedLocale.LocaleName))
             {
                 return fontSizeData[LocalizationSettings.SelectedLocale.LocaleName];

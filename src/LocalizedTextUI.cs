@@ -6,6 +6,7 @@ public class LocalizedTextUI : MonoBehaviour
 {
     public TextMeshProUGUI TextMeshProUGUI;
     public LocalizedData LocalizedData = new LocalizedData();
+    private float defaultFontSize;
 
     public string OriginalText
     {
@@ -16,16 +17,18 @@ public class LocalizedTextUI : MonoBehaviour
     {
         UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocaleChanged += OnLocalizedChanged;
         
-        // The font size is only changed when this locale has an entry, so a size set for one
-        // locale stays when switching to a locale without one.
-        if (LocalizedData.LocalizedFontSize.HasValue)
-        {
-            TextMeshProUGUI.fontSize = LocalizedData.LocalizedFontSize.Value;
-        }
+        // A locale without a font size entry gets the label's own size back.
+        defaultFontSize = TextMeshProUGUI.fontSize;
+        TextMeshProUGUI.fontSize = LocalizedData.LocalizedFontSize ?? defaultFontSize;
         
         TextMeshProUGUI.font = LocalizedUtil.GetDialogueFont();
         TextMeshProUGUI.SetText(LocalizedData.LocalizedText);
         TextMeshProUGUI.UpdateFontAsset();
+    }
+
+    void OnDestroy()
+    {
+        UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocaleChanged -= OnLocalizedChanged;
     }
     
     private void OnLocalizedChanged(UnityEngine.Localization.Locale locale)
@@ -35,10 +38,7 @@ public class LocalizedTextUI : MonoBehaviour
             return;
         }
         
-        if (LocalizedData.LocalizedFontSize.HasValue)
-        {
-            TextMeshProUGUI.fontSize = LocalizedData.LocalizedFontSize.Value;
-        }
+        TextMeshProUGUI.fontSize = LocalizedData.LocalizedFontSize ?? defaultFontSize;
         
         TextMeshProUGUI.font = LocalizedUtil.GetDialogueFont();
         TextMeshProUGUI.SetText(LocalizedData.LocalizedText);
