@@ -15,6 +15,7 @@ public class LocalizedMultiStateTextUI : MonoBehaviour
     /// locale change until replaced.
     /// </summary>
     private object[] cachedParameters;
+    private float? defaultFontSize;
 
     // 상태 개수 확인
     public int StateCount => LocalizedStates?.Length ?? 0;
@@ -87,10 +88,9 @@ public class LocalizedMultiStateTextUI : MonoBehaviour
             }
         }
 
-        if (LocalizedStates[currentStateIndex].LocalizedFontSize.HasValue)
-        {
-            TextMeshProUGUI.fontSize = LocalizedStates[currentStateIndex].LocalizedFontSize.Value;
-        }
+        // A locale without a font size entry gets the label's own size back.
+        defaultFontSize ??= TextMeshProUGUI.fontSize;
+        TextMeshProUGUI.fontSize = LocalizedStates[currentStateIndex].LocalizedFontSize ?? defaultFontSize.Value;
         
         // The font is always replaced with the localized dialogue font, whatever the table type.
         TextMeshProUGUI.font = LocalizedUtil.GetDialogueFont();
