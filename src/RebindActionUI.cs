@@ -42,6 +42,7 @@ public class RebindActionUI : Observer
     [SerializeField] private Transform keyIconParent; // 아이콘을 생성할 부모
     private KeyIconDisplay keyIconPrefab;
     private KeyIconDisplay keyIconView;
+    private AsyncOperationHandle<GameObject> keyIconHandle;
 
     private Coroutine showBindTextCoroutine;
     private InputActionRebindingExtensions.RebindingOperation rebindingOperation;
@@ -219,10 +220,11 @@ public class RebindActionUI : Observer
                 }
             }
             keyIconView = null;
+            if (keyIconHandle.IsValid()) Addressables.Release(keyIconHandle);
 
             // 키 아이콘 표시
             string prefabName = "KeybindingNotice";
-            var handle = Addressables.LoadAssetAsync<GameObject>(prefabName);
+            var handle = keyIconHandle = Addressables.LoadAssetAsync<GameObject>(prefabName);
             yield return handle;
 
             if (handle.Status != AsyncOperationStatus.Succeeded)
@@ -240,14 +242,11 @@ public class RebindActionUI : Observer
                 yield break;
             }
 
-            // Instantiate copies the prefab before the handle is released below, so the clone
-            // stays valid.
+            // The handle stays loaded while the icon uses its assets; it is released on the next
+            // rebuild or when this row is destroyed.
             keyIconView = Instantiate(prefab, keyIconParent);
             keyIconView.Hide();
             keyIconView.ShowKeyIcon(displayString, IsGamePad);
-
-            // 리소스 해제
-            Addressables.Release(handle);
         }
 
         showBindTextCoroutine = null;
@@ -279,5 +278,6 @@ public class RebindActionUI : Observer
             showBindTextCoroutine = null;
         }
         CleanupRebind();
+        if (keyIconHandle.IsValid()) Addressables.Release(keyIconHandle);
     }
 }
