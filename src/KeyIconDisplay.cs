@@ -20,6 +20,7 @@ public class KeyIconDisplay : MonoBehaviour
     
     private NoticeViewIconData iconData;
     private bool isInitialized = false;
+    private AsyncOperationHandle<NoticeViewIconData> handle;
     
     void Start()
     {
@@ -39,7 +40,7 @@ public class KeyIconDisplay : MonoBehaviour
             yield break;
         }
         
-        AsyncOperationHandle<NoticeViewIconData> handle = Addressables.LoadAssetAsync<NoticeViewIconData>("NoticeViewIconData");
+        handle = Addressables.LoadAssetAsync<NoticeViewIconData>("NoticeViewIconData");
         yield return handle;
 
         if (handle.Status == AsyncOperationStatus.Succeeded)
@@ -52,7 +53,14 @@ public class KeyIconDisplay : MonoBehaviour
             // On failure isInitialized stays false, so any ShowKeyIconWhenReady coroutine keeps
             // waiting every frame.
             Debug.LogError("[KeyIconDisplay] Failed to load NoticeViewIconData");
+            Addressables.Release(handle);
         }
+    }
+
+    private void OnDestroy()
+    {
+        // A loaded asset is held until the icon is destroyed.
+        if (handle.IsValid()) Addressables.Release(handle);
     }
 
     /// <summary>
