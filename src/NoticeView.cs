@@ -29,8 +29,8 @@ public class NoticeView : MonoBehaviour
     private NoticeConfig currentConfig;
     private bool isItemsCreated = false;  // 아이템 생성 완료 플래그
     /// <summary>
-    /// Null means no Darken call came in while items were being built; otherwise it holds the state
-    /// to apply once building finishes.
+    /// Null means no Darken call has come in; otherwise it holds the last darken state, applied
+    /// again whenever building finishes.
     /// </summary>
     private bool? pendingDarkenState = null;  // Darken 호출 시점에 따른 대기 상태
 
@@ -306,9 +306,8 @@ public class NoticeView : MonoBehaviour
             // Darken이 대기 중이었다면 그 상태로, 아니면 기본 Show
             if (pendingDarkenState.HasValue)
             {
-                // A Darken that came during the build replaces the default fade-in.
+                // The last Darken state, kept across rebuilds, replaces the default fade-in.
                 ApplyDarkenToItems(pendingDarkenState.Value);
-                pendingDarkenState = null;
             }
             else
             {
@@ -398,6 +397,7 @@ public class NoticeView : MonoBehaviour
         }
         
         // 즉시 적용
+        pendingDarkenState = darken;
         ApplyDarkenToItems(darken);
     }
     

@@ -125,7 +125,7 @@ namespace Game.Tests
 
         // Step 0's notice: its localized text with the bound key's icon for the device in use, rebuilt for the gamepad
         // (its own text, with an image) and for another locale; hidden while paused, darkened once its condition is
-        // met, and closed and destroyed on the way back to the menu.
+        // met and still after a rebuild, and closed and destroyed on the way back to the menu.
         [Fact]
         public void NoticeShowsTheBoundKeyForTheDeviceAndFollowsLocaleModeAndMenu()
         {
@@ -148,6 +148,10 @@ namespace Game.Tests
             Assert.True(WaitFor(() => Notices()[0].GetComponent<CanvasGroup>().alpha == 1f, 30));
             GameWorld.Press("<Keyboard>/space");
             Assert.True(WaitFor(() => Notices()[0].GetComponent<CanvasGroup>().alpha == 0.2f, 30));
+            GameWorld.Press("<Gamepad>/buttonEast");
+            Assert.True(WaitFor(() => Rows().Contains(" 점프|Pad_A"), 30));
+            GameWorld.Run(30);
+            Assert.Equal(0.2f, Notices()[0].GetComponent<CanvasGroup>().alpha);
 
             PauseMainMenu();
             Prompt();
