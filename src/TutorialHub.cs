@@ -291,8 +291,12 @@ public class TutorialHub : MonoBehaviour
 
         foreach (var tracker in progressiveNoticeTrackers)
         {
+            if (tracker.View == null)
+            {
+                continue;
+            }
+
             tracker.Reset();
-            // View is not null-checked here, unlike in CheckProgressiveNoticeTrackers.
             tracker.View.Darken(false);
         }
     }
