@@ -40,8 +40,8 @@ public class TimeAttackTimerUI : MonoBehaviour
 
     public void StartTimer()
     {
-        // Sets alpha instantly and does not kill a running HideTimer fade, so a fade still in
-        // progress can pull alpha back toward zero.
+        // A HideTimer fade still running is killed first, so it cannot pull alpha back toward zero.
+        canvasGroup.DOKill();
         canvasGroup.alpha = 1;
     }
 
