@@ -37,8 +37,8 @@ public class DeSelectButtonUI : MonoView, IPointerEnterHandler, IPointerExitHand
         nowMaterial.EnableKeyword("OUTBASE_ON");
         nowMaterial.SetColor("_OutlineColor", CoroutinUtil.HexToColor("#00C7FF"));
         currentScale = Vector3.one * 1.2f;
-        // The hover scale tweens are never killed, so enter and exit in quick succession can
-        // overlap.
+        // The running scale tween is killed first, so enter, exit and click never overlap.
+        selectImage.rectTransform.DOKill();
         selectImage.rectTransform.DOScale(currentScale, 0.25f).SetEase(Ease.OutBack);
     }
     
@@ -47,6 +47,7 @@ public class DeSelectButtonUI : MonoView, IPointerEnterHandler, IPointerExitHand
         if (IsSelected) return;
         nowMaterial.DisableKeyword("OUTBASE_ON");
         currentScale = Vector3.one;
+        selectImage.rectTransform.DOKill();
         selectImage.rectTransform.DOScale(currentScale, 0.25f).SetEase(Ease.OutBack);
     }
 
@@ -62,6 +63,7 @@ public class DeSelectButtonUI : MonoView, IPointerEnterHandler, IPointerExitHand
         colrTween?.Kill();
         colrTween = selectImage.DOColor(Color.white * 0.4f, 0.2f);
         // Shrinks to 0.9 and then bounces back to 1 as click feedback.
+        selectImage.rectTransform.DOKill();
         selectImage.rectTransform.DOScale(Vector3.one * 0.9f, 0.1f).SetEase(Ease.InOutQuad).OnComplete(() =>
         {
             currentScale = Vector3.one;
