@@ -88,9 +88,6 @@ public class PlayerMultiThrowState : PlayerState
             index -=1;
             yield return new MyWaitForSeconds(waitTime);
         }
-        // Time scale goes back to normal only here; an earlier exit from the state leaves it
-        // unchanged.
-        Singleton<GameManager>.Instance.TimeManager.SetTimeScale(1);
         if (StateMachine.Collision2D.CollisionInfo.climbingCeil || 
             StateMachine.Collision2D.CollisionInfo.climbingWall)
         {
@@ -121,5 +118,7 @@ public class PlayerMultiThrowState : PlayerState
         transposer.m_YDamping = initialDamping.Item2;
         transposer.m_UnlimitedSoftZone = false;
         transposer.m_CameraDistance = initialDistance;
+        // Time scale goes back to normal on any exit from the state.
+        Singleton<GameManager>.Instance.TimeManager.SetTimeScale(1);
     }
 }

@@ -162,6 +162,17 @@ namespace Game.Tests
             Assert.Equal(1f, Game.TimeManager.TimeScale);
         }
     
+        // multi_throw.txt up to Q: a jump leaves the multi throw, and time runs at 1 again.
+        [Fact]
+        public void JumpOutOfTheMultiThrowRestoresTime()
+        {
+            Play("multi_throw", 485);
+            GameWorld.Press("<Keyboard>/space");
+            GameWorld.Run(30);
+            Assert.NotEqual(PlayerStateType.MultiThrow, Player.CurrentStateType);
+            Assert.Equal(1f, Game.TimeManager.TimeScale);
+        }
+
         // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
         // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
         // a second and a half later the balloon is back.
