@@ -411,13 +411,16 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
     /// <summary>
     /// Freezes local time for stopFrame fixed steps of real time. For example, 3 frames at 0.02 s
-    /// wait 0.06 s. The time scale is then restored to 1 instead of the previous value.
+    /// wait 0.06 s. The time scale in effect before the stop is then restored; a stop that starts
+    /// while another holds time at 0 keeps the first saved value.
     /// </summary>
     public IEnumerator FrameStop(int stopFrame, Action action = null)
     {
+        if (Singleton<GameManager>.Instance.TimeManager.TimeScale != 0f)
+            TimeScaleAmount = Singleton<GameManager>.Instance.TimeManager.TimeScale;
         ChangeTimeScale(0f);
         yield return new WaitForSecondsRealtime(Time.fixedUnscaledDeltaTime * stopFrame);
-        ChangeTimeScale(1f);
+        ChangeTimeScale(TimeScaleAmount);
         action?.Invoke();
         yield break;
     }

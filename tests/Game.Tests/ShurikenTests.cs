@@ -123,7 +123,8 @@ namespace Game.Tests
         // multi_throw.txt: Q does nothing before the straw dummy's kill fills the skill gauge; then it spends the
         // gauge and slows time to 0.1 with stamina full; each right click throws one shuriken for 10 stamina (a little
         // comes back meanwhile), E ends
-        // the throwing, the player goes to each shuriken in turn, and time runs at 1 again.
+        // the throwing, the player goes to each shuriken in turn (the frame stop at the dummy gives back the 0.1), and
+        // time runs at 1 again.
         [Fact]
         public void MultiThrowSlowsTimeThrowsThenDashesToEach()
         {
@@ -141,6 +142,9 @@ namespace Game.Tests
             Assert.Equal(3, thrown.Count);
             Assert.All(thrown, s => Assert.True(s.IsHit));
             Assert.InRange(Player.PlayerRunTimeData.Stamina, 70f, 73f);
+            Assert.Equal(0.1f, Game.TimeManager.TimeScale);
+            Resume(620);
+            Assert.Equal(PlayerStateType.MultiThrow, Player.CurrentStateType);
             Assert.Equal(0.1f, Game.TimeManager.TimeScale);
             Resume(660);
             Assert.All(thrown, s => Assert.True(s == null));
