@@ -2154,9 +2154,10 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
             return;
         }
         #region 적 감지 코드
-        // This uses the most recently thrown shuriken, while CheckSkillBuffer and ShurikenTeleport
-        // use the one that has traveled the farthest.
-        if (ThrowingShurikens.Last().StuckInGameEntity as EnemyInGameEntity is EnemyInGameEntity enemy)
+        // This uses the shuriken that has traveled the farthest, as CheckSkillBuffer and
+        // ShurikenTeleport do.
+        var farthestShuriken = ThrowingShurikens.OrderByDescending(s => s.CurrentDistance).First();
+        if (farthestShuriken.StuckInGameEntity as EnemyInGameEntity is EnemyInGameEntity enemy)
         {
             if (PlayerRunTimeData.Stamina < enemy.staminaComponent.StaminaCost)
             {
@@ -2169,7 +2170,7 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
         #endregion
         #endregion
 
-        if (ThrowingShurikens.Last().IsHit)
+        if (farthestShuriken.IsHit)
         {
             LateChangeState(PlayerStateType.ShurikenDash);
         }

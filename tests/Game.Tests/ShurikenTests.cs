@@ -177,6 +177,24 @@ namespace Game.Tests
             Assert.Equal(1f, Game.TimeManager.TimeScale);
         }
 
+        // shuriken_dash.txt up to the shuriken in the dummy: with a newer one in the ground at the player's feet and
+        // stamina short of the dummy's 10, E goes nowhere: the check is on the dummy's shuriken, the one E goes to.
+        [Fact]
+        public void DashChecksTheStaminaOfTheShurikenItGoesTo()
+        {
+            Play("shuriken_dash", 340);
+            GameWorld.Feed("<Mouse>/position", "1000,40");
+            GameWorld.Run(40);
+            GameWorld.Press("<Mouse>/rightButton");
+            GameWorld.Run(30);
+            Assert.Equal(2, Thrown.Count);
+            Player.PlayerRunTimeData.Stamina = 7f;
+            GameWorld.Press("<Keyboard>/e");
+            GameWorld.Run(30);
+            Assert.Equal(-1f, PlayerPosition.x, 1);
+            Assert.Equal(2, Thrown.Count);
+        }
+
         // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
         // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
         // a second and a half later the balloon is back.
