@@ -79,8 +79,6 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
         // AlphaIndex 4 the steps are 0, 0.25, 0.5, 0.75, 1.
         float interval = 1f / AlphaIndex;
 
-        // The list of active objects is cleared before the new trail is spawned.
-        activeObjects.Clear();
         for(int i = 0; i <= AlphaIndex; i++)
         {
             // Ease-out packs afterimages near the end point; each one's fade time is half its
