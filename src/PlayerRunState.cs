@@ -10,8 +10,8 @@ public class PlayerRunState : PlayerGroundState
     /// </summary>
     float lastNormalizedTime = 1f;
     /// <summary>
-    /// Step frame positions in the run clip; dividing by clip length turns them into normalized
-    /// times.
+    /// Step frame positions in the run clip; dividing by the clip's frame count turns them into
+    /// normalized times.
     /// </summary>
     float firstStepFrame = 3f;
     float secondStepFrame = 15f;
@@ -31,13 +31,14 @@ public class PlayerRunState : PlayerGroundState
                 yield break;
             }
 
-            float length = StateMachine.GetCurrentAnimationLength();
+            AnimationClip clip = StateMachine.Animator.GetCurrentAnimatorClipInfo(0)[0].clip;
+            float totalFrames = clip.length * clip.frameRate;
             // Only the fraction is kept, so each loop of the clip starts from 0 again.
             float normalizedTime = StateMachine.GetCurrentAnimationNormalizedTime() % 1;
             // A dust effect spawns when playback crosses one of the two step points since the last
             // frame.
-            if (lastNormalizedTime < firstStepFrame / length && normalizedTime >= firstStepFrame / length
-                || lastNormalizedTime < secondStepFrame / length && normalizedTime >= secondStepFrame / length)
+            if (lastNormalizedTime < firstStepFrame / totalFrames && normalizedTime >= firstStepFrame / totalFrames
+                || lastNormalizedTime < secondStepFrame / totalFrames && normalizedTime >= secondStepFrame / totalFrames)
             {
                 StateMachine.CreateEffect("Eff_Player_Run", 0, GetFaceDirection() < 1);
             }
