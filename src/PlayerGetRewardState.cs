@@ -18,7 +18,12 @@ public class PlayerGetRewardState : PlayerState
     public override IEnumerator Update()
     {
         yield return CheckAnimationEnd();
-        StateMachine.inputController.SetInputable(true);
         StateMachine.ChangeState(PlayerStateType.Idle);
+    }
+
+    public override void Exit()
+    {
+        base.Exit();
+        StateMachine.inputController.SetInputable(true);
     }
 }
