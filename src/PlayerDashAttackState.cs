@@ -164,10 +164,9 @@ public class PlayerDashAttackState : PlayerState
             {
                 continue;
             }
-            // Splash damage uses the target's current weak point, which may differ from the one
-            // captured at entry.
-            damageInfo.Amount = attackInfo.Damages[Mathf.Clamp(TargetEnemy.WeakPoint - 1, 0, 2)];
-            damageInfo.Index = TargetEnemy.WeakPoint;
+            // Splash damage uses the weak point captured at entry.
+            damageInfo.Amount = attackInfo.Damages[tier];
+            damageInfo.Index = weakPoint;
             
             var entity = Singleton<GameManager>.Instance.GetEntity(collider.transform);
             if (entity != null)
