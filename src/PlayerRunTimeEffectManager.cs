@@ -97,9 +97,8 @@ public class PlayerRunTimeEffectManager : ObjectPooling<AlphaFade>
         float distance = Vector3.Distance(startPos, endPos);
         for (int i = 9; i >= 0; --i)
         {
-            // Point 9 lands one tenth of the distance from the end and point 0 on the end itself;
-            // the start point is never reached.
-            lineRenderer.SetPosition(i, endPos - direction * ((distance / lineRenderer.positionCount) * i));
+            // Point 9 lands on the start and point 0 on the end itself.
+            lineRenderer.SetPosition(i, endPos - direction * ((distance / (lineRenderer.positionCount - 1)) * i));
         }
     }
 
