@@ -2439,10 +2439,13 @@ public class PlayerStateMachine : StateMachine<PlayerStateType, PlayerState, Pla
 
         Singleton<GameManager>.Instance.OnBackToMainMenu += ResetDashMovement;
 
-        playerSpriteRenderer = GFX.GetComponent<SpriteRenderer>();
-        // Instantiates a copy of the material so that tweening _InnerOutlineAlpha in
-        // StaminaChangeEffectRoutine affects only this renderer. Every enable makes another copy.
-        playerSpriteRenderer.material = Instantiate(playerSpriteRenderer.material);        // 캐릭터 마다 개체별 재질 생성
+        if (playerSpriteRenderer == null)
+        {
+            playerSpriteRenderer = GFX.GetComponent<SpriteRenderer>();
+            // Instantiates a copy of the material so that tweening _InnerOutlineAlpha in
+            // StaminaChangeEffectRoutine affects only this renderer; only the first enable copies.
+            playerSpriteRenderer.material = Instantiate(playerSpriteRenderer.material);        // 캐릭터 마다 개체별 재질 생성
+        }
 
         Collision2D.Landed += OnLand;
         Collision2D.FirstFall += OnFirstFall;
