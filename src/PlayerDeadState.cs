@@ -24,10 +24,10 @@ public class PlayerDeadState : PlayerState
         Singleton<GameManager>.Instance.DataManager.OutGameData.PlayerDeadCount++;
         Singleton<GameManager>.Instance.DataManager.SaveOutGameData();
         Singleton<BGMManager>.Instance.DieSnapShot.setParameterByName($"Snapshot_Player_Dead", 1f, false);
-		// Only the first thrown shuriken is faded out here.
-		if (StateMachine.ThrowingShurikens.Count > 0)
+		// Every thrown shuriken is faded out here, from the last, as each leaves the list.
+		for (int i = StateMachine.ThrowingShurikens.Count - 1; i >= 0; i--)
         {
-            StateMachine.ThrowingShurikens.First().TryDestroyShuriken(ShurikenObject.ShurikenDisappearType.FadeOut);
+            StateMachine.ThrowingShurikens[i].TryDestroyShuriken(ShurikenObject.ShurikenDisappearType.FadeOut);
         }
     }
     public override IEnumerator Update()
