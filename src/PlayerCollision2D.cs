@@ -140,14 +140,10 @@ public class PlayerCollision2D : RaycastCollision2D
                 float dynamicPower = 1f / Mathf.Max(dist, 0.1f);
                 dynamicPower = Mathf.Clamp(dynamicPower, 1f, 5f); // 너무 세지지 않도록 제한
 
-                // The returned value gets the push at full strength, while the push actually
-                // applied below is scaled by frame time, so the reported velocity and the real
-                // offset can differ.
-                result.x += diff * physicsProfile.EnemyDrag * dynamicPower;
-
                 // Drag 영향을 실제로 적용 (FacingDir 유지)
+                // The returned value gets the push as applied, scaled by frame time.
                 int prevFace = collisionInfo.faceDir;
-                base.Move(new Vector2(diff * physicsProfile.EnemyDrag * dynamicPower, 0f) * Time.deltaTime * TimeScale);
+                result += base.Move(new Vector2(diff * physicsProfile.EnemyDrag * dynamicPower, 0f) * Time.deltaTime * TimeScale);
                 collisionInfo.faceDir = prevFace; // 방향 원래대로 유지
             }
         }
