@@ -53,6 +53,7 @@ public class PlayerClimbState : PlayerState
                 // 탈 때만 강제 재생
                 Singleton<FmodSfxPool>.Instance.PlayLoopSound(StateMachine.Animator, 
                     new List<float> { 3f, 8f }, wallUp, StateMachine.transform);
+                StopWallDownLoopSound();
             }
             // 내려가는 중
             else if (StateMachine.Collision2D.CollisionInfo.above == false && StateMachine.Velocity.y < 0)
@@ -60,7 +61,7 @@ public class PlayerClimbState : PlayerState
                 StateMachine.ChangeAnimation(GetAnimationParameter.ClimbDown, true);
 
                 // The down-slide loop is borrowed once and reused while valid. It stops in the
-                // hang branch or on Exit, and not when switching to climbing up.
+                // climb-up, corner and hang branches or on Exit.
                 if (!wallDownLoop.isValid())
                 {
                     Singleton<FmodSfxPool>.Instance.SoundProfile.Player.TryGetValue("WallDownLoop", out var wallDownLoopRef);
@@ -75,6 +76,7 @@ public class PlayerClimbState : PlayerState
                      || (StateMachine.Collision2D.CollisionInfo.right && !StateMachine.Collision2D.CollisionInfo.bottomRight))
             {
                 StateMachine.ChangeAnimation(GetAnimationParameter.ClimbCorner, true);
+                StopWallDownLoopSound();
             }
             else
             {
