@@ -259,14 +259,14 @@ public class ShurikenObject : SkillObject
     private void OnDestroy()
     {
         // Also called on plain destruction. If TryDestroyShuriken already ran, the player dequeue
-        // and the component removal run a second time.
+        // runs a second time; the component is cleared only while it still holds this shuriken.
         RemoveEntity();
     }
 
     private void RemoveEntity()
     {
         player.DequeueShuriken(this);
-        if (StuckInGameEntity != null)
+        if (StuckInGameEntity != null && StuckInGameEntity.GetEntityComponent<ShurikenComponent>()?.ShurikenObject == this)
         {
             StuckInGameEntity.GetEntityComponent<ShurikenComponent>()?.RemoveShuriken();
         }

@@ -177,6 +177,22 @@ namespace Game.Tests
             Assert.Equal(1f, Game.TimeManager.TimeScale);
         }
 
+        // shuriken_dash.txt up to the first shuriken in the dummy: a second one into the dummy takes its place, the
+        // first fading out; E then goes to the second.
+        [Fact]
+        public void DashGoesToTheNewerShurikenInTheDummy()
+        {
+            Play("shuriken_dash", 340);
+            GameWorld.Run(40);
+            GameWorld.Press("<Mouse>/rightButton");
+            GameWorld.Run(240);
+            ShurikenObject newer = Assert.Single(Thrown);
+            Assert.Same(newer, Dummy.Entity.GetEntityComponent<ShurikenComponent>().ShurikenObject);
+            GameWorld.Press("<Keyboard>/e");
+            GameWorld.Run(30);
+            Assert.True(PlayerPosition.x < 1f);
+        }
+
         // shuriken_dash.txt up to the shuriken in the dummy: with a newer one in the ground at the player's feet and
         // stamina short of the dummy's 10, E goes nowhere: the check is on the dummy's shuriken, the one E goes to.
         [Fact]
