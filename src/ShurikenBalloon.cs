@@ -21,6 +21,7 @@ public class ShurikenBalloon : ObjectInGameEntity
     protected override float MaximumHealth { get; }
 
     private Color color;
+    private bool isResetting;
 
     void Start()
     {
@@ -42,12 +43,13 @@ public class ShurikenBalloon : ObjectInGameEntity
 
     protected override bool AcceptHealthChange(ref DamageInfo damageInfo)
     {
+        // Hits are refused while the reset routine runs, so one pop grants stamina once.
+        if (isResetting) return false;
+        isResetting = true;
         PlayerStateMachine playerStateMachine = Singleton<GameManager>.Instance.PlayerStateMachine;
         playerStateMachine.PlayerRunTimeData.AddStamina(addStamina);
         playerStateMachine.OnShurikenBalloonUp();
         StartCoroutine(ResetRoutine());
-        // Every accepted hit starts another reset routine, so overlapping hits each grant stamina
-        // and start their own routine.
         return true;
     }
 
@@ -88,6 +90,7 @@ public class ShurikenBalloon : ObjectInGameEntity
         // Restores the exact original color, since the loop stops just short of full alpha.
         spriteRenderer.color = color;
         collider2D.isTrigger = false;
+        isResetting = false;
 
 
     }

@@ -212,8 +212,8 @@ namespace Game.Tests
         }
 
         // balloon.txt: the dash attack through the dummy pops the balloon behind it for 20 stamina; hidden and
-        // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump;
-        // a second and a half later the balloon is back.
+        // passable, it keeps a lift for the next teleport, which arrives rising at the lift's 15 into an air jump,
+        // and gives no more stamina; a second and a half later the balloon is back.
         [Fact]
         public void BalloonGivesStaminaAndLiftsTheNextTeleport()
         {
@@ -224,6 +224,9 @@ namespace Game.Tests
             Assert.InRange(Player.PlayerRunTimeData.Stamina, 70f, 78f);
             Assert.False(balloon.GetComponent<SpriteRenderer>().enabled);
             Assert.True(balloon.GetComponent<Collider2D>().isTrigger);
+            float stamina = Player.PlayerRunTimeData.Stamina;
+            balloon.RequestDamage(new DamageInfo { Amount = 10f, Source = Player.Entity });
+            Assert.Equal(stamina, Player.PlayerRunTimeData.Stamina);
             Resume(511);
             Assert.Equal(15f, Player.Velocity.y);
             Resume(520);
