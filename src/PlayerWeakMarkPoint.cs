@@ -24,7 +24,8 @@ public class PlayerWeakMarkPoint : MonoBehaviour
     public bool ActiveSelf => gameObject.activeSelf;
     /// <summary>
     /// Turns the marker on with a fade from transparent, or off either at once or after a fade.
-    /// Calls that ask for the state it already has do nothing.
+    /// Calls that ask for the state it already has do nothing; an off request while fading out is
+    /// one of them.
     /// </summary>
     public void SetActivate(bool value, bool immediate = false)
     {
@@ -48,7 +49,7 @@ public class PlayerWeakMarkPoint : MonoBehaviour
                 {
                     gameObject.SetActive(false);
                 }
-                else
+                else if (!fadingOut)
                 {
                     fadingOut = true;
                     foreach (var spriteRenderer in spriteRenderers) {
