@@ -32,11 +32,6 @@ public class SliderElement : View
         
         if (presenter is SliderUI sliderUI)
         {
-            // 코루틴이 실행 중이면 Update에서는 로직 스킵
-            if (animationCoroutine != null)
-                return;
-            
-            
             // A zero or negative max gives an empty bar instead of dividing by zero.
             float newTarget = sliderUI.MaxValue > 0 ? 
                 sliderUI.CurrentValue / sliderUI.MaxValue : 0f;
@@ -45,16 +40,12 @@ public class SliderElement : View
             if (Mathf.Abs(targetAmount - newTarget) > KTargetThreshold)
             {
                 targetAmount = newTarget;
-                isAnimating = true;
+                // A changed target restarts the fill coroutine from the current amount, and it runs
+                // the smoothing to its end.
+                UpdateFillAmount(sliderUI.FillDamping);
             }
-            
-            if (isAnimating)
-            {
-                // Steps one SmoothDamp frame per OnUpdate, so the bar only moves while the
-                // presenter keeps updating it.
-                UpdateFillAmountInternal(sliderUI.FillDamping);
-            }
-            else
+            // 코루틴이 실행 중이면 Update에서는 로직 스킵
+            else if (animationCoroutine == null)
             {
                 SetFillImmediate();
             }

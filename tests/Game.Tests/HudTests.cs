@@ -11,7 +11,8 @@ namespace Game.Tests
     public class HudTests : CombatTest
     {
         // hud.txt: three of the five hearts show; the stamina gauge shows once the throw is unlocked and drops by
-        // the dash's 10; the straw dummy's kill fills the skill gauge; the pit costs the third heart. Equipping a
+        // the dash's 10; the straw dummy's kill fills the skill gauge, its bar drawn to the end; the pit costs the
+        // third heart. Equipping a
         // skill shows its icon and leaves the other three in the row; a reward shows the Estus count.
         [Fact]
         public void HudFollowsTheRunTimeData()
@@ -31,7 +32,9 @@ namespace Game.Tests
             Assert.InRange(staminaGauge.CurrentValue, 89f, 92f);
             Resume(540);
             PlayerSkillPointUI skill = hud.GetComponentInChildren<PlayerSkillPointUI>(true);
-            Assert.Equal(100f, ((SliderUI)Wiring.Get(skill, "skillPointSlider")).CurrentValue);
+            SliderUI skillGauge = (SliderUI)Wiring.Get(skill, "skillPointSlider");
+            Assert.Equal(100f, skillGauge.CurrentValue);
+            Assert.Equal(1f, skillGauge.sliderElement.fillImage.fillAmount);
             Resume(700);
             Assert.Equal(new[] { false, false, true }, hearts.Take(3).Select(h => h.GetCurrentAnimatorStateInfo(0).IsName("Animation_Shuriken_Death")));
 
