@@ -14,7 +14,7 @@ public class StaminaAddObjectInGame : InteractiveObjectInGame
         // out over 1 second, but the object stays in the scene.
         if (!isAttacked)
         {
-            GameManager.Instance.PlayerStateMachine.PlayerRunTimeData.Stamina += staminaAmount;
+            GameManager.Instance.PlayerStateMachine.PlayerRunTimeData.AddStamina(staminaAmount);
             isAttacked = true;
             GetComponent<CircleCollider2D>().enabled = false;
             GetComponent<SpriteRenderer>().DOFade(0, 1f);
