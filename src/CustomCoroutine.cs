@@ -102,8 +102,8 @@ public class CustomCoroutine
         } while(MoveNext(top, routine));
 
         visited.Remove(routine);
-        // A finished routine is removed here, which shifts later entries while Run is indexing the
-        // list.
+        // A finished routine is removed here; Run steps back so the entry shifted into its slot
+        // still runs this tick.
         routines.Remove(routine);
         return true;
     }
@@ -126,6 +126,8 @@ public class CustomCoroutine
             startTime = Time.realtimeSinceStartup;
             // IsRunning reflects only the last routine processed in the tick.
             IsRunning = !Process(routines[i]);
+            if (!IsRunning)
+                i--;
         }
     }
     

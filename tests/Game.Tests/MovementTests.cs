@@ -59,7 +59,8 @@ namespace Game.Tests
         }
 
         // Held left, the player runs up (RunReady), runs, and the ledge's face stops it (braking to Idle);
-        // released mid-run to the right, it brakes and stands within a few tenths.
+        // held right from the face, its first run frame still touches it (a brake, then the run goes on);
+        // released mid-run, it brakes and stands within a few tenths.
         [Fact]
         public void RunStopsAtAWallAndOnRelease()
         {
@@ -72,7 +73,7 @@ namespace Game.Tests
             Assert.True(Hold("rightArrow", () => PlayerPosition.x > -5f, 120));
             float released = PlayerPosition.x;
             Assert.True(WaitFor(() => Player.CurrentStateType == Idle, 120));
-            Assert.Equal(new[] { RunReady, Run, RunBraking, Idle }, states);
+            Assert.Equal(new[] { RunReady, Run, RunBraking, Run, RunBraking, Idle }, states);
             Assert.InRange(PlayerPosition.x - released, 0f, 0.5f);
             Assert.Equal(0, Engine.ErrorCount);
         }
