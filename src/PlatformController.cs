@@ -72,6 +72,7 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
     public Vector3[] GlobalWaypoints => globalWaypoints;
     private Vector3[] globalWaypoints;
     private int fromWaypointIndex;
+    private bool isReversed;
     private float percentBetweenWaypoints;
     private float nextMoveTime;
     private bool isStopped;
@@ -140,6 +141,7 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
             else
             {
                 Array.Reverse(globalWaypoints);
+                isReversed = !isReversed;
                 fromWaypointIndex = globalWaypoints.Length - 2 - fromWaypointIndex;
             }
             percentBetweenWaypoints = 1.0f - percentBetweenWaypoints;
@@ -271,6 +273,7 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
                 {
                     fromWaypointIndex = 0;
                     Array.Reverse(globalWaypoints);
+                    isReversed = !isReversed;
                 }
             }
 
@@ -612,7 +615,8 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
             IsDataChanged = false;
             Dictionary<string, object> pair = new()
             {
-                { SaveKey("WayPoints"), fromWaypointIndex }
+                { SaveKey("WayPoints"), fromWaypointIndex },
+                { SaveKey("Reversed"), isReversed }
             };
             return pair;
         }
@@ -623,11 +627,16 @@ public class PlatformController : RaycastController, IRaycastCarrier, ITimeObjec
     // 오브젝트가 활성화된 시점에 자동으로 호출됨
     public void LoadData(Dictionary<string, object> data)
     {
-        // Restoring snaps to the saved waypoint; progress between waypoints restarts at zero and
-        // reversal direction is not kept.
+        // Restoring snaps to the saved waypoint in the saved direction; progress between waypoints
+        // restarts at zero.
         if (data.TryGetValue(SaveKey("WayPoints"), out object value) && value is int index)
         {
             SettingWayPoints();
+            if (data.TryGetValue(SaveKey("Reversed"), out object reversed) && reversed is bool wasReversed && wasReversed != isReversed)
+            {
+                Array.Reverse(globalWaypoints);
+                isReversed = wasReversed;
+            }
 
             fromWaypointIndex = index;
             transform.position = globalWaypoints[fromWaypointIndex];

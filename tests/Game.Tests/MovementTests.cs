@@ -265,6 +265,24 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // Saved at its far end (x = 37.5), the platform loads there, on its way back: started again, it returns.
+        [Fact]
+        public void PlatformSavedAtItsFarEndLoadsThere()
+        {
+            StartInStage();
+            Scenes.CurrentSceneRoot.transform.Find("MovingPlatformTrigger").GetComponent<Trigger>().NotifyObservers();
+            Assert.True(WaitFor(() => Find<PlatformController>().IsMoving, 60));
+            Assert.True(WaitFor(() => !Find<PlatformController>().IsMoving, 180));
+            Game.DataManager.SaveInGameData();
+            Game.MainMenu2MoveScene(0);
+            Assert.True(WaitFor(() => InScene(SceneList.MovementPlay) && Game.PlayMode == PlayMode.GameMode));
+            PlatformController platform = Find<PlatformController>();
+            Assert.Equal(37.5f, platform.transform.position.x, 2);
+            platform.MovePlatform();
+            Assert.True(WaitFor(() => platform.transform.position.x < 31.6f, 180));
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // TimeManager.SetTimeScale(0.5) reaches the player, a subscribed time object: running, it covers half
         // the ground a frame. The hit-stop (StartFrameStop) holds it still for its fixed steps of real time (6 x
         // 0.02 s), then it runs at full speed again.
