@@ -60,14 +60,12 @@ public class InteractiveSaveTrigger : Trigger
         Singleton<GameManager>.Instance.PlayerStateMachine.PlayerRunTimeData.OnStartSave();
 
         var data = Singleton<GameManager>.Instance.DataManager.LoadInGameDataPartial(SaveKey("IsActive"));
-        // If a saved IsActive entry already exists, the function returns early. The spawn point is
-        // not updated and the listeners are not invoked.
+        // A saved IsActive entry is recorded; the spawn point and the listeners are still updated
+        // below.
         if (data != null && data.TryGetValue(SaveKey("IsActive"), out var isActiveObj) &&
             isActiveObj is bool _isActive)
         {
             isLoadActive = _isActive;
-            
-            return;
         }
         
         // Updates the live respawn point even when nothing is written to disk.

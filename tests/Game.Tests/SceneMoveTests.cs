@@ -35,6 +35,8 @@ namespace Game.Tests
             Assert.Equal(PlayMode.GameMode, Game.PlayMode);
             float x = PlayerPosition.x;
             Assert.True(Hold("rightArrow", () => PlayerPosition.x > x + 2f, 300));
+            // The used save point, touched again, puts the respawn point back at it.
+            Assert.True(Hold("rightArrow", () => Scenes.CurrentSceneRoot.PlayerSpawnPoint.position.x > 7f, 600));
             Assert.Equal(0, Engine.ErrorCount);
         }
 
