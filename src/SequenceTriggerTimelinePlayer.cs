@@ -245,9 +245,9 @@ public sealed class SequenceTriggerTimelinePlayer : BaseTimelinePlayer
         {
             int stageIndex = sequenceData.Stages.IndexOf(newlyAchievedStage);
             Debug.Log($"[SequenceTriggerTimelinePlayer] 새 단계 달성! Stage {stageIndex} (필요 Reward: {newlyAchievedStage.RequiredReward})");
-            // Recording the reward now means the same stage is not offered again as new on the
-            // next Play.
-            lastKnownReward = currentReward;
+            // Recording the played stage's required reward means it is not offered again as new,
+            // and a higher stage reached in the same jump is offered on the next Play.
+            lastKnownReward = newlyAchievedStage.RequiredReward;
             SaveSequenceProgress();
             OnNewStageAchieved?.Invoke(stageIndex);
             return newlyAchievedStage.Timeline;

@@ -99,8 +99,8 @@ public class TimelineTriggerSequenceData : ScriptableObject
     {
         if (Stages == null || Stages.Count == 0) return null;
 
-        // Returns only the lowest of several stages crossed in one jump. Example: going from 1 to
-        // 10 with stages at 3 and 7 returns the stage at 3.
+        // Returns the lowest of several stages crossed in one jump. Example: going from 1 to 10
+        // with stages at 3 and 7 returns the stage at 3, then from 3 to 10 the stage at 7.
         return Stages
             .Where(stage => !stage.IsAchieved(previousReward) && stage.IsAchieved(currentReward))
             .OrderBy(stage => stage.RequiredReward)

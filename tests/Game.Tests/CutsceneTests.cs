@@ -132,6 +132,28 @@ namespace Game.Tests
             Assert.Equal(0, Engine.ErrorCount);
         }
 
+        // Stages reached together (3 and 7 at a reward of 10) are played in turn, one a visit after the first.
+        [Fact]
+        public void ShrinePlaysStagesReachedTogetherInTurn()
+        {
+            StartInCutsceneStage();
+            GameObject shrine = Scenes.CurrentSceneRoot.transform.Find("Shrine").gameObject;
+            SequenceTriggerTimelinePlayer player = shrine.GetComponent<SequenceTriggerTimelinePlayer>();
+            TimelineTriggerSequenceData data = (TimelineTriggerSequenceData)Wiring.Get(player, "sequenceData");
+            data.Stages.Add(new TimelineSequenceStage { RequiredReward = 7, Timeline = data.Stages[0].Timeline, PlayOnce = false });
+            System.Collections.Generic.List<int> stages = new System.Collections.Generic.List<int>();
+            player.OnNewStageAchieved.AddListener(stages.Add);
+            Game.DataManager.OutGameData.SetReward(10);
+            for (int visit = 0; visit < 3; visit++)
+            {
+                Assert.True(Hold("leftArrow", () => Game.PlayMode == PlayMode.InGameCutSceneMode));
+                Assert.True(WaitFor(() => Game.PlayMode == PlayMode.GameMode));
+                Assert.True(Hold("rightArrow", () => !shrine.activeSelf));
+            }
+            Assert.Equal(new[] { 0, 1 }, stages);
+            Assert.Equal(0, Engine.ErrorCount);
+        }
+
         // Records what a timeline player tells it.
         private class Listener : ITimelineListener
         {
