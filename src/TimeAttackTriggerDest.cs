@@ -51,7 +51,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
 
     /// <summary>
     /// After the save point is touched, dying ends the challenge as a time-over instead of
-    /// resetting it.
+    /// resetting it, until the challenge ends by success or by time-over.
     /// </summary>
     private void OnSaveTriggerEnter()
     {
@@ -76,6 +76,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
     public override void NotifyObservers(ObserverType observerType)
     {
         base.NotifyObservers(observerType);
+        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnDeadAfterSavePoint);
         Singleton<GameManager>.Instance.PlayerStateMachine.InAreaTrigger = null;
         interactiveInGameUI.SetTrigger(false);
         Singleton<FmodSfxPool>.Instance.ReturnStoppableSound(this.transform, FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
@@ -109,6 +110,7 @@ public class TimeAttackTriggerDest : TimeAttackTimerBase
     /// </summary>
     protected override void OnTimeOver(DamageInfo damageInfo)
     {
+        Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(OnDeadAfterSavePoint);
         coll.enabled = false;
         IsDataChanged = true;
         isTimeOver = true;

@@ -15,7 +15,7 @@ namespace Game.Tests
         // The start shows its prompt; interacting saves (the spawn point moves to it), sweeps the camera to the
         // destination and back, opens the start door and starts the timer UI and a countdown on each post (a tick
         // sound each), which rolls their digits. At the destination in time, the interaction opens the goal door,
-        // hides the timer and saves the course as done.
+        // hides the timer and saves the course as done; a death after it leaves the course done.
         [Fact]
         public void TheCourseRunsFromThePromptToTheGoalInTime()
         {
@@ -42,6 +42,8 @@ namespace Game.Tests
             Assert.False(Dest.isTimeOver);
             Assert.False(Saved<bool>("SkyLand_09_TimerDest_CollEnabled"));
             Assert.True(Hold("leftArrow", () => PlayerPosition.x < -40f, 300));
+            Player.Entity.Kill();
+            Assert.False(Saved<bool>("SkyLand_09_TimerDest_IsTimeOver"));
             Assert.Equal(0, Engine.ErrorCount);
         }
 
