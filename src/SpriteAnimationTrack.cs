@@ -33,11 +33,9 @@ public class SpriteAnimationTrack : TrackAsset
         if (timelineModulePlayer != null)
         {
             // Completion marks the mixer done, so the following pause does not start the
-            // free-running loop.
-            timelineModulePlayer.OnTimelineCompleteEvent.AddListener(() =>
-            {
-                trackMixer.GetBehaviour().IsCompleted = true;
-            });
+            // free-running loop. The mixer removes this listener when it is destroyed.
+            trackMixer.GetBehaviour().TimelineModulePlayer = timelineModulePlayer;
+            timelineModulePlayer.OnTimelineCompleteEvent.AddListener(trackMixer.GetBehaviour().OnTimelineComplete);
         }
         
         return trackMixer;

@@ -9,6 +9,15 @@ public class SpriteTrackMixerBehaviour : ControlTrackPlayableBehaviour
     private float elapsedTime;
     private Coroutine coroutine;
     public bool IsCompleted;
+    public TimelineModulePlayer TimelineModulePlayer;
+
+    public void OnTimelineComplete() => IsCompleted = true;
+
+    public override void OnPlayableDestroy(Playable playable)
+    {
+        if (TimelineModulePlayer != null)
+            TimelineModulePlayer.OnTimelineCompleteEvent.RemoveListener(OnTimelineComplete);
+    }
     
     /// <summary>
     /// When the track pauses before completion, the looping sprite keeps playing through a

@@ -50,6 +50,11 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
+        public void RemoveListener(UnityAction call)
+        {
+            RemoveDelegate(call);
+        }
+
         public void Invoke()
         {
             foreach (Delegate d in Snapshot())
