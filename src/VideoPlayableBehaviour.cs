@@ -157,7 +157,7 @@ public class VideoPlayableBehaviour : PlayableBehaviour
             CleanupVideo();
             if (videoPlayer != null && videoPlayer.gameObject != null)
             {
-                videoPlayer.gameObject.SetActive(false);
+                videoPlayer.gameObject.SetActive(wasActiveBeforeClip);
             }
             hasStarted = false;
         }
@@ -167,9 +167,10 @@ public class VideoPlayableBehaviour : PlayableBehaviour
     {
         CleanupVideo();
 
-        if (videoPlayer != null && videoPlayer.gameObject != null)
+        // Only a clip that started has a recorded state to restore.
+        if (hasStarted && videoPlayer != null && videoPlayer.gameObject != null)
         {
-            videoPlayer.gameObject.SetActive(false);
+            videoPlayer.gameObject.SetActive(wasActiveBeforeClip);
         }
 
         hasStarted = false;
