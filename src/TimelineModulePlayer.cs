@@ -227,6 +227,7 @@ public sealed class TimelineModulePlayer : BaseTimelinePlayer
 
     public IEnumerator PlayRoutine()
     {
+        isStarted = true;
         // The play mode is set before waiting on the scene load so the game switches modes right
         // away.
         Singleton<GameManager>.Instance.CurrentGameSequenceManager.CurrentSceneRoot.PlayMode = playMode;
@@ -236,7 +237,6 @@ public sealed class TimelineModulePlayer : BaseTimelinePlayer
             yield return null;
         }
         
-        isStarted = true;
         OnTimelineStartEvent?.Invoke();
         // 타임라인 바인딩설정추가
         yield return InGameBindingSetting();
