@@ -10,10 +10,16 @@ public class BGMChanger : MonoBehaviour
 
     void Start()
     {
-        // Listeners are added without removal, so they outlive this object if it is destroyed
-        // first.
+        // Both listeners are removed in OnDestroy, so they do not outlive this object.
         Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.AddListener(StopBossBGM);
         Singleton<GameManager>.Instance.SceneTranslationManager.OnBeforeSceneChanged.AddListener(OnBeforeSceneChanged);
+    }
+
+    private void OnDestroy()
+    {
+        if (Singleton<GameManager>.Instance.PlayerStateMachine != null)
+            Singleton<GameManager>.Instance.PlayerStateMachine.Entity.onDead.RemoveListener(StopBossBGM);
+        Singleton<GameManager>.Instance.SceneTranslationManager.OnBeforeSceneChanged.RemoveListener(OnBeforeSceneChanged);
     }
     
     private void OnBeforeSceneChanged(SceneRoot arg0)
