@@ -10,8 +10,14 @@ public class CameraFixTargetTriggerManager : Singleton<CameraFixTargetTriggerMan
 
     private void OnEnable()
     {
-        // Listener is added on every enable with no matching removal shown.
+        // Listener is added on every enable and removed on disable.
         GameManager.Instance.SceneTranslationManager.OnAfterSceneChanged.AddListener(OnAfterSceneChanged);
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        GameManager.Instance.SceneTranslationManager.OnAfterSceneChanged.RemoveListener(OnAfterSceneChanged);
     }
 
     void OnAfterSceneChanged(SceneRoot currentRoot)
