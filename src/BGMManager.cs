@@ -33,7 +33,7 @@ public class BGMManager : Singleton<BGMManager>
         
         
         // BGM and ambience buses both get volume times master volume.
-        SetBGMVolume(Singleton<GameManager>.Instance.GameSettingManager.GetBGMVolume());
+        SetBGMVolume(Singleton<GameManager>.Instance.GameSettingManager.GameSettingData.MusicVolume);
     }
     
     public void ResetAmbience()
