@@ -247,9 +247,7 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
     {
         // An unknown refName leaves a null reference, which Borrow turns into an invalid instance.
         soundProfile.TryGetValue(refName, out var eventReference);
-        // stoppable is passed as onceAttach, so stoppable sounds keep their start position for
-        // distance.
-        var eventInst = Borrow(eventReference, scr, stoppable, stoppable, isUiSound);
+        var eventInst = Borrow(eventReference, scr, stoppable, isUISound: isUiSound);
         if (!eventInst.isValid())
         {
             return default(FMOD.Studio.EventInstance);
@@ -473,8 +471,7 @@ public sealed class FmodSfxPool : Singleton<FmodSfxPool>
                 if (si.Src == null || si.IsPaused) continue;
                 float d = Vector3.Distance(si.OnceAttach ? si.StartPosition : si.Src.position, player.position);
 
-                // Out of range keeps the last value set instead of forcing 0.
-                if (d > si.MaxDist) { continue; }
+                // Out of range the clamp gives full attenuation, so the volume is 0.
                 var attenuation = Mathf.Clamp01(d / Mathf.Max(0.0001f, si.MaxDist));
                 float volume01 = 1f - attenuation;
                 if (si.Pid.HasValue)

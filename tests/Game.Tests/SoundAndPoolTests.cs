@@ -69,6 +69,19 @@ namespace Game.Tests
             Assert.NotEqual(a.handle, b.handle);
         }
 
+        // A pooled sound follows its source: moved out of its range, the sound falls silent.
+        [Fact]
+        public void PooledSoundFollowsItsSourceOutOfRange()
+        {
+            StartInWorld();
+            Transform source = Wiring.Make("Source", null, PlayerPosition.x, PlayerPosition.y).transform;
+            EventInstance sound = FmodSfxPool.Instance.PlaySound("Lever", source, FmodSfxPool.Instance.SoundProfile.Object);
+            source.position += Vector3.right * 100f;
+            GameWorld.Run(1);
+            sound.getParameterByName("Distance_Volume", out float volume);
+            Assert.Equal(0f, volume);
+        }
+
         // pools.txt: the sword man's hits and death take an effect and oil from their pools; the effect goes back
         // when its particles stop; the debris falls to the floor and bounces; back at the title the pools take
         // back what is still out (the oil, the debris).
