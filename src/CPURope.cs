@@ -56,9 +56,9 @@ public class CPURope : MonoBehaviour
 
         DrawRope();
 
-        // windTime wraps at 100, which jumps the wind phase, because 100 is not a multiple of 2π.
-        if(windTime > 100) {
-            windTime = 0.0f;
+        // windTime wraps at 2π, one period of the wind, so the phase runs on without a jump.
+        if(windTime > 2f * Mathf.PI) {
+            windTime -= 2f * Mathf.PI;
         }
     }
     private void DrawRope()
