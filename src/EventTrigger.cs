@@ -11,9 +11,9 @@ public class EventTrigger : Trigger
     protected override void OnEnter(Collider2D collider2D)
     {
         base.OnEnter(collider2D);
-        OnEnterEvent?.Invoke();
-        // The collider is disabled after the event, so the event can re-enable the collider if
+        // The collider is disabled before the event, so the event can re-enable the collider if
         // needed.
         boxCollider2D.enabled = false;
+        OnEnterEvent?.Invoke();
     }
 }
