@@ -12,8 +12,8 @@ namespace Game.Tests
     {
         // hud.txt: three of the five hearts show; the stamina gauge shows once the throw is unlocked and drops by
         // the dash's 10; the straw dummy's kill fills the skill gauge, its bar drawn to the end; the pit costs the
-        // third heart. Equipping a
-        // skill shows its icon and leaves the other three in the row; a reward shows the Estus count.
+        // third heart. Equipping a skill shows its icon and leaves the other three in the row; a reward shows the
+        // Estus count.
         [Fact]
         public void HudFollowsTheRunTimeData()
         {
