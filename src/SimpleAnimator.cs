@@ -35,6 +35,7 @@ public class SimpleAnimator : MonoBehaviour
     public void UpdateLightBinding(string originalPath, Transform newTransform)
     {
         _lightBindingOverrides[originalPath] = newTransform;
+        _componentCacheTuple.Clear();
     }
 
     int _currentFrameIndex = 0;
@@ -174,7 +175,7 @@ public class SimpleAnimator : MonoBehaviour
             if (isLoop)
             {
                 _animationElapsed = 0f;
-                _currentSpriteIndex = 0;
+                _currentSpriteIndex = -1;
             }
             else
             {
@@ -384,7 +385,7 @@ public class SimpleAnimator : MonoBehaviour
         _onAnimationComplete = onComplete;
         _isPlaying = true;
         _animationElapsed = 0f;
-        _currentSpriteIndex = 0;
+        _currentSpriteIndex = -1;
         
         // Initialize scene loading state
         _waitingForSceneLoad = GameManager.Instance.SceneTranslationManager.IsLoadingScene;

@@ -110,6 +110,14 @@ namespace Game.Tests
             Assert.True(WaitFor(() => windmill.transform.Find("Lamp").gameObject.activeSelf, 20));
             Assert.True(WaitFor(() => !blades.gameObject.activeSelf, 20));
             Assert.False(windmill.IsPlaying);
+
+            // Played again, it shows its first frame at once, not the last one left from before.
+            SpriteRenderer renderer = windmill.GetComponent<SpriteRenderer>();
+            Sprite[] frames = ((System.Collections.Generic.List<AnimationStateData>)Wiring.Get(windmill, "cachedStates"))[0].sprites;
+            Assert.Same(frames[2], renderer.sprite);
+            windmill.Play("Windmill");
+            GameWorld.Run(1);
+            Assert.Same(frames[0], renderer.sprite);
         }
 
         // GameManager starts the atlas manager, which preloads every atlas of the "atlas" label.
