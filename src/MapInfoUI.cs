@@ -12,6 +12,13 @@ public class MapInfoUI : MonoPresenter
     {
         AddModel<OutGameData>(GameManager.Instance.DataManager.OutGameData);
     }
+
+    private void OnDestroy()
+    {
+        // The out-of-game data outlives this popup, so the popup detaches from it when destroyed.
+        if (GameManager.Instance != null)
+            RemoveModel<OutGameData>(GameManager.Instance.DataManager.OutGameData);
+    }
     
     
     public override void OnModelEvented<T>(T model, ModelEventType modelEventType)
