@@ -1,8 +1,9 @@
 using UnityEngine.Timeline;
 
 /// <summary>
-/// No binding or clip type attributes, so the track accepts any clip asset.
+/// No binding attribute; the track hosts state injection clips.
 /// </summary>
+[TrackClipType(typeof(PlayerStateInjectionClipAsset))]
 public class PlayerStateInjectionTrack : TrackAsset
 {
 }

@@ -35,7 +35,7 @@ namespace Start.Assets
             SpriteAnimationTrack playerSprite = timeline.CreateTrack<SpriteAnimationTrack>("PlayerSprite");
             Frames(playerSprite.CreateDefaultClip(), 0.5, 2.5);
             PlayerStateInjectionTrack injection = timeline.CreateTrack<PlayerStateInjectionTrack>("PlayerState");
-            Wiring.Set(injection.CreateClip<PlayerStateInjectionClipAsset>().asset, "stateName", "OnJumpUp");
+            Wiring.Set(injection.CreateDefaultClip().asset, "stateName", "OnJumpUp");
 
             BGMChangeCommand bgm = ScriptableObject.CreateInstance<BGMChangeCommand>();
             Wiring.Set(bgm, "bgmEvent", Sound.Event(SkyLandBgm, 0f));
