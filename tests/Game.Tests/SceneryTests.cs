@@ -2,6 +2,7 @@
 // Entities path (ParallaxSystem over baked ParallaxData, fed the camera by CameraBridge); the ropes; SimpleAnimator.
 using FMODUnity.StandIn;
 using Start;
+using System.Collections.Generic;
 using Unity.Entities;
 using Unity.Transforms;
 using UnityEngine;
@@ -113,7 +114,7 @@ namespace Game.Tests
 
             // Played again, it shows its first frame at once, not the last one left from before.
             SpriteRenderer renderer = windmill.GetComponent<SpriteRenderer>();
-            Sprite[] frames = ((System.Collections.Generic.List<AnimationStateData>)Wiring.Get(windmill, "cachedStates"))[0].sprites;
+            Sprite[] frames = ((List<AnimationStateData>)Wiring.Get(windmill, "cachedStates"))[0].sprites;
             Assert.Same(frames[2], renderer.sprite);
             windmill.Play("Windmill");
             GameWorld.Run(1);
